@@ -1,0 +1,459 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Common;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using BTSPLUS;
+using Log;
+using Google.ProtocolBuffers;
+using System.Collections.Concurrent;
+using System.Data;
+
+namespace Network
+{
+    public partial class Client : OnLineEx, IClient
+    {
+
+        private void SetPlcStatusMTW80(Device dev, TPacketPlcStatus proto)
+        {
+            // Packets for other controller types return here without touching dev. The AU and 3PT
+            // handlers use the same guard with type codes 3 and 4.
+            if (2 != proto.PlcType)
+                return;
+
+            dev.PlcTypee = Device.PlcType.IMCS0033;
+            foreach (var item in proto.MTW.FixList)
+            {
+                // FixLevel counts from 1, and a level of 0 gives index -1.
+                int nType = (int)item.FixLevel - 1;
+                List<string> li = new List<string>();
+                // Each value's position in this list is its meaning for readers of PlcStatuss, so
+                // new fields belong at the end. Inserting or reordering shifts every later
+                // position. Float lists are read with 10 as the last argument and uint lists with
+                // 1.
+                li = new List<int>()
+                {
+                   GetArrData<float>(item.SetPressList.ToList(),0,10),
+                   GetArrData<float>(item.RealPressList.ToList(),0,10),
+                   (int)item.AutoStatus.Value,
+                   (int)item.FixShield.Value,
+                   (int)item.SmokeAlarm.Value,
+                   (int)item.FixStatus.Value,
+                   (int)item.Material.Value,
+                   (int)item.FixTempRange.Value,
+                   (int)item.Request.Value,
+                   GetArrData<uint>(item.PressChangeList.ToList(),0,1),
+                   GetArrData<uint>(item.WorkFinishList.ToList(),0,1),
+                   GetArrData<uint>(item.HeartList.ToList(),0,1),
+                   GetArrData<uint>(item.RunStatusList.ToList(),0,1),
+                   (int)item.CaliTrigger.Value,
+                   (int)item.CaliFinish.Value,
+                   (int)item.PressErrStop.Value,
+                   GetArrData<float>(item.SetPressList.ToList(),1,10),
+                   GetArrData<float>(item.SetPressList.ToList(),2,10),
+                   GetArrData<float>(item.SetPressList.ToList(),3,10),
+                   GetArrData<float>(item.SetPressList.ToList(),4,10),
+                   GetArrData<float>(item.SetPressList.ToList(),5,10),
+                   GetArrData<uint>(item.HeartList.ToList(),1,1),
+                   GetArrData<uint>(item.HeartList.ToList(),2,1),
+                   GetArrData<uint>(item.HeartList.ToList(),3,1),
+                   GetArrData<uint>(item.HeartList.ToList(),4,1),
+                   GetArrData<uint>(item.HeartList.ToList(),5,1),
+                   GetArrData<uint>(item.PressChangeList.ToList(),1,1),
+                   GetArrData<uint>(item.PressChangeList.ToList(),2,1),
+                   GetArrData<uint>(item.PressChangeList.ToList(),3,1),
+                   GetArrData<uint>(item.PressChangeList.ToList(),4,1),
+                   GetArrData<uint>(item.PressChangeList.ToList(),5,1),
+                   GetArrData<uint>(item.Move2List.ToList(),0,1),
+                   GetArrData<uint>(item.Move2List.ToList(),1,1),
+                   GetArrData<uint>(item.Move2List.ToList(),2,1),
+                   GetArrData<uint>(item.Move2List.ToList(),3,1),
+                   GetArrData<uint>(item.Move2List.ToList(),4,1),
+                   GetArrData<uint>(item.Move2List.ToList(),5,1),
+                   GetArrData<uint>(item.WorkFinishList.ToList(),1,1),
+                   GetArrData<uint>(item.WorkFinishList.ToList(),2,1),
+                   GetArrData<uint>(item.WorkFinishList.ToList(),3,1),
+                   GetArrData<uint>(item.WorkFinishList.ToList(),4,1),
+                   GetArrData<uint>(item.WorkFinishList.ToList(),5,1),
+                   GetArrData<uint>(item.RunStatusList.ToList(),1,1),
+                   GetArrData<uint>(item.RunStatusList.ToList(),2,1),
+                   GetArrData<uint>(item.RunStatusList.ToList(),3,1),
+                   GetArrData<uint>(item.RunStatusList.ToList(),4,1),
+                   GetArrData<uint>(item.RunStatusList.ToList(),5,1),
+                   GetArrData<uint>(item.FanStatusList.ToList(),0,1),
+                   GetArrData<uint>(item.FanStatusList.ToList(),1,1),
+                   GetArrData<uint>(item.FanStatusList.ToList(),2,1),
+                   GetArrData<uint>(item.FanStatusList.ToList(),3,1),
+                   GetArrData<uint>(item.FanStatusList.ToList(),4,1),
+                   GetArrData<uint>(item.FanStatusList.ToList(),5,1),
+                   (int)item.Forecast.Value,
+                   (int)item.SpotCheckStart.Value,
+                   (int)item.SpotCheckResult.Value,
+                   (int)item.SpotCheckDoing.Value,
+                   (int)item.TempHeartStop.Value,
+                   (int)item.FixPolarity.Value,
+                   (int)item.FixAbnormalAlarm.Value,
+                   (int)item.ParticleSmokeAlarm.Value,
+                   (int)item.COSmokeAlarm.Value,
+                   (int)item.AllowFeed.Value,
+                   (int)item.VolCurCheck.Value,
+                   (int)item.Fire1230.Value,
+                   (int)item.FireSprayStart.Value,
+
+                   GetArrData<float>(item.EnvTempList.ToList(),0,10),
+                   GetArrData<float>(item.EnvTempList.ToList(),1,10),
+
+                   (int)item.SysAirPressStatus.Value,
+                   (int)item.SmokeExhaustFanStatus.Value,
+                   (int)item.LightActivatStatus.Value,
+                   (int)item.UrgentPoweroff.Value,
+                   (int)item.NeedleBedStatus.Value,
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),0,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),1,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),2,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),3,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),4,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),5,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),6,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),7,1),
+                   GetArrData<uint>(item.NeedleBedEventList.ToList(),8,1),
+                   (int)item.TrayStatus.Value,
+                   (int)item.FireSpary.Value,
+                   (int)item.FireSparyFault.Value,
+                   (int)item.ComStatus.Value,
+                   (int)item.NeedleBedClose.Value,
+                   (int)item.FireLevel.Value,
+                   (int)item.VolSuddenly.Value,
+                   (int)item.SingleCellTempAlarm.Value,
+                   (int)item.MultiCellTempAlarm.Value,
+                   (int)item.SingleCellEarlyTempAlarm.Value,
+                   (int)item.FixAbnorStop.Value,
+                   (int)item.Move1.Value,
+                   (int)item.TurnCap.Value,
+                   (int)item.GlobalVolUp.Value,
+                   (int)item.AccessDoor.Value,
+                   (int)item.TempChangeOK.Value,
+                   (int)item.PressChangeOK.Value,
+                   (int)item.PushPollInPlace.Value,
+                   (int)item.PushPollReset.Value,
+                }.ConvertAll(x => x.ToString());
+
+                // The values were turned into strings above and are parsed back here, so the
+                // stored record holds the same integers in the same order.
+                dev.PlcStatusMTWs.PlcStatuss[nType] = li.ConvertAll(x => Convert.ToInt32(x));
+            }
+            // This is written only after every level has been stored, so an exception in the loop
+            // leaves the previous connection state in place. CommStatus must use the same numbers
+            // as ConnectType.
+            dev.PlcStatusMTWs.ConnectStatus = (Device.PlcBase.ConnectType)proto.CommStatus;
+        }
+
+        private void SetPlcStatusAU80(Device dev, TPacketPlcStatus proto)
+        {
+
+            if (3 != proto.PlcType)
+                return;
+
+            dev.PlcTypee = Device.PlcType.M2AU;
+            // The connection state is written before any fixture data, so it is updated even if a
+            // later step throws.
+            dev.PlcM2AUStatus.ConnectStatus = (Device.PlcBase.ConnectType)proto.CommStatus;
+            foreach (var item in proto.AU.FixList)
+            {
+                // Each status entry of a fixture takes its own consecutive slot starting at
+                // FixLevel - 1. For example, FixLevel 3 with two entries writes slots 2 and 3.
+                int nLevelBatteryIndex = (int)item.FixLevel - 1;
+                foreach (var ss in item.StatusList)
+                {
+                    int ssa = GetAUStatus(ss);
+
+                    // Add places the value at index Count, so it lands on nLevelBatteryIndex only
+                    // when levels arrive in ascending order with no gaps.
+                    if (dev.PlcM2AUStatus.ListHotStatus.Count <= nLevelBatteryIndex)
+                    {
+                        dev.PlcM2AUStatus.ListHotStatus.Add(ssa);
+                    }
+                    else
+                    {
+                        dev.PlcM2AUStatus.ListHotStatus[nLevelBatteryIndex] = ssa;
+                    }
+
+                    nLevelBatteryIndex++;
+
+                }
+
+                int nBarCodeIndex = 0;
+                foreach (ByteString bs in item.BarCodeList)
+                {
+                    if (dev.PlcM2AUStatus.ListBarcode.Count <= nLevelBatteryIndex)
+                    {
+                        dev.PlcM2AUStatus.ListBarcode.Add(new List<string>());
+                    }
+
+                    // Existing barcodes are overwritten by position and the list is never
+                    // shortened. When a packet carries fewer barcodes than before, the later ones
+                    // stay as they were.
+                    if (dev.PlcM2AUStatus.ListBarcode[nLevelBatteryIndex].Count <= nBarCodeIndex)
+                    {
+                        // On .NET Framework, Encoding.Default is the machine's ANSI code page, so
+                        // the same barcode bytes can decode differently on servers with different
+                        // regional settings.
+                        dev.PlcM2AUStatus.ListBarcode[nLevelBatteryIndex].Add(Encoding.Default.GetString(ByteString.Unsafe.GetBuffer(bs)));
+                    }
+                    else
+                    {
+                        dev.PlcM2AUStatus.ListBarcode[nLevelBatteryIndex][nBarCodeIndex] = Encoding.Default.GetString(ByteString.Unsafe.GetBuffer(bs));
+                    }
+                    nBarCodeIndex++;
+                }
+
+
+                foreach (var ssa in item.LocationAddrList)
+                {
+                    if (dev.PlcM2AUStatus.listBatteryLoc.Count <= nLevelBatteryIndex)
+                    {
+                        dev.PlcM2AUStatus.listBatteryLoc.Add((int)ssa);
+                    }
+                    dev.PlcM2AUStatus.listBatteryLoc[nLevelBatteryIndex] = (int)ssa;
+                }
+            }
+
+            foreach (var item in proto.AU.ColdFixList)
+            {
+
+                int nLevelColdIndex = (int)item.FixLevel - 1;
+                foreach (var ss in item.StatusList)
+                {
+                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    {
+                        dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
+                    }
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Status = GetAUStatus(ss);
+                    nLevelColdIndex++;
+                }
+                foreach (var ss in item.SetPressList)
+                {
+                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    {
+                        dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
+                    }
+                    // Stored in tenths with the fraction dropped: 1.25 becomes 12, and -1.25
+                    // becomes -12 because the cast truncates toward zero.
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].PressSet = (int)(ss * 10);
+                }
+
+                foreach (var ss in item.RealPressList)
+                {
+                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    {
+                        dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
+                    }
+                    // Same tenths scaling as the set pressure.
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Press = (int)(ss * 10);
+                }
+
+                foreach (var ss in item.FixComeFromList)
+                {
+                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    {
+                        dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
+                    }
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ComeFrom = (int)ss;
+                }
+
+                {
+                    int nTemp = 0;
+                    foreach (var ss in item.TempList)
+                    {
+                        if (dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp.Count <= nTemp)
+                        {
+                            // Temperatures are kept in tenths, truncated the same way as the
+                            // pressures.
+                            dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp.Add((int)(ss * 10));
+                        }
+                        else
+                        {
+                            dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp[nTemp] = (int)(ss * 10);
+                        }
+
+                        nTemp++;
+                    }
+
+                }
+            }
+        }
+
+        /// <summary>
+        /// Packs the flags of one AU status entry into a single int, one bit per
+        /// Device.PlcM2AU.type value. A flag counts only when it equals exactly 1; 0, 2 or any
+        /// other value leaves its bit clear. Example: RunStatus 1 and Heart 1 with everything else
+        /// 0 give (1 &lt;&lt; runStaus) | (1 &lt;&lt; heart).
+        /// </summary>
+        private int GetAUStatus(TProtoAUStatusItem fixststus)
+        {
+            int nHot = 0;
+            GetAuStatus(fixststus.RunStatus.Value, Device.PlcM2AU.type.runStaus, ref nHot);
+            GetAuStatus(fixststus.Request.Value, Device.PlcM2AU.type.request, ref nHot);
+            GetAuStatus(fixststus.WorkFinish.Value, Device.PlcM2AU.type.finsh, ref nHot);
+            GetAuStatus(fixststus.ReqStop.Value, Device.PlcM2AU.type.reqStop, ref nHot);
+            GetAuStatus(fixststus.Move2.Value, Device.PlcM2AU.type.move2, ref nHot);
+            GetAuStatus(fixststus.SmokeAlarm1.Value, Device.PlcM2AU.type.smokeAlarm1, ref nHot);
+            GetAuStatus(fixststus.Material.Value, Device.PlcM2AU.type.material, ref nHot);
+            GetAuStatus(fixststus.FixTempRange.Value, Device.PlcM2AU.type.fixTempRange, ref nHot);
+            GetAuStatus(fixststus.PressAlarm.Value, Device.PlcM2AU.type.pressAlarm, ref nHot);
+            GetAuStatus(fixststus.AllNG.Value, Device.PlcM2AU.type.allNG, ref nHot);
+            GetAuStatus(fixststus.PressChange.Value, Device.PlcM2AU.type.pressChange, ref nHot);
+            GetAuStatus(fixststus.AutoStatus.Value, Device.PlcM2AU.type.autoStatus, ref nHot);
+            GetAuStatus(fixststus.PowerCali.Value, Device.PlcM2AU.type.powerCali, ref nHot);
+            GetAuStatus(fixststus.TestingAddr.Value, Device.PlcM2AU.type.testingAddr, ref nHot);
+            GetAuStatus(fixststus.BarCodeBind.Value, Device.PlcM2AU.type.barCodeBind, ref nHot);
+            GetAuStatus(fixststus.FixShield.Value, Device.PlcM2AU.type.fixShield, ref nHot);
+            GetAuStatus(fixststus.SmokeAlarmOpp.Value, Device.PlcM2AU.type.smokeAlarmOpp, ref nHot);
+            GetAuStatus(fixststus.FixStatus.Value, Device.PlcM2AU.type.fixStatus, ref nHot);
+            GetAuStatus(fixststus.FixTempRangeOpp.Value, Device.PlcM2AU.type.fixTempRangeOpp, ref nHot);
+            GetAuStatus(fixststus.Heart.Value, Device.PlcM2AU.type.heart, ref nHot);
+            GetAuStatus(fixststus.Form5Verr.Value, Device.PlcM2AU.type.form5Verr, ref nHot);
+            GetAuStatus(fixststus.FireAlarm.Value, Device.PlcM2AU.type.fireAlarm, ref nHot);
+            GetAuStatus(fixststus.FixDoorClose.Value, Device.PlcM2AU.type.fixDoorClose, ref nHot);
+            GetAuStatus(fixststus.FixOpen.Value, Device.PlcM2AU.type.fixOpen, ref nHot);
+            GetAuStatus(fixststus.WholeError.Value, Device.PlcM2AU.type.wholeError, ref nHot);
+            GetAuStatus(fixststus.SmokeAlarm2.Value, Device.PlcM2AU.type.smokeAlarm2, ref nHot);
+            GetAuStatus(fixststus.MESFireAlarm.Value, Device.PlcM2AU.type.mesFireAlarm, ref nHot);
+            GetAuStatus(fixststus.FixReqSpray.Value, Device.PlcM2AU.type.fixReqSpray, ref nHot);
+            GetAuStatus(fixststus.TurnCap.Value, Device.PlcM2AU.type.turnCap, ref nHot);
+            GetAuStatus(fixststus.FanStatus.Value, Device.PlcM2AU.type.fanStatus, ref nHot);
+            return nHot;
+        }
+
+        private void SetPlcStatus3PT80(Device dev, TPacketPlcStatus proto)
+        {
+            // Any exception is swallowed. Fields written before the failure keep their new values,
+            // the rest keep their old ones, and the caller is not told.
+            try
+            {
+                if (4 != proto.PlcType)
+                    return;
+
+                dev.PlcTypee = Device.PlcType.LY3PT;
+                dev.Plc3PT.ConnectStatus = (Device.PlcBase.ConnectType)proto.CommStatus;
+                int nData = 0;
+                // The general flags and the whole-line flags are both read from proto.Air.Whole
+                // but packed into separate ints.
+                GetAuStatus(proto.Air.Whole.NearFireAlarm.Value, Device.PlcLY3PT.GeneralStatusType.NearFireAlarm, ref nData);
+                GetAuStatus(proto.Air.Whole.FixAbnormal.Value, Device.PlcLY3PT.GeneralStatusType.FixAbnormal, ref nData);
+                GetAuStatus(proto.Air.Whole.WholeDoorStatus.Value, Device.PlcLY3PT.GeneralStatusType.WholeDoorStatus, ref nData);
+                GetAuStatus(proto.Air.Whole.WholeHeart.Value, Device.PlcLY3PT.GeneralStatusType.WholeHeart, ref nData);
+                GetAuStatus(proto.Air.Whole.WholeAutoState.Value, Device.PlcLY3PT.GeneralStatusType.WholeAutoState, ref nData);
+                dev.Plc3PT.GeneralStatus = nData;
+
+                // nData is reused for each group. Without this reset, flags from the previous
+                // group would carry into the next one.
+                nData = 0;
+                GetAuStatus(proto.Air.Whole.WholeProtect.Value, Device.PlcLY3PT.WholeStatusType.WholeReset, ref nData);
+                GetAuStatus(proto.Air.Whole.SystemRun.Value, Device.PlcLY3PT.WholeStatusType.SystemRun, ref nData);
+                GetAuStatus(proto.Air.Whole.Mode.Value, Device.PlcLY3PT.WholeStatusType.Mode, ref nData);
+                GetAuStatus(proto.Air.Whole.AlarmReset.Value, Device.PlcLY3PT.WholeStatusType.AlarmReset, ref nData);
+                GetAuStatus(proto.Air.Whole.OnlineDetection.Value, Device.PlcLY3PT.WholeStatusType.OnlineDetection, ref nData);
+                dev.Plc3PT.WholeStatus = nData;
+                foreach (var item in proto.Air.FixList)
+                {
+                    int nLevelIndex = (int)item.FixLevel - 1;
+                    // Reset per fixture so that one level's flags never appear in the next level's
+                    // Status.
+                    nData = 0;
+                    // Tray slots 1 and 2 come first and slots 3 and 4 further down. The bit
+                    // position comes from the enum value, not from the order of these calls.
+                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 0, 1), Device.PlcLY3PTItem.type.InTrayCnt1, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 1, 1), Device.PlcLY3PTItem.type.InTrayCnt2, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 0, 1), Device.PlcLY3PTItem.type.HasTray1, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 1, 1), Device.PlcLY3PTItem.type.HasTray2, ref nData);
+                    GetAuStatus((int)item.CylinderForeIn.Value, Device.PlcLY3PTItem.type.ForeInCylinder, ref nData);
+                    GetAuStatus((int)item.CylinderBackIn.Value, Device.PlcLY3PTItem.type.BackInCylinder, ref nData);
+                    GetAuStatus((int)item.SmokeParticls.Value, Device.PlcLY3PTItem.type.SmokeParticls, ref nData);
+                    GetAuStatus((int)item.SmokeScope.Value, Device.PlcLY3PTItem.type.SmokeScope, ref nData);
+                    GetAuStatus((int)item.DoorState.Value, Device.PlcLY3PTItem.type.TrayDoorState, ref nData);
+                    GetAuStatus((int)item.CylinderPowerState.Value, Device.PlcLY3PTItem.type.CylinderPressure, ref nData);
+                    GetAuStatus((int)item.WzyAirState.Value, Device.PlcLY3PTItem.type.WzyAirState, ref nData);
+                    GetAuStatus((int)item.LowAirState.Value, Device.PlcLY3PTItem.type.LowAirState, ref nData);
+                    GetAuStatus((int)item.HighAirState.Value, Device.PlcLY3PTItem.type.HighAirState, ref nData);
+                    GetAuStatus((int)item.IsTrayTop.Value, Device.PlcLY3PTItem.type.IsTrayTop, ref nData);
+                    GetAuStatus((int)item.AutoState.Value, Device.PlcLY3PTItem.type.AutoState, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 2, 1), Device.PlcLY3PTItem.type.InTrayCnt3, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 3, 1), Device.PlcLY3PTItem.type.InTrayCnt4, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 2, 1), Device.PlcLY3PTItem.type.HasTray3, ref nData);
+                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 3, 1), Device.PlcLY3PTItem.type.HasTray4, ref nData);
+                    GetAuStatus((int)item.LightState.Value, Device.PlcLY3PTItem.type.LightState, ref nData);
+                    GetAuStatus((int)item.SprayRequest.Value, Device.PlcLY3PTItem.type.SprayRequest, ref nData);
+                    // Same ordering rule as ListHotStatus: the new item lands at index Count,
+                    // which matches nLevelIndex only when levels arrive in ascending order with no
+                    // gaps.
+                    if (dev.Plc3PT.ListStatus.Count <= nLevelIndex)
+                    {
+                        dev.Plc3PT.ListStatus.Add(new Device.PlcLY3PTItem());
+                    }
+                    dev.Plc3PT.ListStatus[nLevelIndex].Status = nData;
+                    // Float readings are read with 10 as the last argument, while the control type
+                    // and error code use 1.
+                    dev.Plc3PT.ListStatus[nLevelIndex].AirPressure = GetArrData<float>(item.NegAirValueList.ToList(), 0, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTempLeft = GetArrData<float>(item.EnvTempList.ToList(), 0, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].CtrlType = GetArrData<uint>(item.OptionTypeList.ToList(), 0, 1);
+                    dev.Plc3PT.ListStatus[nLevelIndex].ErrCode = GetArrData<uint>(item.ErrCodeList.ToList(), 0, 1);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTempRight = GetArrData<float>(item.EnvTempList.ToList(), 1, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp3 = GetArrData<float>(item.EnvTempList.ToList(), 2, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp4 = GetArrData<float>(item.EnvTempList.ToList(), 3, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp5 = GetArrData<float>(item.EnvTempList.ToList(), 4, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp6 = GetArrData<float>(item.EnvTempList.ToList(), 5, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp7 = GetArrData<float>(item.EnvTempList.ToList(), 6, 10);
+                    dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp8 = GetArrData<float>(item.EnvTempList.ToList(), 7, 10);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// This int overload takes the values produced by GetArrData and the cast fields. Like the
+        /// uint overloads, it sets bit (int)t only when the value is exactly 1.
+        /// </summary>
+        private void GetAuStatus(int uStatus, Device.PlcLY3PTItem.type t, ref int nData)
+        {
+            if (uStatus == 1)
+            {
+                nData = nData | 1 << (int)t;
+            }
+        }
+
+        private void GetAuStatus(uint uStatus, Device.PlcLY3PT.WholeStatusType t, ref int nData)
+        {
+            if (uStatus == 1)
+            {
+                nData = nData | 1 << (int)t;
+            }
+        }
+
+        private void GetAuStatus(uint uStatus, Device.PlcLY3PT.GeneralStatusType t, ref int nData)
+        {
+            if (uStatus == 1)
+            {
+                nData = nData | 1 << (int)t;
+            }
+        }
+
+        private void GetAuStatus(uint uStatus, Device.PlcM2AU.type t, ref int nData)
+        {
+            if (uStatus == 1)
+            {
+                // The shift binds tighter than the OR, so this sets bit number (int)t. C# masks an
+                // int shift count to its low five bits, so enum values must stay within 0 to 31: a
+                // value of 32 would set bit 0 again, and 31 makes nData negative.
+                nData = nData | 1 << (int)t;
+            }
+        }
+
+    }
+
+
+}
