@@ -370,7 +370,7 @@ namespace Network
                     }
 
                     string dstFileName = Path.GetFileName(f);
-                    string dstFilePath = exportPath + "\\" + dstFileName;
+                    string dstFilePath = Path.Combine(exportPath, dstFileName);
                     File.Copy(f, dstFilePath, true);
                 }
 

@@ -4,7 +4,6 @@ using System.Data;
 using Common;
 using BTSCS;
 using Google.ProtocolBuffers;
-using KB;
 using System.Text;
 
 namespace Network
@@ -97,8 +96,7 @@ namespace Network
         protected override void OnReceive(byte[] data, int nLen)
         {
             string getmsg = string.Empty;
-            // The whole array is decoded, not only the first nLen bytes.
-            getmsg = System.Text.Encoding.UTF8.GetString(data, 0, data.Length);
+            getmsg = System.Text.Encoding.UTF8.GetString(data, 0, nLen);
             if (getmsg.IndexOf("TestConnect") != -1)
             {
                 return;

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Common
+{
+    /// <summary>
+    /// A lock that keeps a channel from being started, kept per device in ChlLock/ under the
+    /// base folder.
+    /// </summary>
+    public class ChlLock
+    {
+        /// <summary>
+        /// Folder under the base folder.
+        /// </summary>
+        private const string Folder = "ChlLock";
+
+        /// <summary>
+        /// Unit of the channel.
+        /// </summary>
+        public byte UnitID { get; set; }
+
+        /// <summary>
+        /// The channel.
+        /// </summary>
+        public int ChlID { get; set; }
+
+        /// <summary>
+        /// Who locked the channel.
+        /// </summary>
+        public string User { get; set; } = string.Empty;
+
+        /// <summary>
+        /// When the channel was locked.
+        /// </summary>
+        public DateTime LockTime { get; set; }
+
+        /// <summary>
+        /// The locks of a device, keyed by <see cref="ValueValidate.MakeUint32"/>(unit, channel).
+        /// Empty when none are kept.
+        /// </summary>
+        public static Dictionary<uint, ChlLock> LoadLockedDic(string svrIP, byte devType, ushort devID)
+        {
+            List<ChlLock> list = BaseFolderFile.Read<List<ChlLock>>(BaseFolderFile.PathOf(Folder, svrIP, devType, devID));
+            Dictionary<uint, ChlLock> dic = new Dictionary<uint, ChlLock>();
+            if (list != null)
+            {
+                foreach (ChlLock item in list)
+                {
+                    dic[ValueValidate.MakeUint32(item.UnitID, (ushort)item.ChlID)] = item;
+                }
+            }
+            return dic;
+        }
+
+        /// <summary>
+        /// Replaces the kept locks of a device with those of dic.
+        /// </summary>
+        public static void SaveLockedDic(string svrIP, byte devType, ushort devID, Dictionary<uint, ChlLock> dic)
+        {
+            BaseFolderFile.Write(BaseFolderFile.PathOf(Folder, svrIP, devType, devID), dic.Values.ToList());
+        }
+    }
+}

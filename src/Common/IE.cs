@@ -1,0 +1,19 @@
+namespace Common
+{
+    /// <summary>
+    /// Identity of the units this client drives.
+    /// </summary>
+    public static class IE
+    {
+        /// <summary>
+        /// The ZWJ that Plus starts are routed as.
+        /// </summary>
+        public static class ZWJ
+        {
+            /// <summary>
+            /// Device type of a Plus ZWJ.
+            /// </summary>
+            public const DevType.type Type = DevType.type.BTS85;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common.Log
+{
+    /// <summary>
+    /// Area of a log line.
+    /// </summary>
+    public enum Leaver
+    {
+        NETWORK,
+    }
+}

@@ -1,0 +1,16 @@
+namespace Common
+{
+    /// <summary>
+    /// Trace of the calibration packets, written into the program's log.
+    /// </summary>
+    public static class LogCaliPacket
+    {
+        /// <summary>
+        /// One calibration packet.
+        /// </summary>
+        public static void LogHit(string msg)
+        {
+            LogFile.LogHit("[CaliPacket] " + msg);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Common;
+using Common.Version;
+
+namespace Network
+{
+    /// <summary>
+    /// Base of the server client: the login state the server reports, and the device operations
+    /// every client offers.
+    /// </summary>
+    public abstract class OnLineEx : OnLine
+    {
+        private readonly DevType.type _clientType;
+        private ServerVersion _svrVersion;
+        private string _svrVerStr = string.Empty;
+
+        protected OnLineEx(string svrIP, DevType.type clientType, object parent, ushort version, bool bStart)
+            : base(svrIP, parent, bStart)
+        {
+            _clientType = clientType;
+            _version = version;
+        }
+
+        /// <summary>
+        /// The kind of client this is (BTSClient for the desktop program).
+        /// </summary>
+        public DevType.type ClientType
+        {
+            get { return _clientType; }
+        }
+
+        /// <summary>
+        /// Version number the server reported (code 129).
+        /// </summary>
+        public ServerVersion SvrVersion
+        {
+            get { return _svrVersion; }
+            set { _svrVersion = value; }
+        }
+
+        /// <summary>
+        /// Version text the server reported; it ends with the server's build date, yyyy.MM.dd.
+        /// </summary>
+        public string SvrVerStr
+        {
+            get { return _svrVerStr; }
+            set { _svrVerStr = value; }
+        }
+
+        /// <summary>
+        /// The server's build date, read from the last yyyy.MM.dd in <see cref="SvrVerStr"/>;
+        /// DateTime.MinValue when it has none.
+        /// </summary>
+        public DateTime SvrData
+        {
+            get
+            {
+                MatchCollection dates = Regex.Matches(_svrVerStr ?? string.Empty, @"\d{4}\.\d{2}\.\d{2}");
+                DateTime date;
+                if (dates.Count > 0 && DateTime.TryParseExact(dates[dates.Count - 1].Value, "yyyy.MM.dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                {
+                    return date;
+                }
+                return DateTime.MinValue;
+            }
+        }
+
+        /// <summary>
+        /// Reads one device again from the server.
+        /// </summary>
+        public abstract void UpdateDevice(byte devType, ushort devID);
+
+        /// <summary>
+        /// Stops the channels.
+        /// </summary>
+        public abstract void SendStop(List<Channel> chls, bool bAllowStopWhenPause);
+
+        /// <summary>
+        /// Clears the channels' flags.
+        /// </summary>
+        public abstract void SendClearFlag(List<Channel> chls);
+    }
+}

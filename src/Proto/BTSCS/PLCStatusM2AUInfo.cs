@@ -1,0 +1,260 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// M2AU PLC block of <see cref="ProtocPLCStatus"/>: hot stations with their barcodes, cooling
+    /// stations, battery locations and, when BarcodeIndex is sent, the battery serial numbers of
+    /// the stations.
+    /// </summary>
+    public sealed class PLCStatusM2AUInfo : GeneratedMessage<PLCStatusM2AUInfo, PLCStatusM2AUInfo.Builder>
+    {
+        private int _connectStatus;
+        private readonly PopsicleList<int> _hotStatus = new PopsicleList<int>();
+        private readonly PopsicleList<Types.BarcodeInfo> _barcodeInfo = new PopsicleList<Types.BarcodeInfo>();
+        private readonly PopsicleList<Types.CoolStation> _coolStatus = new PopsicleList<Types.CoolStation>();
+        private readonly PopsicleList<int> _batteryLoc = new PopsicleList<int>();
+        private bool _barcodeIndex;
+        private readonly PopsicleList<int> _hotBarcodeIndex = new PopsicleList<int>();
+        private readonly PopsicleList<int> _coolBarcodeIndex = new PopsicleList<int>();
+        private int _otherZwj;
+        private readonly PopsicleList<int> _otherZwjHotStatus = new PopsicleList<int>();
+
+        /// <summary>Link between the ZWJ and the PLC (Device.PlcBase.ConnectType).</summary>
+        public int ConnectStatus => _connectStatus;
+
+        /// <summary>Status bits of each hot station (Device.PlcM2AU.type).</summary>
+        public IList<int> HotStatusList => _hotStatus;
+
+        /// <summary>Number of entries in <see cref="HotStatusList"/>.</summary>
+        public int HotStatusCount => _hotStatus.Count;
+
+        /// <summary>Barcodes of each hot station.</summary>
+        public IList<Types.BarcodeInfo> BarcodeInfoList => _barcodeInfo;
+
+        /// <summary>Number of entries in <see cref="BarcodeInfoList"/>.</summary>
+        public int BarcodeInfoCount => _barcodeInfo.Count;
+
+        /// <summary>The cooling stations.</summary>
+        public IList<Types.CoolStation> CoolStatusList => _coolStatus;
+
+        /// <summary>Number of entries in <see cref="CoolStatusList"/>.</summary>
+        public int CoolStatusCount => _coolStatus.Count;
+
+        /// <summary>Location address of the battery at each hot station.</summary>
+        public IList<int> BatteryLocList => _batteryLoc;
+
+        /// <summary>Number of entries in <see cref="BatteryLocList"/>.</summary>
+        public int BatteryLocCount => _batteryLoc.Count;
+
+        /// <summary>True if HotBarcodeIndex and CoolBarcodeIndex carry battery serial numbers.</summary>
+        public bool HasBarcodeIndex => Has(6);
+
+        /// <summary>Battery serial number at each hot station.</summary>
+        public IList<int> HotBarcodeIndexList => _hotBarcodeIndex;
+
+        /// <summary>Number of entries in <see cref="HotBarcodeIndexList"/>.</summary>
+        public int HotBarcodeIndexCount => _hotBarcodeIndex.Count;
+
+        /// <summary>Battery serial number at each cooling station.</summary>
+        public IList<int> CoolBarcodeIndexList => _coolBarcodeIndex;
+
+        /// <summary>Number of entries in <see cref="CoolBarcodeIndexList"/>.</summary>
+        public int CoolBarcodeIndexCount => _coolBarcodeIndex.Count;
+
+        /// <summary>Number of other ZWJs whose hot status is reported.</summary>
+        public int OtherZwj => _otherZwj;
+
+        /// <summary>Hot status reported by the other ZWJs.</summary>
+        public IList<int> OtherZwjHotStatusList => _otherZwjHotStatus;
+
+        /// <summary>Number of entries in <see cref="OtherZwjHotStatusList"/>.</summary>
+        public int OtherZwjHotStatusCount => _otherZwjHotStatus.Count;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, ref _connectStatus);
+            w.Int32(2, _hotStatus);
+            w.Message(3, _barcodeInfo);
+            w.Message(4, _coolStatus);
+            w.Int32(5, _batteryLoc);
+            w.Bool(6, ref _barcodeIndex);
+            w.Int32(7, _hotBarcodeIndex);
+            w.Int32(8, _coolBarcodeIndex);
+            w.Int32(9, ref _otherZwj);
+            w.Int32(10, _otherZwjHotStatus);
+        }
+
+        /// <summary>Nested types.</summary>
+        public static class Types
+        {
+            /// <summary>
+            /// The barcodes of one hot station.
+            /// </summary>
+            public sealed class BarcodeInfo : GeneratedMessage<BarcodeInfo, BarcodeInfo.Builder>
+            {
+                private readonly PopsicleList<string> _barcode = new PopsicleList<string>();
+
+                /// <summary>Barcodes, in battery order.</summary>
+                public IList<string> BarcodeList => _barcode;
+
+                /// <summary>Number of entries in <see cref="BarcodeList"/>.</summary>
+                public int BarcodeCount => _barcode.Count;
+
+                protected override void Fields(FieldWalker w)
+                {
+                    w.String(1, _barcode);
+                }
+
+                /// <summary>Builds a <see cref="BarcodeInfo"/>.</summary>
+                public sealed class Builder : GeneratedBuilder<BarcodeInfo, Builder>
+                {
+                    /// <summary>Appends an entry to <see cref="BarcodeInfo.BarcodeList"/>.</summary>
+                    public Builder AddBarcode(string value)
+                    {
+                        return Add(Edit()._barcode, value);
+                    }
+                }
+            }
+
+            /// <summary>
+            /// One cooling station of the M2AU PLC.
+            /// </summary>
+            public sealed class CoolStation : GeneratedMessage<CoolStation, CoolStation.Builder>
+            {
+                private int _status;
+                private int _press;
+                private int _pressSet;
+                private int _comeFrom;
+                private readonly PopsicleList<int> _temp = new PopsicleList<int>();
+
+                /// <summary>Status bits (Device.PlcM2AU.type).</summary>
+                public int Status => _status;
+
+                /// <summary>Pressure.</summary>
+                public int Press => _press;
+
+                /// <summary>Pressure setting.</summary>
+                public int PressSet => _pressSet;
+
+                /// <summary>Hot station the battery came from.</summary>
+                public int ComeFrom => _comeFrom;
+
+                /// <summary>Temperatures of the station.</summary>
+                public IList<int> TempList => _temp;
+
+                /// <summary>Number of entries in <see cref="TempList"/>.</summary>
+                public int TempCount => _temp.Count;
+
+                protected override void Fields(FieldWalker w)
+                {
+                    w.Int32(1, ref _status);
+                    w.Int32(2, ref _press);
+                    w.Int32(3, ref _pressSet);
+                    w.Int32(4, ref _comeFrom);
+                    w.Int32(5, _temp);
+                }
+
+                /// <summary>Builds a <see cref="CoolStation"/>.</summary>
+                public sealed class Builder : GeneratedBuilder<CoolStation, Builder>
+                {
+                    /// <summary>Sets <see cref="CoolStation.Status"/>.</summary>
+                    public Builder SetStatus(int value)
+                    {
+                        return Set(1, ref Edit()._status, value);
+                    }
+
+                    /// <summary>Sets <see cref="CoolStation.Press"/>.</summary>
+                    public Builder SetPress(int value)
+                    {
+                        return Set(2, ref Edit()._press, value);
+                    }
+
+                    /// <summary>Sets <see cref="CoolStation.PressSet"/>.</summary>
+                    public Builder SetPressSet(int value)
+                    {
+                        return Set(3, ref Edit()._pressSet, value);
+                    }
+
+                    /// <summary>Sets <see cref="CoolStation.ComeFrom"/>.</summary>
+                    public Builder SetComeFrom(int value)
+                    {
+                        return Set(4, ref Edit()._comeFrom, value);
+                    }
+
+                    /// <summary>Appends an entry to <see cref="CoolStation.TempList"/>.</summary>
+                    public Builder AddTemp(int value)
+                    {
+                        return Add(Edit()._temp, value);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Builds a <see cref="PLCStatusM2AUInfo"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<PLCStatusM2AUInfo, Builder>
+        {
+            /// <summary>Sets <see cref="PLCStatusM2AUInfo.ConnectStatus"/>.</summary>
+            public Builder SetConnectStatus(int value)
+            {
+                return Set(1, ref Edit()._connectStatus, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.HotStatusList"/>.</summary>
+            public Builder AddHotStatus(int value)
+            {
+                return Add(Edit()._hotStatus, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.BarcodeInfoList"/>.</summary>
+            public Builder AddBarcodeInfo(Types.BarcodeInfo value)
+            {
+                return Add(Edit()._barcodeInfo, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.CoolStatusList"/>.</summary>
+            public Builder AddCoolStatus(Types.CoolStation value)
+            {
+                return Add(Edit()._coolStatus, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.BatteryLocList"/>.</summary>
+            public Builder AddBatteryLoc(int value)
+            {
+                return Add(Edit()._batteryLoc, value);
+            }
+
+            /// <summary>Sets BarcodeIndex.</summary>
+            public Builder SetBarcodeIndex(bool value)
+            {
+                return Set(6, ref Edit()._barcodeIndex, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.HotBarcodeIndexList"/>.</summary>
+            public Builder AddHotBarcodeIndex(int value)
+            {
+                return Add(Edit()._hotBarcodeIndex, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.CoolBarcodeIndexList"/>.</summary>
+            public Builder AddCoolBarcodeIndex(int value)
+            {
+                return Add(Edit()._coolBarcodeIndex, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusM2AUInfo.OtherZwj"/>.</summary>
+            public Builder SetOtherZwj(int value)
+            {
+                return Set(9, ref Edit()._otherZwj, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.OtherZwjHotStatusList"/>.</summary>
+            public Builder AddOtherZwjHotStatus(int value)
+            {
+                return Add(Edit()._otherZwjHotStatus, value);
+            }
+        }
+    }
+}

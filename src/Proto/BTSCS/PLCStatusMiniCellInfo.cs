@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Small-cell PLC block of <see cref="ProtocPLCStatus"/>: pressures and pressure settings of 16
+    /// stations, and the PLC's status words (entries 43 to 90 hold pressure settings 4 to 6).
+    /// </summary>
+    public sealed class PLCStatusMiniCellInfo : GeneratedMessage<PLCStatusMiniCellInfo, PLCStatusMiniCellInfo.Builder>
+    {
+        private int _connectStatus;
+        private readonly PopsicleList<int> _pressure = new PopsicleList<int>();
+        private readonly PopsicleList<int> _pressSetting1 = new PopsicleList<int>();
+        private readonly PopsicleList<int> _pressSetting2 = new PopsicleList<int>();
+        private readonly PopsicleList<int> _pressSetting3 = new PopsicleList<int>();
+        private readonly PopsicleList<int> _status = new PopsicleList<int>();
+
+        /// <summary>Link between the ZWJ and the PLC (Device.PlcBase.ConnectType).</summary>
+        public int ConnectStatus => _connectStatus;
+
+        /// <summary>Pressure of each station.</summary>
+        public IList<int> PressureList => _pressure;
+
+        /// <summary>Number of entries in <see cref="PressureList"/>.</summary>
+        public int PressureCount => _pressure.Count;
+
+        /// <summary>Pressure setting 1 of each station.</summary>
+        public IList<int> PressSetting1List => _pressSetting1;
+
+        /// <summary>Number of entries in <see cref="PressSetting1List"/>.</summary>
+        public int PressSetting1Count => _pressSetting1.Count;
+
+        /// <summary>Pressure setting 2 of each station.</summary>
+        public IList<int> PressSetting2List => _pressSetting2;
+
+        /// <summary>Number of entries in <see cref="PressSetting2List"/>.</summary>
+        public int PressSetting2Count => _pressSetting2.Count;
+
+        /// <summary>Pressure setting 3 of each station.</summary>
+        public IList<int> PressSetting3List => _pressSetting3;
+
+        /// <summary>Number of entries in <see cref="PressSetting3List"/>.</summary>
+        public int PressSetting3Count => _pressSetting3.Count;
+
+        /// <summary>Status words.</summary>
+        public IList<int> StatusList => _status;
+
+        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
+        public int StatusCount => _status.Count;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, ref _connectStatus);
+            w.Int32(2, _pressure);
+            w.Int32(3, _pressSetting1);
+            w.Int32(4, _pressSetting2);
+            w.Int32(5, _pressSetting3);
+            w.Int32(6, _status);
+        }
+
+        /// <summary>Builds a <see cref="PLCStatusMiniCellInfo"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<PLCStatusMiniCellInfo, Builder>
+        {
+            /// <summary>Sets <see cref="PLCStatusMiniCellInfo.ConnectStatus"/>.</summary>
+            public Builder SetConnectStatus(int value)
+            {
+                return Set(1, ref Edit()._connectStatus, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressureList"/>.</summary>
+            public Builder AddPressure(int value)
+            {
+                return Add(Edit()._pressure, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressSetting1List"/>.</summary>
+            public Builder AddPressSetting1(int value)
+            {
+                return Add(Edit()._pressSetting1, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressSetting2List"/>.</summary>
+            public Builder AddPressSetting2(int value)
+            {
+                return Add(Edit()._pressSetting2, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressSetting3List"/>.</summary>
+            public Builder AddPressSetting3(int value)
+            {
+                return Add(Edit()._pressSetting3, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.StatusList"/>.</summary>
+            public Builder AddStatus(int value)
+            {
+                return Add(Edit()._status, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,471 @@
+using Google.ProtocolBuffers;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// TFE press-bed block of <see cref="ProtocPLCStatus"/>: three levels (upper, middle, lower) of
+    /// four trays each.
+    /// </summary>
+    public sealed class PLCStatusTFEInfo : GeneratedMessage<PLCStatusTFEInfo, PLCStatusTFEInfo.Builder>
+    {
+        private int _connectStatus;
+        private int _statusUpper;
+        private int _statusMiddle;
+        private int _statusLower;
+        private int _auto;
+        private int _door;
+        private int _smoke;
+        private int _smokeUpper;
+        private int _smokeMiddle;
+        private int _smokeLower;
+        private int _tempAlarm;
+        private int _tray1Upper;
+        private int _tray2Upper;
+        private int _tray3Upper;
+        private int _tray4Upper;
+        private int _tray1Middle;
+        private int _tray2Middle;
+        private int _tray3Middle;
+        private int _tray4Middle;
+        private int _tray1Lower;
+        private int _tray2Lower;
+        private int _tray3Lower;
+        private int _tray4Lower;
+        private int _pressure1Upper;
+        private int _pressure2Upper;
+        private int _pressure3Upper;
+        private int _pressure4Upper;
+        private int _pressure1Middle;
+        private int _pressure2Middle;
+        private int _pressure3Middle;
+        private int _pressure4Middle;
+        private int _pressure1Lower;
+        private int _pressure2Lower;
+        private int _pressure3Lower;
+        private int _pressure4Lower;
+        private int _highVaccummUpper;
+        private int _highVaccummMiddle;
+        private int _highVaccummLower;
+        private int _lowVacuumUpper;
+        private int _lowVacuumMiddle;
+        private int _lowVacuumLower;
+
+        /// <summary>Link between the ZWJ and the PLC (Device.PlcTFE.ConnectType).</summary>
+        public int ConnectStatus => _connectStatus;
+
+        /// <summary>Bed state of the upper level.</summary>
+        public int StatusUpper => _statusUpper;
+
+        /// <summary>Bed state of the middle level.</summary>
+        public int StatusMiddle => _statusMiddle;
+
+        /// <summary>Bed state of the lower level.</summary>
+        public int StatusLower => _statusLower;
+
+        /// <summary>Manual (0) or automatic (1).</summary>
+        public int Auto => _auto;
+
+        /// <summary>Safety door closed (0) or open (1).</summary>
+        public int Door => _door;
+
+        /// <summary>Smoke alarm on any level.</summary>
+        public int Smoke => _smoke;
+
+        /// <summary>Smoke alarm of the upper level.</summary>
+        public int SmokeUpper => _smokeUpper;
+
+        /// <summary>Smoke alarm of the middle level.</summary>
+        public int SmokeMiddle => _smokeMiddle;
+
+        /// <summary>Smoke alarm of the lower level.</summary>
+        public int SmokeLower => _smokeLower;
+
+        /// <summary>Temperature alarm.</summary>
+        public int TempAlarm => _tempAlarm;
+
+        /// <summary>State of tray 1, upper level.</summary>
+        public int Tray1Upper => _tray1Upper;
+
+        /// <summary>State of tray 2, upper level.</summary>
+        public int Tray2Upper => _tray2Upper;
+
+        /// <summary>State of tray 3, upper level.</summary>
+        public int Tray3Upper => _tray3Upper;
+
+        /// <summary>State of tray 4, upper level.</summary>
+        public int Tray4Upper => _tray4Upper;
+
+        /// <summary>State of tray 1, middle level.</summary>
+        public int Tray1Middle => _tray1Middle;
+
+        /// <summary>State of tray 2, middle level.</summary>
+        public int Tray2Middle => _tray2Middle;
+
+        /// <summary>State of tray 3, middle level.</summary>
+        public int Tray3Middle => _tray3Middle;
+
+        /// <summary>State of tray 4, middle level.</summary>
+        public int Tray4Middle => _tray4Middle;
+
+        /// <summary>State of tray 1, lower level.</summary>
+        public int Tray1Lower => _tray1Lower;
+
+        /// <summary>State of tray 2, lower level.</summary>
+        public int Tray2Lower => _tray2Lower;
+
+        /// <summary>State of tray 3, lower level.</summary>
+        public int Tray3Lower => _tray3Lower;
+
+        /// <summary>State of tray 4, lower level.</summary>
+        public int Tray4Lower => _tray4Lower;
+
+        /// <summary>Pressure of tray 1, upper level.</summary>
+        public int Pressure1Upper => _pressure1Upper;
+
+        /// <summary>Pressure of tray 2, upper level.</summary>
+        public int Pressure2Upper => _pressure2Upper;
+
+        /// <summary>Pressure of tray 3, upper level.</summary>
+        public int Pressure3Upper => _pressure3Upper;
+
+        /// <summary>Pressure of tray 4, upper level.</summary>
+        public int Pressure4Upper => _pressure4Upper;
+
+        /// <summary>Pressure of tray 1, middle level.</summary>
+        public int Pressure1Middle => _pressure1Middle;
+
+        /// <summary>Pressure of tray 2, middle level.</summary>
+        public int Pressure2Middle => _pressure2Middle;
+
+        /// <summary>Pressure of tray 3, middle level.</summary>
+        public int Pressure3Middle => _pressure3Middle;
+
+        /// <summary>Pressure of tray 4, middle level.</summary>
+        public int Pressure4Middle => _pressure4Middle;
+
+        /// <summary>Pressure of tray 1, lower level.</summary>
+        public int Pressure1Lower => _pressure1Lower;
+
+        /// <summary>Pressure of tray 2, lower level.</summary>
+        public int Pressure2Lower => _pressure2Lower;
+
+        /// <summary>Pressure of tray 3, lower level.</summary>
+        public int Pressure3Lower => _pressure3Lower;
+
+        /// <summary>Pressure of tray 4, lower level.</summary>
+        public int Pressure4Lower => _pressure4Lower;
+
+        /// <summary>High vacuum of the upper level.</summary>
+        public int HighVaccummUpper => _highVaccummUpper;
+
+        /// <summary>High vacuum of the middle level.</summary>
+        public int HighVaccummMiddle => _highVaccummMiddle;
+
+        /// <summary>High vacuum of the lower level.</summary>
+        public int HighVaccummLower => _highVaccummLower;
+
+        /// <summary>Low vacuum of the upper level.</summary>
+        public int LowVacuumUpper => _lowVacuumUpper;
+
+        /// <summary>Low vacuum of the middle level.</summary>
+        public int LowVacuumMiddle => _lowVacuumMiddle;
+
+        /// <summary>Low vacuum of the lower level.</summary>
+        public int LowVacuumLower => _lowVacuumLower;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, ref _connectStatus);
+            w.Int32(2, ref _statusUpper);
+            w.Int32(3, ref _statusMiddle);
+            w.Int32(4, ref _statusLower);
+            w.Int32(5, ref _auto);
+            w.Int32(6, ref _door);
+            w.Int32(7, ref _smoke);
+            w.Int32(8, ref _smokeUpper);
+            w.Int32(9, ref _smokeMiddle);
+            w.Int32(10, ref _smokeLower);
+            w.Int32(11, ref _tempAlarm);
+            w.Int32(12, ref _tray1Upper);
+            w.Int32(13, ref _tray2Upper);
+            w.Int32(14, ref _tray3Upper);
+            w.Int32(15, ref _tray4Upper);
+            w.Int32(16, ref _tray1Middle);
+            w.Int32(17, ref _tray2Middle);
+            w.Int32(18, ref _tray3Middle);
+            w.Int32(19, ref _tray4Middle);
+            w.Int32(20, ref _tray1Lower);
+            w.Int32(21, ref _tray2Lower);
+            w.Int32(22, ref _tray3Lower);
+            w.Int32(23, ref _tray4Lower);
+            w.Int32(24, ref _pressure1Upper);
+            w.Int32(25, ref _pressure2Upper);
+            w.Int32(26, ref _pressure3Upper);
+            w.Int32(27, ref _pressure4Upper);
+            w.Int32(28, ref _pressure1Middle);
+            w.Int32(29, ref _pressure2Middle);
+            w.Int32(30, ref _pressure3Middle);
+            w.Int32(31, ref _pressure4Middle);
+            w.Int32(32, ref _pressure1Lower);
+            w.Int32(33, ref _pressure2Lower);
+            w.Int32(34, ref _pressure3Lower);
+            w.Int32(35, ref _pressure4Lower);
+            w.Int32(36, ref _highVaccummUpper);
+            w.Int32(37, ref _highVaccummMiddle);
+            w.Int32(38, ref _highVaccummLower);
+            w.Int32(39, ref _lowVacuumUpper);
+            w.Int32(40, ref _lowVacuumMiddle);
+            w.Int32(41, ref _lowVacuumLower);
+        }
+
+        /// <summary>Builds a <see cref="PLCStatusTFEInfo"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<PLCStatusTFEInfo, Builder>
+        {
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.ConnectStatus"/>.</summary>
+            public Builder SetConnectStatus(int value)
+            {
+                return Set(1, ref Edit()._connectStatus, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.StatusUpper"/>.</summary>
+            public Builder SetStatusUpper(int value)
+            {
+                return Set(2, ref Edit()._statusUpper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.StatusMiddle"/>.</summary>
+            public Builder SetStatusMiddle(int value)
+            {
+                return Set(3, ref Edit()._statusMiddle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.StatusLower"/>.</summary>
+            public Builder SetStatusLower(int value)
+            {
+                return Set(4, ref Edit()._statusLower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Auto"/>.</summary>
+            public Builder SetAuto(int value)
+            {
+                return Set(5, ref Edit()._auto, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Door"/>.</summary>
+            public Builder SetDoor(int value)
+            {
+                return Set(6, ref Edit()._door, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Smoke"/>.</summary>
+            public Builder SetSmoke(int value)
+            {
+                return Set(7, ref Edit()._smoke, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.SmokeUpper"/>.</summary>
+            public Builder SetSmokeUpper(int value)
+            {
+                return Set(8, ref Edit()._smokeUpper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.SmokeMiddle"/>.</summary>
+            public Builder SetSmokeMiddle(int value)
+            {
+                return Set(9, ref Edit()._smokeMiddle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.SmokeLower"/>.</summary>
+            public Builder SetSmokeLower(int value)
+            {
+                return Set(10, ref Edit()._smokeLower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.TempAlarm"/>.</summary>
+            public Builder SetTempAlarm(int value)
+            {
+                return Set(11, ref Edit()._tempAlarm, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray1Upper"/>.</summary>
+            public Builder SetTray1Upper(int value)
+            {
+                return Set(12, ref Edit()._tray1Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray2Upper"/>.</summary>
+            public Builder SetTray2Upper(int value)
+            {
+                return Set(13, ref Edit()._tray2Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray3Upper"/>.</summary>
+            public Builder SetTray3Upper(int value)
+            {
+                return Set(14, ref Edit()._tray3Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray4Upper"/>.</summary>
+            public Builder SetTray4Upper(int value)
+            {
+                return Set(15, ref Edit()._tray4Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray1Middle"/>.</summary>
+            public Builder SetTray1Middle(int value)
+            {
+                return Set(16, ref Edit()._tray1Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray2Middle"/>.</summary>
+            public Builder SetTray2Middle(int value)
+            {
+                return Set(17, ref Edit()._tray2Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray3Middle"/>.</summary>
+            public Builder SetTray3Middle(int value)
+            {
+                return Set(18, ref Edit()._tray3Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray4Middle"/>.</summary>
+            public Builder SetTray4Middle(int value)
+            {
+                return Set(19, ref Edit()._tray4Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray1Lower"/>.</summary>
+            public Builder SetTray1Lower(int value)
+            {
+                return Set(20, ref Edit()._tray1Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray2Lower"/>.</summary>
+            public Builder SetTray2Lower(int value)
+            {
+                return Set(21, ref Edit()._tray2Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray3Lower"/>.</summary>
+            public Builder SetTray3Lower(int value)
+            {
+                return Set(22, ref Edit()._tray3Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Tray4Lower"/>.</summary>
+            public Builder SetTray4Lower(int value)
+            {
+                return Set(23, ref Edit()._tray4Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure1Upper"/>.</summary>
+            public Builder SetPressure1Upper(int value)
+            {
+                return Set(24, ref Edit()._pressure1Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure2Upper"/>.</summary>
+            public Builder SetPressure2Upper(int value)
+            {
+                return Set(25, ref Edit()._pressure2Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure3Upper"/>.</summary>
+            public Builder SetPressure3Upper(int value)
+            {
+                return Set(26, ref Edit()._pressure3Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure4Upper"/>.</summary>
+            public Builder SetPressure4Upper(int value)
+            {
+                return Set(27, ref Edit()._pressure4Upper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure1Middle"/>.</summary>
+            public Builder SetPressure1Middle(int value)
+            {
+                return Set(28, ref Edit()._pressure1Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure2Middle"/>.</summary>
+            public Builder SetPressure2Middle(int value)
+            {
+                return Set(29, ref Edit()._pressure2Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure3Middle"/>.</summary>
+            public Builder SetPressure3Middle(int value)
+            {
+                return Set(30, ref Edit()._pressure3Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure4Middle"/>.</summary>
+            public Builder SetPressure4Middle(int value)
+            {
+                return Set(31, ref Edit()._pressure4Middle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure1Lower"/>.</summary>
+            public Builder SetPressure1Lower(int value)
+            {
+                return Set(32, ref Edit()._pressure1Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure2Lower"/>.</summary>
+            public Builder SetPressure2Lower(int value)
+            {
+                return Set(33, ref Edit()._pressure2Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure3Lower"/>.</summary>
+            public Builder SetPressure3Lower(int value)
+            {
+                return Set(34, ref Edit()._pressure3Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.Pressure4Lower"/>.</summary>
+            public Builder SetPressure4Lower(int value)
+            {
+                return Set(35, ref Edit()._pressure4Lower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.HighVaccummUpper"/>.</summary>
+            public Builder SetHighVaccummUpper(int value)
+            {
+                return Set(36, ref Edit()._highVaccummUpper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.HighVaccummMiddle"/>.</summary>
+            public Builder SetHighVaccummMiddle(int value)
+            {
+                return Set(37, ref Edit()._highVaccummMiddle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.HighVaccummLower"/>.</summary>
+            public Builder SetHighVaccummLower(int value)
+            {
+                return Set(38, ref Edit()._highVaccummLower, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.LowVacuumUpper"/>.</summary>
+            public Builder SetLowVacuumUpper(int value)
+            {
+                return Set(39, ref Edit()._lowVacuumUpper, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.LowVacuumMiddle"/>.</summary>
+            public Builder SetLowVacuumMiddle(int value)
+            {
+                return Set(40, ref Edit()._lowVacuumMiddle, value);
+            }
+
+            /// <summary>Sets <see cref="PLCStatusTFEInfo.LowVacuumLower"/>.</summary>
+            public Builder SetLowVacuumLower(int value)
+            {
+                return Set(41, ref Edit()._lowVacuumLower, value);
+            }
+        }
+    }
+}

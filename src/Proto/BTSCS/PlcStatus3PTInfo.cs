@@ -1,0 +1,220 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// LY3PT PLC block of <see cref="ProtocPLCStatus"/>: general and whole-machine status bits and
+    /// the levels. Pressures and temperatures are signed 16-bit values.
+    /// </summary>
+    public sealed class PlcStatus3PTInfo : GeneratedMessage<PlcStatus3PTInfo, PlcStatus3PTInfo.Builder>
+    {
+        private int _connectStatus;
+        private int _generalStatus;
+        private int _wholeStatus;
+        private readonly PopsicleList<Types.Level> _status = new PopsicleList<Types.Level>();
+
+        /// <summary>Link between the ZWJ and the PLC (Device.PlcBase.ConnectType).</summary>
+        public int ConnectStatus => _connectStatus;
+
+        /// <summary>General status bits (Device.PlcLY3PT.GeneralStatusType).</summary>
+        public int GeneralStatus => _generalStatus;
+
+        /// <summary>Whole-machine status bits (Device.PlcLY3PT.WholeStatusType).</summary>
+        public int WholeStatus => _wholeStatus;
+
+        /// <summary>The levels.</summary>
+        public IList<Types.Level> StatusList => _status;
+
+        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
+        public int StatusCount => _status.Count;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, ref _connectStatus);
+            w.Int32(2, ref _generalStatus);
+            w.Int32(3, ref _wholeStatus);
+            w.Message(4, _status);
+        }
+
+        /// <summary>Nested types.</summary>
+        public static class Types
+        {
+            /// <summary>
+            /// One level of the LY3PT PLC.
+            /// </summary>
+            public sealed class Level : GeneratedMessage<Level, Level.Builder>
+            {
+                private int _status;
+                private int _press;
+                private int _evnTemp;
+                private int _ctrlType;
+                private int _errCode;
+                private int _evnTempRight;
+                private int _evnTemp3;
+                private int _evnTemp4;
+                private int _evnTemp5;
+                private int _evnTemp6;
+                private int _evnTemp7;
+                private int _evnTemp8;
+
+                /// <summary>Status bits (Device.PlcLY3PTItem.type).</summary>
+                public int Status => _status;
+
+                /// <summary>Air pressure.</summary>
+                public int Press => _press;
+
+                /// <summary>Ambient temperature, left.</summary>
+                public int EvnTemp => _evnTemp;
+
+                /// <summary>Control type.</summary>
+                public int CtrlType => _ctrlType;
+
+                /// <summary>Error code.</summary>
+                public int ErrCode => _errCode;
+
+                /// <summary>Ambient temperature, right.</summary>
+                public int EvnTempRight => _evnTempRight;
+
+                /// <summary>Ambient temperature 3.</summary>
+                public int EvnTemp3 => _evnTemp3;
+
+                /// <summary>Ambient temperature 4.</summary>
+                public int EvnTemp4 => _evnTemp4;
+
+                /// <summary>Ambient temperature 5.</summary>
+                public int EvnTemp5 => _evnTemp5;
+
+                /// <summary>Ambient temperature 6.</summary>
+                public int EvnTemp6 => _evnTemp6;
+
+                /// <summary>Ambient temperature 7.</summary>
+                public int EvnTemp7 => _evnTemp7;
+
+                /// <summary>Ambient temperature 8.</summary>
+                public int EvnTemp8 => _evnTemp8;
+
+                protected override void Fields(FieldWalker w)
+                {
+                    w.Int32(1, ref _status);
+                    w.Int32(2, ref _press);
+                    w.Int32(3, ref _evnTemp);
+                    w.Int32(4, ref _ctrlType);
+                    w.Int32(5, ref _errCode);
+                    w.Int32(6, ref _evnTempRight);
+                    w.Int32(7, ref _evnTemp3);
+                    w.Int32(8, ref _evnTemp4);
+                    w.Int32(9, ref _evnTemp5);
+                    w.Int32(10, ref _evnTemp6);
+                    w.Int32(11, ref _evnTemp7);
+                    w.Int32(12, ref _evnTemp8);
+                }
+
+                /// <summary>Builds a <see cref="Level"/>.</summary>
+                public sealed class Builder : GeneratedBuilder<Level, Builder>
+                {
+                    /// <summary>Sets <see cref="Level.Status"/>.</summary>
+                    public Builder SetStatus(int value)
+                    {
+                        return Set(1, ref Edit()._status, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.Press"/>.</summary>
+                    public Builder SetPress(int value)
+                    {
+                        return Set(2, ref Edit()._press, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp"/>.</summary>
+                    public Builder SetEvnTemp(int value)
+                    {
+                        return Set(3, ref Edit()._evnTemp, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.CtrlType"/>.</summary>
+                    public Builder SetCtrlType(int value)
+                    {
+                        return Set(4, ref Edit()._ctrlType, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.ErrCode"/>.</summary>
+                    public Builder SetErrCode(int value)
+                    {
+                        return Set(5, ref Edit()._errCode, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTempRight"/>.</summary>
+                    public Builder SetEvnTempRight(int value)
+                    {
+                        return Set(6, ref Edit()._evnTempRight, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp3"/>.</summary>
+                    public Builder SetEvnTemp3(int value)
+                    {
+                        return Set(7, ref Edit()._evnTemp3, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp4"/>.</summary>
+                    public Builder SetEvnTemp4(int value)
+                    {
+                        return Set(8, ref Edit()._evnTemp4, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp5"/>.</summary>
+                    public Builder SetEvnTemp5(int value)
+                    {
+                        return Set(9, ref Edit()._evnTemp5, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp6"/>.</summary>
+                    public Builder SetEvnTemp6(int value)
+                    {
+                        return Set(10, ref Edit()._evnTemp6, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp7"/>.</summary>
+                    public Builder SetEvnTemp7(int value)
+                    {
+                        return Set(11, ref Edit()._evnTemp7, value);
+                    }
+
+                    /// <summary>Sets <see cref="Level.EvnTemp8"/>.</summary>
+                    public Builder SetEvnTemp8(int value)
+                    {
+                        return Set(12, ref Edit()._evnTemp8, value);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Builds a <see cref="PlcStatus3PTInfo"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<PlcStatus3PTInfo, Builder>
+        {
+            /// <summary>Sets <see cref="PlcStatus3PTInfo.ConnectStatus"/>.</summary>
+            public Builder SetConnectStatus(int value)
+            {
+                return Set(1, ref Edit()._connectStatus, value);
+            }
+
+            /// <summary>Sets <see cref="PlcStatus3PTInfo.GeneralStatus"/>.</summary>
+            public Builder SetGeneralStatus(int value)
+            {
+                return Set(2, ref Edit()._generalStatus, value);
+            }
+
+            /// <summary>Sets <see cref="PlcStatus3PTInfo.WholeStatus"/>.</summary>
+            public Builder SetWholeStatus(int value)
+            {
+                return Set(3, ref Edit()._wholeStatus, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="PlcStatus3PTInfo.StatusList"/>.</summary>
+            public Builder AddStatus(Types.Level value)
+            {
+                return Add(Edit()._status, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// One level of the MTW PLC in <see cref="ProtocPLCStatus"/>.
+    /// </summary>
+    public sealed class PlcStatusMTWInfo : GeneratedMessage<PlcStatusMTWInfo, PlcStatusMTWInfo.Builder>
+    {
+        private readonly PopsicleList<int> _status = new PopsicleList<int>();
+
+        /// <summary>Status values of the level.</summary>
+        public IList<int> StatusList => _status;
+
+        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
+        public int StatusCount => _status.Count;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, _status);
+        }
+
+        /// <summary>Builds a <see cref="PlcStatusMTWInfo"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<PlcStatusMTWInfo, Builder>
+        {
+            /// <summary>Appends an entry to <see cref="PlcStatusMTWInfo.StatusList"/>.</summary>
+            public Builder AddStatus(int value)
+            {
+                return Add(Edit()._status, value);
+            }
+        }
+    }
+}

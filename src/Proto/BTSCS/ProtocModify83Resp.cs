@@ -1,0 +1,41 @@
+using Google.ProtocolBuffers;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Reply 33005 to an 83 step reset (modify).
+    /// </summary>
+    public sealed class ProtocModify83Resp : GeneratedMessage<ProtocModify83Resp, ProtocModify83Resp.Builder>
+    {
+        private int _chlID;
+        private ByteString _guid = ByteString.Empty;
+
+        /// <summary>Channel ID.</summary>
+        public int ChlID => _chlID;
+
+        /// <summary>GUID of the reset command (16 bytes).</summary>
+        public ByteString Guid => _guid;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, ref _chlID);
+            w.Bytes(2, ref _guid);
+        }
+
+        /// <summary>Builds a <see cref="ProtocModify83Resp"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<ProtocModify83Resp, Builder>
+        {
+            /// <summary>Sets <see cref="ProtocModify83Resp.ChlID"/>.</summary>
+            public Builder SetChlID(int value)
+            {
+                return Set(1, ref Edit()._chlID, value);
+            }
+
+            /// <summary>Sets <see cref="ProtocModify83Resp.Guid"/>.</summary>
+            public Builder SetGuid(ByteString value)
+            {
+                return Set(2, ref Edit()._guid, value);
+            }
+        }
+    }
+}

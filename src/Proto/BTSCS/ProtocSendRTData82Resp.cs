@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Push 32980: real-time data of one unit of a BTS82 or BTS83 device.
+    /// </summary>
+    public sealed class ProtocSendRTData82Resp : GeneratedMessage<ProtocSendRTData82Resp, ProtocSendRTData82Resp.Builder>
+    {
+        private readonly PopsicleList<RTData82> _rtData = new PopsicleList<RTData82>();
+        private readonly PopsicleList<RTData83> _rtData83 = new PopsicleList<RTData83>();
+
+        /// <summary>BTS82 rows.</summary>
+        public IList<RTData82> RTDataList => _rtData;
+
+        /// <summary>Number of entries in <see cref="RTDataList"/>.</summary>
+        public int RTDataCount => _rtData.Count;
+
+        /// <summary>BTS83 rows.</summary>
+        public IList<RTData83> RTData83List => _rtData83;
+
+        /// <summary>Number of entries in <see cref="RTData83List"/>.</summary>
+        public int RTData83Count => _rtData83.Count;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Message(1, _rtData);
+            w.Message(2, _rtData83);
+        }
+
+        /// <summary>Builds a <see cref="ProtocSendRTData82Resp"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<ProtocSendRTData82Resp, Builder>
+        {
+            /// <summary>Appends an entry to <see cref="ProtocSendRTData82Resp.RTDataList"/>.</summary>
+            public Builder AddRTData(RTData82 value)
+            {
+                return Add(Edit()._rtData, value);
+            }
+
+            /// <summary>Appends an entry to <see cref="ProtocSendRTData82Resp.RTData83List"/>.</summary>
+            public Builder AddRTData83(RTData83 value)
+            {
+                return Add(Edit()._rtData83, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Google.ProtocolBuffers;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Reply 32998 to a DBC or SMBUS settings packet.
+    /// </summary>
+    public sealed class ProtocSetDBCResp : GeneratedMessage<ProtocSetDBCResp, ProtocSetDBCResp.Builder>
+    {
+        protected override void Fields(FieldWalker w)
+        {
+            // No fields: the reply's result and device travel in the packet header.
+        }
+
+        /// <summary>Builds a <see cref="ProtocSetDBCResp"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<ProtocSetDBCResp, Builder>
+        {
+            // The message has no fields to set.
+        }
+    }
+}

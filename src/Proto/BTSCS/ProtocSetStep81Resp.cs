@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Reply 32964 to a step-81 packet: the channels it reached and its index within the step file.
+    /// </summary>
+    public sealed class ProtocSetStep81Resp : GeneratedMessage<ProtocSetStep81Resp, ProtocSetStep81Resp.Builder>
+    {
+        private readonly PopsicleList<StartChlInfo> _startChlInfo = new PopsicleList<StartChlInfo>();
+        private int _packIndex;
+
+        /// <summary>The channels.</summary>
+        public IList<StartChlInfo> StartChlInfoList => _startChlInfo;
+
+        /// <summary>Number of entries in <see cref="StartChlInfoList"/>.</summary>
+        public int StartChlInfoCount => _startChlInfo.Count;
+
+        /// <summary>Index of the step packet.</summary>
+        public int PackIndex => _packIndex;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Message(1, _startChlInfo);
+            w.Int32(2, ref _packIndex);
+        }
+
+        /// <summary>Builds a <see cref="ProtocSetStep81Resp"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<ProtocSetStep81Resp, Builder>
+        {
+            /// <summary>Appends an entry to <see cref="ProtocSetStep81Resp.StartChlInfoList"/>.</summary>
+            public Builder AddStartChlInfo(StartChlInfo value)
+            {
+                return Add(Edit()._startChlInfo, value);
+            }
+
+            /// <summary>Sets <see cref="ProtocSetStep81Resp.PackIndex"/>.</summary>
+            public Builder SetPackIndex(int value)
+            {
+                return Set(2, ref Edit()._packIndex, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using Google.ProtocolBuffers;
+using Google.ProtocolBuffers.Collections;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Reply 32977 to a step-82 packet: the channels it reached and its index within the step file.
+    /// </summary>
+    public sealed class ProtocSetStep82Resp : GeneratedMessage<ProtocSetStep82Resp, ProtocSetStep82Resp.Builder>
+    {
+        private readonly PopsicleList<StartChlInfo> _startChlInfo = new PopsicleList<StartChlInfo>();
+        private int _packIndex;
+
+        /// <summary>The channels.</summary>
+        public IList<StartChlInfo> StartChlInfoList => _startChlInfo;
+
+        /// <summary>Number of entries in <see cref="StartChlInfoList"/>.</summary>
+        public int StartChlInfoCount => _startChlInfo.Count;
+
+        /// <summary>Index of the step packet.</summary>
+        public int PackIndex => _packIndex;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Message(1, _startChlInfo);
+            w.Int32(2, ref _packIndex);
+        }
+
+        /// <summary>Builds a <see cref="ProtocSetStep82Resp"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<ProtocSetStep82Resp, Builder>
+        {
+            /// <summary>Appends an entry to <see cref="ProtocSetStep82Resp.StartChlInfoList"/>.</summary>
+            public Builder AddStartChlInfo(StartChlInfo value)
+            {
+                return Add(Edit()._startChlInfo, value);
+            }
+
+            /// <summary>Sets <see cref="ProtocSetStep82Resp.PackIndex"/>.</summary>
+            public Builder SetPackIndex(int value)
+            {
+                return Set(2, ref Edit()._packIndex, value);
+            }
+        }
+    }
+}

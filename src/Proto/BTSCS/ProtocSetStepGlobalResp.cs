@@ -1,0 +1,21 @@
+using Google.ProtocolBuffers;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// Reply 33008 to a step-global protection packet.
+    /// </summary>
+    public sealed class ProtocSetStepGlobalResp : GeneratedMessage<ProtocSetStepGlobalResp, ProtocSetStepGlobalResp.Builder>
+    {
+        protected override void Fields(FieldWalker w)
+        {
+            // No fields: the reply's result and device travel in the packet header.
+        }
+
+        /// <summary>Builds a <see cref="ProtocSetStepGlobalResp"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<ProtocSetStepGlobalResp, Builder>
+        {
+            // The message has no fields to set.
+        }
+    }
+}

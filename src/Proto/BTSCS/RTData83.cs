@@ -1,0 +1,324 @@
+using Google.ProtocolBuffers;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// One real-time row of a BTS83 channel or aux channel, in <see
+    /// cref="ProtocSendRTData82Resp"/>: a 16-bit step number, floating-point readings and, when
+    /// sent, the accumulated totals.
+    /// </summary>
+    public sealed class RTData83 : GeneratedMessage<RTData83, RTData83.Builder>
+    {
+        private uint _auxChlID;
+        private uint _chlID;
+        private uint _dataFlag;
+        private uint _cycle;
+        private uint _stepID;
+        private uint _stepType;
+        private uint _workType;
+        private double _testTime;
+        private float _volt;
+        private float _curr;
+        private uint _ir;
+        private int _temp;
+        private float _cCap;
+        private float _dcCap;
+        private double _cEng;
+        private double _dcEng;
+        private float _curStepRange;
+        private uint _prtCode;
+        private double _totalTime;
+        private uint _seqID;
+        private uint _dfSeqIDCurr;
+        private uint _testID;
+        private uint _reserveStopStep;
+        private uint _reserveStopCycle;
+        private uint _reserveStopType;
+        private double _totalCap;
+        private double _totalEng;
+
+        /// <summary>Aux channel ID; 0 for a main-channel row.</summary>
+        public uint AuxChlID => _auxChlID;
+
+        /// <summary>Channel ID.</summary>
+        public uint ChlID => _chlID;
+
+        /// <summary>Kind of aux row (DATAFLAG).</summary>
+        public uint DataFlag => _dataFlag;
+
+        /// <summary>Cycle number.</summary>
+        public uint Cycle => _cycle;
+
+        /// <summary>Step number (16 bits).</summary>
+        public uint StepID => _stepID;
+
+        /// <summary>Step type (StepType.type).</summary>
+        public uint StepType => _stepType;
+
+        /// <summary>Work state.</summary>
+        public uint WorkType => _workType;
+
+        /// <summary>Time in the step.</summary>
+        public double TestTime => _testTime;
+
+        /// <summary>Voltage.</summary>
+        public float Volt => _volt;
+
+        /// <summary>Current.</summary>
+        public float Curr => _curr;
+
+        /// <summary>Internal resistance.</summary>
+        public uint IR => _ir;
+
+        /// <summary>Temperature.</summary>
+        public int Temp => _temp;
+
+        /// <summary>Charge capacity.</summary>
+        public float CCap => _cCap;
+
+        /// <summary>Discharge capacity.</summary>
+        public float DCCap => _dcCap;
+
+        /// <summary>Charge energy.</summary>
+        public double CEng => _cEng;
+
+        /// <summary>Discharge energy.</summary>
+        public double DCEng => _dcEng;
+
+        /// <summary>Current range of the step.</summary>
+        public float CurStepRange => _curStepRange;
+
+        /// <summary>Protection code.</summary>
+        public uint PrtCode => _prtCode;
+
+        /// <summary>Time since the test started.</summary>
+        public double TotalTime => _totalTime;
+
+        /// <summary>Sequence number of the record.</summary>
+        public uint SeqID => _seqID;
+
+        /// <summary>Sequence number of the data file's current record.</summary>
+        public uint DfSeqIDCurr => _dfSeqIDCurr;
+
+        /// <summary>Test ID.</summary>
+        public uint TestID => _testID;
+
+        /// <summary>Step of the reserved pause.</summary>
+        public uint ReserveStopStep => _reserveStopStep;
+
+        /// <summary>Cycle of the reserved pause.</summary>
+        public uint ReserveStopCycle => _reserveStopCycle;
+
+        /// <summary>Kind of reserved pause; 255 means none.</summary>
+        public uint ReserveStopType => _reserveStopType;
+
+        /// <summary>Accumulated capacity.</summary>
+        public double TotalCap => _totalCap;
+
+        /// <summary>True if <see cref="TotalCap"/> was sent.</summary>
+        public bool HasTotalCap => Has(26);
+
+        /// <summary>Accumulated energy.</summary>
+        public double TotalEng => _totalEng;
+
+        /// <summary>True if <see cref="TotalEng"/> was sent.</summary>
+        public bool HasTotalEng => Has(27);
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.UInt32(1, ref _auxChlID);
+            w.UInt32(2, ref _chlID);
+            w.UInt32(3, ref _dataFlag);
+            w.UInt32(4, ref _cycle);
+            w.UInt32(5, ref _stepID);
+            w.UInt32(6, ref _stepType);
+            w.UInt32(7, ref _workType);
+            w.Double(8, ref _testTime);
+            w.Float(9, ref _volt);
+            w.Float(10, ref _curr);
+            w.UInt32(11, ref _ir);
+            w.Int32(12, ref _temp);
+            w.Float(13, ref _cCap);
+            w.Float(14, ref _dcCap);
+            w.Double(15, ref _cEng);
+            w.Double(16, ref _dcEng);
+            w.Float(17, ref _curStepRange);
+            w.UInt32(18, ref _prtCode);
+            w.Double(19, ref _totalTime);
+            w.UInt32(20, ref _seqID);
+            w.UInt32(21, ref _dfSeqIDCurr);
+            w.UInt32(22, ref _testID);
+            w.UInt32(23, ref _reserveStopStep);
+            w.UInt32(24, ref _reserveStopCycle);
+            w.UInt32(25, ref _reserveStopType);
+            w.Double(26, ref _totalCap);
+            w.Double(27, ref _totalEng);
+        }
+
+        /// <summary>Builds a <see cref="RTData83"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<RTData83, Builder>
+        {
+            /// <summary>Sets <see cref="RTData83.AuxChlID"/>.</summary>
+            public Builder SetAuxChlID(uint value)
+            {
+                return Set(1, ref Edit()._auxChlID, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.ChlID"/>.</summary>
+            public Builder SetChlID(uint value)
+            {
+                return Set(2, ref Edit()._chlID, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.DataFlag"/>.</summary>
+            public Builder SetDataFlag(uint value)
+            {
+                return Set(3, ref Edit()._dataFlag, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.Cycle"/>.</summary>
+            public Builder SetCycle(uint value)
+            {
+                return Set(4, ref Edit()._cycle, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.StepID"/>.</summary>
+            public Builder SetStepID(uint value)
+            {
+                return Set(5, ref Edit()._stepID, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.StepType"/>.</summary>
+            public Builder SetStepType(uint value)
+            {
+                return Set(6, ref Edit()._stepType, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.WorkType"/>.</summary>
+            public Builder SetWorkType(uint value)
+            {
+                return Set(7, ref Edit()._workType, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.TestTime"/>.</summary>
+            public Builder SetTestTime(double value)
+            {
+                return Set(8, ref Edit()._testTime, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.Volt"/>.</summary>
+            public Builder SetVolt(float value)
+            {
+                return Set(9, ref Edit()._volt, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.Curr"/>.</summary>
+            public Builder SetCurr(float value)
+            {
+                return Set(10, ref Edit()._curr, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.IR"/>.</summary>
+            public Builder SetIR(uint value)
+            {
+                return Set(11, ref Edit()._ir, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.Temp"/>.</summary>
+            public Builder SetTemp(int value)
+            {
+                return Set(12, ref Edit()._temp, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.CCap"/>.</summary>
+            public Builder SetCCap(float value)
+            {
+                return Set(13, ref Edit()._cCap, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.DCCap"/>.</summary>
+            public Builder SetDCCap(float value)
+            {
+                return Set(14, ref Edit()._dcCap, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.CEng"/>.</summary>
+            public Builder SetCEng(double value)
+            {
+                return Set(15, ref Edit()._cEng, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.DCEng"/>.</summary>
+            public Builder SetDCEng(double value)
+            {
+                return Set(16, ref Edit()._dcEng, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.CurStepRange"/>.</summary>
+            public Builder SetCurStepRange(float value)
+            {
+                return Set(17, ref Edit()._curStepRange, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.PrtCode"/>.</summary>
+            public Builder SetPrtCode(uint value)
+            {
+                return Set(18, ref Edit()._prtCode, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.TotalTime"/>.</summary>
+            public Builder SetTotalTime(double value)
+            {
+                return Set(19, ref Edit()._totalTime, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.SeqID"/>.</summary>
+            public Builder SetSeqID(uint value)
+            {
+                return Set(20, ref Edit()._seqID, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.DfSeqIDCurr"/>.</summary>
+            public Builder SetDfSeqIDCurr(uint value)
+            {
+                return Set(21, ref Edit()._dfSeqIDCurr, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.TestID"/>.</summary>
+            public Builder SetTestID(uint value)
+            {
+                return Set(22, ref Edit()._testID, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.ReserveStopStep"/>.</summary>
+            public Builder SetReserveStopStep(uint value)
+            {
+                return Set(23, ref Edit()._reserveStopStep, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.ReserveStopCycle"/>.</summary>
+            public Builder SetReserveStopCycle(uint value)
+            {
+                return Set(24, ref Edit()._reserveStopCycle, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.ReserveStopType"/>.</summary>
+            public Builder SetReserveStopType(uint value)
+            {
+                return Set(25, ref Edit()._reserveStopType, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.TotalCap"/>.</summary>
+            public Builder SetTotalCap(double value)
+            {
+                return Set(26, ref Edit()._totalCap, value);
+            }
+
+            /// <summary>Sets <see cref="RTData83.TotalEng"/>.</summary>
+            public Builder SetTotalEng(double value)
+            {
+                return Set(27, ref Edit()._totalEng, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using Google.ProtocolBuffers;
+
+namespace BTSCS
+{
+    /// <summary>
+    /// One channel in a step or start reply, with the test ID the start gave it.
+    /// </summary>
+    public sealed class StartChlInfo : GeneratedMessage<StartChlInfo, StartChlInfo.Builder>
+    {
+        private int _unitID;
+        private int _chlID;
+        private uint _testID;
+
+        /// <summary>Unit ID.</summary>
+        public int UnitID => _unitID;
+
+        /// <summary>Channel ID.</summary>
+        public int ChlID => _chlID;
+
+        /// <summary>Test ID the start gave the channel.</summary>
+        public uint TestID => _testID;
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Int32(1, ref _unitID);
+            w.Int32(2, ref _chlID);
+            w.UInt32(3, ref _testID);
+        }
+
+        /// <summary>Builds a <see cref="StartChlInfo"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<StartChlInfo, Builder>
+        {
+            /// <summary>Sets <see cref="StartChlInfo.UnitID"/>.</summary>
+            public Builder SetUnitID(int value)
+            {
+                return Set(1, ref Edit()._unitID, value);
+            }
+
+            /// <summary>Sets <see cref="StartChlInfo.ChlID"/>.</summary>
+            public Builder SetChlID(int value)
+            {
+                return Set(2, ref Edit()._chlID, value);
+            }
+
+            /// <summary>Sets <see cref="StartChlInfo.TestID"/>.</summary>
+            public Builder SetTestID(uint value)
+            {
+                return Set(3, ref Edit()._testID, value);
+            }
+        }
+    }
+}
