@@ -1,7 +1,6 @@
 using BTSCS;
 using Common;
 using Google.ProtocolBuffers;
-using Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -351,7 +350,7 @@ namespace Network
             // The pending command may be either setParal or setParalPlus, so both types are given
             // to SendNextCmd.
             CmdToSvr cmd = this.SendNextCmd((DevType.type)resp.DevType, resp.DevID, listCmd, resp.Result);
-            if (!this.ResultSuccess(resp.Result))
+            if (!ResultSuccess(resp.Result))
             {
                 // Only failures are reported. GetStartChl takes the channel from the command that
                 // SendNextCmd returned.
@@ -541,7 +540,7 @@ namespace Network
             }
 
             this.LogDebug(string.Format("预约暂停指令回应，{0}-{1}，result:{2}", (DevType.type)resp.DevType, resp.DevID, (PacketResp.Result)resp.Result));
-            if (!this.ResultSuccess(resp.Result))
+            if (!ResultSuccess(resp.Result))
             {
                 // Only failures reach the parent.
                 this.SendMsgToParent(null, resp, NetEvent.type.failedReservePause, resp.Result, 0, 0);
@@ -642,7 +641,7 @@ namespace Network
                 dev.ListTempMode = tmpProto.TempDevIDList.ToList();
             }
             // Only a successful reply is reported to the parent.
-            if (this.ResultSuccess(resp.Result))
+            if (ResultSuccess(resp.Result))
             {
                 this.SendMsgToParent(null, resp, NetEvent.type.getDevInfo, resp.Result, strRemark, 0);
             }
@@ -679,7 +678,7 @@ namespace Network
                 return;
             }
             this.LogDebug(string.Format("设置设备信息回应，{0}-{1}，result:{2}", (DevType.type)resp.DevType, resp.DevID, (PacketResp.Result)resp.Result));
-            if (this.ResultSuccess(resp.Result))
+            if (ResultSuccess(resp.Result))
             {
                 // After a successful set, the info is read again, so the parent gets the new
                 // remark through getDevInfo.

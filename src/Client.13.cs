@@ -7,7 +7,6 @@ using System.CodeDom.Compiler;
 using Google.ProtocolBuffers;
 
 using Common;
-using Common.Plc;
 using Common.Version;
 
 namespace Network
@@ -485,7 +484,7 @@ namespace Network
             if (proto.HasPLCStatusTFE)
             {
                 Device.PlcTFE plc = dev.PlcStatusTFE;
-                PLCStatusTFEInfo protoPlc = proto.PLCStatusTFE;
+                BTSCS.PLCStatusTFEInfo protoPlc = proto.PLCStatusTFE;
 
                 // TFE uses its own ConnectType enum, not PlcBase.ConnectType.
                 plc.ConnectStatus = (Device.PlcTFE.ConnectType)protoPlc.ConnectStatus;

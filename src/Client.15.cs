@@ -6,7 +6,7 @@ using System.IO;
 
 namespace Network
 {
-    public partial class Client : BTS.OnLineEx, BTS.IClient
+    public partial class Client : OnLineEx, IClient
     {
         #region 手动成员
         private int GetArrData<T>(List<T> listData, int Indx, int nMult = 1)

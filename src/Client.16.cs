@@ -4,10 +4,8 @@ using System.Linq;
 using System.Data;
 
 using Common;
-using CommonMySql;
 using BTSPLUS;
 using Google.ProtocolBuffers;
-using CommonMySql;
 
 namespace Network
 {

@@ -1,10 +1,8 @@
 using Common;
 using Common.Nda;
-using Common.SendQueue;
 using Google.ProtocolBuffers;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using static Network.NetWorkClient;
 

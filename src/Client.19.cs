@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Asn1;
 using Common;
-using Log;
-using CommonMySql;
-using Newtonsoft.Json;
 
 namespace Network
 {

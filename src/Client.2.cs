@@ -7,7 +7,6 @@ using Common.Ndc;
 using Common.NewCali;
 using NewCali = Common.NewCali;
 using BTSCS;
-using System.Data.OleDb;
 using NetworkBase;
 
 

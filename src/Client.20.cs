@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using BTSCS;
-using ST;
 using BTSPLUS;
-using Probuff;
 
 namespace Network
 {

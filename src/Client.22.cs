@@ -1,8 +1,4 @@
 using BTSCS;
-using BTSCS.PacketFileData;
-using BTSCS.PacketSendAdapterMap72;
-using BTSCS.PacketSendBusIndexMap76;
-using BTSCS.PacketSyncChlInfo85;
 using Common;
 using Common.Resource;
 using Google.ProtocolBuffers;

@@ -5,7 +5,6 @@ using Common;
 using BTSCS;
 using BTSPLUS;
 using Common.NewCali;
-using Common.RefValue;
 
 namespace Network
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using Common;
 using NetworkBase;
-using Log;
 using Google.ProtocolBuffers;
 using BTSCS;
 using Common.NewCali;

@@ -1,12 +1,10 @@
 using System;
 using System.Text;
 using Common;
-using Common.Unit;
+using static Common.Unit;
 using Common.Cail;
 using Common.Cail.Calculate;
-using Common.Cail.CailOperate;
 using NetworkBase;
-using Log.IceLog;
 
 
 namespace Network

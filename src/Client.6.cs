@@ -4,8 +4,6 @@ namespace Network
     using BTSPLUS;
     using Common;
     using Common.Cail;
-    using CommonMySql;
-    using Newtonsoft.Json;
     using NetworkBase;
     using System;
     using System.Collections.Generic;

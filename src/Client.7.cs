@@ -1,16 +1,13 @@
 using Common;
 using Common.Cail;
 using Common.Cail.Calculate;
-using Common.DevType;
+using static Common.DevType;
 using Common.Version;
 using NetworkBase;
-using Proto;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using BTSCS = Proto.BTSCSPacket;
-using BTSPLUS = Proto.BTSProtoPacket;
 using static Common.Cail.CailEnum;
 
 namespace Network

@@ -1,4 +1,3 @@
-using Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

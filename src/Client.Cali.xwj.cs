@@ -5,7 +5,6 @@ using BTSCS;
 using BTSPLUS;
 using Common;
 using Common.NewCali;
-using MCUHEAD;
 using Google.ProtocolBuffers;
 using NetworkBase;
 using Packet = NetworkBase.Packet;

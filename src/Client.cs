@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BTSMDB;
 using System.Runtime.InteropServices;
 using System.Xml.XPath;
 using Common.Cail;

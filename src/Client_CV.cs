@@ -1,6 +1,5 @@
 using Common;
 using Common.NewCali;
-using Log;
 using NetworkBase;
 using System;
 

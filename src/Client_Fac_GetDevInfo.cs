@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 namespace Network
 {
     using BTSPLUS;
-    using BtsHelper;
     using Common;
 
     public partial class Client : OnLineEx
@@ -142,7 +141,7 @@ namespace Network
                             chl.Dev = dev;
                             chl.SvrIP = SvrIP;
                             chl.DevType = (DevType.type)proto.DevType;
-                            chl.DevID = (uint)proto.DevID;
+                            chl.DevID = proto.DevID;
                             chl.UnitID = 0;
                             chl.ChlID = chlIndex + 1;
                             chl.RealChlID = chlIndex;

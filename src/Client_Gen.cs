@@ -7,9 +7,7 @@ namespace Network
     using System.Text;
     using NetworkBase;
     using Common;
-    using CommonMySql;
     using Common.Cail;
-    using Proto;
     using Common.Cail.Calculate;
 
    public partial class Client :OnLineEx, IClient

@@ -198,6 +198,8 @@ namespace Network
                 _fileLen = 0;
                 _dataBufLen = 0;
                 _currDataBufLen = 0;
+                _currFilePos = 0;
+                crc32 = new Crc32();
                 _listCurrDataBuf.Clear();
                 // 删除旧文件
                 if (File.Exists(_strFilePath))
