@@ -396,7 +396,7 @@ namespace Network
 
                 if (xwjPacket != null)
                 {
-                    xwjPacket.CmdType = cmdType;
+                    xwjPacket.CmdType = (Common.Cail.CailEnum.GetOrSetPresureOrTemp)cmdType;
                     SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
@@ -420,7 +420,7 @@ namespace Network
 
                 if (xwjPacket != null)
                 {
-                    xwjPacket.CmdType = cmdType;
+                    xwjPacket.CmdType = (Common.Cail.CailEnum.GetOrSetPresureOrTemp)cmdType;
                     // Exactly eight offsets are copied. An array with fewer than eight elements
                     // throws IndexOutOfRangeException, which is logged, and no packet is sent.
                     xwjPacket.tempOffset1 = arraryChnl[0];

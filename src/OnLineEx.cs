@@ -69,6 +69,83 @@ namespace Network
         }
 
         /// <summary>
+        /// True when the client type is one of the device types.
+        /// </summary>
+        public bool IsDevTypeType
+        {
+            get { return Enum.IsDefined(typeof(DevType.type), _clientType); }
+        }
+
+        /// <summary>
+        /// The client type as its number, for types that are not device types.
+        /// </summary>
+        public byte ClientSpecialType
+        {
+            get { return (byte)_clientType; }
+        }
+
+        private bool SvrFrom(ServerVersion first)
+        {
+            return (int)_svrVersion >= (int)first;
+        }
+
+        /// <summary>
+        /// Device IDs past 255: selection and deletion go through the Plus protocol.
+        /// </summary>
+        public bool Allow256Zwj
+        {
+            get { return SvrFrom(ServerVersion.PlusHeartBeat); }
+        }
+
+        /// <summary>
+        /// The server lists devices of every type through the Plus device list.
+        /// </summary>
+        public bool AllowUndefinedDev
+        {
+            get { return SvrFrom(ServerVersion.PlusHeartBeat); }
+        }
+
+        /// <summary>
+        /// Global protection goes through the Plus protocol.
+        /// </summary>
+        public bool AllowGlobalPrtPlus
+        {
+            get { return SvrFrom(ServerVersion.PlusHeartBeat); }
+        }
+
+        /// <summary>
+        /// History continue may choose to recover or stop the channel.
+        /// </summary>
+        public bool AllowHisContinueCustom
+        {
+            get { return SvrFrom(ServerVersion.HisContinueCustom); }
+        }
+
+        /// <summary>
+        /// The 82 start ends with a confirmation.
+        /// </summary>
+        public bool AllowStartConfirm82
+        {
+            get { return SvrFrom(ServerVersion.StartConfirm); }
+        }
+
+        /// <summary>
+        /// A start counts as sent only when the server confirms it.
+        /// </summary>
+        public bool HasConfirm
+        {
+            get { return SvrFrom(ServerVersion.StartConfirm); }
+        }
+
+        /// <summary>
+        /// The server reads and writes device info and flushes the DF buffer.
+        /// </summary>
+        public bool AllowFlushDf
+        {
+            get { return SvrFrom(ServerVersion.DevInfo); }
+        }
+
+        /// <summary>
         /// Reads one device again from the server.
         /// </summary>
         public abstract void UpdateDevice(byte devType, ushort devID);

@@ -1,0 +1,396 @@
+using Common.Cail;
+
+namespace NetworkBase
+{
+    /// <summary>
+    /// Calibration mode of a fixture channel: an inner-resistance mode (mode, range, channel) or
+    /// an output mode (also the output voltage and its source).
+    /// </summary>
+    public class CaliXWJSetToolMode : CaliXWJPacket
+    {
+        public CaliXWJSetToolMode()
+            : base((byte)CailEnum.CaliXWJPacketType.SetToolMode)
+        {
+        }
+
+        /// <summary>
+        /// Mode.
+        /// </summary>
+        public byte CalMode { get; set; }
+
+        /// <summary>
+        /// 0-based range.
+        /// </summary>
+        public byte range { get; set; }
+
+        /// <summary>
+        /// 0-based channel.
+        /// </summary>
+        public short Chl { get; set; }
+
+        /// <summary>
+        /// Voltage reference.
+        /// </summary>
+        public byte VolRef { get; set; }
+
+        /// <summary>
+        /// Output voltage, in 0.1 mV.
+        /// </summary>
+        public int Voltage { get; set; }
+
+        /// <summary>
+        /// Power source of the output.
+        /// </summary>
+        public byte PwrSrcType { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            CalMode = io.Walk(CalMode);
+            range = io.Walk(range);
+            Chl = io.Walk(Chl);
+            VolRef = io.Walk(VolRef);
+            Voltage = io.Walk(Voltage);
+            PwrSrcType = io.Walk(PwrSrcType);
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJSetToolMode"/>.
+    /// </summary>
+    public class CaliXWJSetToolModeResp : CaliXWJSetToolMode
+    {
+        /// <summary>
+        /// Result 0 or 3.
+        /// </summary>
+        public override bool IsSuccess()
+        {
+            return IsResultOkOr(3);
+        }
+    }
+
+    /// <summary>
+    /// Output voltage of a fixture channel.
+    /// </summary>
+    public class CaliXWJSetToolOutPutVoltage : CaliXWJPacket
+    {
+        public CaliXWJSetToolOutPutVoltage()
+            : base((byte)CailEnum.CaliXWJPacketType.SetToolOutPutVoltage)
+        {
+        }
+
+        /// <summary>
+        /// Output voltage, in 0.1 mV.
+        /// </summary>
+        public uint Voltage { get; set; }
+
+        /// <summary>
+        /// Power source of the output.
+        /// </summary>
+        public byte PwrSrcType { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            Voltage = io.Walk(Voltage);
+            PwrSrcType = io.Walk(PwrSrcType);
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJSetToolOutPutVoltage"/>.
+    /// </summary>
+    public class CaliXWJSetToolOutPutVoltageResp : CaliXWJSetToolOutPutVoltage
+    {
+        /// <summary>
+        /// Result 0 or 3.
+        /// </summary>
+        public override bool IsSuccess()
+        {
+            return IsResultOkOr(3);
+        }
+    }
+
+    /// <summary>
+    /// The reading of the box's multimeter.
+    /// </summary>
+    public class CaliXWJGetMeterValueResp : CaliXWJPacket
+    {
+        public CaliXWJGetMeterValueResp()
+            : base((byte)CailEnum.CaliXWJPacketType.GetMeterValue)
+        {
+        }
+
+        /// <summary>
+        /// The reading, in 0.1 mV for a voltage and in the box's current unit for a current.
+        /// </summary>
+        public int RealValue { get; set; }
+
+        /// <summary>
+        /// Any result but 0xFE and 0xFF (no reading).
+        /// </summary>
+        public override bool IsSuccess()
+        {
+            return Result != 0xFE && Result != 0xFF;
+        }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            RealValue = io.Walk(RealValue);
+        }
+    }
+
+    /// <summary>
+    /// The shunt a fixture uses in a range.
+    /// </summary>
+    public class CaliXWJGetResisValue : CaliXWJPacket
+    {
+        public CaliXWJGetResisValue()
+            : base((byte)CailEnum.CaliXWJPacketType.CaliGetResisValueReq)
+        {
+        }
+
+        /// <summary>
+        /// 0-based range.
+        /// </summary>
+        public byte rangeIndexNum { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            rangeIndexNum = io.Walk(rangeIndexNum);
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJGetResisValue"/>.
+    /// </summary>
+    public class CaliXWJGetResisValueResp : CaliXWJGetResisValue
+    {
+        /// <summary>
+        /// The shunt in milliohm: a plain number from check fixtures, the bits of a 32-bit float
+        /// from the others.
+        /// </summary>
+        public uint ResisValue { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            ResisValue = io.Walk(ResisValue);
+        }
+    }
+
+    /// <summary>
+    /// Set the shunt a fixture uses in a range.
+    /// </summary>
+    public class CaliXWJSetResisValue : CaliXWJPacket
+    {
+        public CaliXWJSetResisValue()
+            : base((byte)CailEnum.CaliXWJPacketType.CaliSetResisValueReq)
+        {
+        }
+
+        /// <summary>
+        /// 0-based range.
+        /// </summary>
+        public byte rangeIndexNum { get; set; }
+
+        /// <summary>
+        /// The shunt in milliohm, the four bytes of a 32-bit float.
+        /// </summary>
+        public byte[] NewValue { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            rangeIndexNum = io.Walk(rangeIndexNum);
+            NewValue = io.Walk(NewValue, 4);
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJSetResisValue"/>.
+    /// </summary>
+    public class CaliXWJSetResisValueResp : CaliXWJSetResisValue
+    {
+        /// <summary>
+        /// Result 0 or 3.
+        /// </summary>
+        public override bool IsSuccess()
+        {
+            return IsResultOkOr(3);
+        }
+    }
+
+    /// <summary>
+    /// Read or set the pressure-sensor parameters or the temperature offsets of the eight aux
+    /// channels; <see cref="CmdType"/> says which.
+    /// </summary>
+    public class CaliXWJPresureOrTempSet : CaliXWJPacket
+    {
+        public CaliXWJPresureOrTempSet()
+            : base((byte)CailEnum.CaliXWJPacketType.PresureOrTempSet)
+        {
+        }
+
+        /// <summary>
+        /// What to read or set.
+        /// </summary>
+        public CailEnum.GetOrSetPresureOrTemp CmdType { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 1.
+        /// </summary>
+        public short tempOffset1 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 2.
+        /// </summary>
+        public short tempOffset2 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 3.
+        /// </summary>
+        public short tempOffset3 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 4.
+        /// </summary>
+        public short tempOffset4 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 5.
+        /// </summary>
+        public short tempOffset5 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 6.
+        /// </summary>
+        public short tempOffset6 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 7.
+        /// </summary>
+        public short tempOffset7 { get; set; }
+
+        /// <summary>
+        /// Temperature offset of aux channel 8.
+        /// </summary>
+        public short tempOffset8 { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            CmdType = (CailEnum.GetOrSetPresureOrTemp)io.Walk((byte)CmdType);
+            tempOffset1 = io.Walk(tempOffset1);
+            tempOffset2 = io.Walk(tempOffset2);
+            tempOffset3 = io.Walk(tempOffset3);
+            tempOffset4 = io.Walk(tempOffset4);
+            tempOffset5 = io.Walk(tempOffset5);
+            tempOffset6 = io.Walk(tempOffset6);
+            tempOffset7 = io.Walk(tempOffset7);
+            tempOffset8 = io.Walk(tempOffset8);
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJPresureOrTempSet"/>: the values the box holds.
+    /// </summary>
+    public class CaliXWJPresureOrTempSetResp : CaliXWJPresureOrTempSet
+    {
+        /// <summary>
+        /// Result 0 or 2.
+        /// </summary>
+        public override bool IsSuccess()
+        {
+            return IsResultOkOr(2);
+        }
+    }
+
+    /// <summary>
+    /// Run-time state of a fixture channel.
+    /// </summary>
+    public class CaliXWJGetToolRTInfo : CaliXWJPacket
+    {
+        public CaliXWJGetToolRTInfo()
+            : base((byte)CailEnum.CaliXWJPacketType.GetToolRT)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJGetToolRTInfo"/>.
+    /// </summary>
+    public class CaliXWJGetToolRTInfoResp : CaliXWJGetToolRTInfo
+    {
+        /// <summary>
+        /// Green lamp.
+        /// </summary>
+        public byte GreenStatus { get; set; }
+
+        /// <summary>
+        /// Red lamp.
+        /// </summary>
+        public byte RedStatus { get; set; }
+
+        /// <summary>
+        /// Power state.
+        /// </summary>
+        public byte pwrStatus { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            GreenStatus = io.Walk(GreenStatus);
+            RedStatus = io.Walk(RedStatus);
+            pwrStatus = io.Walk(pwrStatus);
+        }
+    }
+
+    /// <summary>
+    /// Reset the board.
+    /// </summary>
+    public class CaliXWJSetResetValue : CaliXWJPacket
+    {
+        public CaliXWJSetResetValue()
+            : base((byte)CailEnum.CaliXWJPacketType.SetResetValue)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJSetResetValue"/>.
+    /// </summary>
+    public class CaliXWJSetResetValueResp : CaliXWJSetResetValue
+    {
+    }
+
+    /// <summary>
+    /// Status (heartbeat) of the board.
+    /// </summary>
+    public class CaliXWJCheckDevStatus : CaliXWJPacket
+    {
+        public CaliXWJCheckDevStatus()
+            : base((byte)CailEnum.CaliXWJPacketType.CheckDevStatus)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Reply to <see cref="CaliXWJCheckDevStatus"/>.
+    /// </summary>
+    public class CaliXWJCheckDevStatusResp : CaliXWJCheckDevStatus
+    {
+        /// <summary>
+        /// Error flags, one per bit.
+        /// </summary>
+        public uint DevStatusErrCode { get; set; }
+
+        protected override void Fields(PacketIO io)
+        {
+            base.Fields(io);
+            DevStatusErrCode = io.Walk(DevStatusErrCode);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using Google.ProtocolBuffers;
+
+namespace BTSPLUS
+{
+    /// <summary>Request GET_ADAPTER_CONFIG: the adapter configuration the device holds.</summary>
+    public sealed class TPacketGetAdapterConfig
+        : GeneratedMessage<TPacketGetAdapterConfig, TPacketGetAdapterConfig.Builder>, ProtoInterface
+    {
+        protected override void Fields(FieldWalker w)
+        {
+            // No fields: the header names the device.
+        }
+
+        /// <summary>Builds a <see cref="TPacketGetAdapterConfig"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<TPacketGetAdapterConfig, Builder>
+        {
+        }
+    }
+
+    /// <summary>Reply to GET_ADAPTER_CONFIG (code Common.BTS.Cmd.CmdR.ZWJ_ADAPTER).</summary>
+    public sealed class TRespGetAdapterConfig
+        : GeneratedMessage<TRespGetAdapterConfig, TRespGetAdapterConfig.Builder>, ProtoInterface
+    {
+        private ByteString _guid = ByteString.Empty;
+
+        /// <summary>GUID of the configuration (16 bytes); absent if none.</summary>
+        public ByteString Guid => _guid;
+
+        /// <summary>True if <see cref="Guid"/> is present.</summary>
+        public bool HasGuid => Has(1);
+
+        protected override void Fields(FieldWalker w)
+        {
+            w.Bytes(1, ref _guid);
+        }
+
+        /// <summary>Builds a <see cref="TRespGetAdapterConfig"/>.</summary>
+        public sealed class Builder : GeneratedBuilder<TRespGetAdapterConfig, Builder>
+        {
+            /// <summary>Sets <see cref="TRespGetAdapterConfig.Guid"/>.</summary>
+            public Builder SetGuid(ByteString value)
+            {
+                return Set(1, ref Edit()._guid, value);
+            }
+        }
+    }
+}
