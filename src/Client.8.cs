@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using BTSCS;
-using ChlNoRes = BTSCS.PacketGetChlNoRes84Resp.ChlNoRes;
 namespace Network
 {
     public partial class Client : OnLineEx, IClient

@@ -54,6 +54,11 @@ namespace BTSCS
     /// </summary>
     public class PacketProtoResp : PacketProto
     {
+        public PacketProtoResp()
+            : this(0, null)
+        {
+        }
+
         public PacketProtoResp(int cmd)
             : this(cmd, null)
         {

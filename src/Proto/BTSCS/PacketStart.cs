@@ -185,9 +185,8 @@ namespace BTSCS
     }
 
     /// <summary>
-    /// Request 171: one part of the steps of an 80-series start (also used by the 82 and 83
-    /// starts, moves and history continues), for the channels of ListStartChl; StepBuf is the
-    /// encoded steps.
+    /// Request 171: one part of the steps of an 80-series start, for the channels of
+    /// ListStartChl; StepBuf is the encoded steps.
     /// </summary>
     public class PacketSendStep80 : PacketStep80
     {
@@ -208,7 +207,8 @@ namespace BTSCS
         }
 
         /// <summary>
-        /// The channels of one unit: nChlID holds one bit per channel.
+        /// The channels of one unit that a start, reset, move or continue addresses: nChlID holds
+        /// one bit per channel.
         /// </summary>
         public class StartChl
         {
