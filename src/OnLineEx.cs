@@ -146,6 +146,55 @@ namespace Network
         }
 
         /// <summary>
+        /// Raises a NetEvent for a reply: device, unit and result come from pkt, the parent and the
+        /// command index from cmd; either may be null.
+        /// </summary>
+        public void SendMsgToParent(CmdToSvr cmd, NetworkBase.Packet pkt, NetEvent.type t,
+            object m1 = null, object m2 = null, object m3 = null, object m4 = null, object m5 = null)
+        {
+            NetEvent e = new NetEvent() { MsgType = t, Msg1 = m1, Msg2 = m2, Msg3 = m3, Msg4 = m4, Msg5 = m5 };
+            if (pkt != null)
+            {
+                e.DevType = pkt.DevType;
+                e.DevID = pkt.DevID;
+                if (pkt is BTSCS.Packet classic)
+                {
+                    e.UnitID = classic.UnitID;
+                }
+                else if (pkt is BTSPLUS.PacketPlus plus)
+                {
+                    e.UnitID = plus.UnitID;
+                }
+                if (pkt is BTSCS.PacketResult result)
+                {
+                    e.Result = result.Result;
+                }
+                else if (pkt is BTSCS.PacketProto proto)
+                {
+                    e.Result = proto.Result;
+                }
+                else if (pkt is BTSPLUS.PacketPlusResp plusResp)
+                {
+                    e.Result = plusResp.ResultEx;
+                }
+            }
+            if (cmd != null)
+            {
+                e.Parent = cmd.Parent;
+                e.GlobalCmdIndex = cmd.GlobalPacketIndex;
+            }
+            RaiseMsg(e);
+        }
+
+        /// <summary>
+        /// Raises a NetEvent at once, on the thread that handles the reply.
+        /// </summary>
+        public void SendMsgToParent_Fastest(NetEvent.type t, byte devType, ushort devID, int unit, object m1, object m2 = null, object m3 = null)
+        {
+            SendMsgToParent(t, devType, devID, (byte)unit, m1, m2, m3);
+        }
+
+        /// <summary>
         /// Reads one device again from the server.
         /// </summary>
         public abstract void UpdateDevice(byte devType, ushort devID);
