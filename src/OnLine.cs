@@ -28,10 +28,14 @@ namespace Network
         /// </summary>
         private const int TimerPeriod = 1000;
 
+        /// <summary>
+        /// Longest wait for one connect, in milliseconds.
+        /// </summary>
+        private const int ConnectTimeout = 5000;
+
         protected string _port = DefaultPort;
         protected ushort _version;
         private readonly string _svrIP;
-        private readonly bool _bStart;
         private readonly object _sync = new object();
         private readonly object _sendSync = new object();
         private readonly List<byte> _listRecBuf = new List<byte>();
@@ -47,16 +51,16 @@ namespace Network
         public event NetMsg OnLineMsg;
 
         /// <summary>
-        /// bStart starts the timer, whose first tick connects; subclasses may still set
-        /// <c>_port</c> in their constructors.
+        /// bStart starts the link's thread and the timer. The first connect comes one timer period
+        /// later, so that subclasses may still set <c>_port</c> in their constructors.
         /// </summary>
         public OnLine(string svrIP, object parent, bool bStart)
         {
             _svrIP = svrIP;
-            _bStart = bStart;
             if (bStart)
             {
-                _timer = new Timer(OnTimerTick, null, 0, TimerPeriod);
+                new Thread(LinkLoop) { IsBackground = true, Name = "OnLine " + svrIP }.Start();
+                _timer = new Timer(OnTimerTick, null, TimerPeriod, TimerPeriod);
             }
         }
 
@@ -95,11 +99,6 @@ namespace Network
                 try
                 {
                     OnTimer();
-                    if (Connected)
-                    {
-                        ResendCmd();
-                        SendCmdHeartBeat();
-                    }
                 }
                 catch (Exception ex)
                 {
@@ -109,23 +108,55 @@ namespace Network
         }
 
         /// <summary>
-        /// Connects when the link is down.
+        /// Called every timer period: resends overdue commands and sends the heartbeat while the
+        /// link is up.
         /// </summary>
         protected virtual void OnTimer()
         {
-            if (!Connected && _bStart)
+            if (Connected)
             {
-                Connect();
+                ResendCmd();
+                SendCmdHeartBeat();
             }
         }
 
-        private void Connect()
+        /// <summary>
+        /// Connects, reads until the link drops, and connects again one timer period later, until
+        /// the connection is disposed.
+        /// </summary>
+        private void LinkLoop()
+        {
+            while (true)
+            {
+                Thread.Sleep(TimerPeriod);
+                if (_disposed)
+                {
+                    return;
+                }
+                TcpClient tcp = Connect();
+                if (_disposed)
+                {
+                    if (tcp != null)
+                    {
+                        tcp.Dispose();
+                    }
+                    return;
+                }
+                if (tcp != null)
+                {
+                    ReadUntilDrop(tcp);
+                }
+            }
+        }
+
+        private TcpClient Connect()
         {
             _connectCount++;
             TcpClient tcp = new TcpClient();
             try
             {
-                if (!tcp.ConnectAsync(_svrIP, int.Parse(_port)).Wait(TimerPeriod))
+                tcp.ConnectAsync(_svrIP, int.Parse(_port)).Wait(ConnectTimeout);
+                if (!tcp.Connected)
                 {
                     throw new SocketException((int)SocketError.TimedOut);
                 }
@@ -135,20 +166,21 @@ namespace Network
                 tcp.Dispose();
                 LogErr(string.Format("连接{0}:{1}失败:{2}", _svrIP, _port, ex.GetBaseException().Message));
                 SendMsgToParent(NetEvent.type.svrOffline, 0, 0, 0, this);
-                return;
+                return null;
             }
-            _tcp = tcp;
-            _stream = tcp.GetStream();
-            _listRecBuf.Clear();
-            _connectCount = 0;
-            Thread reader = new Thread(ReadLoop) { IsBackground = true, Name = "OnLine " + _svrIP };
-            reader.Start(tcp);
-            OnConnectSuccess();
+            lock (_sync)
+            {
+                _tcp = tcp;
+                _stream = tcp.GetStream();
+                _listRecBuf.Clear();
+                _connectCount = 0;
+                OnConnectSuccess();
+            }
+            return tcp;
         }
 
-        private void ReadLoop(object state)
+        private void ReadUntilDrop(TcpClient tcp)
         {
-            TcpClient tcp = (TcpClient)state;
             byte[] buf = new byte[65536];
             try
             {
