@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using BTSCS;
+using BTSPLUS;
 using Common;
 using Google.ProtocolBuffers;
 
