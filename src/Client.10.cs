@@ -384,7 +384,7 @@ namespace Network {
             }
 
             if ((!string.IsNullOrWhiteSpace(prt.FanOpenTime)
-                    || !string.IsNullOrWhiteSpace(prt.FanOpenTime))
+                    || !string.IsNullOrWhiteSpace(prt.FanCloseTime))
                     && !DevType.IsPlus(dev.DevType)) {
                 LogErr(string.Format("设备{0}不支持发送全局保护参数\"风扇设置\"",
                     dev.ToString()));

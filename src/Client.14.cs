@@ -301,7 +301,7 @@ namespace Network
             n112result.LevelNo = btFloorID;
             n112result.AllNG = (uint)(bAllNG ? 1 : 0);     
 
-            byte[] bytes = new byte[nResults.Length];
+            byte[] bytes = new byte[nResults.Length * 4];
             Buffer.BlockCopy(nResults, 0, bytes, 0, bytes.Length);
             n112result.SetResult(ByteString.Unsafe.FromBytes(bytes));
 

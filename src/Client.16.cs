@@ -161,7 +161,7 @@ namespace Network
 
                 foreach (var cell in r.DbcRtList)
                 {
-                    VirtualAuxChl virtualAux = LookForVirtualAuxChl(devType, (byte)packet.DevID, packet.UnitID, (int)r.ChNo, (int)cell.AuxChlNo);
+                    VirtualAuxChl virtualAux = LookForVirtualAuxChl(devType, packet.DevID, 0, (int)r.ChNo, (int)cell.AuxChlNo);
                     if (null != virtualAux)
                     {
                         virtualAux.ListData = cell.DbcBuf.ToList();
@@ -172,7 +172,7 @@ namespace Network
                 // the one that remains.
                 foreach (var cell in r.SmbusRtList)
                 {
-                    VirtualAuxChl virtualAux = LookForVirtualAuxChl(devType, (byte)packet.DevID, packet.UnitID, (int)r.ChNo, (int)cell.AuxChlNo);
+                    VirtualAuxChl virtualAux = LookForVirtualAuxChl(devType, packet.DevID, 0, (int)r.ChNo, (int)cell.AuxChlNo);
                     if (null != virtualAux)
                     {
                         virtualAux.ListData = cell.DbcBuf.ToList();
@@ -185,7 +185,7 @@ namespace Network
             Device dev = LookForDev((DevType.type)packet.DevType, packet.DevID);
             if (null != dev)
             {
-                if (null != rtData.WholeMachineRt)
+                if (rtData.HasWholeMachineRt)
                 {
                     // A fan counts as a new fault only when it reports 2 and the previous snapshot
                     // had no entry for it or a different value. With previous [1,2] and current

@@ -159,7 +159,7 @@ namespace Network
             SaveCmd(chlMoveTo.DevType, (Int32)chlMoveTo.DevID, cmd);
         }
 
-        private void SendTempMapPlus(byte btDevType, UInt16 sDevID,
+        public void SendTempMapPlus(byte btDevType, UInt16 sDevID,
             List<TempBoxMapItem> listMap, TempBoxMap.Action action, OtherDev.type otherDevType)
         {
             var packet = new BTSPLUS.PacketPlus(538, BTSPLUS.TPacketThermostat.DefaultInstance);

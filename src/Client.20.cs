@@ -13,7 +13,7 @@ namespace Network
         /// <summary>
         /// 发送设置RTC命令
         /// </summary>
-        private void SendSetRtcPlus(Common.DevType.type devType, ushort sDevID)
+        public void SendSetRtcPlus(Common.DevType.type devType, ushort sDevID)
         {
             PacketPlus pkSend = new PacketPlus((ushort)547, TPacketRtc.DefaultInstance);
             TPacketRtc.Builder tpr = ((TPacketRtc)pkSend.Proto).ToBuilder();
@@ -272,7 +272,7 @@ namespace Network
         /// <summary>
         /// 发送完整的配置文件
         /// </summary>
-        private void SendSendAllPlcConfigJsonPlus(byte devType, ushort devID, string strJson)
+        public void SendSendAllPlcConfigJsonPlus(byte devType, ushort devID, string strJson)
         {
             // Queued like the other commands, so it is sent in order after earlier commands for
             // this device.

@@ -372,7 +372,7 @@ namespace Network
 
                         auxChl.DataFlag = (byte)item.DataFlag;
                         auxChl.CycleID = item.Cycle;
-                        auxChl.StepID = (short)(byte)item.StepID;
+                        auxChl.StepID = (short)item.StepID;
                         auxChl.StepType = (byte)item.StepType;
                         auxChl.WorkType = item.WorkType;
                         auxChl.TestTime = item.TestTime;
@@ -610,7 +610,7 @@ namespace Network
             {
                 // The branch follows the enum's numeric order. Types below BTS8000 are started one
                 // unit at a time, and the rest with one command per device.
-                if (listChl[0].DevType < DevType.type.BTS8000)
+                if (itemDev[0].DevType < DevType.type.BTS8000)
                 {
                     List<List<Channel>> listUnit = SplitByUnit(itemDev);
 
@@ -737,9 +737,7 @@ namespace Network
                 {
                     List<BarcodeDefine> listByDevBarcode = item.ToList();
 
-                    // The group only supplies the device type and ID. The full listBarcode is what
-                    // gets passed on.
-                    SendSingleDevStartStep((DevType.type)listByDevBarcode[0].DevType, listByDevBarcode[0].DevID, step, listBarcode, stepList, parent, bIsBusIndexMap);
+                    SendSingleDevStartStep((DevType.type)listByDevBarcode[0].DevType, listByDevBarcode[0].DevID, step, listByDevBarcode, stepList, parent, bIsBusIndexMap);
                 }
             }
             else

@@ -305,11 +305,9 @@ namespace Network
                 Dictionary<DBC.Type, List<uint>> StepBusIndex = step.GetStepBusIndex();
                 int nStepCanBusIndex = step.GetCanBusIndexCount(StepBusIndex);
                 int nStepRs485BusIndex = step.GetRs485BusIndexCount(StepBusIndex);
-                // A step that uses neither CAN nor RS485 bus indices returns true here, even if
-                // the adapter or auxiliary checks above already wrote errors to strMsg.
                 if (nStepCanBusIndex == 0 && nStepRs485BusIndex == 0)
                 {//Step无需检查查总线序号映射
-                    return true;
+                    return string.IsNullOrWhiteSpace(strMsg);
                 }
 
                 List<BusIndexMap> AllListMap = MySql.GetListBusIndexMap(SvrIP, listChl);

@@ -121,6 +121,7 @@ namespace Network
                 // The AD type is stored on cailMessage because the request itself sends it only as
                 // a raw byte.
                 cailMessage.stepADType = type;
+                cailMessage.nRangeIndex = iRangeIndex;
                 this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
             }
         }

@@ -193,6 +193,8 @@ namespace Network
                 {
                     return;
                 }
+                if (OnRespCaliNewStack(pack, buf, protoResp.DevType, protoResp.DevID, protoResp.Result))
+                    return;
                 //将session绑定的数据发给需要的客户端
                 CailMessage cailMessage = GetCailMessage(protoResp);
                 // A reply whose session differs from the bound message is dropped. When no message
@@ -278,6 +280,8 @@ namespace Network
                 {
                     return;
                 }
+                if (OnRespCaliNewStack(pack, buf, protoResp.DevType, protoResp.DevID, protoResp.Result))
+                    return;
                 //将session绑定的数据发给需要的客户端
                 CailMessage cailMessage = GetCailMessage(protoResp);
                 if (cailMessage != null && pack.SessionID != cailMessage.SessionID)

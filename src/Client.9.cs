@@ -732,6 +732,7 @@ namespace Network
         /// </summary>
         public void SendDelSelectDev()
         {
+            DeleteSelectDev();
         }
         /// <summary>
         /// 发送删除选中设备
@@ -771,6 +772,7 @@ namespace Network
         /// </summary>
         public void SendSelectDev(DevType.type devType, ushort sDevID)
         {
+            SelectDev(devType, sDevID);
         }
         /// <summary>
         /// 发送设备选择命令

@@ -805,6 +805,7 @@ namespace Network
             if (xwjPack != null)
             {
                 xwjPack.rangeIndex = iRangeIndex;
+                cailMessage.nRangeIndex = iRangeIndex;
                 SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.zwjtpMsgTransmit, xwjPack, cailMessage);
             }
         }
@@ -850,11 +851,8 @@ namespace Network
         public void SendCaliXWJGetChgCurrBaseInfo(DevType.type devType, UInt16 sDevID, int boxID,
             byte iRangeIndex, CailMessage cailMessage)
         {
-            // The packet is created with the zero-channel-mode type and sent only if it casts to
-            // CaliXWJGetChgCurrBaseInfo; otherwise nothing is sent and the range index is not
-            // recorded.
             CaliXWJPacket xwjPack = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.
-                CaliXWJPacketType.ptStartZeroChlMode, boxID - 1);
+                CaliXWJPacketType.GetChgCurrBaseInfoResp, boxID - 1);
             CaliXWJGetChgCurrBaseInfo pack = xwjPack as CaliXWJGetChgCurrBaseInfo;
             if (pack != null)
             {

@@ -184,6 +184,7 @@ namespace Network
                 if (soft != null)
                 {
                     soft.rangeIndex = iRangeIndex;
+                    caliCmdReply.RangeIndex = iRangeIndex;
                     SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
                 }
             }
@@ -266,7 +267,7 @@ namespace Network
                 {
                     // The box lookup is not null-checked; if no box is found, the exception is
                     // caught and logged and no command is sent.
-                    CaliXwjBox box = LookForCaliXwjBox(devType, sDevID, boxID - 1);
+                    CaliXwjBox box = LookForCaliXwjBox(devType, sDevID, boxID);
 
                     // Version 24 and high-precision boxes take limits encoded by GetZwjCurrRange;
                     // all other boxes take plain truncated integers in the same 0.0001 unit.
@@ -301,7 +302,7 @@ namespace Network
                     CaliEnum.CaliXwjPacketTypes.XWJ_SETDISCHGCURRLIMITINFO, boxID - 1, 0) as CaliXWJSetDisChgCurrMaxMinLimit;
                 if (cmd != null)
                 {
-                    CaliXwjBox box = LookForCaliXwjBox(devType, sDevID, boxID - 1);
+                    CaliXwjBox box = LookForCaliXwjBox(devType, sDevID, boxID);
 
                     // Same encoding choice as for the charge-current limits; keep the two methods
                     // in step.
@@ -341,6 +342,7 @@ namespace Network
                     // The caller's step type is saved on the reply record so the returned segment
                     // data can be attributed to it.
                     caliCmdReply.StepADType = type;
+                    caliCmdReply.RangeIndex = iRangeIndex;
                     SendCaliXwjPacket(devType, sDevID, boxID, cmd, caliCmdReply);
                 }
             }

@@ -162,6 +162,7 @@ namespace Network
                 // Each status entry of a fixture takes its own consecutive slot starting at
                 // FixLevel - 1. For example, FixLevel 3 with two entries writes slots 2 and 3.
                 int nLevelBatteryIndex = (int)item.FixLevel - 1;
+                int nLevelSlot = nLevelBatteryIndex;
                 foreach (var ss in item.StatusList)
                 {
                     int ssa = GetAUStatus(ss);
@@ -184,7 +185,7 @@ namespace Network
                 int nBarCodeIndex = 0;
                 foreach (ByteString bs in item.BarCodeList)
                 {
-                    if (dev.PlcM2AUStatus.ListBarcode.Count <= nLevelBatteryIndex)
+                    while (dev.PlcM2AUStatus.ListBarcode.Count <= nLevelSlot)
                     {
                         dev.PlcM2AUStatus.ListBarcode.Add(new List<string>());
                     }
@@ -192,28 +193,30 @@ namespace Network
                     // Existing barcodes are overwritten by position and the list is never
                     // shortened. When a packet carries fewer barcodes than before, the later ones
                     // stay as they were.
-                    if (dev.PlcM2AUStatus.ListBarcode[nLevelBatteryIndex].Count <= nBarCodeIndex)
+                    if (dev.PlcM2AUStatus.ListBarcode[nLevelSlot].Count <= nBarCodeIndex)
                     {
                         // On .NET Framework, Encoding.Default is the machine's ANSI code page, so
                         // the same barcode bytes can decode differently on servers with different
                         // regional settings.
-                        dev.PlcM2AUStatus.ListBarcode[nLevelBatteryIndex].Add(Encoding.Default.GetString(ByteString.Unsafe.GetBuffer(bs)));
+                        dev.PlcM2AUStatus.ListBarcode[nLevelSlot].Add(Encoding.Default.GetString(ByteString.Unsafe.GetBuffer(bs)));
                     }
                     else
                     {
-                        dev.PlcM2AUStatus.ListBarcode[nLevelBatteryIndex][nBarCodeIndex] = Encoding.Default.GetString(ByteString.Unsafe.GetBuffer(bs));
+                        dev.PlcM2AUStatus.ListBarcode[nLevelSlot][nBarCodeIndex] = Encoding.Default.GetString(ByteString.Unsafe.GetBuffer(bs));
                     }
                     nBarCodeIndex++;
                 }
 
 
+                nLevelBatteryIndex = nLevelSlot;
                 foreach (var ssa in item.LocationAddrList)
                 {
-                    if (dev.PlcM2AUStatus.listBatteryLoc.Count <= nLevelBatteryIndex)
+                    while (dev.PlcM2AUStatus.listBatteryLoc.Count <= nLevelBatteryIndex)
                     {
                         dev.PlcM2AUStatus.listBatteryLoc.Add((int)ssa);
                     }
                     dev.PlcM2AUStatus.listBatteryLoc[nLevelBatteryIndex] = (int)ssa;
+                    nLevelBatteryIndex++;
                 }
             }
 
@@ -221,46 +224,54 @@ namespace Network
             {
 
                 int nLevelColdIndex = (int)item.FixLevel - 1;
+                int nColdSlot = nLevelColdIndex;
                 foreach (var ss in item.StatusList)
                 {
-                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
                     dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Status = GetAUStatus(ss);
                     nLevelColdIndex++;
                 }
+                nLevelColdIndex = nColdSlot;
                 foreach (var ss in item.SetPressList)
                 {
-                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
                     // Stored in tenths with the fraction dropped: 1.25 becomes 12, and -1.25
                     // becomes -12 because the cast truncates toward zero.
                     dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].PressSet = (int)(ss * 10);
+                    nLevelColdIndex++;
                 }
 
+                nLevelColdIndex = nColdSlot;
                 foreach (var ss in item.RealPressList)
                 {
-                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
                     // Same tenths scaling as the set pressure.
                     dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Press = (int)(ss * 10);
+                    nLevelColdIndex++;
                 }
 
+                nLevelColdIndex = nColdSlot;
                 foreach (var ss in item.FixComeFromList)
                 {
-                    if (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                    while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
                     dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ComeFrom = (int)ss;
+                    nLevelColdIndex++;
                 }
 
                 {
+                    nLevelColdIndex = nColdSlot;
                     int nTemp = 0;
                     foreach (var ss in item.TempList)
                     {

@@ -309,7 +309,12 @@ namespace Network
             cmd83.ListStartChl.Add(Chl);
 
             //设置数据内容
-            cmd83.SetStep(step, device);
+            if (!cmd83.SetStep(step, device))
+            {
+                LogErr(string.Format("设备{0}-{1} 设置工步数据包失败", chl.DevType, chl.DevID));
+                SendMsgToParent(NetEvent.type.EncodeStepFailed, (byte)chl.DevType, chl.DevID, 0, cmd83.ErrCode);
+                return;
+            }
             cmd83.SetSmbusAndDBC(step);
 
             //保存指令      

@@ -221,7 +221,7 @@ namespace Network
                             aux.TempRange = Common.BTS.ToUInt32(dicXwjInfo[xwjno].TempRange);
                             aux.IrRange = Common.BTS.ToUInt32(dicXwjInfo[xwjno].InnerResRange);
                         }
-                        var findAux = LookForAuxChl(dev.DevType, dev.DevID, aux.UnitID, aux.ChlID, aux.RealChlID, aux.ChlType, aux.TypeID);
+                        var findAux = LookForAuxChl(dev.DevType, dev.DevID, aux.UnitID, aux.ChlID, aux.AuxID, aux.ChlType, aux.TypeID);
                         if (findAux != null)
                         {
                             aux.CycleID = findAux.CycleID;

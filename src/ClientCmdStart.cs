@@ -102,6 +102,7 @@ namespace Network
             else
             {
                 List<Channel> listChl = new List<Channel>();                            //待启动的通道
+                List<BarcodeDefine> listChlBarcode = new List<BarcodeDefine>();
                 foreach (BarcodeDefine barcode in listBarcode)
                 {
                     Channel ch = LookForChl(devType, sDevID, barcode.UnitID, barcode.ChlID);
@@ -118,6 +119,7 @@ namespace Network
                             continue;
                         }
                         listChl.Add(ch);
+                        listChlBarcode.Add(barcode);
                     }
                     else
                     {
@@ -139,15 +141,15 @@ namespace Network
                     // the channel's DevType.
                     if (devType == DevType.type.WBC9)
                     {
-                        SendStart82(listChl, step, listBarcode, stepList, parent, bIsBusIndexMap);
+                        SendStart82(listChl, step, listChlBarcode, stepList, parent, bIsBusIndexMap);
                     }
                     else if (devType == DevType.type.WBC10 || devType == DevType.type.WBC11)
                     {
-                        SendStart83(listChl, step, listBarcode, stepList, parent, bIsBusIndexMap);
+                        SendStart83(listChl, step, listChlBarcode, stepList, parent, bIsBusIndexMap);
                     }
                     else if (DevType.IsPlus(devType))
                     {
-                        SendStart85(listChl, step, listBarcode, stepList, parent, bIsBusIndexMap);
+                        SendStart85(listChl, step, listChlBarcode, stepList, parent, bIsBusIndexMap);
                     }
                     else
                     {

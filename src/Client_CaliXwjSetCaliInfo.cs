@@ -448,9 +448,8 @@ namespace Network
                         box.XwjMultimeter.MeterCurrRange = cali.MultimeterCurrRange;
                         box.XwjMultimeter.MeterCurrPrecision = cali.MultimeterCurrPrecision;
                         
-                        // The resistance value is converted with the voltage unit index and stored
-                        // as SplitFlow.
-                        box.SplitFlow = SystemUnit.ToBaseValue(cali.ResistanceValue, Unit.UnitIndex.Idx_Voltage);
+                        // The shunt resistance is stored as SplitFlow.
+                        box.SplitFlow = SystemUnit.ToBaseValue(cali.ResistanceValue, Unit.UnitIndex.Unit_Resistance);
                         box.XwjMultimeter.MeterSampleType = cali.XWJSampleType;
                     }
                 }

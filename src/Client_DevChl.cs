@@ -26,13 +26,13 @@ namespace Network
                 if (devType == DevType.type.All)
                 {
                     //查找所有在线设备
-                    foreach (Channel chl in ListAllChl.Where(table => table.IsOnline).ToList())
+                    foreach (Channel chl in ListAllChl.OfType<Common.Device>().Where(table => table.IsOnline).ToList())
                         listOnlineDev.Add((Common.Device)chl);
                 }
                 else
                 {
                     //查找某类设备
-                    foreach (Channel chl in ListAllChl.Where(table => table.IsOnline && table.DevType.Equals(devType)).ToList())
+                    foreach (Channel chl in ListAllChl.OfType<Common.Device>().Where(table => table.IsOnline && table.DevType.Equals(devType)).ToList())
                         listOnlineDev.Add((Common.Device)chl);
                 }
             }

@@ -261,8 +261,8 @@ namespace Network
                                 auxChl.IsXwjOnline = true;
                             }
                             // Same carry-over as for main channels. The match uses the full aux
-                            // identity, including RealChlID, ChlType and TypeID.
-                            AuxChl oldAuxChl = LookForAuxChl((DevType.type)proto.DevType, proto.DevID, auxChl.UnitID, auxChl.ChlID, auxChl.RealChlID, auxChl.ChlType, auxChl.TypeID);
+                            // identity: AuxID, ChlType and TypeID.
+                            AuxChl oldAuxChl = LookForAuxChl((DevType.type)proto.DevType, proto.DevID, auxChl.UnitID, auxChl.ChlID, auxChl.AuxID, auxChl.ChlType, auxChl.TypeID);
                             if (null != oldAuxChl)
                             {
                                 auxChl.CycleID = oldAuxChl.CycleID;

@@ -203,12 +203,12 @@ namespace Common
         /// <summary>
         /// Charge energy (floating point).
         /// </summary>
-        public float CEngF { get; set; }
+        public double CEngF { get; set; }
 
         /// <summary>
         /// Discharge energy (floating point).
         /// </summary>
-        public float DEngF { get; set; }
+        public double DEngF { get; set; }
 
         /// <summary>
         /// Current range of the running step (floating point).

@@ -78,6 +78,11 @@ namespace Common
         public string IP { get; set; }
 
         /// <summary>
+        /// The last device info of a Plus device.
+        /// </summary>
+        public BTSPLUS.TRespGetDeviceInfo DevInfoPlus { get; set; }
+
+        /// <summary>
         /// Serial (GUID) of the ZWJ, hex.
         /// </summary>
         public string ZwjGuid { get; set; }

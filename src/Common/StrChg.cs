@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Google.ProtocolBuffers;
 
 namespace Common
 {
@@ -62,6 +63,22 @@ namespace Common
         public static string GetIpFromUint32(uint ip)
         {
             return string.Format("{0}.{1}.{2}.{3}", ip & 0xFF, (ip >> 8) & 0xFF, (ip >> 16) & 0xFF, ip >> 24);
+        }
+
+        /// <summary>
+        /// Text of a remark that travels as UTF-8 bytes.
+        /// </summary>
+        public static string Utf8ToUnicode(ByteString remark)
+        {
+            return remark.ToStringUtf8();
+        }
+
+        /// <summary>
+        /// A remark as the UTF-8 bytes it travels in.
+        /// </summary>
+        public static ByteString UnicodeToUtf8Str(string remark)
+        {
+            return ByteString.CopyFromUtf8(remark ?? string.Empty);
         }
     }
 }

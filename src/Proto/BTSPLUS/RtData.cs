@@ -620,6 +620,9 @@ namespace BTSPLUS
         /// <summary>System state of the main unit.</summary>
         public TProtoZwjSysInfo ZwjSysInfo => _zwjSysInfo ?? TProtoZwjSysInfo.DefaultInstance;
 
+        /// <summary>True if <see cref="WholeMachineRt"/> is present.</summary>
+        public bool HasWholeMachineRt => Has(2);
+
         /// <summary>True if <see cref="ZwjSysInfo"/> is present.</summary>
         public bool HasZwjSysInfo => Has(3);
 
