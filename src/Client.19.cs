@@ -267,7 +267,7 @@ namespace Network
                 // chamber map is checked first; otherwise the first entry's device type selects
                 // it: 1 water, 2 pressure, 3 height gauge, 5 adapter. Any other type raises no
                 // failure event here, though the SetTempBoxResult notice below still goes out.
-                if (proto.Thermostat != null)
+                if (proto.DevType == 0)
                 {
                     SendMsgToParent(null, packet, NetEvent.type.failedSendTempMap, packet.Result, 0, 0);
                 }
@@ -345,6 +345,7 @@ namespace Network
                             {
                                 TempBoxMapItem t = new TempBoxMapItem();
                                 t.DevType = (DevType.type)packet.DevType;
+                                t.DevID = packet.DevID;
                                 t.FloorID = (int)devMap.DevIDsList[0];
                                 t.ChlID = (Int32)ch;
                                 t.OtherDevType = eOtherDevType;
@@ -357,6 +358,7 @@ namespace Network
                             {
                                 TempBoxMapItem t = new TempBoxMapItem();
                                 t.DevType = (DevType.type)packet.DevType;
+                                t.DevID = packet.DevID;
                                 t.FloorID = (int)floor;
                                 t.ChlID = (Int32)devMap.ChsList[0];
                                 t.OtherDevType = eOtherDevType;

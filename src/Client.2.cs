@@ -214,10 +214,10 @@ namespace Network
         }
         public void SendUpgradeMove(Channel chlMoveFrom, Channel chlMoveTo, Step step,int nChlIndex, byte[] guid,StepStartXmlInfo xmlInfo = null)
         {
-            // Plus devices take a separate path. The guid and xmlInfo are not passed to it.
+            // Plus devices take a separate path. The guid is not passed to it.
             if(Common.DevType.IsPlus(chlMoveTo.DevType))
             {
-                SendUpgradeMovePlus(chlMoveFrom, chlMoveTo, step, nChlIndex, null);
+                SendUpgradeMovePlus(chlMoveFrom, chlMoveTo, step, nChlIndex, xmlInfo);
                 return;
             }
             
@@ -260,7 +260,7 @@ namespace Network
             bc.Barcode = chlMoveTo.Barcode;
             bc.Remark = step.Remark;
             bc.BatteryMass = chlMoveTo.BatteryMass;
-            bc.BdmsBarcode = step.Creator;
+            bc.BdmsBarcode = chlMoveTo.BdmsBarcode;
             Upgrade_Move_Cmd.ListBarcode.Add(bc);
 
             // false marks this as a normal start rather than a history continue.
@@ -357,10 +357,10 @@ namespace Network
                 }
                 if (!_dicRealCailChl[nUid].ContainsKey(nChlRealIndex))
                 {
-                    // Integer division maps a device-wide channel index to its box key, eight
-                    // channels per box. For example, index 19 gives box key 2. A missing box makes
-                    // the whole lookup return null, and no channel entry is cached in that case.
-                    NewCali.CaliXwjBox box = LookForCaliXwjBox(devType, sDevID, nChlRealIndex / 8);
+                    // Integer division maps a device-wide channel index to its 1-based box key,
+                    // eight channels per box. For example, index 19 gives box key 3. A missing box
+                    // makes the whole lookup return null, and no channel entry is cached in that case.
+                    NewCali.CaliXwjBox box = LookForCaliXwjBox(devType, sDevID, nChlRealIndex / 8 + 1);
                     if (null == box)
                     {
                         return null;
@@ -454,9 +454,7 @@ namespace Network
             {
                 List<NewCali.CaliChannel> listCaliChl = new List<NewCali.CaliChannel>();
                 uint nUid = ValueValidate.MakeDevUid((byte)devType, sDevID);
-                // The lookup adds an empty entry for an unknown device as a side effect. The
-                // nXwjID argument is not used for filtering, so every cached channel of the device
-                // is returned.
+                // The lookup adds an empty entry for an unknown device as a side effect.
                 if (!_dicRealCailChl.ContainsKey(nUid))
                 {
                     _dicRealCailChl[nUid] = new Dictionary<int, NewCali.CaliChannel>();
@@ -466,8 +464,8 @@ namespace Network
                 {
                     return new List<NewCali.CaliChannel>();
                 }
-                // Channels are sorted by box and then by channel ID.
-                return dicChl.Values.OrderBy(p => p.XwjID).ThenBy(q => q.ChlID).ToList();
+                // Channels are sorted by channel ID.
+                return dicChl.Values.Where(p => p.XwjID == nXwjID).OrderBy(q => q.ChlID).ToList();
             }
             catch (Exception ex)
             {

@@ -498,7 +498,7 @@ namespace Network
             {
                 CaliXWJSetToolOutPutVoltage xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(
                     CaliEnum.CaliXwjPacketTypes.CaliXwjPacket_SetToolOutputVoltage,
-                    boxID - 1, 0) as CaliXWJSetToolOutPutVoltage;
+                    boxID - 1, chlID - 1) as CaliXWJSetToolOutPutVoltage;
                 if (xwjPacket != null)
                 {
                     // The voltage is cast to uint. A negative display value is therefore not
