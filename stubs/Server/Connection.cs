@@ -1,8 +1,13 @@
+// Part of the stand-in server: one client's link, its requests and the real-time data it watches.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using BTSCS;
+using BTSPLUS;
 using Google.ProtocolBuffers;
 using MISC;
 using NetworkBase;
@@ -10,7 +15,8 @@ using NetworkBase;
 namespace StandInServer
 {
     /// <summary>
-    /// One client: reads its frames, prints a line for each request and writes the replies.
+    /// One client: reads its frames, prints a line for each request and writes the replies; sends
+    /// the real-time data of the devices it selected every second.
     /// </summary>
     public class Connection
     {
@@ -19,15 +25,43 @@ namespace StandInServer
         /// </summary>
         private const int LogChunk = 32768;
 
+        /// <summary>
+        /// Longest message a Plus packet carries; longer ones go in parts, as the client sends them.
+        /// </summary>
+        private const int PlusPart = 3996;
+
+        /// <summary>
+        /// The client type the log-download client logs in with; its 77 and 78 are log requests.
+        /// </summary>
+        private const byte LogClientType = 26;
+
         private readonly TcpClient _tcp;
         private readonly NetworkStream _stream;
         private readonly string _logArchive;
+        private readonly DeviceTable _table;
+        private readonly object _sendLock = new object();
+        private readonly HashSet<Tuple<int, int>> _selected = new HashSet<Tuple<int, int>>();
+        private readonly Dictionary<string, List<byte>> _plusParts = new Dictionary<string, List<byte>>();
+        private readonly DateTime _start = DateTime.Now;
+        private byte _clientType;
 
-        public Connection(TcpClient tcp, string logArchive)
+        /// <summary>
+        /// A client on the link; logArchive: the file sent to the log-download client, or null.
+        /// </summary>
+        public Connection(TcpClient tcp, string logArchive, DeviceTable table)
         {
             _tcp = tcp;
             _stream = tcp.GetStream();
             _logArchive = logArchive;
+            _table = table;
+        }
+
+        /// <summary>
+        /// The device table the replies come from.
+        /// </summary>
+        internal DeviceTable Table
+        {
+            get { return _table; }
         }
 
         /// <summary>
@@ -37,6 +71,7 @@ namespace StandInServer
         {
             List<byte> buf = new List<byte>();
             byte[] chunk = new byte[65536];
+            Timer realTime = new Timer(SendRealTime, null, 1000, 1000);
             try
             {
                 while (true)
@@ -66,6 +101,7 @@ namespace StandInServer
             {
                 // The server stopped.
             }
+            realTime.Dispose();
             _tcp.Dispose();
         }
 
@@ -76,26 +112,118 @@ namespace StandInServer
                 OnLogin(frame);
                 return;
             }
-            switch (code)
+            Request req = Decode(code, frame);
+            if (req == null)
             {
-                case 77:
-                    OnGetLogInfo(frame);
-                    break;
-                case 78:
-                    OnGetLogData(frame);
-                    break;
-                default:
-                    Console.WriteLine("req {0} not served", code);
-                    break;
+                return;
+            }
+            Console.WriteLine(req);
+            if (_clientType == LogClientType && code == 77)
+            {
+                OnGetLogInfo();
+            }
+            else if (_clientType == LogClientType && code == 78)
+            {
+                OnGetLogData();
+            }
+            else
+            {
+                foreach (NetworkBase.Packet reply in Replies.Answer(this, req))
+                {
+                    Send(reply);
+                }
             }
         }
 
+        /// <summary>
+        /// The request in the frame; null while a Plus request's parts are still coming.
+        /// </summary>
+        private Request Decode(ushort code, byte[] frame)
+        {
+            switch (Catalog.KindOf(code))
+            {
+                case RequestKind.Plus:
+                    return JoinPlus(frame);
+                case RequestKind.Proto:
+                    return Catalog.DecodeProto(code, frame);
+                default:
+                    return Catalog.DecodeClassic(code, frame);
+            }
+        }
+
+        /// <summary>
+        /// Collects the parts of a Plus request (by device and command, in order) until the last.
+        /// </summary>
+        private Request JoinPlus(byte[] frame)
+        {
+            PacketPlus packet = new PacketPlus();
+            packet.Decode(frame);
+            string key = string.Format("{0}-{1}-{2}", packet.DevType, packet.DevID, packet.Code);
+            List<byte> body;
+            if (packet.SubIndex == 0 || !_plusParts.TryGetValue(key, out body))
+            {
+                body = new List<byte>();
+                _plusParts[key] = body;
+            }
+            body.AddRange(packet.ProtoBuf ?? new byte[0]);
+            if (packet.SubFlagg == PacketPlus.SubFlag.NEXT)
+            {
+                return null;
+            }
+            _plusParts.Remove(key);
+            return Catalog.PlusRequest(packet, body.ToArray());
+        }
+
+        /// <summary>
+        /// The login reply, then the server's version.
+        /// </summary>
         private void OnLogin(byte[] frame)
         {
             PacketConnect req = new PacketConnect();
             req.Decode(frame);
-            Print("PacketConnect", req, string.Format(" client type {0} version {1}", req.ClientType, req.Version));
+            _clientType = req.ClientType;
+            Console.WriteLine("req 0 PacketConnect dev {0}/{1} client type {2} version {3}", req.DevType, req.DevID, req.ClientType, req.Version);
             Send(new PacketConnectResp());
+            Send(new PacketGetSvrVer { Version = _table.ServerVersion, SvrVer = Encoding.UTF8.GetBytes(_table.ServerVersionText) });
+        }
+
+        /// <summary>
+        /// Watches a device: its real-time data goes out from now on.
+        /// </summary>
+        internal void Select(int devType, int devID)
+        {
+            lock (_selected)
+            {
+                _selected.Add(Tuple.Create(devType, devID));
+            }
+        }
+
+        private void SendRealTime(object state)
+        {
+            List<Tuple<int, int>> selected;
+            lock (_selected)
+            {
+                selected = _selected.ToList();
+            }
+            double seconds = (DateTime.Now - _start).TotalSeconds;
+            try
+            {
+                foreach (DeviceEntry d in selected.Select(s => _table.Find(s.Item1, s.Item2)).Where(d => d != null && d.Online))
+                {
+                    foreach (NetworkBase.Packet packet in RealTime.Packets(d, seconds))
+                    {
+                        Send(packet);
+                    }
+                }
+            }
+            catch (IOException)
+            {
+                // The client is gone; Run ends the link.
+            }
+            catch (ObjectDisposedException)
+            {
+                // The link has ended.
+            }
         }
 
         private byte[] ReadLogArchive()
@@ -103,12 +231,8 @@ namespace StandInServer
             return _logArchive != null && File.Exists(_logArchive) ? File.ReadAllBytes(_logArchive) : new byte[0];
         }
 
-        private void OnGetLogInfo(byte[] frame)
+        private void OnGetLogInfo()
         {
-            PacketProto req = new PacketProto(77, null);
-            req.ParseProto += ProtocGetLogInfo.ParseFrom;
-            req.Decode(frame);
-            Print("ProtocGetLogInfo", req);
             ProtocGetLogInfoResp info = ProtocGetLogInfoResp.CreateBuilder().SetFileLen((ulong)ReadLogArchive().Length).Build();
             Send(new PacketProtoResp(0x804D, info));
         }
@@ -116,12 +240,8 @@ namespace StandInServer
         /// <summary>
         /// The archive in START (its length), DOING (the data in chunks) and END (its CRC32) replies.
         /// </summary>
-        private void OnGetLogData(byte[] frame)
+        private void OnGetLogData()
         {
-            PacketProto req = new PacketProto(78, null);
-            req.ParseProto += ProtocGetLogData.ParseFrom;
-            req.Decode(frame);
-            Print("ProtocGetLogData", req);
             byte[] archive = ReadLogArchive();
             SendLogData(ProtocGetLogDataResp.Types.Progress.START, BitConverter.GetBytes((ulong)archive.Length));
             for (int pos = 0; pos < archive.Length; pos += LogChunk)
@@ -139,15 +259,44 @@ namespace StandInServer
             Send(new PacketProtoResp(0x804E, body) { Result = (uint)progress });
         }
 
+        /// <summary>
+        /// Writes a packet; a Plus reply whose message is too long for one packet goes in parts,
+        /// each but the last flagged NEXT, the last with the reply's own flag.
+        /// </summary>
         private void Send(NetworkBase.Packet reply)
         {
-            byte[] frame = reply.Encode();
-            _stream.Write(frame, 0, frame.Length);
+            PacketPlusResp plus = reply as PacketPlusResp;
+            byte[] body = plus == null ? null : plus.ProtoBuf;
+            if (body == null || body.Length <= PlusPart)
+            {
+                Write(reply.Encode());
+                return;
+            }
+            for (int pos = 0, index = 0; pos < body.Length; pos += PlusPart, index++)
+            {
+                bool last = pos + PlusPart >= body.Length;
+                PacketPlusResp part = new PacketPlusResp(plus.Code)
+                {
+                    DevType = plus.DevType,
+                    DevID = plus.DevID,
+                    UnitID = plus.UnitID,
+                    Result = plus.Result,
+                    ResultEx = plus.ResultEx,
+                    ResultStr = plus.ResultStr,
+                    SubIndex = (ushort)index,
+                    SubFlagg = last ? plus.SubFlagg : PacketPlus.SubFlag.NEXT,
+                    ProtoBuf = new ArraySegment<byte>(body, pos, Math.Min(PlusPart, body.Length - pos)).ToArray(),
+                };
+                Write(part.Encode());
+            }
         }
 
-        private static void Print(string name, NetworkBase.Packet request, string more = "")
+        private void Write(byte[] frame)
         {
-            Console.WriteLine("req {0} {1} dev {2}/{3}{4}", request.Code, name, request.DevType, request.DevID, more);
+            lock (_sendLock)
+            {
+                _stream.Write(frame, 0, frame.Length);
+            }
         }
     }
 }

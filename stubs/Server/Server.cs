@@ -1,3 +1,4 @@
+// Part of the stand-in server: the listener that serves each client on its own thread.
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -11,15 +12,26 @@ namespace StandInServer
     public class Server
     {
         private readonly string _logArchive;
+        private readonly DeviceTable _table;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
         private TcpListener _listener;
 
         /// <summary>
-        /// logArchive: the file sent to the log-download client, or null.
+        /// logArchive: the file sent to the log-download client, or null; the devices are those of
+        /// devices.json beside the program.
         /// </summary>
         public Server(string logArchive)
+            : this(logArchive, DeviceTable.Load(DeviceTable.DefaultPath))
+        {
+        }
+
+        /// <summary>
+        /// logArchive: the file sent to the log-download client, or null; table: the devices.
+        /// </summary>
+        public Server(string logArchive, DeviceTable table)
         {
             _logArchive = logArchive;
+            _table = table;
         }
 
         /// <summary>
@@ -43,7 +55,7 @@ namespace StandInServer
                     {
                         _clients.Add(tcp);
                     }
-                    new Thread(new Connection(tcp, _logArchive).Run) { IsBackground = true }.Start();
+                    new Thread(new Connection(tcp, _logArchive, _table).Run) { IsBackground = true }.Start();
                 }
             }
             catch (SocketException)
