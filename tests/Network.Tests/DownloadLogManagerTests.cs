@@ -44,7 +44,8 @@ namespace Network.Tests
             };
             manager.StartDownload(false, DateTime.Today, DateTime.Today, archivePath);
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
-            Assert.False(manager.IsRunning);
+            // The manager may clear IsRunning just after its last event.
+            Assert.True(SpinWait.SpinUntil(() => !manager.IsRunning, 5000));
             return seen;
         }
 
