@@ -419,7 +419,7 @@ namespace Network
             _dicChlReal.Add(uid, new Dictionary<int, ChlBase>());
             lock (_lockListChl)
             {
-                foreach (var chl in _listChl.Where(c => c.DevType == (DevType.type)btDevType && c.DevID == sDevID).ToList())
+                foreach (var chl in _listChl.Where(c => c.DevType == (DevType.type)btDevType && c.DevID == sDevID && !(c is Device)).ToList())
                 {
                     _listChl.Remove(chl);
                 }

@@ -247,7 +247,7 @@ namespace Network
             // _listChl then see either the old map or the new one, never a mix.
             lock (_lockListChl)
             {
-                var rmList = _listChl.Where(t => t.DevType == dev.DevType && t.DevID == dev.DevID).ToList();
+                var rmList = _listChl.Where(t => t.DevType == dev.DevType && t.DevID == dev.DevID && !(t is Common.Device)).ToList();
                 foreach (var rm in rmList)
                 {
                     _listChl.Remove(rm);

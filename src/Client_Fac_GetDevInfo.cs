@@ -307,7 +307,7 @@ namespace Network
                     // ToList takes a snapshot before Remove runs. Removing while the Where query
                     // is still enumerating _listChl would throw. Only this server's and this
                     // device's channels are replaced.
-                    foreach (Channel chl in _listChl.Where(p => p.SvrIP == SvrIP && p.DevUid == dev.DevUid).ToList())
+                    foreach (Channel chl in _listChl.Where(p => p.SvrIP == SvrIP && p.DevUid == dev.DevUid && !(p is Device)).ToList())
                     {
                         _listChl.Remove(chl);
                     }

@@ -36,6 +36,9 @@ namespace Network
             {
                 if (DevType.IsPlus(_devType))
                 {
+                    // Cmd names the device as well: the time-out event reads it from there.
+                    Cmd.DevType = CmdPlus.DevType;
+                    Cmd.DevID = CmdPlus.DevID;
                     return CmdPlus;
                 }
                 // The frame goes to the device the message names.

@@ -247,7 +247,16 @@ namespace StandInServer
             switch (req.Kind)
             {
                 case RequestKind.Plus:
-                    PacketPlusResp plus = new PacketPlusResp(code, (ProtoInterface)Members.Build(MessagesOf(req.Code)[1], req.Fields));
+                    // The reply's message copies the request message's own fields: a field that
+                    // shares a header name (a map's DevType, the kind of external device) keeps
+                    // its value, even the default one, and the header's does not leak in.
+                    Dictionary<string, object> fields = req.Fields;
+                    if (req.Message != null)
+                    {
+                        fields = new Dictionary<string, object>();
+                        Members.Read(req.Message, fields, false);
+                    }
+                    PacketPlusResp plus = new PacketPlusResp(code, (ProtoInterface)Members.Build(MessagesOf(req.Code)[1], fields));
                     // A query is answered as a query.
                     if (((PacketPlus)req.Packet).SubFlagg == PacketPlus.SubFlag.Query)
                     {
@@ -263,6 +272,13 @@ namespace StandInServer
                     break;
             }
             Members.Write(reply, req.Fields);
+            if (req.Kind == RequestKind.Plus)
+            {
+                // The Plus header names the device; a message field of the same name (the kind of
+                // external device of a map, for one) is not the device.
+                reply.DevType = req.Packet.DevType;
+                reply.DevID = req.Packet.DevID;
+            }
             return reply;
         }
 

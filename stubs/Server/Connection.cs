@@ -39,6 +39,7 @@ namespace StandInServer
         private readonly NetworkStream _stream;
         private readonly string _logArchive;
         private readonly DeviceTable _table;
+        private readonly Server _server;
         private readonly object _sendLock = new object();
         private readonly HashSet<Tuple<int, int>> _selected = new HashSet<Tuple<int, int>>();
         private readonly Dictionary<string, List<byte>> _plusParts = new Dictionary<string, List<byte>>();
@@ -46,14 +47,16 @@ namespace StandInServer
         private byte _clientType;
 
         /// <summary>
-        /// A client on the link; logArchive: the file sent to the log-download client, or null.
+        /// A client on the link; logArchive: the file sent to the log-download client, or null;
+        /// server: what it heard and which requests it leaves unanswered or fails.
         /// </summary>
-        public Connection(TcpClient tcp, string logArchive, DeviceTable table)
+        public Connection(TcpClient tcp, string logArchive, DeviceTable table, Server server)
         {
             _tcp = tcp;
             _stream = tcp.GetStream();
             _logArchive = logArchive;
             _table = table;
+            _server = server;
         }
 
         /// <summary>
@@ -118,6 +121,8 @@ namespace StandInServer
                 return;
             }
             Console.WriteLine(req);
+            _server.Hear(req.ToString());
+            _server.OnRequested(req.Packet, req.Message);
             if (_clientType == LogClientType && code == 77)
             {
                 OnGetLogInfo();
@@ -126,8 +131,21 @@ namespace StandInServer
             {
                 OnGetLogData();
             }
+            else if (_server.IsUnanswered(code))
+            {
+                return;
+            }
+            else if (_server.IsFailing(code))
+            {
+                Send(Replies.Failure(req));
+            }
             else
             {
+                DeviceEntry d = _table.Find(req.DevType, req.DevID);
+                if (d != null)
+                {
+                    WorkState.Apply(d, req);
+                }
                 foreach (NetworkBase.Packet reply in Replies.Answer(this, req))
                 {
                     Send(reply);
@@ -140,7 +158,14 @@ namespace StandInServer
         /// </summary>
         private Request Decode(ushort code, byte[] frame)
         {
-            switch (Catalog.KindOf(code))
+            RequestKind kind = Catalog.KindOf(code);
+            // 77 and 78 are protobuf log requests only from the log client; from the desktop
+            // client 78 is a binary part of a ZWJ firmware upgrade.
+            if (kind == RequestKind.Proto && (code == 77 || code == 78) && _clientType != LogClientType)
+            {
+                kind = RequestKind.Classic;
+            }
+            switch (kind)
             {
                 case RequestKind.Plus:
                     return JoinPlus(frame);
@@ -195,6 +220,17 @@ namespace StandInServer
             lock (_selected)
             {
                 _selected.Add(Tuple.Create(devType, devID));
+            }
+        }
+
+        /// <summary>
+        /// Watches no device any more: real-time data stops until a device is selected again.
+        /// </summary>
+        internal void DeselectAll()
+        {
+            lock (_selected)
+            {
+                _selected.Clear();
             }
         }
 

@@ -41,7 +41,7 @@ namespace StandInServer
             }
             foreach (PropertyInfo p in source.GetType().GetProperties(flags))
             {
-                bool presence = source is IMessage && (p.Name.StartsWith("Has") || p.Name.EndsWith("Count"));
+                bool presence = source is IMessage && IsPresence(source.GetType(), p.Name);
                 if (Skip.Contains(p.Name) || p.GetIndexParameters().Length > 0 || presence)
                 {
                     continue;
@@ -53,6 +53,20 @@ namespace StandInServer
                 }
                 values[p.Name] = value;
             }
+        }
+
+        /// <summary>
+        /// True for HasX of a field X and XCount of a list XList; a field so named without them
+        /// (BlockCount of a file block) is data.
+        /// </summary>
+        private static bool IsPresence(Type t, string name)
+        {
+            BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+            if (name.StartsWith("Has") && t.GetProperty(name.Substring(3), flags) != null)
+            {
+                return true;
+            }
+            return name.EndsWith("Count") && t.GetProperty(name.Substring(0, name.Length - 5) + "List", flags) != null;
         }
 
         private static bool IsDefault(object value)

@@ -10,8 +10,8 @@ namespace StandInServer
 {
     /// <summary>
     /// One round of real-time data for a device: classic devices get the 82/83 push (32980) per
-    /// unit, Plus devices the RT push (<see cref="BTS.Cmd.CmdR.RT"/>). Every channel is idle; its
-    /// voltage is 70 % of its unit's range plus 10 mV per real channel and a slow ripple, and each
+    /// unit, Plus devices the RT push (<see cref="BTS.Cmd.CmdR.RT"/>). Every channel reports its
+    /// work state and step as the requests left them (<see cref="WorkState"/>); its voltage is 70 % of its unit's range plus 10 mV per real channel and a slow ripple, and each
     /// aux input reads 25 (+ 0.5 per input). Classic rows carry volts, Plus rows whole 0.1 mV.
     /// </summary>
     internal static class RealTime
@@ -52,10 +52,11 @@ namespace StandInServer
                 ProtocSendRTData82Resp.Builder b = ProtocSendRTData82Resp.CreateBuilder();
                 foreach (ChannelEntry chl in unit)
                 {
-                    Row(b, is83, 0, chl.ChlID, Volt(chl, seconds), 25, seconds);
+                    ChannelRun run = WorkState.Of(d, chl);
+                    Row(b, is83, 0, chl.ChlID, run, Volt(chl, seconds), 25, seconds);
                     foreach (AuxEntry a in d.AuxOf(chl))
                     {
-                        Row(b, is83, a.AuxID, chl.ChlID, AuxValue(a), AuxValue(a), seconds);
+                        Row(b, is83, a.AuxID, chl.ChlID, run, AuxValue(a), AuxValue(a), seconds);
                     }
                 }
                 yield return new PacketProtoResp(Classic82, b.Build()) { DevType = d.Type, DevID = d.ID, UnitID = (byte)unit.Key.No };
@@ -63,18 +64,21 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// One row: a main channel (aux 0) or an aux channel; temperatures in tenths of a degree.
+        /// One row: a main channel (aux 0) or an aux channel, with the main channel's test;
+        /// temperatures in tenths of a degree.
         /// </summary>
-        private static void Row(ProtocSendRTData82Resp.Builder b, bool is83, int auxID, int chlID, float volt, float temp, double seconds)
+        private static void Row(ProtocSendRTData82Resp.Builder b, bool is83, int auxID, int chlID, ChannelRun run, float volt, float temp, double seconds)
         {
             if (is83)
             {
                 b.AddRTData83(RTData83.CreateBuilder().SetAuxChlID((uint)auxID).SetChlID((uint)chlID).SetVolt(volt).SetTemp((int)(temp * 10))
+                    .SetWorkType(run.Raw(false)).SetStepID(run.StepID)
                     .SetTestTime(seconds).SetTotalTime(seconds).SetReserveStopType(255).Build());
             }
             else
             {
                 b.AddRTData(RTData82.CreateBuilder().SetAuxChlID((uint)auxID).SetChlID((uint)chlID).SetVolt(volt).SetTemp((int)(temp * 10))
+                    .SetWorkType(run.Raw(false)).SetStepID(run.StepID)
                     .SetTestTime(seconds).SetTotalTime(seconds).SetReserveStopType(255).Build());
             }
         }
@@ -84,9 +88,15 @@ namespace StandInServer
             TPacketRtData.Builder b = TPacketRtData.CreateBuilder();
             foreach (ChannelEntry chl in d.Channels())
             {
-                TProtoRtData.Builder row = TProtoRtData.CreateBuilder().SetChNo((uint)chl.PlusChlID).SetMainRt(TProtoMainRt.CreateBuilder()
+                ChannelRun run = WorkState.Of(d, chl);
+                TProtoMainRt.Builder main = TProtoMainRt.CreateBuilder().SetChStatus(run.Raw(true))
                     .SetVoltage((float)Math.Round(Volt(chl, seconds) * PlusVoltPerVolt))
-                    .SetStepRunTime((ulong)seconds).SetTotolRunTime((ulong)seconds).SetReserveType(255).Build());
+                    .SetStepRunTime((ulong)seconds).SetTotolRunTime((ulong)seconds).SetReserveType(255);
+                if (run.StepID != 0)
+                {
+                    main.AddStepNo(run.StepID);
+                }
+                TProtoRtData.Builder row = TProtoRtData.CreateBuilder().SetChNo((uint)chl.PlusChlID).SetMainRt(main.Build());
                 foreach (AuxEntry a in d.AuxOf(chl))
                 {
                     row.AddAuxRt(TProtoAuxRt.CreateBuilder().SetDataType((TDataType)a.DataType)

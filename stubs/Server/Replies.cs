@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using BTSCS;
@@ -42,16 +43,20 @@ namespace StandInServer
             { 98, ChlMap },
             { 111, Start70 },
             { 113, ChlInfo },
+            { 119, Alarms },
             { 116, Popedom },
             { 133, (c, req, r) => Fill(r, "Ver", Text(Unit(c, req, req.UnitID).SoftVersion)) },
             { 180, VersionInfo },
             { 189, Start80 },
             { 194, ZwjSnEx },
             { 195, XwjSn },
+            // The special continue (of a step reset, move or history) answers with the channels.
+            { 179, (c, req, r) => Fill(r, "Channel", req.Mask("ChannelID")) },
             // Classic protobuf requests.
             { (ushort)ProtoType.ProtocGetDevInfo,
                 (c, req, r) => Proto(r, ProtocGetDevInfoResp.CreateBuilder().SetRemark(Utf8(Dev(c, req).Remark)).Build()) },
             { (ushort)ProtoType.ProtocCali, Calibration.Answer },
+            { 208, Deselect },
             { (ushort)PacketProtoSend.type.XwjVerEx, XwjVerEx },
             { (ushort)ProtoType.ProtocStart83, Start83 },
             { (ushort)ProtoType.ProtocStartConfirm, StartConfirm },
@@ -76,6 +81,24 @@ namespace StandInServer
             NetworkBase.Packet reply = Catalog.NewReply(req);
             Filler filler;
             return Special.TryGetValue(req.Code, out filler) ? filler(c, req, reply).ToList() : new List<NetworkBase.Packet> { reply };
+        }
+
+        /// <summary>
+        /// The generic reply of the request with a failure result: 1 in its Result (and a Plus
+        /// reply's ResultEx).
+        /// </summary>
+        public static NetworkBase.Packet Failure(Request req)
+        {
+            NetworkBase.Packet reply = Catalog.NewReply(req);
+            foreach (string name in new[] { "Result", "ResultEx" })
+            {
+                PropertyInfo p = reply.GetType().GetProperty(name);
+                if (p != null && p.CanWrite && p.PropertyType == typeof(uint))
+                {
+                    p.SetValue(reply, 1u);
+                }
+            }
+            return reply;
         }
 
         /// <summary>
@@ -177,6 +200,26 @@ namespace StandInServer
         private static IEnumerable<NetworkBase.Packet> Select(Connection c, Request req, NetworkBase.Packet reply)
         {
             c.Select(req.DevType, req.DevID);
+            yield return reply;
+        }
+
+        /// <summary>
+        /// The client clears its selection (it names no device): no device is watched any more.
+        /// </summary>
+        private static IEnumerable<NetworkBase.Packet> Deselect(Connection c, Request req, NetworkBase.Packet reply)
+        {
+            c.DeselectAll();
+            yield return reply;
+        }
+
+        /// <summary>
+        /// Every main channel of the device sounds its alarm (flag 1), so that a clear has
+        /// something to free.
+        /// </summary>
+        private static IEnumerable<NetworkBase.Packet> Alarms(Connection c, Request req, NetworkBase.Packet reply)
+        {
+            ((PacketGetAlarmResp)reply).ListChl.AddRange(Dev(c, req).Channels()
+                .Select(chl => new AlarmChl { UnitID = (byte)chl.Unit.No, ChlID = (byte)chl.ChlID, Alarm = 1 }));
             yield return reply;
         }
 

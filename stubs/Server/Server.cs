@@ -14,6 +14,9 @@ namespace StandInServer
         private readonly string _logArchive;
         private readonly DeviceTable _table;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
+        private readonly List<string> _heard = new List<string>();
+        private readonly HashSet<ushort> _unanswered = new HashSet<ushort>();
+        private readonly HashSet<ushort> _failing = new HashSet<ushort>();
         private TcpListener _listener;
 
         /// <summary>
@@ -55,12 +58,91 @@ namespace StandInServer
                     {
                         _clients.Add(tcp);
                     }
-                    new Thread(new Connection(tcp, _logArchive, _table).Run) { IsBackground = true }.Start();
+                    new Thread(new Connection(tcp, _logArchive, _table, this).Run) { IsBackground = true }.Start();
                 }
             }
             catch (SocketException)
             {
                 // Stop closed the listener.
+            }
+        }
+
+        /// <summary>
+        /// The requests heard so far, oldest first, each as its printed line.
+        /// </summary>
+        public List<string> Heard()
+        {
+            lock (_heard)
+            {
+                return new List<string>(_heard);
+            }
+        }
+
+        /// <summary>
+        /// From now on requests of the code are read but not answered, as by a device that has
+        /// stopped replying; false answers them again.
+        /// </summary>
+        public void SetUnanswered(ushort code, bool unanswered)
+        {
+            Switch(_unanswered, code, unanswered);
+        }
+
+        /// <summary>
+        /// From now on requests of the code are answered with a failure result (1) and nothing
+        /// more; false answers them with success again.
+        /// </summary>
+        public void SetFailing(ushort code, bool failing)
+        {
+            Switch(_failing, code, failing);
+        }
+
+        internal void Hear(string line)
+        {
+            lock (_heard)
+            {
+                _heard.Add(line);
+            }
+        }
+
+        /// <summary>
+        /// Raised with every request heard, before it is answered: its packet and its message
+        /// (null for a binary request), on the thread of the client that sent it.
+        /// </summary>
+        public event System.Action<NetworkBase.Packet, Google.ProtocolBuffers.IMessage> Requested;
+
+        internal void OnRequested(NetworkBase.Packet packet, Google.ProtocolBuffers.IMessage message)
+        {
+            Requested?.Invoke(packet, message);
+        }
+
+        internal bool IsUnanswered(ushort code)
+        {
+            lock (_unanswered)
+            {
+                return _unanswered.Contains(code);
+            }
+        }
+
+        internal bool IsFailing(ushort code)
+        {
+            lock (_failing)
+            {
+                return _failing.Contains(code);
+            }
+        }
+
+        private static void Switch(HashSet<ushort> codes, ushort code, bool on)
+        {
+            lock (codes)
+            {
+                if (on)
+                {
+                    codes.Add(code);
+                }
+                else
+                {
+                    codes.Remove(code);
+                }
             }
         }
 

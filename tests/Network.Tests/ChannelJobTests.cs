@@ -1,0 +1,579 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common;
+using Common.Resource;
+using MySqlConnector;
+using Network;
+using Xunit;
+
+namespace Network.Tests
+{
+    /// <summary>
+    /// Channel control (J9-J19): start, the pre-start map check, stop, continue, jump, clear,
+    /// control code, step reset, move, upgrade move and history continue on the classic 82
+    /// device 24/1, the 83-series 25/2 and the Plus 27/3; and the per-device queue they rest on.
+    /// Each test drives channels of its own, so that the states the stand-in reports for them
+    /// (WorkState) stay its own.
+    /// </summary>
+    public class ChannelJobTests : IClassFixture<StandInFixture>
+    {
+        private const DevType.type Classic = DevType.type.BTS82;
+        private const DevType.type Series83 = DevType.type.BTS83;
+        private const DevType.type Plus = DevType.type.BTS85;
+
+        private readonly StandInFixture _f;
+
+        public ChannelJobTests(StandInFixture f)
+        {
+            _f = f;
+        }
+
+        [Fact]
+        public void StartOnTheClassic82DeviceCoversBothUnitsInOneCommand()
+        {
+            Channel a = Chl(Classic, 1, 1, 1), b = Chl(Classic, 1, 2, 1);
+            a.Barcode = "BC-82";
+            Step step = CcStep();
+            _f.Mark();
+
+            _f.Client.SendStartStep(new List<Channel> { a, b }, step, "start82");
+
+            NetEvent started = _f.WaitEvent(NetEvent.type.successStartStep);
+            Assert.Equal("start82", started.Parent);
+            Assert.Equal(new[] { a, b }, (List<Channel>)started.Msg2);
+            Assert.Same(step, started.Msg3);
+            // Each unit's channels get their test IDs; a started channel's barcode is used up.
+            foreach (Channel chl in new[] { a, b })
+            {
+                NetEvent ids = _f.WaitEvent(e => e.MsgType == NetEvent.type.StartTestID && e.UnitID == chl.UnitID);
+                Assert.Equal(chl.ChlID, ((List<BTSCS.PacketSendTestIDResp.ChlTestID>)ids.Msg1).Single().ChlID);
+            }
+            Assert.Equal(string.Empty, a.Barcode);
+            // The confirmation names the started channels of both units.
+            NetEvent confirmed = _f.WaitEvent(NetEvent.type.successSendStart);
+            Assert.Equal(new[] { "1-1", "2-1" }, ((List<Channel>)confirmed.Msg2).Select(c => c.UnitID + "-" + c.ChlID));
+        }
+
+        [Fact]
+        public void StartOn83SeriesByBarcodesConfirmsTheTestIDsTheStartGave()
+        {
+            Channel a = Chl(Series83, 2, 1, 1), b = Chl(Series83, 2, 1, 2);
+            List<BarcodeDefine> barcodes = new[] { a, b }
+                .Select(c => new BarcodeDefine { DevType = (byte)c.DevType, DevID = c.DevID, UnitID = c.UnitID, ChlID = c.ChlID, Barcode = "BC-" + c.ChlID })
+                .ToList();
+            _f.Mark();
+
+            _f.Client.SendStartStep(DevType.type.ANY, 0, CcStep(), barcodes, null, "start83");
+
+            NetEvent started = _f.WaitEvent(NetEvent.type.successStartStep);
+            Assert.Equal("start83", started.Parent);
+            Assert.Equal(new[] { a, b }, (List<Channel>)started.Msg2);
+            BTSCS.ProtocStart83Resp ids = (BTSCS.ProtocStart83Resp)_f.WaitEvent(NetEvent.type.StartTestID).Msg1;
+            Assert.Equal(new[] { 1, 2 }, ids.StartChlInfoList.Select(i => i.ChlID));
+            // The confirmation is built from the start reply's channels, one entry each.
+            NetEvent confirmed = _f.WaitEvent(NetEvent.type.successSendStart);
+            Assert.Equal(new[] { 1, 2 }, ((List<Channel>)confirmed.Msg2).Select(c => c.ChlID));
+        }
+
+        [Fact]
+        public void StartOnPlusConfirmsWithTheTestIDOfTheStart()
+        {
+            Channel chl = Chl(Plus, 3, 1, 1);
+            _f.Mark();
+
+            _f.Client.SendStartStep(new List<Channel> { chl }, CcStep(), "start85");
+
+            NetEvent confirmed = _f.WaitEvent(NetEvent.type.successSendStart);
+            Assert.Equal("start85", confirmed.Parent);
+            Assert.NotEqual(0u, (uint)confirmed.Msg1);
+            Channel sent = Assert.Single((List<Channel>)confirmed.Msg2);
+            Assert.Equal(chl.ChlID, sent.ChlID);
+        }
+
+        [Fact]
+        public void PreStartCheckWantsAsManyMappedCanBusesAsTheStepUses()
+        {
+            Channel chl = Chl(Classic, 1, 2, 8);
+            Step step = CcStep();
+            step.ListDbc.Add(new DBC { BusType = DBC.Type.CAN, BusIndex = 1 });
+            step.ListDbc.Add(new DBC { BusType = DBC.Type.CAN, BusIndex = 2 });
+            try
+            {
+                MapBus(chl, 0, 5);
+                string msg = string.Empty;
+                Assert.False(_f.Client.CheckBusIndexMap(new List<Channel> { chl }, step, true, ref msg));
+                Assert.Contains(chl.devUidUnitChl_ID_ToString(), msg);
+
+                MapBus(chl, 1, 6);
+                msg = string.Empty;
+                Assert.True(_f.Client.CheckBusIndexMap(new List<Channel> { chl }, step, true, ref msg));
+                Assert.Equal(string.Empty, msg);
+            }
+            finally
+            {
+                DeleteMaps(chl);
+            }
+        }
+
+        [Fact]
+        public void PreStartCheckWantsAnAuxCanMapWhoseBusesAreNotTheChannelsOwn()
+        {
+            Channel chl = Chl(Classic, 1, 2, 8);
+            Step step = CcStep();
+            step.ListDbc.Add(new DBC { BusType = DBC.Type.CAN, BusIndex = 1 });
+            DBC aux = new DBC { BusType = DBC.Type.CAN, BusIndex = 1, IsAuxChl = true };
+            aux.ListSignal.Add(new DbcSignal { IsRead = true });
+            step.ListDbc.Add(aux);
+            List<Channel> chls = new List<Channel> { chl };
+            try
+            {
+                // An aux DBC without the channel's aux CAN map.
+                MapBus(chl, 0, 3);
+                string msg = string.Empty;
+                Assert.False(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
+                Assert.Equal(Resource.StepExistDbcAux, msg);
+
+                // The aux map puts the aux DBC on bus 3, the channel's own bus.
+                Exec("INSERT INTO aux_can_index_map VALUES (@p0, @p1, @p2, @p3, 'SAMPLING', 0, 0), (@p0, @p1, @p2, @p3, 'BUS', 0, 3)",
+                    (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
+                msg = string.Empty;
+                Assert.False(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
+                Assert.Contains(chl.devUidUnitChl_ID_ToString(), msg);
+
+                Exec("UPDATE bus_index_map SET bus_index = 4 WHERE dev_type = @p0 AND dev_id = @p1 AND unit_id = @p2 AND chl_id = @p3",
+                    (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
+                msg = string.Empty;
+                Assert.True(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
+            }
+            finally
+            {
+                DeleteMaps(chl);
+            }
+        }
+
+        [Fact]
+        public void StopOnAClassicDeviceStopsOnlyTheChannelsGiven()
+        {
+            Channel stop = Chl(Classic, 1, 1, 2), keep = Chl(Classic, 1, 1, 3);
+            Running(stop, keep);
+
+            _f.Client.SendStop(new List<Channel> { stop }, false);
+
+            Assert.True(StandInFixture.Wait(() => stop.WorkTypee == WorkType.type.Stop));
+            Assert.Equal(WorkType.type.WorkingRecord, keep.WorkTypee);
+        }
+
+        [Fact]
+        public void StopAllOnAClassicDeviceStopsItsRunningChannels()
+        {
+            Channel chl = Chl(Classic, 1, 1, 4);
+            Running(chl);
+
+            _f.Client.SendStopAll(Classic, 1, false);
+
+            Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.Stop));
+        }
+
+        [Fact]
+        public void StopOnPlusStopsOnlyTheChannelsGiven()
+        {
+            Channel stop = Chl(Plus, 3, 1, 2), keep = Chl(Plus, 3, 1, 3);
+            Running(stop, keep);
+
+            _f.Client.SendStop(new List<Channel> { stop }, false);
+
+            Assert.True(StandInFixture.Wait(() => stop.WorkTypee == WorkType.type.Stop));
+            Assert.Equal(WorkType.type.WorkingRecord, keep.WorkTypee);
+        }
+
+        [Fact]
+        public void ContinueOnAClassicDeviceQueuesOneCommandPerUnit()
+        {
+            Channel a = Chl(Classic, 1, 1, 5), b = Chl(Classic, 1, 2, 5);
+            Stopped(a, b);
+            _f.Mark();
+
+            _f.Client.SendContinue(new List<Channel> { a, b });
+
+            foreach (Channel chl in new[] { a, b })
+            {
+                NetEvent e = _f.WaitEvent(ev => ev.MsgType == NetEvent.type.Continue && ((List<Channel>)ev.Msg1).Contains(chl));
+                Assert.Same(chl, Assert.Single((List<Channel>)e.Msg1));
+            }
+            // The second unit's continue goes out when the first is answered.
+            Assert.True(StandInFixture.Wait(() => a.WorkTypee == WorkType.type.WorkingRecord && b.WorkTypee == WorkType.type.WorkingRecord));
+        }
+
+        [Fact]
+        public void ContinueOnPlusResumesTheStoppedChannel()
+        {
+            Channel chl = Chl(Plus, 3, 1, 4);
+            Stopped(chl);
+            _f.Mark();
+
+            _f.Client.SendContinue(new List<Channel> { chl });
+
+            Assert.Contains(chl, (List<Channel>)_f.WaitEvent(NetEvent.type.Continue).Msg1);
+            Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.WorkingRecord));
+        }
+
+        [Fact]
+        public void JumpOnAClassic82DeviceMovesTheTestToTheFirstStepGiven()
+        {
+            Channel chl = Chl(Classic, 1, 1, 6);
+            Running(chl);
+
+            _f.Client.SendJump(new List<Channel> { chl }, new List<int> { 3, 4 });
+
+            Assert.True(StandInFixture.Wait(() => chl.StepID == 3));
+        }
+
+        [Fact]
+        public void JumpOn83SeriesMovesTheTestToTheStepGiven()
+        {
+            Channel chl = Chl(Series83, 2, 1, 3);
+            Running(chl);
+
+            _f.Client.SendJump(new List<Channel> { chl }, new List<int> { 3 });
+
+            Assert.True(StandInFixture.Wait(() => chl.StepID == 3));
+        }
+
+        [Fact]
+        public void JumpOnPlusMovesTheTestToTheStepGiven()
+        {
+            Channel chl = Chl(Plus, 3, 1, 5);
+            Running(chl);
+
+            _f.Client.SendJump(new List<Channel> { chl }, new List<int> { 3 });
+
+            Assert.True(StandInFixture.Wait(() => chl.StepID == 3));
+        }
+
+        [Fact]
+        public void ClearFlagOnAClassicDeviceMakesTheStoppedChannelIdle()
+        {
+            Channel chl = Chl(Classic, 1, 1, 7);
+            Stopped(chl);
+            _f.Mark();
+
+            _f.Client.SendClearFlag(new List<Channel> { chl });
+
+            Assert.Contains(chl, (List<Channel>)_f.WaitEvent(NetEvent.type.ClearFlag).Msg1);
+            Assert.Equal(1UL << (chl.ChlID - 1), (ulong)_f.WaitEvent(NetEvent.type.successSendStart).Msg1);
+            Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.eNormal));
+        }
+
+        [Fact]
+        public void ClearFlagOnPlusMakesTheStoppedChannelIdle()
+        {
+            Channel chl = Chl(Plus, 3, 1, 6);
+            Stopped(chl);
+            _f.Mark();
+
+            _f.Client.SendClearFlag(new List<Channel> { chl });
+
+            Assert.Contains(chl, (List<Channel>)_f.WaitEvent(NetEvent.type.ClearFlag).Msg1);
+            Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.eNormal));
+        }
+
+        [Fact]
+        public void ChannelControlGoesToTheChannelAtOnce()
+        {
+            Channel chl = Chl(Classic, 1, 1, 8);
+            int from = _f.Server.Heard().Count;
+
+            _f.Client.SendChlCtrl(chl, 1);
+
+            Assert.True(StandInFixture.Wait(() => Heard(from, "req 220 ", "24/1").Contains("req 220 ProtocSendChlCtrl dev 24/1 unit 1 chl ChlID 8")));
+        }
+
+        [Fact]
+        public void ResetStepOnAClassic82DeviceReportsTheResultForTheChannel()
+        {
+            ResetStepReportsTheResult(Chl(Classic, 1, 2, 2));
+        }
+
+        [Fact]
+        public void ResetStepOn83SeriesReportsTheResultForTheChannel()
+        {
+            ResetStepReportsTheResult(Chl(Series83, 2, 1, 4));
+        }
+
+        [Fact]
+        public void ResetStepOnPlusReportsTheResultForTheChannel()
+        {
+            ResetStepReportsTheResult(Chl(Plus, 3, 1, 7));
+        }
+
+        [Fact]
+        public void MoveOnAClassic82DeviceEndsOnTheTarget()
+        {
+            MoveEndsOnTheTarget(Chl(Classic, 1, 2, 3), Chl(Classic, 1, 2, 4));
+        }
+
+        [Fact]
+        public void MoveOn83SeriesEndsOnTheTarget()
+        {
+            MoveEndsOnTheTarget(Chl(Series83, 2, 1, 5), Chl(Series83, 2, 1, 6));
+        }
+
+        [Fact]
+        public void MoveOnPlusEndsOnTheTarget()
+        {
+            MoveEndsOnTheTarget(Chl(Plus, 3, 1, 8), Chl(Plus, 3, 2, 1));
+        }
+
+        [Fact]
+        public void UpgradeMoveOnAClassicDeviceEndsOnTheTargetWithTheCallersIndex()
+        {
+            UpgradeMoveEndsOnTheTarget(Chl(Series83, 2, 1, 6), Chl(Series83, 2, 1, 7));
+        }
+
+        [Fact]
+        public void UpgradeMoveOnPlusEndsOnTheTargetWithTheCallersIndex()
+        {
+            UpgradeMoveEndsOnTheTarget(Chl(Plus, 3, 2, 2), Chl(Plus, 3, 2, 3));
+        }
+
+        [Fact]
+        public void HistoryContinueOn83SeriesReportsTheHistoryAndTheChannel()
+        {
+            HistoryContinueReports(Chl(Series83, 2, 1, 8), Chl(Series83, 2, 1, 1));
+        }
+
+        [Fact]
+        public void HistoryContinueOnPlusReportsTheHistoryAndTheChannel()
+        {
+            HistoryContinueReports(Chl(Plus, 3, 2, 4), Chl(Plus, 3, 2, 5));
+        }
+
+        [Fact]
+        public void AnUnansweredHeadIsSentOnceMoreThenDroppedBeforeItsDeviceGoesOn()
+        {
+            Channel start = Chl(Classic, 1, 2, 6), behind = Chl(Classic, 1, 2, 7), other = Chl(Series83, 2, 1, 3);
+            int from = _f.Server.Heard().Count;
+            // The classic 82 start opens with its barcodes (request 214).
+            _f.Server.SetUnanswered(214, true);
+            try
+            {
+                _f.Mark();
+                _f.Client.SendStartStep(new List<Channel> { start }, CcStep(), "late");
+                _f.Client.SendResetStep(behind, CcStep(), "behind");
+                _f.Client.SendResetStep(other, CcStep(), "other");
+
+                // Another device's queue goes on while this one waits.
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ResetStepResult && "other".Equals(e.Parent)));
+                Assert.Empty(Heard(from, "req 171 ", "24/1"));
+
+                NetEvent timeOut = _f.WaitEvent(NetEvent.type.StartTestTimeOut);
+                Assert.Equal("late", timeOut.Msg4);
+                Assert.Equal(new[] { start }, (List<Channel>)timeOut.Msg2);
+                Assert.Equal(2, Heard(from, "req 214 ", "24/1").Count);
+            }
+            finally
+            {
+                _f.Server.SetUnanswered(214, false);
+            }
+            // The next command of the device goes out once the head is dropped.
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ResetStepResult && "behind".Equals(e.Parent)));
+            List<string> heard = _f.Server.Heard().Skip(from).ToList();
+            Assert.True(heard.FindIndex(l => l.StartsWith("req 171 ") && l.Contains(" dev 24/1 ")) > heard.FindLastIndex(l => l.StartsWith("req 214 ") && l.Contains(" dev 24/1 ")));
+        }
+
+        [Fact]
+        public void AReplyToAnotherCommandLeavesTheHeadInItsStage()
+        {
+            Channel moveFrom = Chl(Classic, 1, 2, 8), moveTo = Chl(Classic, 1, 2, 2);
+            int from = _f.Server.Heard().Count;
+            // The move's stage after its stop: the copy of the source's map (request 176).
+            _f.Server.SetUnanswered(176, true);
+            try
+            {
+                _f.Mark();
+                _f.Client.SendMoveChl(moveFrom, moveTo, false);
+                Assert.True(StandInFixture.Wait(() => Heard(from, "req 176 ", "24/1").Count == 1));
+                // A stop reply while a move is queued is matched against the move's stop stage.
+                _f.Client.SendStopAll(Classic, 1, false);
+                Assert.True(StandInFixture.Wait(() => Heard(from, "req 10 ", "24/1").Count == 2));
+            }
+            finally
+            {
+                _f.Server.SetUnanswered(176, false);
+            }
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.MoveSuccess));
+            // The map is read again only after the copy was answered (on its resend).
+            Assert.Equal(2, Heard(from, "req 176 ", "24/1").Count);
+            List<string> heard = _f.Server.Heard().Skip(from).ToList();
+            Assert.True(heard.FindIndex(l => l.StartsWith("req 98 ") && l.Contains(" dev 24/1 ")) > heard.FindLastIndex(l => l.StartsWith("req 176 ")));
+        }
+
+        [Fact]
+        public void AFailedStageDropsTheRestOfItsCommandAndTheQueueGoesOn()
+        {
+            Channel start = Chl(Series83, 2, 1, 4), behind = Chl(Series83, 2, 1, 5);
+            int from = _f.Server.Heard().Count;
+            // Both commands send their steps (request 171).
+            _f.Server.SetFailing(171, true);
+            try
+            {
+                _f.Mark();
+                _f.Client.SendStartStep(new List<Channel> { start }, CcStep(), "failed");
+                _f.Client.SendResetStep(behind, CcStep(), "behind");
+
+                NetEvent failed = _f.WaitEvent(e => e.MsgType == NetEvent.type.failedSendStep && "failed".Equals(e.Parent));
+                Assert.Equal(1u, failed.Msg1);
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.failedSendStep && "behind".Equals(e.Parent)));
+            }
+            finally
+            {
+                _f.Server.SetFailing(171, false);
+            }
+            Assert.Empty(Heard(from, "req 235 ", "25/2"));
+            Assert.Empty(Heard(from, "req 183 ", "25/2"));
+        }
+
+        private void ResetStepReportsTheResult(Channel chl)
+        {
+            Step step = CcStep();
+            _f.Mark();
+
+            _f.Client.SendResetStep(chl, step, "reset");
+
+            Assert.Same(chl, _f.WaitEvent(NetEvent.type.ResetStep).Msg1);
+            NetEventResetStep result = (NetEventResetStep)_f.WaitEvent(NetEvent.type.ResetStepResult);
+            Assert.Equal("reset", result.Parent);
+            Assert.Equal(0u, result.Result);
+            Assert.Equal(chl.ChlID, result.ChlID);
+            Assert.Same(step, result.Msg1);
+        }
+
+        private void MoveEndsOnTheTarget(Channel moveFrom, Channel moveTo)
+        {
+            _f.Mark();
+
+            _f.Client.SendMoveChl(moveFrom, moveTo, false);
+
+            NetEventMove moved = (NetEventMove)_f.WaitEvent(NetEvent.type.MoveSuccess);
+            Assert.Equal(moveFrom.DevID, moved.MoveFromDevID);
+            Assert.Equal(moveFrom.ChlID, moved.MoveFromChlID);
+            Assert.Equal(moveTo.ChlID, moved.ChlID);
+            Assert.Equal(moveTo.ChlID, ((Channel)moved.Msg2).ChlID);
+        }
+
+        private void UpgradeMoveEndsOnTheTarget(Channel moveFrom, Channel moveTo)
+        {
+            _f.Mark();
+
+            _f.Client.SendUpgradeMove(moveFrom, moveTo, CcStep(), 7, Guid.NewGuid().ToByteArray());
+
+            NetEventMove moved = (NetEventMove)_f.WaitEvent(NetEvent.type.MoveSuccess);
+            Assert.Equal(moveFrom.ChlID, moved.MoveFromChlID);
+            Assert.Equal(moveTo.ChlID, moved.ChlID);
+            Assert.Equal(7, moved.Msg3);
+        }
+
+        private void HistoryContinueReports(Channel chl, Channel hisChl)
+        {
+            _f.Mark();
+
+            uint index = _f.Client.SendHisContinue(chl, 0, hisChl, 4711, null, null, CcStep(), 0, false, false, 0, 0, 0);
+
+            NetEventHisContinue done = (NetEventHisContinue)_f.WaitEvent(NetEvent.type.HisContinueSuccess);
+            Assert.Equal(index, done.GlobalCmdIndex);
+            Assert.Equal(4711u, done.HisTestID);
+            Assert.Equal(hisChl.ChlID, done.MoveFromChlID);
+            Assert.Equal(chl.ChlID, done.ChlID);
+        }
+
+        private Channel Chl(DevType.type type, int devID, int unitID, int chlID)
+        {
+            Channel chl = _f.Client.LookForChl(type, devID, unitID, chlID);
+            Assert.NotNull(chl);
+            return chl;
+        }
+
+        /// <summary>
+        /// A step program of one constant-current step.
+        /// </summary>
+        private static Step CcStep()
+        {
+            Step step = new Step { StepFileName = "cc.xml", TestName = "cc", SN = "SN-CC", StartStepID = 1, GUID = Guid.NewGuid() };
+            // Step type 1: constant current.
+            step.ListStep.Add(new StepItem { StepID = 1, StepType = (StepType.type)1, Limit = new StepLimit { Curr = 1, Time = 60 } });
+            return step;
+        }
+
+        /// <summary>
+        /// Starts a test on the channels (of one device) and waits until they report it running.
+        /// </summary>
+        private void Running(params Channel[] chls)
+        {
+            _f.Client.SendStartStep(chls.ToList(), CcStep());
+            Assert.True(StandInFixture.Wait(() => chls.All(c => c.WorkTypee == WorkType.type.WorkingRecord)));
+        }
+
+        /// <summary>
+        /// Starts and stops a test on the channels and waits until they report it stopped.
+        /// </summary>
+        private void Stopped(params Channel[] chls)
+        {
+            Running(chls);
+            _f.Client.SendStop(chls.ToList(), false);
+            Assert.True(StandInFixture.Wait(() => chls.All(c => c.WorkTypee == WorkType.type.Stop)));
+        }
+
+        /// <summary>
+        /// The requests heard since the index from that start with the prefix and name the
+        /// device ("type/id").
+        /// </summary>
+        private List<string> Heard(int from, string prefix, string dev)
+        {
+            return _f.Server.Heard().Skip(from).Where(l => l.StartsWith(prefix) && l.Contains(" dev " + dev + " ")).ToList();
+        }
+
+        /// <summary>
+        /// Maps the channel's seq-th CAN bus to bus.
+        /// </summary>
+        private static void MapBus(Channel chl, int seq, int bus)
+        {
+            Exec("INSERT INTO bus_index_map VALUES (@p0, @p1, @p2, @p3, 'CAN', @p4, @p5, 0)", (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID, seq, bus);
+        }
+
+        private static void DeleteMaps(Channel chl)
+        {
+            foreach (string table in new[] { "bus_index_map", "aux_can_index_map" })
+            {
+                Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1 AND unit_id = @p2 AND chl_id = @p3",
+                    (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
+            }
+        }
+
+        /// <summary>
+        /// Runs SQL against the database the client reads (the settings of Common.MySql).
+        /// </summary>
+        private static void Exec(string sql, params object[] values)
+        {
+            string port = Environment.GetEnvironmentVariable("BTS_DB_PORT");
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder
+            {
+                Server = "127.0.0.1",
+                Port = uint.Parse(string.IsNullOrEmpty(port) ? "3306" : port),
+                UserID = Environment.GetEnvironmentVariable("BTS_DB_USER") ?? "bts",
+                Password = Environment.GetEnvironmentVariable("BTS_DB_PASSWORD") ?? "bts",
+                Database = Environment.GetEnvironmentVariable("BTS_DB_NAME") ?? "bts",
+            };
+            using (MySqlConnection conn = new MySqlConnection(builder.ConnectionString))
+            using (MySqlCommand cmd = new MySqlCommand(sql, conn))
+            {
+                conn.Open();
+                for (int i = 0; i < values.Length; i++)
+                {
+                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                cmd.ExecuteNonQuery();
+            }
+        }
+    }
+}

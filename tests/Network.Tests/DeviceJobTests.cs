@@ -1,0 +1,735 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using BTSCS;
+using BTSPLUS;
+using Common;
+using Common.Nda;
+using Google.ProtocolBuffers;
+using Network;
+using StandInServer;
+using Xunit;
+
+namespace Network.Tests
+{
+    /// <summary>
+    /// Devices and their data (J2, J4-J8, J20-J32): heartbeat and server health, the device maps,
+    /// the channel view, selection and real-time data, parallel groups, reserved pauses,
+    /// device info, versions, serial numbers, IP, ID, restart, alarms, lights, clock and TFTP.
+    /// </summary>
+    public class DeviceJobTests : IClassFixture<StandInFixture>
+    {
+        private const DevType.type Classic = DevType.type.BTS82;
+        private const ushort ClassicID = 1;
+        private const DevType.type Series83 = DevType.type.BTS83;
+        private const ushort Series83ID = 2;
+        private const DevType.type Plus = DevType.type.BTS85;
+        private const ushort PlusID = 3;
+
+        /// <summary>
+        /// The stand-in server's devices, for the values its replies carry.
+        /// </summary>
+        internal static readonly DeviceTable Table = DeviceTable.Load(DeviceTable.DefaultPath);
+
+        private readonly StandInFixture _f;
+
+        public DeviceJobTests(StandInFixture f)
+        {
+            _f = f;
+        }
+
+        private Client C
+        {
+            get { return _f.Client; }
+        }
+
+        private Channel Chl(DevType.type devType, ushort devID, int unitID, int chlID)
+        {
+            return C.LookForChl(devType, devID, unitID, chlID);
+        }
+
+        /// <summary>
+        /// Runs act and returns the requests of the code that the server hears from then on, in
+        /// order, once it has heard count of them: each its packet and message (or null).
+        /// </summary>
+        private List<Tuple<NetworkBase.Packet, IMessage>> Heard(ushort code, int count, Action act)
+        {
+            List<Tuple<NetworkBase.Packet, IMessage>> heard = new List<Tuple<NetworkBase.Packet, IMessage>>();
+            Action<NetworkBase.Packet, IMessage> hear = (packet, message) =>
+            {
+                if (packet.Code == code)
+                {
+                    lock (heard)
+                    {
+                        heard.Add(Tuple.Create(packet, message));
+                    }
+                }
+            };
+            _f.Server.Requested += hear;
+            try
+            {
+                act();
+                Assert.True(StandInFixture.Wait(() =>
+                {
+                    lock (heard)
+                    {
+                        return heard.Count >= count;
+                    }
+                }), "request " + code + " not heard");
+            }
+            finally
+            {
+                _f.Server.Requested -= hear;
+            }
+            lock (heard)
+            {
+                return heard.ToList();
+            }
+        }
+
+        /// <summary>
+        /// The events since the last Mark that match, without waiting.
+        /// </summary>
+        private List<NetEvent> Since(Func<NetEvent, bool> match)
+        {
+            List<NetEvent> list = new List<NetEvent>();
+            _f.WaitEvent(e =>
+            {
+                if (match(e))
+                {
+                    list.Add(e);
+                }
+                return false;
+            }, 0);
+            return list;
+        }
+
+        private NetEvent WaitEvent(NetEvent.type t, DevType.type devType, ushort devID)
+        {
+            return _f.WaitEvent(e => e.MsgType == t && e.DevType == (byte)devType && e.DevID == devID);
+        }
+
+        private static string Text(byte[] buf)
+        {
+            return StrChg.ByteToStr(buf).TrimEnd('\0');
+        }
+
+        // J2
+
+        [Fact]
+        public void HeartbeatReplyUpdatesTheServerHealth()
+        {
+            _f.Mark();
+            NetEvent e = _f.WaitEvent(NetEvent.type.ClientHeartBeatResp);
+            Assert.NotNull(e);
+            TRespClientHeart heart = Assert.IsType<TRespClientHeart>(e.Msg1);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.ServiceStatus));
+            Assert.True(C.NdcTotalDisk > 0);
+            Assert.Equal(heart.NdcRootTotalDisk, C.NdcTotalDisk);
+            Assert.Equal(heart.DbRootTotalDisk, C.DbTotalDisk);
+            Assert.Equal(heart.NdcRoot, C.NdcRoot);
+            Assert.True(C.SvrEnable);
+        }
+
+        // J4
+
+        [Fact]
+        public void ClassicDeviceIsReadAgainWithItsChannelsAuxChannelsAndRanges()
+        {
+            UnitEntry unit = Table.Find((int)Classic, ClassicID).Units[0];
+            Chl(Classic, ClassicID, 1, 1).TestID = 77;
+            _f.Mark();
+            C.UpdateDevice((byte)Classic, ClassicID);
+            Assert.NotNull(WaitEvent(NetEvent.type.updateChlMap, Classic, ClassicID));
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.getChlInfo && e.DevID == ClassicID && e.UnitID == 2));
+            List<Channel> chls = C.LookForAllChls(Classic).Where(c => c.DevID == ClassicID).ToList();
+            Assert.Equal(16, chls.Count);
+            Channel c1 = Chl(Classic, ClassicID, 1, 1);
+            // The rebuilt channel keeps what the old one knew.
+            Assert.Equal(77u, c1.TestID);
+            Assert.Equal(unit.ChgRange, c1.ChgCurrRange);
+            Assert.Equal(unit.StepRanges, c1.ListStepRange);
+            AuxChl aux = Assert.Single(c1.ListAuxChl);
+            Assert.Equal(ChlType.type.TempChl, aux.ChlType);
+            Assert.Same(aux, c1.DicAuxChl[1]);
+            Assert.Empty(Chl(Classic, ClassicID, 2, 1).ListAuxChl);
+        }
+
+        // J5
+
+        [Fact]
+        public void PlusDeviceInfoRebuildsItsChannelsFromTheUnits()
+        {
+            DeviceEntry row = Table.Find((int)Plus, PlusID);
+            UnitEntry unit = row.Units[0];
+            Chl(Plus, PlusID, 0, 1).TestID = 78;
+            C.dicCailTool[ValueValidate.MakeDevUid((byte)Plus, PlusID)] = false;
+            _f.Mark();
+            C.SendGetPlusDevInfo(Plus, 4);
+            C.SendGetPlusDevInfo(Plus, PlusID);
+            Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, Plus, PlusID));
+            Assert.Equal(row.Remark, WaitEvent(NetEvent.type.getDevInfo, Plus, PlusID).Msg2);
+            // Device 4 was answered first; its remark is blank and is not passed on.
+            Assert.Single(Since(e => e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == 4));
+            Assert.Empty(Since(e => e.MsgType == NetEvent.type.getDevInfo && e.DevID == 4));
+            // Unit n holds channels (n - 1) * 8 + 1 ..., all on unit 0; the aux box makes none.
+            List<Channel> chls = C.LookForAllChls(Plus).Where(c => c.DevID == PlusID).ToList();
+            Assert.Equal(Enumerable.Range(1, 16), chls.Select(c => c.ChlID).OrderBy(id => id));
+            Assert.All(chls, c => Assert.Equal(0, c.UnitID));
+            Channel c1 = Chl(Plus, PlusID, 0, 1);
+            Assert.Equal(78u, c1.TestID);
+            Assert.Equal(unit.StepRanges.Last(), c1.ChgCurrRange);
+            Assert.Equal(unit.StepRanges, c1.ListStepRange);
+            AuxChl aux = Assert.Single(c1.ListAuxChl);
+            Assert.Equal(ChlType.type.TempChl, aux.ChlType);
+            Assert.Equal(17, aux.AuxID);
+            Assert.True(aux.IsXwjOnline);
+            Assert.Equal(1, aux.PlusAuxMap);
+            Assert.True(C.dicCailTool[ValueValidate.MakeDevUid((byte)Plus, PlusID)]);
+            Assert.Equal(row.SoftVersion, C.LookForDev(Plus, PlusID).ZwjVer);
+        }
+
+        [Fact]
+        public void Series83DeviceInfoBuildsItsMapFromTheChannelList()
+        {
+            DeviceEntry row = Table.Find((int)Series83, Series83ID);
+            _f.Mark();
+            C.SendGetPlusDevInfo(Series83, Series83ID);
+            Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, Series83, Series83ID));
+            List<Channel> chls = C.LookForAllChls(Series83).Where(c => c.DevID == Series83ID).ToList();
+            Assert.Equal(8, chls.Count);
+            Assert.All(chls, c => Assert.True(c.IsXwjOnline));
+            Channel c1 = Chl(Series83, Series83ID, 1, 1);
+            Assert.Equal(row.Units[0].ChgRange, c1.ChgCurrRange);
+            AuxChl aux = Assert.Single(c1.ListAuxChl);
+            Assert.True(aux.IsXwjOnline);
+            Assert.Equal(row.Units[1].TempRange, aux.TempRange);
+            Assert.Empty(Chl(Series83, Series83ID, 1, 5).ListAuxChl);
+            Assert.False(C.dicCailTool[ValueValidate.MakeDevUid((byte)Series83, Series83ID)]);
+        }
+
+        // J6
+
+        [Fact]
+        public void ChannelViewGoesBackToItsAskerOrMarksTheChannelsAndTheCalibrationTool()
+        {
+            uint uid = ValueValidate.MakeDevUid((byte)Classic, ClassicID);
+            Channel c1 = Chl(Classic, ClassicID, 1, 1);
+            c1.IsXwjOnline = false;
+            C.dicCailTool[uid] = false;
+            object asker = new object();
+            _f.Mark();
+            C.SendGetChlView(Classic, ClassicID, asker);
+            NetEvent view = _f.WaitEvent(NetEvent.type.GetChlView);
+            Assert.Same(asker, view.Msg1);
+            Assert.Equal((byte)ChlType.type.ESampleCorrect, ((byte[])view.Msg2)[24]);
+            Assert.False(c1.IsXwjOnline);
+            _f.Mark();
+            C.SendGetChlView(Classic, ClassicID, null);
+            Assert.NotNull(WaitEvent(NetEvent.type.UpdateDevCailToolStatus, Classic, ClassicID));
+            Assert.True(c1.IsXwjOnline);
+            Assert.True(C.dicCailTool[uid]);
+            // A failure is reported only to an asker.
+            _f.Server.SetFailing(89, true);
+            try
+            {
+                _f.Mark();
+                C.SendGetChlView(Classic, ClassicID, null);
+                C.SendGetChlView(Classic, ClassicID, asker);
+                Assert.Same(asker, _f.WaitEvent(NetEvent.type.failedGetChlView).Parent);
+                Assert.Single(Since(e => e.MsgType == NetEvent.type.failedGetChlView));
+            }
+            finally
+            {
+                _f.Server.SetFailing(89, false);
+            }
+        }
+
+        // J7
+
+        [Fact]
+        public void DeselectStopsTheRealTimeDataAndSelectBringsBackOneDevice()
+        {
+            try
+            {
+                C.SendDelSelectDev();
+                // Answered after the deselection: the data sent before it has arrived too.
+                _f.Mark();
+                C.SendGetXwjVerEx(Classic, ClassicID);
+                Assert.NotNull(_f.WaitEvent(NetEvent.type.GetXwjVerEx));
+                _f.Mark();
+                Assert.Null(_f.WaitEvent(NetEvent.type.RecRtData, 2));
+                C.SendSelectDev(Classic, ClassicID);
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.RecRtData && e.DevID == ClassicID && e.UnitID == 2));
+                Assert.All(Since(e => e.MsgType == NetEvent.type.RecRtData), e => Assert.Equal((byte)Classic, e.DevType));
+            }
+            finally
+            {
+                C.SendSelectDev(Series83, Series83ID);
+                C.SendSelectDev(Plus, PlusID);
+            }
+        }
+
+        // J8
+
+        [Fact]
+        public void RealTimeDataReachesClassicAndPlusChannelsInVolts()
+        {
+            C.SendSelectDev(Classic, ClassicID);
+            C.SendSelectDev(Plus, PlusID);
+            _f.Mark();
+            NetEvent classic = _f.WaitEvent(e => e.MsgType == NetEvent.type.RecRtData && e.DevType == (byte)Classic && e.UnitID == 1);
+            NetEvent plus = WaitEvent(NetEvent.type.RecRtData, Plus, PlusID);
+            Channel c1 = Chl(Classic, ClassicID, 1, 1);
+            Channel p1 = Chl(Plus, PlusID, 0, 1);
+            Assert.Contains(c1, (List<Channel>)classic.Msg1);
+            Assert.Contains(c1.ListAuxChl[0], (List<AuxChl>)classic.Msg2);
+            Assert.Contains(p1, (List<Channel>)plus.Msg1);
+            // 70 % of a 5 V range plus 10 mV for the first channel: classic rows carry volts,
+            // Plus rows 0.1 mV.
+            Assert.InRange(c1.Volt, 3.5, 3.52);
+            Assert.InRange(p1.Volt, 3.5, 3.52);
+            Assert.Equal(255, c1.ListAuxChl[0].Temp);
+            Assert.Equal(25.5, p1.ListAuxChl[0].Value, 3);
+        }
+
+        [Fact]
+        public void CurveWindowKeepsOnlyTheLastSeconds()
+        {
+            C.SendSelectDev(Classic, ClassicID);
+            Channel c1 = Chl(Classic, ClassicID, 1, 1);
+            int rounds = 0;
+            NetMsg count = e =>
+            {
+                if (e.MsgType == NetEvent.type.RecRtData && e.DevType == (byte)Classic && e.UnitID == 1)
+                {
+                    Interlocked.Increment(ref rounds);
+                }
+            };
+            c1.ListRtCurveData.Clear();
+            C.RtCurveTime = 1;
+            C.OnLineMsg += count;
+            try
+            {
+                // Four rounds a second apart: at least three points, of which the window keeps
+                // the last one or two.
+                Assert.True(StandInFixture.Wait(() => rounds >= 4));
+                Assert.InRange(c1.ListRtCurveData.Count, 1, 2);
+            }
+            finally
+            {
+                C.OnLineMsg -= count;
+                C.RtCurveTime = 0;
+            }
+        }
+
+        // J20
+
+        [Fact]
+        public void ClassicParallelGroupIsSetWithItsFirstChannelAsMainAndDeleted()
+        {
+            Channel c1 = Chl(Classic, ClassicID, 1, 1);
+            Channel c2 = Chl(Classic, ClassicID, 1, 2);
+            Channel c3 = Chl(Classic, ClassicID, 1, 3);
+            _f.Mark();
+            C.SendSetParalDB(new List<Channel> { c1, c2, c3 });
+            NetEvent set = _f.WaitEvent(NetEvent.type.SetParalToDb);
+            Assert.Equal(0u, (uint)set.Msg1);
+            Assert.Equal(1, (int)set.Msg2);
+            Assert.Equal(1, (int)set.Msg3);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.updateParal));
+            Assert.Equal(new[] { c2, c3 }, c1.ParallChls);
+            Assert.Same(c1, c3.ParallMainChl);
+            _f.Mark();
+            C.SendDelParalDB(c1);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.DelParalToDb));
+            Assert.Empty(c1.ParallChls);
+            Assert.Null(c2.ParallMainChl);
+        }
+
+        [Fact]
+        public void PlusParallelGroupIsSetAndDeletedAndAFailureLinksNothing()
+        {
+            Channel p1 = Chl(Plus, PlusID, 0, 1);
+            Channel p2 = Chl(Plus, PlusID, 0, 2);
+            _f.Mark();
+            C.SendSetParalDB(new List<Channel> { p1, p2 });
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SetParal));
+            Assert.Equal(1, (int)_f.WaitEvent(NetEvent.type.SetParalToDb).Msg3);
+            Assert.Equal(new[] { p2 }, p1.ParallChls);
+            Assert.Same(p1, p2.ParallMainChl);
+            _f.Mark();
+            C.SendDelParalDB(p1);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.DelParalToDb));
+            Assert.Empty(p1.ParallChls);
+            Assert.Null(p2.ParallMainChl);
+            _f.Server.SetFailing((ushort)BTSPLUS.Cmd.CmdPlus.SET_PARALDB, true);
+            try
+            {
+                _f.Mark();
+                C.SendSetParalDB(new List<Channel> { p1, p2 });
+                Assert.NotEqual(0u, _f.WaitEvent(NetEvent.type.SetParalToDb).Result);
+                Assert.Empty(Since(e => e.MsgType == NetEvent.type.SetParal));
+                Assert.Empty(p1.ParallChls);
+            }
+            finally
+            {
+                _f.Server.SetFailing((ushort)BTSPLUS.Cmd.CmdPlus.SET_PARALDB, false);
+            }
+        }
+
+        // J21
+
+        [Fact]
+        public void ReservedPauseGoesOutPerDeviceWithOneChannelMaskPerUnit()
+        {
+            ReservePause pause = new ReservePause();
+            pause.ListReserveStepOrCycle.Add(new ReservePause.ReservePauseStepOrCycle { StepID = 2, CycleID = 1 });
+            List<Channel> chls = new List<Channel>
+            {
+                Chl(Classic, ClassicID, 1, 1), Chl(Plus, PlusID, 0, 1), Chl(Classic, ClassicID, 2, 1),
+                Chl(Classic, ClassicID, 1, 3), Chl(Plus, PlusID, 0, 3),
+            };
+            List<Tuple<NetworkBase.Packet, IMessage>> plus = null;
+            List<Tuple<NetworkBase.Packet, IMessage>> classic = Heard((ushort)ProtoType.ProtocReserveStop82, 1,
+                () => plus = Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESERVE_PAUSE, 1, () => C.SendReservePause(chls, pause, ReservePause.Action.eSet)));
+            ProtocReserveStop82 stop = Assert.IsType<ProtocReserveStop82>(Assert.Single(classic).Item2);
+            Assert.Equal(new[] { Tuple.Create(1, 0x5UL), Tuple.Create(2, 0x1UL) },
+                stop.UnitChlList.Select(u => Tuple.Create(u.UnitID, u.ChlID)).OrderBy(u => u.Item1));
+            Assert.Equal(2, stop.UnitCount);
+            Assert.Equal((int)ReservePause.Action.eSet, stop.ReserveStopOpType);
+            TPacketReserveSet set = Assert.IsType<TPacketReserveSet>(Assert.Single(plus).Item2);
+            Assert.Equal(new uint[] { 1, 3 }, set.ChNoList);
+            Assert.Equal(2u, set.StepReserve.StepNo);
+            Assert.Equal(1u, set.Operation);
+            // Only a failure is reported.
+            _f.Server.SetFailing((ushort)ProtoType.ProtocReserveStop82, true);
+            try
+            {
+                _f.Mark();
+                C.SendReservePause(chls.Take(1).ToList(), pause, ReservePause.Action.eCancel);
+                Assert.NotNull(WaitEvent(NetEvent.type.failedReservePause, Classic, ClassicID));
+            }
+            finally
+            {
+                _f.Server.SetFailing((ushort)ProtoType.ProtocReserveStop82, false);
+            }
+        }
+
+        [Fact]
+        public void ReservedPauseQueryAnswersItsAsker()
+        {
+            object asker = new object();
+            _f.Mark();
+            C.SendGetReservePause(Chl(Classic, ClassicID, 1, 2), asker);
+            C.SendGetReservePause(Chl(Plus, PlusID, 0, 2), asker);
+            NetEvent classic = _f.WaitEvent(NetEvent.type.getReservePause);
+            Assert.Same(asker, classic.Msg2);
+            Assert.Equal(2, ((ProtocGetReserveStop82Resp)classic.Msg3).ChannelID);
+            NetEvent plus = _f.WaitEvent(NetEvent.type.getReservePausePlus);
+            Assert.Equal(2u, ((TRespReserveGet)plus.Msg3).ChNo);
+        }
+
+        // J22
+
+        [Fact]
+        public void RemarkGoesOutInUtf8AndTheDeviceInfoIsReadAgain()
+        {
+            _f.Mark();
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)ProtoType.ProtocSetDevInfo, 1, () => C.SendSetDevInfo(Classic, ClassicID, "电池柜 1"));
+            Assert.Equal("电池柜 1", ((ProtocSetDevInfo)sent[0].Item2).Remark.ToStringUtf8());
+            Assert.Equal(Table.Find((int)Classic, ClassicID).Remark, WaitEvent(NetEvent.type.getDevInfo, Classic, ClassicID).Msg2);
+        }
+
+        // J23
+
+        [Fact]
+        public void DfFlushGoesToTheDevice()
+        {
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)ProtoType.ProtocFlushDf, 1, () => C.SendFlushDf(Classic, ClassicID));
+            ProtocFlushDf flush = Assert.IsType<ProtocFlushDf>(sent[0].Item2);
+            Assert.Equal((int)Classic, flush.DevType);
+            Assert.Equal(ClassicID, flush.DevID);
+        }
+
+        // J24
+
+        [Fact]
+        public void VersionAndSerialQueriesGoOutOneAfterAnotherAndAnswerTheirAsker()
+        {
+            DeviceEntry row = Table.Find((int)Classic, ClassicID);
+            Device dev = C.LookForDev(Classic, ClassicID);
+            dev.AddXwjInfo(2).Ver = null;
+            object asker = new object();
+            _f.Mark();
+            C.SendGetVersionInfo(Classic, ClassicID, 0, 0, 0, asker);
+            C.SendGetZwjSnEx(Classic, ClassicID, 0, 0, 0, asker);
+            C.SendGetXwjSn(Classic, ClassicID, 0, 0, 0, asker);
+            C.SendGetZwjSn(Classic, ClassicID, asker);
+            C.SendGetZwjVer(Classic, ClassicID, asker);
+            C.SendGetXwjVer(Classic, ClassicID, 2, asker);
+            C.SendGetXwjVerEx(Classic, ClassicID);
+            C.SendGetVersionInfo(Plus, PlusID, 0, 0, 0, asker);
+            Func<NetEvent.type, DevType.type, NetEvent> answer = (t, devType) =>
+                _f.WaitEvent(e => e.MsgType == t && e.DevType == (byte)devType && e.Msg2 == asker);
+            Assert.Equal(row.SoftVersion, Text(((NdaDefine.NdaVersionInfo)answer(NetEvent.type.GetVersionInfo, Classic).Msg1).btZwjVer));
+            Assert.NotNull(answer(NetEvent.type.GetZwjSnEx, Classic));
+            // The wire counts units from 0.
+            List<NdaDefine.NdaXwjSn> sns = (List<NdaDefine.NdaXwjSn>)answer(NetEvent.type.GetXwjSn, Classic).Msg1;
+            Assert.Equal(row.Units.Select(u => u.No), sns.Select(s => (int)s.btXwjID));
+            Assert.Equal(row.SN, Text((byte[])answer(NetEvent.type.GetZwjSn, Classic).Msg1));
+            Assert.Equal(row.SoftVersion, Text((byte[])answer(NetEvent.type.GetZwjVer, Classic).Msg1));
+            Assert.Equal(2, Convert.ToInt32(answer(NetEvent.type.GetXwjVer, Classic).Msg3));
+            // The unit's version is stored once its asker has been told.
+            Assert.True(StandInFixture.Wait(() => dev.AddXwjInfo(2).Ver == row.Units[1].SoftVersion));
+            Assert.Equal(row.Units.Count, ((List<ProXwjInfo>)_f.WaitEvent(NetEvent.type.GetXwjVerEx).Msg1).Count);
+            Assert.Equal(Table.Find((int)Plus, PlusID).SoftVersion,
+                Text(((NdaDefine.NdaVersionInfo)answer(NetEvent.type.GetVersionInfo, Plus).Msg1).btZwjVer));
+        }
+
+        // J25
+
+        [Fact]
+        public void ZwjIpIsReadIntoTheDevice()
+        {
+            Device dev = C.LookForDev(Classic, ClassicID);
+            dev.IP = null;
+            object asker = new object();
+            _f.Mark();
+            C.SendGetZwjIP(Classic, ClassicID, asker);
+            NetEvent e = _f.WaitEvent(NetEvent.type.GetZwjIP);
+            Assert.Same(asker, e.Msg2);
+            Assert.Equal(0x0100007Fu, (uint)e.Msg1);
+            Assert.Equal(Table.Find((int)Classic, ClassicID).IP, dev.IP);
+        }
+
+        [Fact]
+        public void UnansweredQueryIsSentOnceMoreThenDroppedAndTheQueueMovesOn()
+        {
+            object asker = new object();
+            _f.Server.SetUnanswered(83, true);
+            try
+            {
+                _f.Mark();
+                List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard(83, 2, () =>
+                {
+                    C.SendGetZwjIP(Classic, ClassicID, asker);
+                    C.SendGetZwjSn(Classic, ClassicID, asker);
+                });
+                Assert.Equal(2, sent.Count);
+                Assert.NotNull(_f.WaitEvent(NetEvent.type.GetZwjSn));
+                Assert.Empty(Since(e => e.MsgType == NetEvent.type.GetZwjIP));
+            }
+            finally
+            {
+                _f.Server.SetUnanswered(83, false);
+            }
+        }
+
+        // J26
+
+        [Fact]
+        public void DeviceIdChangeGoesOutAndOnlyAFailureIsReported()
+        {
+            PacketSetDevID classic = (PacketSetDevID)Heard(82, 1, () => C.SendSetDevID(Classic, ClassicID, 7))[0].Item1;
+            Assert.Equal(7, classic.NewDevID);
+            Assert.Equal(ClassicID, classic.DevID);
+            TPacketSetDevID plus = (TPacketSetDevID)Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_DEVICEID, 1, () => C.SendSetDevID(Plus, PlusID, 9))[0].Item2;
+            Assert.Equal(9u, plus.NewDevID);
+            _f.Server.SetFailing(82, true);
+            try
+            {
+                _f.Mark();
+                C.SendSetDevID(Classic, ClassicID, 7);
+                Assert.NotNull(WaitEvent(NetEvent.type.FailedModifyDevID, Classic, ClassicID));
+            }
+            finally
+            {
+                _f.Server.SetFailing(82, false);
+            }
+        }
+
+        // J28
+
+        [Fact]
+        public void RestartGoesToClassicAndPlusDevices()
+        {
+            Assert.Equal(ClassicID, Heard(145, 1, () => C.SendRestartZwj(Classic, ClassicID))[0].Item1.DevID);
+            Assert.Equal(PlusID, Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESTART_ZWJ, 1, () => C.SendRestartZwj(Plus, PlusID))[0].Item1.DevID);
+        }
+
+        // J29
+
+        [Fact]
+        public void ClassicAlarmClearFreesAllChannelsOrOnlyTheGivenOnesOfTheDevice()
+        {
+            List<Channel> given = new List<Channel> { Chl(Classic, ClassicID, 1, 3), Chl(Plus, PlusID, 0, 1), Chl(Classic, ClassicID, 2, 1) };
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard(120, 2, () =>
+            {
+                C.SendGetAlarm(Classic, ClassicID, true, new List<Channel>());
+                C.SendGetAlarm(Classic, ClassicID, false, given);
+            });
+            List<AlarmChl> all = ((PacketSetAlarm)sent[0].Item1).ListChl;
+            Assert.Equal(16, all.Count);
+            Assert.All(all, a => Assert.Equal(0, a.Alarm));
+            List<AlarmChl> some = ((PacketSetAlarm)sent[1].Item1).ListChl;
+            Assert.Equal(new[] { Tuple.Create(1, 3, 0), Tuple.Create(2, 1, 0) }, some.Select(a => Tuple.Create((int)a.UnitID, (int)a.ChlID, (int)a.Alarm)));
+        }
+
+        [Fact]
+        public void PlusAlarmResetGoesOnlyToChannelsThatSound()
+        {
+            Channel p1 = Chl(Plus, PlusID, 0, 1);
+            Channel p2 = Chl(Plus, PlusID, 0, 2);
+            p2.VoiceLightState = 0;
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, 1, () =>
+            {
+                p1.VoiceLightState = 1;
+                C.SendSetAlarmPlus(new List<Channel> { p1, p2 });
+            });
+            TProtoVWResetOne reset = Assert.Single(((TPacketVoiceWarmReset)sent[0].Item2).VWSetList);
+            Assert.Equal(1u, reset.ChNo);
+            Assert.Equal(0u, reset.State);
+        }
+
+        // J30
+
+        [Fact]
+        public void LightGoesOutWithTheChangedChannelsOfEachUnit()
+        {
+            Channel c1 = Chl(Classic, ClassicID, 1, 1);
+            Channel c3 = Chl(Classic, ClassicID, 1, 3);
+            Channel p1 = Chl(Plus, PlusID, 0, 1);
+            try
+            {
+                List<Tuple<NetworkBase.Packet, IMessage>> plus = null;
+                List<Tuple<NetworkBase.Packet, IMessage>> classic = Heard(199, 2, () =>
+                {
+                    plus = Heard((ushort)BTSPLUS.Cmd.CmdPlus.LIGHT, 1, () => C.SendLight(new List<Channel> { c1, p1 }, true));
+                    C.SendLight(new List<Channel> { c3 }, true);
+                });
+                Assert.True(c1.IsLighted && c3.IsLighted && p1.IsLighted);
+                // An 82 unit is told only what changes.
+                Assert.Equal(new ulong[] { 0x1, 0x4 }, classic.Select(p => ((PacketLight82)p.Item1).ChannelID));
+                Assert.All(classic, p => Assert.Equal(1, ((PacketLight82)p.Item1).Light));
+                TProtoLightenOne one = Assert.Single(((TPacketLighten)plus[0].Item2).LightList);
+                Assert.Equal(Tuple.Create(1u, 1u), Tuple.Create(one.ChNo, one.State));
+            }
+            finally
+            {
+                C.SendLight(new List<Channel> { c1, c3, p1 }, false);
+            }
+            Assert.False(c1.IsLighted || c3.IsLighted || p1.IsLighted);
+        }
+
+        // J31
+
+        [Fact]
+        public void ClockIsSetToTheLocalTime()
+        {
+            uint now = (uint)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
+            TPacketRtc rtc = (TPacketRtc)Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_RTC, 1, () => C.SendSetRtcPlus(Plus, PlusID))[0].Item2;
+            Assert.InRange(rtc.TimeStamp, now - 5, now + 5);
+            Assert.Equal(2u, rtc.ProcessType);
+        }
+
+        // J32
+
+        [Fact]
+        public void TftpReplyIsPassedOnOnlyForZwjAndXwjFiles()
+        {
+            _f.Mark();
+            C.SendTftpPlus(Plus, PlusID, (FtpUpgradeType.UpgradeType)3, "other.bin", 69);
+            C.SendTftpPlus(Plus, PlusID, FtpUpgradeType.UpgradeType.Zwj, "zwj.bin", 69);
+            Assert.NotNull(WaitEvent(NetEvent.type.SetTftp, Plus, PlusID));
+            // The replies come in order: the first had been handled and raised nothing.
+            Assert.Single(Since(e => e.MsgType == NetEvent.type.SetTftp));
+        }
+    }
+
+    /// <summary>
+    /// Discovery (J3) on a fixture of its own that nothing else has touched: every event since the
+    /// login can still be read.
+    /// </summary>
+    public class DeviceDiscoveryJobTests : IClassFixture<StandInFixture>
+    {
+        private readonly StandInFixture _f;
+
+        public DeviceDiscoveryJobTests(StandInFixture f)
+        {
+            _f = f;
+        }
+
+        [Fact]
+        public void DiscoveryReadsTheIdentityOfOnlineClassicDevicesAndMapsOfflineOnes()
+        {
+            Client c = _f.Client;
+            DeviceEntry row = DeviceJobTests.Table.Find((int)DevType.type.BTS82, 1);
+            Device dev = c.LookForDev(DevType.type.BTS82, 1);
+            // The set-up queries ask with the client as parent; the serial numbers come 2 s after
+            // the map, before the versions.
+            Func<NetEvent.type, NetEvent> own = t => _f.WaitEvent(e => e.MsgType == t && e.DevType == (byte)DevType.type.BTS82 && e.Msg2 == c);
+            Assert.NotNull(own(NetEvent.type.GetZwjIP));
+            Assert.NotNull(own(NetEvent.type.GetZwjSnEx));
+            Assert.NotNull(own(NetEvent.type.GetVersionInfo));
+            Assert.Equal(row.IP, dev.IP);
+            Assert.False(string.IsNullOrEmpty(dev.ZwjGuid));
+            Assert.Equal(row.SoftVersion, dev.ZwjVer);
+            // The units' serial numbers update the device and are told to no one.
+            Assert.False(string.IsNullOrEmpty(dev.AddXwjInfo(row.Units.Count).Guid));
+            Assert.Null(_f.WaitEvent(NetEvent.type.GetXwjSn, 0));
+            // Plus devices bring their identity with the device info.
+            Assert.Null(_f.WaitEvent(e => e.MsgType == NetEvent.type.GetZwjIP && e.DevType == (byte)DevType.type.BTS85, 0));
+            // A device seen for the first time is mapped even while offline; its channels are offline.
+            List<Channel> offline = c.LookForAllChls(DevType.type.BTS85).Where(chl => chl.DevID == 4).ToList();
+            Assert.Equal(DeviceJobTests.Table.Find((int)DevType.type.BTS85, 4).Channels().Count, offline.Count);
+            Assert.All(offline, chl => Assert.False(chl.IsOnline));
+        }
+    }
+
+    /// <summary>
+    /// The link itself and a device deletion (J1 offline, J27), on a fixture of their own: the
+    /// server goes away and comes back, and a device is forgotten.
+    /// </summary>
+    public class DeviceLinkJobTests : IClassFixture<StandInFixture>
+    {
+        private readonly StandInFixture _f;
+
+        public DeviceLinkJobTests(StandInFixture f)
+        {
+            _f = f;
+        }
+
+        // J1
+
+        [Fact]
+        public void LinkLossSetsEveryChannelOfflineAndTheClientLogsInAgain()
+        {
+            _f.Mark();
+            _f.Server.Stop();
+            NetEvent offline = _f.WaitEvent(NetEvent.type.svrOffline);
+            Assert.Same(_f.Client, offline.Msg1);
+            Assert.All(_f.Client.ListAllChl, c => Assert.False(c.IsOnline));
+            Assert.Equal(0, _f.Client.CmdCount);
+            _f.Mark();
+            _f.Server.Start(int.Parse(OnLine.DefaultPort));
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.svrOnline));
+            Assert.True(StandInFixture.Wait(() => _f.Client.LookForChl(DevType.type.BTS82, 1, 1, 1)?.IsOnline == true));
+        }
+
+        // J27
+
+        [Fact]
+        public void OfflineDeviceIsDeletedWithItsChannels()
+        {
+            Assert.True(StandInFixture.Wait(() => _f.Client.LookForDev(DevType.type.BTS85, 4) != null));
+            _f.Mark();
+            _f.Client.SendDelOfflineDev(DevType.type.BTS85, 4);
+            NetEvent e = _f.WaitEvent(NetEvent.type.DelOfflineDev);
+            Assert.Equal(4, e.DevID);
+            Assert.Null(_f.Client.LookForDev(DevType.type.BTS85, 4));
+            Assert.DoesNotContain(_f.Client.LookForAllChls(DevType.type.BTS85), c => c.DevID == 4);
+        }
+    }
+}

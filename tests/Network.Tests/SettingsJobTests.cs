@@ -1,0 +1,517 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BTSCS;
+using BTSPLUS;
+using Common;
+using Google.ProtocolBuffers;
+using MySqlConnector;
+using Network;
+using Xunit;
+
+namespace Network.Tests
+{
+    /// <summary>
+    /// Settings sent to the devices (J33-J48, J63): global protection, firmware upgrades, PLC and
+    /// press bed, BMS frames and ID search, adapter and chamber maps, combined devices, the
+    /// channel map in the server's database, permissions, the local login and the lookups.
+    /// </summary>
+    public class SettingsJobTests : IClassFixture<StandInFixture>
+    {
+        private const DevType.type Classic = DevType.type.BTS82;
+        private const ushort ClassicID = 1;
+        private const DevType.type Plus = DevType.type.BTS85;
+        private const ushort PlusID = 3;
+
+        private readonly StandInFixture _f;
+
+        public SettingsJobTests(StandInFixture f)
+        {
+            _f = f;
+        }
+
+        private Client C
+        {
+            get { return _f.Client; }
+        }
+
+        private List<Channel> PlusChannels(params int[] chlIDs)
+        {
+            return chlIDs.Select(id => C.LookForChl(Plus, PlusID, 0, id)).ToList();
+        }
+
+        /// <summary>
+        /// Waits until every reply to what was sent before has been handled: the link keeps
+        /// order, so the answer to a direct request sent now comes after them.
+        /// </summary>
+        private void Drain()
+        {
+            Func<NetEvent, bool> answer = e => e.MsgType == NetEvent.type.GetZwjAdapterFail || e.MsgType == NetEvent.type.GetZwjAdapterSuccess;
+            int before = Since(answer).Count;
+            C.SendGetZwjAdapter(PlusChannels(1));
+            Assert.True(StandInFixture.Wait(() => Since(answer).Count > before));
+        }
+
+        /// <summary>
+        /// The events since the last Mark that match, without waiting.
+        /// </summary>
+        private List<NetEvent> Since(Func<NetEvent, bool> match)
+        {
+            List<NetEvent> list = new List<NetEvent>();
+            _f.WaitEvent(e =>
+            {
+                if (match(e))
+                {
+                    list.Add(e);
+                }
+                return false;
+            }, 0);
+            return list;
+        }
+
+        private List<NetEvent> Since(NetEvent.type t)
+        {
+            return Since(e => e.MsgType == t);
+        }
+
+        // J33
+
+        [Fact]
+        public void SimulatedGlobalProtectionComesBackIntoThePlusDevice()
+        {
+            Device dev = C.LookForDev(Plus, PlusID);
+            SysGlobalPrt prt = new SysGlobalPrt { FireTempH = "80", FixErrVoltL = "2000", ZeroRecord = 5 };
+            _f.Mark();
+            C.SendGlobalPrtByDev(prt, dev, false);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SendGlobalPrtSuccess));
+            Assert.Equal("80", dev.GlobPrt.FireTempH);
+            Assert.Equal("2000", dev.GlobPrt.FixErrVoltL);
+            Assert.Equal(5, dev.GlobPrt.ZeroRecord);
+        }
+
+        [Fact]
+        public void GlobalProtectionSentToAllGoesToOnlineDevicesAndIsNotReadBack()
+        {
+            Device online = C.LookForDev(Plus, PlusID);
+            Device offline = C.LookForDev(Plus, 4);
+            SysGlobalPrt kept = new SysGlobalPrt();
+            online.GlobPrt = new SysGlobalPrt();
+            offline.GlobPrt = kept;
+            _f.Mark();
+            C.SendGlobalPrt(new SysGlobalPrt { FireTempH = "80" }, null, true);
+            Drain();
+            Assert.Null(online.GlobPrt);
+            Assert.Same(kept, offline.GlobPrt);
+            Assert.Empty(Since(NetEvent.type.SendGlobalPrtSuccess));
+        }
+
+        // J34
+
+        [Fact]
+        public void ZwjFirmwareGoesOutInPartsWithProgressAndFreesTheQueueAfterTheLast()
+        {
+            _f.Mark();
+            C.SendUpdateZwj((byte)Classic, ClassicID, new byte[2 * 2048 + 100]);
+            // Queued behind the upgrade: it goes out only when the last part is answered.
+            C.SendFormationResult(Classic, ClassicID, 2, 3, false, new[] { 1 });
+            NetEvent formation = _f.WaitEvent(NetEvent.type.FormationResult);
+            Assert.NotNull(formation);
+            List<NetEvent> parts = Since(NetEvent.type.SendUpdateZwj);
+            Assert.Equal(new[] { 1, 2, 3 }, parts.Select(e => (int)e.Msg2));
+            Assert.All(parts, e => Assert.Equal(3, (int)e.Msg3));
+            Assert.All(parts, e => Assert.Equal(0u, (uint)e.Msg1));
+        }
+
+        // J35
+
+        [Fact]
+        public void XwjFirmwareGoesOutInPartsToAClassicDevice()
+        {
+            _f.Mark();
+            C.SendUpdateXwj((byte)Classic, ClassicID, new List<byte> { 0x03 }, new byte[2048 + 1], ChlType.type.NONE);
+            Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SendUpdateXwj).Count == 2));
+            Assert.Equal(new[] { 1, 2 }, Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
+            Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(2, (int)e.Msg3));
+        }
+
+        [Fact]
+        public void XwjFirmwareGoesOutAsFileBlocksToAPlusDevice()
+        {
+            _f.Mark();
+            C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x01 }, new byte[2 * 2048 + 1], ChlType.type.NONE);
+            Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SendUpdateXwj).Count == 3));
+            Assert.Equal(new[] { 1, 2, 3 }, Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
+            Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(3, (int)e.Msg3));
+        }
+
+        // J36
+
+        [Fact]
+        public void FormationResultIsAnsweredWithItsJigAndPlcType()
+        {
+            _f.Mark();
+            C.SendFormationResult(Classic, ClassicID, 4, 2, true, new[] { 1, 0, 1 });
+            NetEvent e = _f.WaitEvent(NetEvent.type.FormationResult);
+            Assert.NotNull(e);
+            Assert.Equal(0u, (uint)e.Msg1);
+            Assert.Equal(4, Convert.ToInt32(e.Msg2));
+            Assert.Equal(2, Convert.ToInt32(e.Msg3));
+            Assert.Equal(ClassicID, e.DevID);
+        }
+
+        // J38
+
+        [Fact]
+        public void BmsFramesAreAnsweredAndFreeTheQueue()
+        {
+            List<Channel> chls = PlusChannels(1, 2);
+            _f.Mark();
+            C.SendBmsDataPlus(chls, new List<DBC> { new DBC() });
+            C.StopSendBmsPlus(chls, CmdSendDBC.StopType.All);
+            // Behind both in the queue: answered well before a time-out (600 ms, then a resend)
+            // could have dropped them.
+            C.SendSearchBmsIdPlus(chls, new List<SearchBmsID> { new SearchBmsID() });
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdSuccess, 1));
+        }
+
+        // J39
+
+        [Fact]
+        public void BmsIdSearchReportsItsDevice()
+        {
+            _f.Mark();
+            C.SendSearchBmsIdPlus(PlusChannels(3), new List<SearchBmsID> { new SearchBmsID() });
+            NetEvent e = _f.WaitEvent(NetEvent.type.SearchBmsIdSuccess);
+            Assert.NotNull(e);
+            PacketSearchBmsIdResp resp = Assert.IsType<PacketSearchBmsIdResp>(e.Msg1);
+            Assert.Equal(Plus, resp.DeviceType);
+            Assert.Equal(PlusID, resp.DevID);
+        }
+
+        // J40
+
+        [Fact]
+        public void ZwjAdapterWithoutAConfigurationFails()
+        {
+            _f.Mark();
+            C.SendGetZwjAdapter(PlusChannels(1));
+            NetEvent e = _f.WaitEvent(e2 => e2.MsgType == NetEvent.type.GetZwjAdapterFail || e2.MsgType == NetEvent.type.GetZwjAdapterSuccess);
+            Assert.NotNull(e);
+            Assert.Equal(NetEvent.type.GetZwjAdapterFail, e.MsgType);
+            Assert.Equal(PlusID, e.DevID);
+        }
+
+        // J41
+
+        [Fact]
+        public void AdapterMapIsAnsweredForAPlusDeviceOnly()
+        {
+            AdapterMapItem item = new AdapterMapItem { DevUid = ValueValidate.MakeDevUid((byte)Plus, PlusID), ChlID = 1 };
+            item.ListSignalItem.Add(new AdapterReadElement { PlcIndex = 1, Level = 2, GloIndex = 0 });
+            _f.Mark();
+            C.SendAdapterMapPlus((byte)Classic, ClassicID, new List<AdapterMapItem> { item });
+            Drain();
+            Assert.Empty(Since(e => e.MsgType == NetEvent.type.SendAdapterMapSuccess || e.MsgType == NetEvent.type.SendAdapterMapFailed));
+            C.SendAdapterMapPlus((byte)Plus, PlusID, new List<AdapterMapItem> { item });
+            NetEvent e = _f.WaitEvent(e2 => e2.MsgType == NetEvent.type.SendAdapterMapSuccess || e2.MsgType == NetEvent.type.SendAdapterMapFailed);
+            Assert.NotNull(e);
+            Assert.Equal(NetEvent.type.SendAdapterMapSuccess, e.MsgType);
+            Assert.Equal(PlusID, e.DevID);
+        }
+
+        [Fact]
+        public void AdapterInfoRegistersTheAdapterAndSyncsTheStoredMapWithTheDevice()
+        {
+            // The offline Plus device: nothing else rewrites its adapter info meanwhile.
+            Device dev = C.LookForDev(Plus, 4);
+            Channel chl1 = C.LookForChl(Plus, 4, 0, 1);
+            Channel chl2 = C.LookForChl(Plus, 4, 0, 2);
+            Guid guid = Guid.NewGuid();
+            Db.DeleteDevice((byte)Plus, 4);
+            try
+            {
+                Db.Exec("INSERT INTO zwj_adapter_config VALUES (@p0, @p1, @p2)", (byte)Plus, 4,
+                    "<AdapterConfig GUID=\"" + guid + "\"><Signal Plc=\"1\" Level=\"1\" GloIndex=\"0\"/><Signal Plc=\"1\" Level=\"2\" GloIndex=\"1\"/></AdapterConfig>");
+                // Both channels map signal 0; the device now reports signal 1 on channel 1 only.
+                Db.Exec("INSERT INTO external_adapter_map VALUES (@p0, @p1, 0, 1, 0, 1, 1, @p2), (@p0, @p1, 0, 2, 0, 1, 1, @p2)", (byte)Plus, 4, guid.ToString());
+                TExternalDevPlcInfo.Builder plc = TExternalDevPlcInfo.CreateBuilder();
+                plc.SignalList.Add(1);
+                TExternalDevMapInfo.Builder map = TExternalDevMapInfo.CreateBuilder();
+                map.Chl = 1;
+                map.PlcInfoList.Add(plc.Build());
+                TProtoDeviceInfo info = TProtoDeviceInfo.CreateBuilder()
+                    .AddExtAdapter(TProtoExtAdapter.CreateBuilder().SetAdapterType((uint)DevType.AdapterTypes.Plc)
+                        .SetAdapterZwjIP(ByteString.CopyFrom(new byte[] { 10, 0, 0, 9 }))
+                        .SetAdapterConfigFileGUID(ByteString.CopyFrom(guid.ToByteArray())).Build())
+                    .SetExtDevConfigInfo(TProtoExtDevConfigInfo.CreateBuilder().AddExtDevMapInfo(map.Build()).Build())
+                    .Build();
+
+                C.SetAdapterInfo(dev, TRespGetDeviceInfo.CreateBuilder().SetDeviceInfo(info).Build());
+
+                Assert.Equal(DevType.AdapterTypes.Plc, dev.AdapterType);
+                Assert.Equal(guid.ToByteArray(), dev.AdapterGuid);
+                Assert.Same(dev, C.LookForAdapterZwj(dev.IP));
+                Assert.Same(dev, Client.LookForAdapterZwj(new Dictionary<string, Client> { { "a", C } }, dev.IP));
+                AdapterReadElement signal = Assert.Single(MySql.GetAdapterMap("127.0.0.1", chl1).ListSignalItem);
+                Assert.Equal(1, signal.GloIndex);
+                Assert.Equal(2, signal.Level);
+                Assert.Null(MySql.GetAdapterMap("127.0.0.1", chl2));
+
+                // No device info: the adapter is forgotten.
+                C.SetAdapterInfo(dev, null);
+                Assert.Equal(DevType.AdapterTypes.Null, dev.AdapterType);
+                Assert.Null(C.LookForAdapterZwj(dev.IP));
+
+                // A ZWJ adapter: the online devices linked to it are found by its IP.
+                TProtoDeviceInfo zwj = TProtoDeviceInfo.CreateBuilder()
+                    .AddExtAdapter(TProtoExtAdapter.CreateBuilder().SetAdapterType((uint)DevType.AdapterTypes.Zwj)
+                        .SetAdapterZwjIP(ByteString.CopyFrom(new byte[] { 10, 0, 0, 9 })).Build())
+                    .Build();
+                Device online = C.LookForDev(Plus, PlusID);
+                C.SetAdapterInfo(online, TRespGetDeviceInfo.CreateBuilder().SetDeviceInfo(zwj).Build());
+                C.SetAdapterInfo(dev, TRespGetDeviceInfo.CreateBuilder().SetDeviceInfo(zwj).Build());
+                Assert.Equal("10.0.0.9", online.AdapterZwjIp);
+                Assert.Same(online, Assert.Single(C.LookForAllConnectZwj("10.0.0.9")));
+            }
+            finally
+            {
+                C.SetAdapterInfo(dev, null);
+                C.SetAdapterInfo(C.LookForDev(Plus, PlusID), null);
+                Db.DeleteDevice((byte)Plus, 4);
+            }
+        }
+
+        // J42
+
+        [Fact]
+        public void PlcConfigJsonSucceedsOnceAfterItsLastBlock()
+        {
+            _f.Mark();
+            C.SendSendAllPlcConfigJsonPlus((byte)Plus, PlusID, "{\"plc\":\"" + new string('x', 2 * 2048) + "\"}");
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SendAdapterJsonConfSuccess));
+            Drain();
+            Assert.Single(Since(NetEvent.type.SendAdapterJsonConfSuccess));
+        }
+
+        // J43
+
+        [Fact]
+        public void ChamberMapIsKeptAsTheDeviceAnswersAndRemovedByFloor()
+        {
+            Device dev = C.LookForDev(Plus, PlusID);
+            List<TempBoxMapItem> items = new[] { 2, 3 }.Select(id => new TempBoxMapItem
+            {
+                DevType = Plus, DevID = PlusID, ChlID = id, ThermostatID = 1, FloorID = 2, OtherDevType = OtherDev.type.TempBox,
+            }).ToList();
+            _f.Mark();
+            C.SendTempMapPlus((byte)Plus, PlusID, items, TempBoxMap.Action.SetMap, OtherDev.type.TempBox);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SetTempBoxResult));
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.updateTempBoxMap));
+            Assert.Equal(2, dev.TempMap.LookForChl(0, 3).FloorID);
+
+            _f.Mark();
+            C.SendTempMapPlus((byte)Plus, PlusID, items.Take(1).ToList(), TempBoxMap.Action.DelMap, OtherDev.type.TempBox);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SetTempBoxResult));
+            Assert.Null(dev.TempMap.LookForChl(0, 2));
+            Assert.Null(dev.TempMap.LookForChl(0, 3));
+        }
+
+        [Fact]
+        public void WaterProbeMapIsKeptPerProbeAndChannel()
+        {
+            Device dev = C.LookForDev(Plus, PlusID);
+            // Probe 5 on channels 1 and 2, probe 6 on channel 3.
+            List<TempBoxMapItem> items = new[] { Tuple.Create(5, 1), Tuple.Create(5, 2), Tuple.Create(6, 3) }.Select(p => new TempBoxMapItem
+            {
+                DevType = Plus, DevID = PlusID, FloorID = p.Item1, ChlID = p.Item2, OtherDevType = OtherDev.type.WaterProbe,
+            }).ToList();
+            _f.Mark();
+            C.SendTempMapPlus((byte)Plus, PlusID, items, TempBoxMap.Action.SetMap, OtherDev.type.WaterProbe);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SetTempBoxResult));
+            Assert.Equal(new[] { "5-1", "5-2", "6-3" }, dev.DicOtherDevMap[OtherDev.type.WaterProbe].Select(t => t.FloorID + "-" + t.ChlID).OrderBy(k => k));
+        }
+
+        // J44
+
+        [Fact]
+        public void CombinedMapIsSetThenReadBack()
+        {
+            CombMap map = new CombMap { DevType = (byte)Classic, CombDevID = 7, CombUnitID = 1, CombChlID = 1, RealDevID = ClassicID, RealUnitID = 1, RealChlID = 2 };
+            _f.Mark();
+            C.SendSetCombMap(7, new List<CombMap> { map });
+            NetEvent dev = _f.WaitEvent(e => e.MsgType == NetEvent.type.updateDev && e.DevType == RealDevType.COMBIN);
+            Assert.NotNull(dev);
+            Assert.Equal(7, dev.DevID);
+            Assert.Equal((byte)Classic, Convert.ToByte(dev.Msg2));
+            NetEvent read = _f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevType == RealDevType.COMBIN);
+            Assert.NotNull(read);
+            Assert.Equal(7, read.DevID);
+        }
+
+        // J45
+
+        [Fact]
+        public void ChannelMapToDbDeletesThenSetsAndRereadsTheDevice()
+        {
+            List<PacketDelChlMap.ChlMap> old = new List<PacketDelChlMap.ChlMap> { new PacketDelChlMap.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
+            List<PacketSetChlMapDb.ChlMap> now = new List<PacketSetChlMapDb.ChlMap> { new PacketSetChlMapDb.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
+            _f.Mark();
+            C.SendSetChlMapDb(Classic, ClassicID, old, now);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.successSetMapDb));
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic));
+            Drain();
+            // One success for the two stages.
+            Assert.Single(Since(NetEvent.type.successSetMapDb));
+            Assert.Empty(Since(NetEvent.type.failedSetMapDb));
+            Assert.True(StandInFixture.Wait(() => C.LookForChls(Classic, ClassicID).Count == 16));
+        }
+
+        [Fact]
+        public void ChannelMapToDbExRereadsTheDevice()
+        {
+            ProtocSetMapToDBEx.Types.ChlMap map = ProtocSetMapToDBEx.Types.ChlMap.CreateBuilder().SetSubDevID(1).SetMainChlMap(1).SetRealChlID(0).Build();
+            _f.Mark();
+            C.SendSetMapDbEx(Classic, ClassicID, new List<ProtocSetMapToDBEx.Types.ChlMap> { map });
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic));
+            Assert.Empty(Since(NetEvent.type.failedSetMapDb));
+            Assert.True(StandInFixture.Wait(() => C.LookForChls(Classic, ClassicID).Count == 16));
+        }
+
+        // J46
+
+        [Fact]
+        public void AuxMapOfAPlusDeviceSucceedsAndRereadsTheDeviceInfo()
+        {
+            TProtoAuxChlMap.Builder aux = TProtoAuxChlMap.CreateBuilder();
+            aux.MainChlID = 1;
+            TPacketSetAuxMap.Builder b = TPacketSetAuxMap.CreateBuilder();
+            b.AuxChlMapList.Add(aux.Build());
+            _f.Mark();
+            C.SendSetMapPlus(Plus, PlusID, b.Build());
+            NetEvent e = _f.WaitEvent(NetEvent.type.successSendMap);
+            Assert.NotNull(e);
+            Assert.Equal(PlusID, e.DevID);
+            Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.DevInfoPlus && e2.DevID == PlusID));
+            Assert.Empty(Since(NetEvent.type.failedSendMap));
+        }
+
+        // J47
+
+        [Fact]
+        public void PermissionsAreReadForTheAskerAndTheLastFragmentFreesTheQueue()
+        {
+            object first = new object();
+            object second = new object();
+            _f.Mark();
+            C.SendGetPopedom(new PacketGetPopedom(), first);
+            // Queued behind the first: sent only once its last fragment has come.
+            C.SendGetPopedom(new PacketGetPopedom(), second);
+            NetEvent e = _f.WaitEvent(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == second, 1);
+            Assert.NotNull(e);
+            NetEvent e1 = Assert.Single(Since(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == first));
+            Assert.Empty(Assert.IsType<List<PacketGetPopedomResp.UGroupInfo>>(e1.Msg1));
+            Assert.Empty(Assert.IsType<List<PacketGetPopedomResp.UserInfo>>(e1.Msg2));
+            Assert.Equal(0u, (uint)e1.Msg4);
+        }
+
+        [Fact]
+        public void PermissionsAreWritten()
+        {
+            PacketGetPopedomResp.UserInfo user = new PacketGetPopedomResp.UserInfo { User = StrChg.StrToByte("ann"), UserGroup = StrChg.StrToByte("ops") };
+            PacketSetPopedom packet = new PacketSetPopedom
+            {
+                DataBuf = PacketGetPopedomResp.EncodeBuf(new List<PacketGetPopedomResp.UGroupInfo>(), new List<PacketGetPopedomResp.UserInfo> { user }),
+            };
+            object parent = new object();
+            _f.Mark();
+            C.SendSetPopedom(packet, parent);
+            NetEvent e = _f.WaitEvent(NetEvent.type.SetPopedom);
+            Assert.NotNull(e);
+            Assert.Equal(0u, (uint)e.Msg1);
+            Assert.Same(packet, Assert.IsType<CmdSetPopedom>(e.Msg2).Cmd);
+            Assert.Same(parent, ((CmdSetPopedom)e.Msg2).ParentWnd);
+        }
+
+        // J48
+
+        [Fact]
+        public void UserLoginIsKeptUntilLogOutWhichKeepsTheUser()
+        {
+            PacketGetPopedomResp.UGroupInfo group = new PacketGetPopedomResp.UGroupInfo { UserGroup = StrChg.StrToByte("ops") };
+            PacketGetPopedomResp.UserInfo user = new PacketGetPopedomResp.UserInfo { User = StrChg.StrToByte("ann") };
+            C.SetUserLoginSuccess(group, user);
+            Assert.True(C.IsUserLogin);
+            Assert.Equal("ann", C.CurrUserName);
+            Assert.Same(group, C.UserGroup);
+            C.LoginOut();
+            Assert.False(C.IsUserLogin);
+            Assert.Equal("ann", C.CurrUserName);
+        }
+
+        // J63
+
+        [Fact]
+        public void ChannelsAreFoundByUnitRealIDAndBox()
+        {
+            Channel chl = C.LookForChl(Classic, ClassicID, 2, 3);
+            Assert.Equal(10, chl.RealChlID);
+            Assert.Same(chl, C.LookForChlByRealChlID((byte)Classic, ClassicID, 10));
+            Assert.Equal(Enumerable.Range(1, 8), C.LookForChls(Classic, ClassicID, 2).Select(c => c.ChlID));
+            Assert.Equal(Enumerable.Range(8, 8), C.LookForChlsByXwjID(Classic, ClassicID, 2).Select(c => c.RealChlID));
+            // Aux box 3 (real IDs 16-23) belongs to the channels of unit 1.
+            Assert.Equal(Enumerable.Range(0, 8), C.LookForChlsByAuxXwjID(Classic, ClassicID, 3).Select(c => c.RealChlID));
+            Assert.NotNull(C.LookForAuxChl(Classic, ClassicID, 1, 3, 1, ChlType.type.NONE, 0));
+            // A Plus unit counts 8 channels: unit 2, channel 1 is channel 9.
+            Assert.Equal(9, C.LookForChl(Plus, PlusID, 2, 1).ChlID);
+        }
+
+        [Fact]
+        public void VirtualAuxChannelIsCreatedOnAMissAndFoundAfterwards()
+        {
+            Channel chl = C.LookForChl(Classic, ClassicID, 2, 8);
+            VirtualAuxChl made = C.LookForVirtualAuxChl(Classic, ClassicID, 2, 8, 40);
+            Assert.Equal(40, made.AuxID);
+            Assert.True(chl.bRequery);
+            Assert.Same(made, C.LookForVirtualAuxChl(Classic, ClassicID, 2, 8, 40));
+            Assert.Single(chl.ListVirtualAuxChl, v => v.AuxID == 40);
+            Assert.Null(C.LookForVirtualAuxChl(Classic, ClassicID, 2, 9, 40));
+        }
+    }
+
+    /// <summary>
+    /// Rows of the client's database that a test writes itself.
+    /// </summary>
+    internal static class Db
+    {
+        public static void DeleteDevice(byte devType, ushort devID)
+        {
+            foreach (string table in new[] { "zwj_adapter_config", "external_adapter_map" })
+            {
+                Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1", devType, devID);
+            }
+        }
+
+        public static void Exec(string sql, params object[] values)
+        {
+            string port = Environment.GetEnvironmentVariable("BTS_DB_PORT");
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder
+            {
+                Server = "127.0.0.1",
+                Port = uint.Parse(string.IsNullOrEmpty(port) ? "3306" : port),
+                UserID = Environment.GetEnvironmentVariable("BTS_DB_USER") ?? "bts",
+                Password = Environment.GetEnvironmentVariable("BTS_DB_PASSWORD") ?? "bts",
+                Database = Environment.GetEnvironmentVariable("BTS_DB_NAME") ?? "bts",
+            };
+            using (MySqlConnection conn = new MySqlConnection(builder.ConnectionString))
+            using (MySqlCommand cmd = new MySqlCommand(sql, conn))
+            {
+                conn.Open();
+                for (int i = 0; i < values.Length; i++)
+                {
+                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                cmd.ExecuteNonQuery();
+            }
+        }
+    }
+}
