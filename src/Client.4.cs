@@ -155,6 +155,10 @@ namespace Network
                         // This exception is caught by the outer catch, so the reply ends up marked
                         // as an exception rather than failed.
                         throw new Exception("未实现CaliXWJSetDevPsnResp");
+                    case Common.NewCali.CaliEnum.CaliXwjPacketTypes.CaliXwjPacket_SetEffectiveFunc:
+                        // Language and fixture info: an acknowledgement like the carton number.
+                        this.OnSetCartonNoResp(respZwj, reply);
+                        break;
                     case Common.NewCali.CaliEnum.CaliXwjPacketTypes.CaliXWJGetFixInfo:
                         this.OnGetFixInfoResp(respZwj, reply);
                         break;

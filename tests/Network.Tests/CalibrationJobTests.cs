@@ -326,6 +326,7 @@ namespace Network.Tests
             xwj.SpecialFun = new XwjSpecialFun { IsMutiChlTool = true };
             New(r => C.SendCaliXwjSetDevConfig(Classic, ClassicID, 1, 0, xwj, r));
             New(r => C.SendCaliToolSetDevConfig(Classic, ClassicID, 1, 0, xwj, r));
+            New(r => C.SendCaliXwjModifyLanguage(Classic, ClassicID, 1, new byte[] { 1 }, xwj, r));
             New(r => C.SendCaliXwjGetFixInfo(Classic, ClassicID, 1, CaliEnum.GetXwjFixInfoTypes.PSN_CHECK, r));
             Assert.Equal(string.Empty, xwj.FixedInfo.Psn);
             New(r => C.SendCaliXwjPeculiarFunction(Classic, ClassicID, 1, r));
