@@ -165,13 +165,9 @@ namespace Network
                 {
                     e.UnitID = plus.UnitID;
                 }
-                if (pkt is BTSCS.PacketResult result)
+                if (pkt is BTSCS.IPacketResult result)
                 {
                     e.Result = result.Result;
-                }
-                else if (pkt is BTSCS.PacketProto proto)
-                {
-                    e.Result = proto.Result;
                 }
                 else if (pkt is BTSPLUS.PacketPlusResp plusResp)
                 {

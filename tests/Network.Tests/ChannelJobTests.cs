@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using Common.Resource;
-using MySqlConnector;
 using Network;
 using Xunit;
 
@@ -39,19 +38,19 @@ namespace Network.Tests
 
             _f.Client.SendStartStep(new List<Channel> { a, b }, step, "start82");
 
-            NetEvent started = _f.WaitEvent(NetEvent.type.successStartStep);
+            NetEvent started = WaitEvent(NetEvent.type.successStartStep, a);
             Assert.Equal("start82", started.Parent);
             Assert.Equal(new[] { a, b }, (List<Channel>)started.Msg2);
             Assert.Same(step, started.Msg3);
             // Each unit's channels get their test IDs; a started channel's barcode is used up.
             foreach (Channel chl in new[] { a, b })
             {
-                NetEvent ids = _f.WaitEvent(e => e.MsgType == NetEvent.type.StartTestID && e.UnitID == chl.UnitID);
+                NetEvent ids = _f.WaitEvent(e => e.MsgType == NetEvent.type.StartTestID && OfDevice(e, chl) && e.UnitID == chl.UnitID);
                 Assert.Equal(chl.ChlID, ((List<BTSCS.PacketSendTestIDResp.ChlTestID>)ids.Msg1).Single().ChlID);
             }
             Assert.Equal(string.Empty, a.Barcode);
             // The confirmation names the started channels of both units.
-            NetEvent confirmed = _f.WaitEvent(NetEvent.type.successSendStart);
+            NetEvent confirmed = WaitEvent(NetEvent.type.successSendStart, a);
             Assert.Equal(new[] { "1-1", "2-1" }, ((List<Channel>)confirmed.Msg2).Select(c => c.UnitID + "-" + c.ChlID));
         }
 
@@ -66,13 +65,13 @@ namespace Network.Tests
 
             _f.Client.SendStartStep(DevType.type.ANY, 0, CcStep(), barcodes, null, "start83");
 
-            NetEvent started = _f.WaitEvent(NetEvent.type.successStartStep);
+            NetEvent started = WaitEvent(NetEvent.type.successStartStep, a);
             Assert.Equal("start83", started.Parent);
             Assert.Equal(new[] { a, b }, (List<Channel>)started.Msg2);
-            BTSCS.ProtocStart83Resp ids = (BTSCS.ProtocStart83Resp)_f.WaitEvent(NetEvent.type.StartTestID).Msg1;
+            BTSCS.ProtocStart83Resp ids = (BTSCS.ProtocStart83Resp)WaitEvent(NetEvent.type.StartTestID, a).Msg1;
             Assert.Equal(new[] { 1, 2 }, ids.StartChlInfoList.Select(i => i.ChlID));
             // The confirmation is built from the start reply's channels, one entry each.
-            NetEvent confirmed = _f.WaitEvent(NetEvent.type.successSendStart);
+            NetEvent confirmed = WaitEvent(NetEvent.type.successSendStart, a);
             Assert.Equal(new[] { 1, 2 }, ((List<Channel>)confirmed.Msg2).Select(c => c.ChlID));
         }
 
@@ -84,11 +83,42 @@ namespace Network.Tests
 
             _f.Client.SendStartStep(new List<Channel> { chl }, CcStep(), "start85");
 
-            NetEvent confirmed = _f.WaitEvent(NetEvent.type.successSendStart);
+            NetEvent confirmed = WaitEvent(NetEvent.type.successSendStart, chl);
             Assert.Equal("start85", confirmed.Parent);
             Assert.NotEqual(0u, (uint)confirmed.Msg1);
             Channel sent = Assert.Single((List<Channel>)confirmed.Msg2);
             Assert.Equal(chl.ChlID, sent.ChlID);
+        }
+
+        [Fact]
+        public void StartWithBusMapsStartsEachMappedChannelOnItsOwnAndSkipsAShortMap()
+        {
+            Channel shortMap = Chl(Plus, 3, 2, 8), a = Chl(Plus, 3, 2, 6), b = Chl(Plus, 3, 2, 7);
+            Step step = CcStep();
+            step.ListDbc.Add(new DBC { BusType = DBC.Type.CAN, BusIndex = 1 });
+            int from = _f.Server.Heard().Count;
+            try
+            {
+                // The step uses one CAN bus; the first channel maps an RS485 bus only.
+                DeleteMaps(shortMap, a, b);
+                TestDb.Exec("INSERT INTO bus_index_map VALUES (@p0, @p1, @p2, @p3, 'RS485', 0, 7, 0)", (byte)shortMap.DevType, shortMap.DevID, shortMap.UnitID, shortMap.ChlID);
+                MapBus(a, 0, 5);
+                MapBus(b, 0, 6);
+                _f.Mark();
+
+                _f.Client.SendStartStep(new List<Channel> { shortMap, a, b }, step, "bus", true);
+
+                foreach (Channel chl in new[] { a, b })
+                {
+                    Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.successSendStart && "bus".Equals(e.Parent)
+                        && ((List<Channel>)e.Msg2).Select(c => c.ChlID).SequenceEqual(new[] { chl.ChlID })));
+                }
+                Assert.Equal(2, Heard(from, "req 518 ", "27/3").Count);
+            }
+            finally
+            {
+                DeleteMaps(shortMap, a, b);
+            }
         }
 
         [Fact]
@@ -100,6 +130,7 @@ namespace Network.Tests
             step.ListDbc.Add(new DBC { BusType = DBC.Type.CAN, BusIndex = 2 });
             try
             {
+                DeleteMaps(chl);
                 MapBus(chl, 0, 5);
                 string msg = string.Empty;
                 Assert.False(_f.Client.CheckBusIndexMap(new List<Channel> { chl }, step, true, ref msg));
@@ -129,19 +160,20 @@ namespace Network.Tests
             try
             {
                 // An aux DBC without the channel's aux CAN map.
+                DeleteMaps(chl);
                 MapBus(chl, 0, 3);
                 string msg = string.Empty;
                 Assert.False(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
                 Assert.Equal(Resource.StepExistDbcAux, msg);
 
                 // The aux map puts the aux DBC on bus 3, the channel's own bus.
-                Exec("INSERT INTO aux_can_index_map VALUES (@p0, @p1, @p2, @p3, 'SAMPLING', 0, 0), (@p0, @p1, @p2, @p3, 'BUS', 0, 3)",
+                TestDb.Exec("INSERT INTO aux_can_index_map VALUES (@p0, @p1, @p2, @p3, 'SAMPLING', 0, 0), (@p0, @p1, @p2, @p3, 'BUS', 0, 3)",
                     (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
                 msg = string.Empty;
                 Assert.False(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
                 Assert.Contains(chl.devUidUnitChl_ID_ToString(), msg);
 
-                Exec("UPDATE bus_index_map SET bus_index = 4 WHERE dev_type = @p0 AND dev_id = @p1 AND unit_id = @p2 AND chl_id = @p3",
+                TestDb.Exec("UPDATE bus_index_map SET bus_index = 4 WHERE dev_type = @p0 AND dev_id = @p1 AND unit_id = @p2 AND chl_id = @p3",
                     (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
                 msg = string.Empty;
                 Assert.True(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
@@ -214,7 +246,7 @@ namespace Network.Tests
 
             _f.Client.SendContinue(new List<Channel> { chl });
 
-            Assert.Contains(chl, (List<Channel>)_f.WaitEvent(NetEvent.type.Continue).Msg1);
+            Assert.Contains(chl, (List<Channel>)WaitEvent(NetEvent.type.Continue, chl).Msg1);
             Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.WorkingRecord));
         }
 
@@ -260,8 +292,8 @@ namespace Network.Tests
 
             _f.Client.SendClearFlag(new List<Channel> { chl });
 
-            Assert.Contains(chl, (List<Channel>)_f.WaitEvent(NetEvent.type.ClearFlag).Msg1);
-            Assert.Equal(1UL << (chl.ChlID - 1), (ulong)_f.WaitEvent(NetEvent.type.successSendStart).Msg1);
+            Assert.Contains(chl, (List<Channel>)WaitEvent(NetEvent.type.ClearFlag, chl).Msg1);
+            Assert.Equal(1UL << (chl.ChlID - 1), (ulong)WaitEvent(NetEvent.type.successSendStart, chl).Msg1);
             Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.eNormal));
         }
 
@@ -274,7 +306,7 @@ namespace Network.Tests
 
             _f.Client.SendClearFlag(new List<Channel> { chl });
 
-            Assert.Contains(chl, (List<Channel>)_f.WaitEvent(NetEvent.type.ClearFlag).Msg1);
+            Assert.Contains(chl, (List<Channel>)WaitEvent(NetEvent.type.ClearFlag, chl).Msg1);
             Assert.True(StandInFixture.Wait(() => chl.WorkTypee == WorkType.type.eNormal));
         }
 
@@ -326,7 +358,7 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void UpgradeMoveOnAClassicDeviceEndsOnTheTargetWithTheCallersIndex()
+        public void UpgradeMoveOn83SeriesEndsOnTheTargetWithTheCallersIndex()
         {
             UpgradeMoveEndsOnTheTarget(Chl(Series83, 2, 1, 6), Chl(Series83, 2, 1, 7));
         }
@@ -367,7 +399,7 @@ namespace Network.Tests
                 Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ResetStepResult && "other".Equals(e.Parent)));
                 Assert.Empty(Heard(from, "req 171 ", "24/1"));
 
-                NetEvent timeOut = _f.WaitEvent(NetEvent.type.StartTestTimeOut);
+                NetEvent timeOut = WaitEvent(NetEvent.type.StartTestTimeOut, start);
                 Assert.Equal("late", timeOut.Msg4);
                 Assert.Equal(new[] { start }, (List<Channel>)timeOut.Msg2);
                 Assert.Equal(2, Heard(from, "req 214 ", "24/1").Count);
@@ -402,7 +434,7 @@ namespace Network.Tests
             {
                 _f.Server.SetUnanswered(176, false);
             }
-            Assert.NotNull(_f.WaitEvent(NetEvent.type.MoveSuccess));
+            Assert.NotNull(WaitEvent(NetEvent.type.MoveSuccess, moveTo));
             // The map is read again only after the copy was answered (on its resend).
             Assert.Equal(2, Heard(from, "req 176 ", "24/1").Count);
             List<string> heard = _f.Server.Heard().Skip(from).ToList();
@@ -441,8 +473,8 @@ namespace Network.Tests
 
             _f.Client.SendResetStep(chl, step, "reset");
 
-            Assert.Same(chl, _f.WaitEvent(NetEvent.type.ResetStep).Msg1);
-            NetEventResetStep result = (NetEventResetStep)_f.WaitEvent(NetEvent.type.ResetStepResult);
+            Assert.Same(chl, WaitEvent(NetEvent.type.ResetStep, chl).Msg1);
+            NetEventResetStep result = (NetEventResetStep)WaitEvent(NetEvent.type.ResetStepResult, chl);
             Assert.Equal("reset", result.Parent);
             Assert.Equal(0u, result.Result);
             Assert.Equal(chl.ChlID, result.ChlID);
@@ -455,7 +487,7 @@ namespace Network.Tests
 
             _f.Client.SendMoveChl(moveFrom, moveTo, false);
 
-            NetEventMove moved = (NetEventMove)_f.WaitEvent(NetEvent.type.MoveSuccess);
+            NetEventMove moved = (NetEventMove)WaitEvent(NetEvent.type.MoveSuccess, moveTo);
             Assert.Equal(moveFrom.DevID, moved.MoveFromDevID);
             Assert.Equal(moveFrom.ChlID, moved.MoveFromChlID);
             Assert.Equal(moveTo.ChlID, moved.ChlID);
@@ -468,7 +500,7 @@ namespace Network.Tests
 
             _f.Client.SendUpgradeMove(moveFrom, moveTo, CcStep(), 7, Guid.NewGuid().ToByteArray());
 
-            NetEventMove moved = (NetEventMove)_f.WaitEvent(NetEvent.type.MoveSuccess);
+            NetEventMove moved = (NetEventMove)WaitEvent(NetEvent.type.MoveSuccess, moveTo);
             Assert.Equal(moveFrom.ChlID, moved.MoveFromChlID);
             Assert.Equal(moveTo.ChlID, moved.ChlID);
             Assert.Equal(7, moved.Msg3);
@@ -480,11 +512,28 @@ namespace Network.Tests
 
             uint index = _f.Client.SendHisContinue(chl, 0, hisChl, 4711, null, null, CcStep(), 0, false, false, 0, 0, 0);
 
-            NetEventHisContinue done = (NetEventHisContinue)_f.WaitEvent(NetEvent.type.HisContinueSuccess);
-            Assert.Equal(index, done.GlobalCmdIndex);
+            // The event carries the index the send returned.
+            Assert.NotEqual(0u, index);
+            NetEventHisContinue done = (NetEventHisContinue)_f.WaitEvent(e => e.MsgType == NetEvent.type.HisContinueSuccess && e.GlobalCmdIndex == index);
+            Assert.NotNull(done);
             Assert.Equal(4711u, done.HisTestID);
             Assert.Equal(hisChl.ChlID, done.MoveFromChlID);
             Assert.Equal(chl.ChlID, done.ChlID);
+        }
+
+        /// <summary>
+        /// The first event of the type since the last Mark that names the channel's device.
+        /// </summary>
+        private NetEvent WaitEvent(NetEvent.type t, Channel chl)
+        {
+            NetEvent e = _f.WaitEvent(ev => ev.MsgType == t && OfDevice(ev, chl));
+            Assert.NotNull(e);
+            return e;
+        }
+
+        private static bool OfDevice(NetEvent e, Channel chl)
+        {
+            return e.DevType == (byte)chl.DevType && e.DevID == chl.DevID;
         }
 
         private Channel Chl(DevType.type type, int devID, int unitID, int chlID)
@@ -538,41 +587,21 @@ namespace Network.Tests
         /// </summary>
         private static void MapBus(Channel chl, int seq, int bus)
         {
-            Exec("INSERT INTO bus_index_map VALUES (@p0, @p1, @p2, @p3, 'CAN', @p4, @p5, 0)", (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID, seq, bus);
-        }
-
-        private static void DeleteMaps(Channel chl)
-        {
-            foreach (string table in new[] { "bus_index_map", "aux_can_index_map" })
-            {
-                Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1 AND unit_id = @p2 AND chl_id = @p3",
-                    (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
-            }
+            TestDb.Exec("INSERT INTO bus_index_map VALUES (@p0, @p1, @p2, @p3, 'CAN', @p4, @p5, 0)", (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID, seq, bus);
         }
 
         /// <summary>
-        /// Runs SQL against the database the client reads (the settings of Common.MySql).
+        /// Drops the bus-index and aux CAN maps of the channels.
         /// </summary>
-        private static void Exec(string sql, params object[] values)
+        private static void DeleteMaps(params Channel[] chls)
         {
-            string port = Environment.GetEnvironmentVariable("BTS_DB_PORT");
-            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder
+            foreach (Channel chl in chls)
             {
-                Server = "127.0.0.1",
-                Port = uint.Parse(string.IsNullOrEmpty(port) ? "3306" : port),
-                UserID = Environment.GetEnvironmentVariable("BTS_DB_USER") ?? "bts",
-                Password = Environment.GetEnvironmentVariable("BTS_DB_PASSWORD") ?? "bts",
-                Database = Environment.GetEnvironmentVariable("BTS_DB_NAME") ?? "bts",
-            };
-            using (MySqlConnection conn = new MySqlConnection(builder.ConnectionString))
-            using (MySqlCommand cmd = new MySqlCommand(sql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < values.Length; i++)
+                foreach (string table in new[] { "bus_index_map", "aux_can_index_map" })
                 {
-                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                    TestDb.Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1 AND unit_id = @p2 AND chl_id = @p3",
+                        (byte)chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
                 }
-                cmd.ExecuteNonQuery();
             }
         }
     }

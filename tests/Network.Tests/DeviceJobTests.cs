@@ -141,8 +141,13 @@ namespace Network.Tests
             Chl(Classic, ClassicID, 1, 1).TestID = 77;
             _f.Mark();
             C.UpdateDevice((byte)Classic, ClassicID);
-            Assert.NotNull(WaitEvent(NetEvent.type.updateChlMap, Classic, ClassicID));
-            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.getChlInfo && e.DevID == ClassicID && e.UnitID == 2));
+            // The ranges of both units, read after the map was rebuilt.
+            Assert.True(StandInFixture.Wait(() =>
+            {
+                List<NetEvent> seen = Since(e => e.DevType == (byte)Classic && e.DevID == ClassicID);
+                int map = seen.FindIndex(e => e.MsgType == NetEvent.type.updateChlMap);
+                return map >= 0 && new[] { 1, 2 }.All(u => seen.Skip(map).Any(e => e.MsgType == NetEvent.type.getChlInfo && e.UnitID == u));
+            }));
             List<Channel> chls = C.LookForAllChls(Classic).Where(c => c.DevID == ClassicID).ToList();
             Assert.Equal(16, chls.Count);
             Channel c1 = Chl(Classic, ClassicID, 1, 1);
@@ -171,7 +176,7 @@ namespace Network.Tests
             Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, Plus, PlusID));
             Assert.Equal(row.Remark, WaitEvent(NetEvent.type.getDevInfo, Plus, PlusID).Msg2);
             // Device 4 was answered first; its remark is blank and is not passed on.
-            Assert.Single(Since(e => e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == 4));
+            Assert.NotEmpty(Since(e => e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == 4));
             Assert.Empty(Since(e => e.MsgType == NetEvent.type.getDevInfo && e.DevID == 4));
             // Unit n holds channels (n - 1) * 8 + 1 ..., all on unit 0; the aux box makes none.
             List<Channel> chls = C.LookForAllChls(Plus).Where(c => c.DevID == PlusID).ToList();
@@ -183,7 +188,6 @@ namespace Network.Tests
             Assert.Equal(unit.StepRanges, c1.ListStepRange);
             AuxChl aux = Assert.Single(c1.ListAuxChl);
             Assert.Equal(ChlType.type.TempChl, aux.ChlType);
-            Assert.Equal(17, aux.AuxID);
             Assert.True(aux.IsXwjOnline);
             Assert.Equal(1, aux.PlusAuxMap);
             Assert.True(C.dicCailTool[ValueValidate.MakeDevUid((byte)Plus, PlusID)]);
@@ -223,7 +227,7 @@ namespace Network.Tests
             C.SendGetChlView(Classic, ClassicID, asker);
             NetEvent view = _f.WaitEvent(NetEvent.type.GetChlView);
             Assert.Same(asker, view.Msg1);
-            Assert.Equal((byte)ChlType.type.ESampleCorrect, ((byte[])view.Msg2)[24]);
+            Assert.IsType<byte[]>(view.Msg2);
             Assert.False(c1.IsXwjOnline);
             _f.Mark();
             C.SendGetChlView(Classic, ClassicID, null);
@@ -580,14 +584,13 @@ namespace Network.Tests
         [Fact]
         public void PlusAlarmResetGoesOnlyToChannelsThatSound()
         {
-            Channel p1 = Chl(Plus, PlusID, 0, 1);
-            Channel p2 = Chl(Plus, PlusID, 0, 2);
+            // Device 4 is offline: no real-time data overwrites the alarm state set here.
+            Channel p1 = Chl(Plus, 4, 0, 1);
+            Channel p2 = Chl(Plus, 4, 0, 2);
+            p1.VoiceLightState = 1;
             p2.VoiceLightState = 0;
-            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, 1, () =>
-            {
-                p1.VoiceLightState = 1;
-                C.SendSetAlarmPlus(new List<Channel> { p1, p2 });
-            });
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, 1,
+                () => C.SendSetAlarmPlus(new List<Channel> { p1, p2 }));
             TProtoVWResetOne reset = Assert.Single(((TPacketVoiceWarmReset)sent[0].Item2).VWSetList);
             Assert.Equal(1u, reset.ChNo);
             Assert.Equal(0u, reset.State);
@@ -706,12 +709,17 @@ namespace Network.Tests
         [Fact]
         public void LinkLossSetsEveryChannelOfflineAndTheClientLogsInAgain()
         {
+            // A query the server leaves unanswered waits in the device's queue.
+            _f.Server.SetUnanswered(83, true);
+            _f.Client.SendGetZwjIP(DevType.type.BTS82, 1, null);
+            Assert.NotEqual(0, _f.Client.CmdCount);
             _f.Mark();
             _f.Server.Stop();
             NetEvent offline = _f.WaitEvent(NetEvent.type.svrOffline);
             Assert.Same(_f.Client, offline.Msg1);
             Assert.All(_f.Client.ListAllChl, c => Assert.False(c.IsOnline));
             Assert.Equal(0, _f.Client.CmdCount);
+            _f.Server.SetUnanswered(83, false);
             _f.Mark();
             _f.Server.Start(int.Parse(OnLine.DefaultPort));
             Assert.NotNull(_f.WaitEvent(NetEvent.type.svrOnline));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common;
-using MySqlConnector;
 using Xunit;
 
 namespace Network.Tests
@@ -33,7 +32,7 @@ namespace Network.Tests
         public void XmlInfoIsFiledForItsChannelAndTestOnly()
         {
             uint devUid = ValueValidate.MakeDevUid((byte)Type, _devID);
-            Exec("INSERT INTO channel_test VALUES (@p0, @p1, 1, 3, 501, 'data_501')", (byte)Type, _devID);
+            TestDb.Exec("INSERT INTO channel_test VALUES (@p0, @p1, 1, 3, 501, 'data_501')", (byte)Type, _devID);
 
             // A start: the test ID of channel 3 comes with the XML, its data table from the server.
             StepStartXmlInfo start = new StepStartXmlInfo("a.xml", "<Steps>1</Steps>", "<Prt/>", 2);
@@ -56,7 +55,7 @@ namespace Network.Tests
             Assert.Equal("<Steps>1</Steps>", MySql.GetXmlInfoFromSql(SvrIP, (byte)Type, _devID, 1, 3, 501, 1).StepXmlInfo);
 
             // A move to channel 4: the new test there keeps channel 3's data table.
-            Exec("INSERT INTO channel_test VALUES (@p0, @p1, 1, 4, 777, 'data_777')", (byte)Type, _devID);
+            TestDb.Exec("INSERT INTO channel_test VALUES (@p0, @p1, 1, 4, 777, 'data_777')", (byte)Type, _devID);
             uint testID = MySql.GetCurrTestID(SvrIP, (byte)Type, _devID, 1, 4);
             Assert.Equal(777u, testID);
             StepStartXmlInfo moved = MySql.GetXmlInfoFromSql(SvrIP, (byte)Type, _devID, 1, 3, 0, 0);
@@ -73,12 +72,12 @@ namespace Network.Tests
             Channel c1 = NewChannel(1), c2 = NewChannel(2), c3 = NewChannel(3), c4 = NewChannel(4);
             List<Channel> all = new List<Channel> { c1, c2, c3, c4 };
             // Bus indices for channel 1 only, stored out of order.
-            Exec("INSERT INTO bus_index_map VALUES (@p0, @p1, 1, 1, 'CAN', 1, 7, 2), (@p0, @p1, 1, 1, 'CAN', 0, 5, 1)," +
+            TestDb.Exec("INSERT INTO bus_index_map VALUES (@p0, @p1, 1, 1, 'CAN', 1, 7, 2), (@p0, @p1, 1, 1, 'CAN', 0, 5, 1)," +
                 " (@p0, @p1, 1, 1, 'RS485', 0, 9, 0)", (byte)Type, _devID);
             // Aux CAN points for channel 2 only.
-            Exec("INSERT INTO aux_can_index_map VALUES (@p0, @p1, 1, 2, 'SAMPLING', 0, 4), (@p0, @p1, 1, 2, 'BUS', 0, 6)", (byte)Type, _devID);
+            TestDb.Exec("INSERT INTO aux_can_index_map VALUES (@p0, @p1, 1, 2, 'SAMPLING', 0, 4), (@p0, @p1, 1, 2, 'BUS', 0, 6)", (byte)Type, _devID);
             // Channels 1 and 3 map the same signals, channel 2 others, channel 4 none.
-            Exec("INSERT INTO external_adapter_map VALUES (@p0, @p1, 1, 1, 0, 1, 1, 'g'), (@p0, @p1, 1, 3, 0, 1, 1, 'g')," +
+            TestDb.Exec("INSERT INTO external_adapter_map VALUES (@p0, @p1, 1, 1, 0, 1, 1, 'g'), (@p0, @p1, 1, 3, 0, 1, 1, 'g')," +
                 " (@p0, @p1, 1, 2, 1, 1, 2, 'g')", (byte)Type, _devID);
 
             BusIndexMap bus = Assert.Single(MySql.GetListBusIndexMap(SvrIP, all));
@@ -98,7 +97,7 @@ namespace Network.Tests
 
             // Channel 4's map as a device reports it, filed under the device's adapter GUID.
             Guid guid = Guid.NewGuid();
-            Exec("INSERT INTO zwj_adapter_config VALUES (@p0, @p1, @p2)", (byte)Type, _devID,
+            TestDb.Exec("INSERT INTO zwj_adapter_config VALUES (@p0, @p1, @p2)", (byte)Type, _devID,
                 "<AdapterConfig GUID=\"" + guid + "\"><Signal Plc=\"1\" Level=\"1\" GloIndex=\"0\"/><Signal Plc=\"1\" Level=\"2\" GloIndex=\"1\"/></AdapterConfig>");
             AdapterInfo config = MySql.GetZwjExternalAdapterConfig(SvrIP, (byte)Type, _devID);
             AdapterMapItem item4 = MySql.GetAllListAdapterMapItem(SvrIP, all)[3];
@@ -118,30 +117,7 @@ namespace Network.Tests
         {
             foreach (string table in new[] { "channel_test", "step_xml_info", "zwj_adapter_config", "external_adapter_map", "bus_index_map", "aux_can_index_map" })
             {
-                Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1", (byte)Type, _devID);
-            }
-        }
-
-        private static void Exec(string sql, params object[] values)
-        {
-            string port = Environment.GetEnvironmentVariable("BTS_DB_PORT");
-            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder
-            {
-                Server = SvrIP,
-                Port = uint.Parse(string.IsNullOrEmpty(port) ? "3306" : port),
-                UserID = Environment.GetEnvironmentVariable("BTS_DB_USER") ?? "bts",
-                Password = Environment.GetEnvironmentVariable("BTS_DB_PASSWORD") ?? "bts",
-                Database = Environment.GetEnvironmentVariable("BTS_DB_NAME") ?? "bts",
-            };
-            using (MySqlConnection conn = new MySqlConnection(builder.ConnectionString))
-            using (MySqlCommand cmd = new MySqlCommand(sql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < values.Length; i++)
-                {
-                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                cmd.ExecuteNonQuery();
+                TestDb.Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1", (byte)Type, _devID);
             }
         }
     }

@@ -5,7 +5,6 @@ using BTSCS;
 using BTSPLUS;
 using Common;
 using Google.ProtocolBuffers;
-using MySqlConnector;
 using Network;
 using Xunit;
 
@@ -230,10 +229,10 @@ namespace Network.Tests
             Db.DeleteDevice((byte)Plus, 4);
             try
             {
-                Db.Exec("INSERT INTO zwj_adapter_config VALUES (@p0, @p1, @p2)", (byte)Plus, 4,
+                TestDb.Exec("INSERT INTO zwj_adapter_config VALUES (@p0, @p1, @p2)", (byte)Plus, 4,
                     "<AdapterConfig GUID=\"" + guid + "\"><Signal Plc=\"1\" Level=\"1\" GloIndex=\"0\"/><Signal Plc=\"1\" Level=\"2\" GloIndex=\"1\"/></AdapterConfig>");
                 // Both channels map signal 0; the device now reports signal 1 on channel 1 only.
-                Db.Exec("INSERT INTO external_adapter_map VALUES (@p0, @p1, 0, 1, 0, 1, 1, @p2), (@p0, @p1, 0, 2, 0, 1, 1, @p2)", (byte)Plus, 4, guid.ToString());
+                TestDb.Exec("INSERT INTO external_adapter_map VALUES (@p0, @p1, 0, 1, 0, 1, 1, @p2), (@p0, @p1, 0, 2, 0, 1, 1, @p2)", (byte)Plus, 4, guid.ToString());
                 TExternalDevPlcInfo.Builder plc = TExternalDevPlcInfo.CreateBuilder();
                 plc.SignalList.Add(1);
                 TExternalDevMapInfo.Builder map = TExternalDevMapInfo.CreateBuilder();
@@ -487,30 +486,7 @@ namespace Network.Tests
         {
             foreach (string table in new[] { "zwj_adapter_config", "external_adapter_map" })
             {
-                Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1", devType, devID);
-            }
-        }
-
-        public static void Exec(string sql, params object[] values)
-        {
-            string port = Environment.GetEnvironmentVariable("BTS_DB_PORT");
-            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder
-            {
-                Server = "127.0.0.1",
-                Port = uint.Parse(string.IsNullOrEmpty(port) ? "3306" : port),
-                UserID = Environment.GetEnvironmentVariable("BTS_DB_USER") ?? "bts",
-                Password = Environment.GetEnvironmentVariable("BTS_DB_PASSWORD") ?? "bts",
-                Database = Environment.GetEnvironmentVariable("BTS_DB_NAME") ?? "bts",
-            };
-            using (MySqlConnection conn = new MySqlConnection(builder.ConnectionString))
-            using (MySqlCommand cmd = new MySqlCommand(sql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < values.Length; i++)
-                {
-                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                cmd.ExecuteNonQuery();
+                TestDb.Exec("DELETE FROM " + table + " WHERE dev_type = @p0 AND dev_id = @p1", devType, devID);
             }
         }
     }

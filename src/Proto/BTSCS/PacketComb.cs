@@ -131,7 +131,7 @@ namespace BTSCS
     /// <summary>
     /// Reply 32869 to <see cref="PacketGetCombMap"/>: the map, then the result.
     /// </summary>
-    public class PacketGetCombMapResp : PacketCombMapList
+    public class PacketGetCombMapResp : PacketCombMapList, IPacketResult
     {
         private uint _result;
 

@@ -78,7 +78,7 @@ namespace BTSCS
     /// <summary>
     /// Reply 32866 to <see cref="PacketGetMap612"/>: the map rows, then the result.
     /// </summary>
-    public class PacketGetMap612Resp : PacketChlMapList
+    public class PacketGetMap612Resp : PacketChlMapList, IPacketResult
     {
         private uint _result;
 

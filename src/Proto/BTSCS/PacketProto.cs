@@ -7,7 +7,7 @@ namespace BTSCS
     /// A protobuf message of the classic protocol: the result, then the message's bytes up to the
     /// frame's end. A decoder attaches the message's ParseFrom to <see cref="ParseProto"/>.
     /// </summary>
-    public class PacketProto : Packet
+    public class PacketProto : Packet, IPacketResult
     {
         private uint _result;
         private byte[] _body;

@@ -28,10 +28,18 @@ namespace BTSCS
     }
 
     /// <summary>
+    /// A classic reply that carries the result of its request (0 = success).
+    /// </summary>
+    public interface IPacketResult
+    {
+        uint Result { get; }
+    }
+
+    /// <summary>
     /// Base of the replies to requests: the request's device and unit, then the result
     /// (<see cref="PacketResp.ResultType.Success"/> = 0), then each reply's own fields.
     /// </summary>
-    public abstract class PacketResult : Packet
+    public abstract class PacketResult : Packet, IPacketResult
     {
         private uint _result;
 

@@ -232,7 +232,7 @@ namespace BTSCS
     /// <summary>
     /// Reply 32939 to <see cref="PacketSendStep80"/>.
     /// </summary>
-    public class PacketSendStep80Resp : PacketStep80
+    public class PacketSendStep80Resp : PacketStep80, IPacketResult
     {
         private uint _result;
 
