@@ -14,9 +14,10 @@ using Xunit;
 namespace Network.Tests
 {
     /// <summary>
-    /// Devices and their data (J2, J4-J8, J20-J32): heartbeat and server health, the device maps,
-    /// the channel view, selection and real-time data, parallel groups, reserved pauses,
-    /// device info, versions, serial numbers, IP, ID, restart, alarms, lights, clock and TFTP.
+    /// Devices and their data (J2, J4-J8, J20-J26, J28-J32): heartbeat and server health, the
+    /// device maps, the channel view, selection and real-time data, parallel groups, reserved
+    /// pauses, device info, versions, serial numbers, IP, ID, restart, alarms, lights, clock and
+    /// TFTP. Requests that raise nothing are checked as the stand-in server hears them.
     /// </summary>
     public class DeviceJobTests : IClassFixture<StandInFixture>
     {
