@@ -19,14 +19,20 @@ namespace Network.Tests
     {
         private const DevType.type Classic = DevType.type.BTS82;
         private const ushort ClassicID = 1;
+        private const DevType.type Series83 = DevType.type.BTS83;
+        private const ushort Series83ID = 2;
         private const DevType.type Plus = DevType.type.BTS85;
         private const ushort PlusID = 3;
+        private const ushort PutFile = (ushort)Cmd.CmdPlus.PUT_FILE;
+        private const ushort SearchBms = (ushort)Cmd.CmdPlus.SEARCH_BMS;
 
         private readonly StandInFixture _f;
 
         public SettingsJobTests(StandInFixture f)
         {
             _f = f;
+            // The fixture can hand the client over before the Plus device's channels are read.
+            StandInFixture.Wait(() => C.LookForChls(Plus, PlusID).Count > 0 && C.LookForChls(Classic, ClassicID).Count == 16);
         }
 
         private Client C
@@ -71,6 +77,15 @@ namespace Network.Tests
         private List<NetEvent> Since(NetEvent.type t)
         {
             return Since(e => e.MsgType == t);
+        }
+
+        /// <summary>
+        /// The requests of the code to the device that the server heard since the index from.
+        /// </summary>
+        private List<string> Heard(int from, ushort code, DevType.type devType, ushort devID)
+        {
+            string dev = " dev " + (byte)devType + "/" + devID + " ";
+            return _f.Server.Heard().Skip(from).Where(l => l.StartsWith("req " + code + " ") && l.Contains(dev)).ToList();
         }
 
         // J33
@@ -143,6 +158,48 @@ namespace Network.Tests
             Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(3, (int)e.Msg3));
         }
 
+        // J34, J35
+
+        [Fact]
+        public void UnansweredFirmwareIsSentOnceMoreThenTimesOutAndIsDropped()
+        {
+            int from = _f.Server.Heard().Count;
+            // The main unit of the classic device (78), the sub units of the 83-series device (150)
+            // and of the Plus device (file blocks): three queues that time out side by side.
+            ushort[] codes = { 78, 150, PutFile };
+            foreach (ushort code in codes)
+            {
+                _f.Server.SetUnanswered(code, true);
+            }
+            try
+            {
+                _f.Mark();
+                C.SendUpdateZwj((byte)Classic, ClassicID, new byte[100]);
+                // Queued behind the upgrade: it goes out once the upgrade is dropped.
+                C.SendFormationResult(Classic, ClassicID, 2, 3, false, new[] { 1 });
+                C.SendUpdateXwj((byte)Series83, Series83ID, new List<byte> { 0x01 }, new byte[100], ChlType.type.NONE);
+                C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x01 }, new byte[100], ChlType.type.NONE);
+
+                NetEvent zwj = _f.WaitEvent(NetEvent.type.UpdateZwjTimeOut);
+                Assert.NotNull(zwj);
+                Assert.Equal((byte)Classic, zwj.DevType);
+                Assert.Equal(ClassicID, zwj.DevID);
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.UpdateXwjTimeOut && e.DevType == (byte)Series83 && e.DevID == Series83ID));
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.UpdateXwjTimeOut && e.DevType == (byte)Plus && e.DevID == PlusID));
+                Assert.Equal(2, Heard(from, 78, Classic, ClassicID).Count);
+                Assert.Equal(2, Heard(from, 150, Series83, Series83ID).Count);
+                Assert.Equal(2, Heard(from, PutFile, Plus, PlusID).Count);
+            }
+            finally
+            {
+                foreach (ushort code in codes)
+                {
+                    _f.Server.SetUnanswered(code, false);
+                }
+            }
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.FormationResult));
+        }
+
         // J36
 
         [Fact]
@@ -185,6 +242,48 @@ namespace Network.Tests
             PacketSearchBmsIdResp resp = Assert.IsType<PacketSearchBmsIdResp>(e.Msg1);
             Assert.Equal(Plus, resp.DeviceType);
             Assert.Equal(PlusID, resp.DevID);
+        }
+
+        [Fact]
+        public void UnansweredBmsIdSearchIsSentOnceMoreThenFails()
+        {
+            int from = _f.Server.Heard().Count;
+            _f.Server.SetUnanswered(SearchBms, true);
+            try
+            {
+                _f.Mark();
+                C.SendSearchBmsIdPlus(PlusChannels(4), new List<SearchBmsID> { new SearchBmsID() });
+                Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdFail));
+                Assert.Equal(2, Heard(from, SearchBms, Plus, PlusID).Count);
+            }
+            finally
+            {
+                _f.Server.SetUnanswered(SearchBms, false);
+            }
+        }
+
+        [Fact]
+        public void FailedBmsIdSearchIsReportedForItsDevice()
+        {
+            _f.Server.SetFailing(SearchBms, true);
+            try
+            {
+                _f.Mark();
+                C.SendSearchBmsIdPlus(PlusChannels(5), new List<SearchBmsID> { new SearchBmsID() });
+                C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x01 }, new byte[1], ChlType.type.NONE);
+                // The reply's failure, well before a time-out could fail the search.
+                NetEvent e = _f.WaitEvent(NetEvent.type.SearchBmsIdFail, 1);
+                Assert.NotNull(e);
+                Assert.Equal((byte)Plus, e.DevType);
+                Assert.Equal(PlusID, e.DevID);
+                Assert.Equal(1u, e.Result);
+            }
+            finally
+            {
+                _f.Server.SetFailing(SearchBms, false);
+            }
+            // The upgrade queued behind goes out once the search has left the queue.
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.SendUpdateXwj && e.DevID == PlusID));
         }
 
         // J40
@@ -292,6 +391,29 @@ namespace Network.Tests
             Assert.Single(Since(NetEvent.type.SendAdapterJsonConfSuccess));
         }
 
+        [Fact]
+        public void FailedPlcConfigBlockFailsTheJsonAndFreesTheQueue()
+        {
+            _f.Server.SetFailing(PutFile, true);
+            try
+            {
+                _f.Mark();
+                C.SendSendAllPlcConfigJsonPlus((byte)Plus, PlusID, "{\"plc\":\"" + new string('x', 2048) + "\"}");
+                C.SendSearchBmsIdPlus(PlusChannels(6), new List<SearchBmsID> { new SearchBmsID() });
+                NetEvent e = _f.WaitEvent(NetEvent.type.SendAdapterJsonConfFail);
+                Assert.NotNull(e);
+                Assert.Equal(PlusID, e.DevID);
+                Assert.Equal(1u, (uint)e.Msg1);
+                // Behind it in the queue: sent on the failure, not after a time-out.
+                Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdSuccess, 1));
+            }
+            finally
+            {
+                _f.Server.SetFailing(PutFile, false);
+            }
+            Assert.Empty(Since(e => e.MsgType == NetEvent.type.failedSendStep || e.MsgType == NetEvent.type.SendAdapterJsonConfSuccess));
+        }
+
         // J43
 
         [Fact]
@@ -328,6 +450,37 @@ namespace Network.Tests
             C.SendTempMapPlus((byte)Plus, PlusID, items, TempBoxMap.Action.SetMap, OtherDev.type.WaterProbe);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.SetTempBoxResult));
             Assert.Equal(new[] { "5-1", "5-2", "6-3" }, dev.DicOtherDevMap[OtherDev.type.WaterProbe].Select(t => t.FloorID + "-" + t.ChlID).OrderBy(k => k));
+        }
+
+        [Fact]
+        public void FailedMapRaisesTheFailureOfItsKindAndIsNotKept()
+        {
+            Device dev = C.LookForDev(Plus, PlusID);
+            TempBoxMapItem chamber = new TempBoxMapItem { DevType = Plus, DevID = PlusID, ChlID = 5, ThermostatID = 1, FloorID = 4, OtherDevType = OtherDev.type.TempBox };
+            TempBoxMapItem probe = new TempBoxMapItem { DevType = Plus, DevID = PlusID, ChlID = 5, FloorID = 7, OtherDevType = OtherDev.type.WaterProbe };
+            _f.Server.SetFailing(538, true);
+            try
+            {
+                _f.Mark();
+                C.SendTempMapPlus((byte)Plus, PlusID, new List<TempBoxMapItem> { chamber }, TempBoxMap.Action.SetMap, OtherDev.type.TempBox);
+                C.SendTempMapPlus((byte)Plus, PlusID, new List<TempBoxMapItem> { probe }, TempBoxMap.Action.SetMap, OtherDev.type.WaterProbe);
+                // The replies come in order: the probe map's is the last.
+                NetEvent probeFailed = _f.WaitEvent(NetEvent.type.failedSendWaterMap);
+                Assert.NotNull(probeFailed);
+                Assert.Equal(PlusID, probeFailed.DevID);
+                Assert.Equal(1u, (uint)probeFailed.Msg1);
+            }
+            finally
+            {
+                _f.Server.SetFailing(538, false);
+            }
+            NetEvent chamberFailed = Assert.Single(Since(NetEvent.type.failedSendTempMap));
+            Assert.Equal(1u, (uint)chamberFailed.Msg1);
+            // Both still report their result; nothing is stored.
+            Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SetTempBoxResult).Count == 2));
+            Assert.Equal(new[] { 1u, 1u }, Since(NetEvent.type.SetTempBoxResult).Select(e => (uint)e.Msg1));
+            Assert.Empty(Since(NetEvent.type.updateTempBoxMap));
+            Assert.Null(dev.TempMap.LookForChl(0, 5));
         }
 
         // J44
@@ -376,6 +529,47 @@ namespace Network.Tests
             Assert.True(StandInFixture.Wait(() => C.LookForChls(Classic, ClassicID).Count == 16));
         }
 
+        [Fact]
+        public void ChannelMapToDbGoesPastAFailedDeleteAndAFailedSetStillRereadsTheDevice()
+        {
+            List<PacketDelChlMap.ChlMap> old = new List<PacketDelChlMap.ChlMap> { new PacketDelChlMap.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
+            List<PacketSetChlMapDb.ChlMap> now = new List<PacketSetChlMapDb.ChlMap> { new PacketSetChlMapDb.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
+            Func<NetEvent, bool> reread = e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic;
+            int from = _f.Server.Heard().Count;
+            // The delete (107) and the set (106) of the queued write, then the direct write (221).
+            ushort[] codes = { 107, 106, 221 };
+            foreach (ushort code in codes)
+            {
+                _f.Server.SetFailing(code, true);
+            }
+            try
+            {
+                _f.Mark();
+                C.SendSetChlMapDb(Classic, ClassicID, old, now);
+                NetEvent failed = _f.WaitEvent(NetEvent.type.failedSetMapDb);
+                Assert.NotNull(failed);
+                Assert.Equal(1u, (uint)failed.Msg1);
+                Assert.Single(Heard(from, 106, Classic, ClassicID));
+                Assert.NotNull(_f.WaitEvent(reread));
+                Assert.Empty(Since(NetEvent.type.successSetMapDb));
+
+                _f.Mark();
+                C.SendSetMapDbEx(Classic, ClassicID, new List<ProtocSetMapToDBEx.Types.ChlMap> { ProtocSetMapToDBEx.Types.ChlMap.CreateBuilder().SetSubDevID(1).SetMainChlMap(1).SetRealChlID(0).Build() });
+                failed = _f.WaitEvent(NetEvent.type.failedSetMapDb);
+                Assert.NotNull(failed);
+                Assert.Equal(1u, (uint)failed.Msg1);
+                Assert.NotNull(_f.WaitEvent(reread));
+            }
+            finally
+            {
+                foreach (ushort code in codes)
+                {
+                    _f.Server.SetFailing(code, false);
+                }
+            }
+            Assert.True(StandInFixture.Wait(() => C.LookForChls(Classic, ClassicID).Count == 16));
+        }
+
         // J46
 
         [Fact]
@@ -392,6 +586,31 @@ namespace Network.Tests
             Assert.Equal(PlusID, e.DevID);
             Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.DevInfoPlus && e2.DevID == PlusID));
             Assert.Empty(Since(NetEvent.type.failedSendMap));
+        }
+
+        [Fact]
+        public void FailedAuxMapIsReportedAndTheDeviceInfoIsNotReread()
+        {
+            TProtoAuxChlMap.Builder aux = TProtoAuxChlMap.CreateBuilder();
+            aux.MainChlID = 1;
+            TPacketSetAuxMap.Builder b = TPacketSetAuxMap.CreateBuilder();
+            b.AuxChlMapList.Add(aux.Build());
+            _f.Server.SetFailing((ushort)Cmd.CmdPlus.SET_MAP, true);
+            try
+            {
+                _f.Mark();
+                C.SendSetMapPlus(Plus, PlusID, b.Build());
+                NetEvent e = _f.WaitEvent(NetEvent.type.failedSendMap);
+                Assert.NotNull(e);
+                Assert.Equal(PlusID, e.DevID);
+                Assert.Equal(1u, e.Result);
+            }
+            finally
+            {
+                _f.Server.SetFailing((ushort)Cmd.CmdPlus.SET_MAP, false);
+            }
+            Drain();
+            Assert.Empty(Since(e => e.MsgType == NetEvent.type.successSendMap || (e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == PlusID)));
         }
 
         // J47

@@ -14,8 +14,17 @@ namespace Network.Tests
     /// </summary>
     public sealed class StandInFixture : IDisposable
     {
+        /// <summary>
+        /// Events the server's timer brings every second, whatever the client asked.
+        /// </summary>
+        private static readonly NetEvent.type[] Periodic =
+        {
+            NetEvent.type.RecRtData, NetEvent.type.ServiceStatus, NetEvent.type.ClientHeartBeatResp, NetEvent.type.PrtChanged,
+        };
+
         private readonly List<NetEvent> _events = new List<NetEvent>();
         private int _mark;
+        private DateTime _lastDiscovery = DateTime.Now;
 
         public StandInFixture()
         {
@@ -27,12 +36,16 @@ namespace Network.Tests
                 lock (_events)
                 {
                     _events.Add(e);
+                    if (!Periodic.Contains(e.MsgType))
+                    {
+                        _lastDiscovery = DateTime.Now;
+                    }
                     Monitor.PulseAll(_events);
                 }
             };
-            // Each device's map and channel info follow the device list.
-            Wait(() => Client.LookForAllDev(DevType.type.All).Where(d => d.IsOnline).All(d => Client.LookForAllChls(d.DevType).Any(c => c.DevID == d.DevID))
-                && Client.LookForAllDev(DevType.type.All).Count > 0);
+            // Each device's maps, channel info and device info follow the device list in several
+            // replies: the client is ready when they have stopped for a second.
+            Wait(() => Client.LookForAllDev(DevType.type.All).Count > 0 && DateTime.Now - _lastDiscovery > TimeSpan.FromSeconds(1), 20);
         }
 
         public Server Server { get; }
