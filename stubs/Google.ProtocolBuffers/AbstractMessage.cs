@@ -19,9 +19,13 @@ namespace Google.ProtocolBuffers
 
         /// <summary>
         /// The message's one field list: one call on the walker per field, in field-number
-        /// order. It both encodes and decodes the message.
+        /// order. It both encodes and decodes the message. A message with no fields (a reply
+        /// whose result travels in its packet's header) keeps this default.
         /// </summary>
-        protected abstract void Fields(FieldWalker w);
+        protected virtual void Fields(FieldWalker w)
+        {
+            // No fields to walk.
+        }
 
         /// <summary>
         /// True if the field was set by a builder or came in on the wire.

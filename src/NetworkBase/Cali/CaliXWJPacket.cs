@@ -71,6 +71,7 @@ namespace NetworkBase
         /// </summary>
         protected virtual void Fields(PacketIO io)
         {
+            // A packet with no body fields keeps this default.
         }
 
         private void Header(PacketIO io, ref byte bodyLen)

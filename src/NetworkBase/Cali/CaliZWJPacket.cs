@@ -78,6 +78,7 @@ namespace NetworkBase
         /// </summary>
         protected virtual void Fields(PacketIO io)
         {
+            // A packet with no body fields keeps this default.
         }
 
         private static int HeaderLength(int version)

@@ -84,11 +84,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocBonCtrl81Resp : GeneratedMessage<ProtocBonCtrl81Resp, ProtocBonCtrl81Resp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocBonCtrl81Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocBonCtrl81Resp, Builder>
         {

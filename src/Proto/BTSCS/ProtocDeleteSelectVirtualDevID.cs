@@ -60,11 +60,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocDeleteSelectVirtualDevIDResp : GeneratedMessage<ProtocDeleteSelectVirtualDevIDResp, ProtocDeleteSelectVirtualDevIDResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocDeleteSelectVirtualDevIDResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocDeleteSelectVirtualDevIDResp, Builder>
         {

@@ -112,11 +112,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocPLCFormationResultResp : GeneratedMessage<ProtocPLCFormationResultResp, ProtocPLCFormationResultResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocPLCFormationResultResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocPLCFormationResultResp, Builder>
         {

@@ -126,11 +126,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocReserveStop82Resp : GeneratedMessage<ProtocReserveStop82Resp, ProtocReserveStop82Resp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocReserveStop82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocReserveStop82Resp, Builder>
         {

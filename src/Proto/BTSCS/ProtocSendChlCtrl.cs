@@ -82,11 +82,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSendChlCtrlResp : GeneratedMessage<ProtocSendChlCtrlResp, ProtocSendChlCtrlResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocSendChlCtrlResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSendChlCtrlResp, Builder>
         {

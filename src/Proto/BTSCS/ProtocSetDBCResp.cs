@@ -7,11 +7,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetDBCResp : GeneratedMessage<ProtocSetDBCResp, ProtocSetDBCResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocSetDBCResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetDBCResp, Builder>
         {

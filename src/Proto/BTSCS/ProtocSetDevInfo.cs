@@ -58,11 +58,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetDevInfoResp : GeneratedMessage<ProtocSetDevInfoResp, ProtocSetDevInfoResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocSetDevInfoResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetDevInfoResp, Builder>
         {

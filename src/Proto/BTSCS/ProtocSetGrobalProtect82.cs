@@ -57,11 +57,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetGrobalProtect82Resp : GeneratedMessage<ProtocSetGrobalProtect82Resp, ProtocSetGrobalProtect82Resp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocSetGrobalProtect82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetGrobalProtect82Resp, Builder>
         {

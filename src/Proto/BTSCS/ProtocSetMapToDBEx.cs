@@ -137,11 +137,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetMapToDBExResp : GeneratedMessage<ProtocSetMapToDBExResp, ProtocSetMapToDBExResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocSetMapToDBExResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetMapToDBExResp, Builder>
         {

@@ -7,11 +7,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetStepGlobalResp : GeneratedMessage<ProtocSetStepGlobalResp, ProtocSetStepGlobalResp.Builder>
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the reply's result and device travel in the packet header.
-        }
-
         /// <summary>Builds a <see cref="ProtocSetStepGlobalResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetStepGlobalResp, Builder>
         {

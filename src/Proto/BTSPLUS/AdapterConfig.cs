@@ -6,11 +6,6 @@ namespace BTSPLUS
     public sealed class TPacketGetAdapterConfig
         : GeneratedMessage<TPacketGetAdapterConfig, TPacketGetAdapterConfig.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the header names the device.
-        }
-
         /// <summary>Builds a <see cref="TPacketGetAdapterConfig"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetAdapterConfig, Builder>
         {

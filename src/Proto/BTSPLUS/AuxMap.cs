@@ -30,11 +30,6 @@ namespace BTSPLUS
     public sealed class TRespSetAuxMap
         : GeneratedMessage<TRespSetAuxMap, TRespSetAuxMap.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespSetAuxMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetAuxMap, Builder>
         {

@@ -29,11 +29,6 @@ namespace BTSPLUS
     /// <summary>Reply RESP_STOP.</summary>
     public sealed class TRespStop : GeneratedMessage<TRespStop, TRespStop.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespStop"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStop, Builder>
         {
@@ -66,11 +61,6 @@ namespace BTSPLUS
     public sealed class TRespResume
         : GeneratedMessage<TRespResume, TRespResume.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespResume"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespResume, Builder>
         {
@@ -110,11 +100,6 @@ namespace BTSPLUS
     /// <summary>Reply RESP_JUMP.</summary>
     public sealed class TRespJump : GeneratedMessage<TRespJump, TRespJump.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespJump"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespJump, Builder>
         {
@@ -147,11 +132,6 @@ namespace BTSPLUS
     public sealed class TRespClear
         : GeneratedMessage<TRespClear, TRespClear.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespClear"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespClear, Builder>
         {
@@ -162,11 +142,6 @@ namespace BTSPLUS
     public sealed class TRespStepReset
         : GeneratedMessage<TRespStepReset, TRespStepReset.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespStepReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStepReset, Builder>
         {
@@ -176,11 +151,6 @@ namespace BTSPLUS
     /// <summary>Reply RESP_MOVE.</summary>
     public sealed class TRespMove : GeneratedMessage<TRespMove, TRespMove.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespMove"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespMove, Builder>
         {

@@ -6,11 +6,6 @@ namespace BTSPLUS
     public sealed class TRespSetDbc
         : GeneratedMessage<TRespSetDbc, TRespSetDbc.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespSetDbc"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetDbc, Builder>
         {

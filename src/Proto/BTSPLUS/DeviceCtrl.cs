@@ -34,11 +34,6 @@ namespace BTSPLUS
     public sealed class TRespSetDevID
         : GeneratedMessage<TRespSetDevID, TRespSetDevID.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespSetDevID"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetDevID, Builder>
         {
@@ -49,11 +44,6 @@ namespace BTSPLUS
     public sealed class TPacketRestart
         : GeneratedMessage<TPacketRestart, TPacketRestart.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the header names the device.
-        }
-
         /// <summary>Builds a <see cref="TPacketRestart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketRestart, Builder>
         {
@@ -64,11 +54,6 @@ namespace BTSPLUS
     public sealed class TRespRestart
         : GeneratedMessage<TRespRestart, TRespRestart.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespRestart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespRestart, Builder>
         {
@@ -139,11 +124,6 @@ namespace BTSPLUS
     public sealed class TRespLighten
         : GeneratedMessage<TRespLighten, TRespLighten.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespLighten"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespLighten, Builder>
         {
@@ -214,11 +194,6 @@ namespace BTSPLUS
     public sealed class TRespVoiceWarmReset
         : GeneratedMessage<TRespVoiceWarmReset, TRespVoiceWarmReset.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespVoiceWarmReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespVoiceWarmReset, Builder>
         {
@@ -290,11 +265,6 @@ namespace BTSPLUS
     /// <summary>Reply RESP_SET_RTC.</summary>
     public sealed class TRespRtc : GeneratedMessage<TRespRtc, TRespRtc.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespRtc"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespRtc, Builder>
         {

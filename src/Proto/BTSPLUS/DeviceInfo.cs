@@ -27,11 +27,6 @@ namespace BTSPLUS
     public sealed class TPacketGetDeviceInfo
         : GeneratedMessage<TPacketGetDeviceInfo, TPacketGetDeviceInfo.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the header names the device.
-        }
-
         /// <summary>Builds a <see cref="TPacketGetDeviceInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetDeviceInfo, Builder>
         {

@@ -8,11 +8,6 @@ namespace BTSPLUS
     public sealed class TPacketGetDeviceList
         : GeneratedMessage<TPacketGetDeviceList, TPacketGetDeviceList.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the header names the device.
-        }
-
         /// <summary>Builds a <see cref="TPacketGetDeviceList"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetDeviceList, Builder>
         {
@@ -173,11 +168,6 @@ namespace BTSPLUS
     public sealed class TPacketDeleteOfflineDev
         : GeneratedMessage<TPacketDeleteOfflineDev, TPacketDeleteOfflineDev.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the header names the device.
-        }
-
         /// <summary>Builds a <see cref="TPacketDeleteOfflineDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketDeleteOfflineDev, Builder>
         {
@@ -188,11 +178,6 @@ namespace BTSPLUS
     public sealed class TRespDeleteOfflineDev
         : GeneratedMessage<TRespDeleteOfflineDev, TRespDeleteOfflineDev.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespDeleteOfflineDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespDeleteOfflineDev, Builder>
         {
@@ -206,11 +191,6 @@ namespace BTSPLUS
     public sealed class TPacketSelectDev
         : GeneratedMessage<TPacketSelectDev, TPacketSelectDev.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the header names the device.
-        }
-
         /// <summary>Builds a <see cref="TPacketSelectDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketSelectDev, Builder>
         {
@@ -221,11 +201,6 @@ namespace BTSPLUS
     public sealed class TRespSelectDev
         : GeneratedMessage<TRespSelectDev, TRespSelectDev.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespSelectDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSelectDev, Builder>
         {

@@ -396,11 +396,6 @@ namespace BTSPLUS
     public sealed class TRespESFileInfo
         : GeneratedMessage<TRespESFileInfo, TRespESFileInfo.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespESFileInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespESFileInfo, Builder>
         {

@@ -140,11 +140,6 @@ namespace BTSPLUS
     public sealed class TRespRemarkInfo
         : GeneratedMessage<TRespRemarkInfo, TRespRemarkInfo.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespRemarkInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespRemarkInfo, Builder>
         {
@@ -155,11 +150,6 @@ namespace BTSPLUS
     public sealed class TRespStepData
         : GeneratedMessage<TRespStepData, TRespStepData.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespStepData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStepData, Builder>
         {
@@ -170,11 +160,6 @@ namespace BTSPLUS
     public sealed class TRespSetStepDBC
         : GeneratedMessage<TRespSetStepDBC, TRespSetStepDBC.Builder>, ProtoInterface
     {
-        protected override void Fields(FieldWalker w)
-        {
-            // No fields: the outcome is in the reply header (Result, ResultEx, ResultStr).
-        }
-
         /// <summary>Builds a <see cref="TRespSetStepDBC"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetStepDBC, Builder>
         {
