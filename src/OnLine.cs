@@ -206,6 +206,7 @@ namespace Network
             {
                 if (_tcp == tcp && !_disposed)
                 {
+                    CloseLink();
                     OnDisconnet();
                 }
             }
@@ -276,11 +277,10 @@ namespace Network
         }
 
         /// <summary>
-        /// The link dropped: closes it, and the timer connects again.
+        /// The link dropped and is already closed; the link's thread connects again.
         /// </summary>
         protected virtual void OnDisconnet()
         {
-            CloseLink();
         }
 
         /// <summary>
@@ -288,7 +288,6 @@ namespace Network
         /// </summary>
         protected virtual void ResendCmd()
         {
-            LogDebug("ResendCmd");
         }
 
         /// <summary>
@@ -296,7 +295,6 @@ namespace Network
         /// </summary>
         protected virtual void SendCmdHeartBeat()
         {
-            LogDebug("SendCmdHeartBeat");
         }
 
         private void CloseLink()

@@ -30,7 +30,7 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void InfThenTestStartUpdatesTheStateAndADropIsReported()
+        public void InfThenTestStartUpdatesTheStateAndADropIsReportedAndReconnected()
         {
             TcpListener fixture = new TcpListener(IPAddress.Loopback, 8100);
             fixture.Start();
@@ -58,8 +58,17 @@ namespace Network.Tests
                     Send(stream, "TestStart");
                     WaitFor(() => client.Startsignset == KbClient.Scommand.start);
                     Assert.Equal(KbClient.Scommanderror.nostatus, client.ClError);
+                    Assert.True(client.Connected);
+                    fixture.Stop();
                 }
                 WaitFor(() => offline);
+                Assert.False(client.Connected);
+                // The fixture comes back: the client connects again.
+                fixture.Start();
+                using (TcpClient again = fixture.AcceptTcpClient())
+                {
+                    WaitFor(() => client.Connected);
+                }
             }
             finally
             {
