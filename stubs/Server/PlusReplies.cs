@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BTSCS;
 using BTSPLUS;
 using Common;
 using Google.ProtocolBuffers;
@@ -84,6 +85,17 @@ namespace StandInServer
                 }
                 info.AddXwjInfo(x.Build());
             }
+            AuxMapOf(d).ForEach(map => info.AddAuxChlMap(map));
+            GroupsPlus(d).ForEach(group => info.AddParallel(group));
+            return info.Build();
+        }
+
+        /// <summary>
+        /// The Plus aux map of the table: each main channel with its aux channels.
+        /// </summary>
+        private static List<TProtoAuxChlMap> TableAuxMap(DeviceEntry d)
+        {
+            List<TProtoAuxChlMap> maps = new List<TProtoAuxChlMap>();
             foreach (IGrouping<ChannelEntry, AuxEntry> group in d.AuxChannels().GroupBy(a => a.Main))
             {
                 TProtoAuxChlMap.Builder map = TProtoAuxChlMap.CreateBuilder();
@@ -95,9 +107,9 @@ namespace StandInServer
                     one.DataType = (TDataType)aux.DataType;
                     map.AuxChlList.Add(one.Build());
                 }
-                info.AddAuxChlMap(map.Build());
+                maps.Add(map.Build());
             }
-            return info.Build();
+            return maps;
         }
 
         /// <summary>
@@ -119,16 +131,12 @@ namespace StandInServer
                 u.StepRanges.ForEach(r => x.AddCurrRange(r));
                 info.AddXwjInfo(x.Build());
             }
-            foreach (ChannelEntry chl in d.Channels())
+            foreach (PacketChlMapList.ChlMap row in MapRows(d))
             {
-                info.AddChlMap(TProtoChlMap83.CreateBuilder().SetUnitID((uint)chl.Unit.No).SetChlID((uint)chl.ChlID)
-                    .SetRealChlID((uint)chl.RealChlID).Build());
-                foreach (AuxEntry a in d.AuxOf(chl))
-                {
-                    info.AddChlMap(TProtoChlMap83.CreateBuilder().SetAuxID((uint)a.AuxID).SetUnitID((uint)chl.Unit.No).SetChlID((uint)chl.ChlID)
-                        .SetRealChlID((uint)a.RealChlID).SetChlType((uint)a.Unit.AuxType).Build());
-                }
+                info.AddChlMap(TProtoChlMap83.CreateBuilder().SetAuxID(row.AuxChlMap).SetUnitID(row.SubDevID).SetChlID(row.MainChlMap)
+                    .SetRealChlID(row.RealChlID).SetChlType(row.ChlType).Build());
             }
+            Groups83(d).ForEach(chl => info.AddParalInfo(chl));
             return info.Build();
         }
 

@@ -44,7 +44,6 @@ namespace StandInServer
             { 111, Start70 },
             { 113, ChlInfo },
             { 119, Alarms },
-            { 116, Popedom },
             { 133, (c, req, r) => Fill(r, "Ver", Text(Unit(c, req, req.UnitID).SoftVersion)) },
             { 180, VersionInfo },
             { 189, Start80 },
@@ -80,7 +79,8 @@ namespace StandInServer
         {
             NetworkBase.Packet reply = Catalog.NewReply(req);
             Filler filler;
-            return Special.TryGetValue(req.Code, out filler) ? filler(c, req, reply).ToList() : new List<NetworkBase.Packet> { reply };
+            bool filled = Special.TryGetValue(req.Code, out filler) || Kept.TryGetValue(req.Code, out filler);
+            return filled ? filler(c, req, reply).ToList() : new List<NetworkBase.Packet> { reply };
         }
 
         /// <summary>
@@ -180,15 +180,6 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// Users and groups: none, in one last fragment.
-        /// </summary>
-        private static IEnumerable<NetworkBase.Packet> Popedom(Connection c, Request req, NetworkBase.Packet reply)
-        {
-            byte[] none = PacketGetPopedomResp.EncodeBuf(new List<PacketGetPopedomResp.UGroupInfo>(), new List<PacketGetPopedomResp.UserInfo>());
-            return Fill(reply, "EndFlag", PacketGetPopedomResp.endFlag.MaxOnePacket, "DataBuf", none);
-        }
-
-        /// <summary>
         /// The global protection as the device now holds it: the one just sent.
         /// </summary>
         private static IEnumerable<NetworkBase.Packet> GlobalPrt(Connection c, Request req, NetworkBase.Packet reply)
@@ -247,13 +238,18 @@ namespace StandInServer
             }
         }
 
-        /// <summary>
-        /// The classic map: each main channel, then its aux channels.
-        /// </summary>
         private static IEnumerable<NetworkBase.Packet> ChlMap(Connection c, Request req, NetworkBase.Packet reply)
         {
-            DeviceEntry d = Dev(c, req);
-            List<PacketChlMapList.ChlMap> rows = ((PacketGetMap612Resp)reply).ListChlMap;
+            ((PacketGetMap612Resp)reply).ListChlMap.AddRange(MapRows(Dev(c, req)));
+            yield return reply;
+        }
+
+        /// <summary>
+        /// The classic map of the table: each main channel, then its aux channels.
+        /// </summary>
+        private static List<PacketChlMapList.ChlMap> TableMap(DeviceEntry d)
+        {
+            List<PacketChlMapList.ChlMap> rows = new List<PacketChlMapList.ChlMap>();
             foreach (ChannelEntry chl in d.Channels())
             {
                 rows.Add(new PacketChlMapList.ChlMap
@@ -271,7 +267,7 @@ namespace StandInServer
                     ChlType = (byte)a.Unit.AuxType,
                 }));
             }
-            yield return reply;
+            return rows;
         }
 
         private static IEnumerable<NetworkBase.Packet> SubDevList(Connection c, Request req, NetworkBase.Packet reply)

@@ -332,7 +332,7 @@ namespace Network.Tests
         // J20
 
         [Fact]
-        public void ClassicParallelGroupIsSetWithItsFirstChannelAsMainAndDeleted()
+        public void ClassicParallelGroupIsSetWithItsFirstChannelAsMainKeptOverAReloadAndDeleted()
         {
             Channel c1 = Chl(Classic, ClassicID, 1, 1);
             Channel c2 = Chl(Classic, ClassicID, 1, 2);
@@ -346,11 +346,25 @@ namespace Network.Tests
             Assert.NotNull(_f.WaitEvent(NetEvent.type.updateParal));
             Assert.Equal(new[] { c2, c3 }, c1.ParallChls);
             Assert.Same(c1, c3.ParallMainChl);
+            // The reloaded map's new channels get the group back from the server.
+            _f.Mark();
+            C.UpdateDevice((byte)Classic, ClassicID);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.updateParal));
+            c1 = Chl(Classic, ClassicID, 1, 1);
+            c2 = Chl(Classic, ClassicID, 1, 2);
+            Assert.Equal(new[] { c2, Chl(Classic, ClassicID, 1, 3) }, c1.ParallChls);
             _f.Mark();
             C.SendDelParalDB(c1);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.DelParalToDb));
             Assert.Empty(c1.ParallChls);
             Assert.Null(c2.ParallMainChl);
+            // Deleted on the server too: the next reload, whose channel view comes after the
+            // groups, links nothing.
+            _f.Mark();
+            C.UpdateDevice((byte)Classic, ClassicID);
+            Assert.NotNull(WaitEvent(NetEvent.type.UpdateDevCailToolStatus, Classic, ClassicID));
+            Assert.Empty(Since(e => e.MsgType == NetEvent.type.updateParal));
+            Assert.Empty(Chl(Classic, ClassicID, 1, 1).ParallChls);
         }
 
         [Fact]
@@ -364,11 +378,24 @@ namespace Network.Tests
             Assert.Equal(1, (int)_f.WaitEvent(NetEvent.type.SetParalToDb).Msg3);
             Assert.Equal(new[] { p2 }, p1.ParallChls);
             Assert.Same(p1, p2.ParallMainChl);
+            // The device info rebuilds the channels with the group the server keeps.
+            _f.Mark();
+            C.SendGetPlusDevInfo(Plus, PlusID);
+            Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, Plus, PlusID));
+            p1 = Chl(Plus, PlusID, 0, 1);
+            p2 = Chl(Plus, PlusID, 0, 2);
+            Assert.Equal(new[] { p2 }, p1.ParallChls);
             _f.Mark();
             C.SendDelParalDB(p1);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.DelParalToDb));
             Assert.Empty(p1.ParallChls);
             Assert.Null(p2.ParallMainChl);
+            _f.Mark();
+            C.SendGetPlusDevInfo(Plus, PlusID);
+            Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, Plus, PlusID));
+            p1 = Chl(Plus, PlusID, 0, 1);
+            p2 = Chl(Plus, PlusID, 0, 2);
+            Assert.Empty(p1.ParallChls);
             _f.Server.SetFailing((ushort)BTSPLUS.Cmd.CmdPlus.SET_PARALDB, true);
             try
             {
@@ -423,28 +450,46 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void ReservedPauseQueryAnswersItsAsker()
+        public void ReservedPauseQueryAnswersItsAskerWithThePauseSetUntilItIsCancelled()
         {
+            ReservePause pause = new ReservePause { TimeOut = 30, HaveTimeOut = true };
+            pause.ListReserveStepOrCycle.Add(new ReservePause.ReservePauseStepOrCycle { StepID = 4, CycleID = 2 });
+            List<byte> buf = new List<byte>();
+            pause.Encode(buf);
+            // Channels the other pause test leaves alone.
+            List<Channel> chls = new List<Channel> { Chl(Classic, ClassicID, 1, 2), Chl(Plus, PlusID, 0, 2) };
             object asker = new object();
+            C.SendReservePause(chls, pause, ReservePause.Action.eSet);
             _f.Mark();
-            C.SendGetReservePause(Chl(Classic, ClassicID, 1, 2), asker);
-            C.SendGetReservePause(Chl(Plus, PlusID, 0, 2), asker);
+            C.SendGetReservePause(chls[0], asker);
+            C.SendGetReservePause(chls[1], asker);
             NetEvent classic = _f.WaitEvent(NetEvent.type.getReservePause);
             Assert.Same(asker, classic.Msg2);
-            Assert.Equal(2, ((ProtocGetReserveStop82Resp)classic.Msg3).ChannelID);
-            NetEvent plus = _f.WaitEvent(NetEvent.type.getReservePausePlus);
-            Assert.Equal(2u, ((TRespReserveGet)plus.Msg3).ChNo);
+            ProtocGetReserveStop82Resp classicPause = (ProtocGetReserveStop82Resp)classic.Msg3;
+            Assert.Equal(2, classicPause.ChannelID);
+            Assert.Equal((int)ReservePause.Action.eSet, classicPause.ReserveStopOpType);
+            Assert.Equal(buf, classicPause.ReserveStopBuf.ToByteArray());
+            TRespReserveGet plusPause = (TRespReserveGet)_f.WaitEvent(NetEvent.type.getReservePausePlus).Msg3;
+            Assert.Equal(2u, plusPause.ChNo);
+            Assert.Equal(new[] { 4u, 2u, 30u }, new[] { plusPause.StepReserve.StepNo, plusPause.StepReserve.CycleNo, plusPause.TimeOut });
+            // A cancel leaves nothing to report.
+            C.SendReservePause(chls, pause, ReservePause.Action.eCancel);
+            _f.Mark();
+            C.SendGetReservePause(chls[0], asker);
+            C.SendGetReservePause(chls[1], asker);
+            Assert.Equal(0, ((ProtocGetReserveStop82Resp)_f.WaitEvent(NetEvent.type.getReservePause).Msg3).ReserveStopBufLen);
+            Assert.Equal(0u, ((TRespReserveGet)_f.WaitEvent(NetEvent.type.getReservePausePlus).Msg3).StepReserve.StepNo);
         }
 
         // J22
 
         [Fact]
-        public void RemarkGoesOutInUtf8AndTheDeviceInfoIsReadAgain()
+        public void RemarkGoesOutInUtf8AndIsReadBack()
         {
             _f.Mark();
             List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)ProtoType.ProtocSetDevInfo, 1, () => C.SendSetDevInfo(Classic, ClassicID, "电池柜 1"));
             Assert.Equal("电池柜 1", ((ProtocSetDevInfo)sent[0].Item2).Remark.ToStringUtf8());
-            Assert.Equal(Table.Find((int)Classic, ClassicID).Remark, WaitEvent(NetEvent.type.getDevInfo, Classic, ClassicID).Msg2);
+            Assert.Equal("电池柜 1", WaitEvent(NetEvent.type.getDevInfo, Classic, ClassicID).Msg2);
         }
 
         // J23

@@ -289,14 +289,23 @@ namespace Network.Tests
         // J40
 
         [Fact]
-        public void ZwjAdapterWithoutAConfigurationFails()
+        public void ZwjAdapterIsTheDevicesConfigurationOrFailsWithoutOne()
         {
+            Func<NetEvent, bool> answer = e => e.MsgType == NetEvent.type.GetZwjAdapterFail || e.MsgType == NetEvent.type.GetZwjAdapterSuccess;
             _f.Mark();
             C.SendGetZwjAdapter(PlusChannels(1));
-            NetEvent e = _f.WaitEvent(e2 => e2.MsgType == NetEvent.type.GetZwjAdapterFail || e2.MsgType == NetEvent.type.GetZwjAdapterSuccess);
-            Assert.NotNull(e);
-            Assert.Equal(NetEvent.type.GetZwjAdapterFail, e.MsgType);
-            Assert.Equal(PlusID, e.DevID);
+            NetEvent found = _f.WaitEvent(answer);
+            Assert.NotNull(found);
+            Assert.Equal(NetEvent.type.GetZwjAdapterSuccess, found.MsgType);
+            Assert.Equal(PlusID, found.DevID);
+            Assert.Equal(DeviceJobTests.Table.Find((int)Plus, PlusID).AdapterGuid, found.Msg1);
+            // The offline Plus device has no configuration.
+            _f.Mark();
+            C.SendGetZwjAdapter(new List<Channel> { C.LookForChl(Plus, 4, 0, 1) });
+            NetEvent none = _f.WaitEvent(answer);
+            Assert.NotNull(none);
+            Assert.Equal(NetEvent.type.GetZwjAdapterFail, none.MsgType);
+            Assert.Equal(4, none.DevID);
         }
 
         // J41
@@ -486,47 +495,84 @@ namespace Network.Tests
         // J44
 
         [Fact]
-        public void CombinedMapIsSetThenReadBack()
+        public void CombinedMapsAreReadBackAndDeletedAsTheServerKeepsThem()
         {
-            CombMap map = new CombMap { DevType = (byte)Classic, CombDevID = 7, CombUnitID = 1, CombChlID = 1, RealDevID = ClassicID, RealUnitID = 1, RealChlID = 2 };
+            Func<int, CombMap> map = id => new CombMap { DevType = (byte)Classic, CombDevID = (ushort)id, CombUnitID = 1, CombChlID = 1, RealDevID = ClassicID, RealUnitID = 1, RealChlID = (ushort)(id - 5) };
+            Func<int, Func<NetEvent, bool>> read = id => e => e.MsgType == NetEvent.type.updateChlMap && e.DevType == RealDevType.COMBIN && e.DevID == id;
             _f.Mark();
-            C.SendSetCombMap(7, new List<CombMap> { map });
+            C.SendSetCombMap(7, new List<CombMap> { map(7) });
             NetEvent dev = _f.WaitEvent(e => e.MsgType == NetEvent.type.updateDev && e.DevType == RealDevType.COMBIN);
             Assert.NotNull(dev);
             Assert.Equal(7, dev.DevID);
             Assert.Equal((byte)Classic, Convert.ToByte(dev.Msg2));
-            NetEvent read = _f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevType == RealDevType.COMBIN);
-            Assert.NotNull(read);
-            Assert.Equal(7, read.DevID);
+            Assert.NotNull(_f.WaitEvent(read(7)));
+            CombMap back = Assert.Single(C.LookForCombMap(7));
+            Assert.Equal(Tuple.Create(ClassicID, (byte)1, (ushort)2), Tuple.Create(back.RealDevID, back.RealUnitID, back.RealChlID));
+            Assert.Equal(new[] { 7 }, C.LookForCombDevIDByRealDevID((byte)Classic, ClassicID));
+            Assert.True(C.IsCombMapContains(7, (byte)Classic, ClassicID));
+            C.SendSetCombMap(8, new List<CombMap> { map(8) });
+            Assert.NotNull(_f.WaitEvent(read(8)));
+
+            int from = _f.Server.Heard().Count;
+            C.SendDelCombMap(7);
+            Assert.Equal(7, _f.WaitEvent(NetEvent.type.DelCombMap).DevID);
+            Assert.Single(Heard(from, 102, Classic, 7));
+            // The client drops its copy after raising the event.
+            Assert.True(StandInFixture.Wait(() => C.LookForCombMap(7).Count == 0));
+            // A client that logs in now learns what the server kept: device 8 only, whose map
+            // comes after the one 7 would have had.
+            using (Client other = new Client("127.0.0.1", null))
+            {
+                Assert.True(StandInFixture.Wait(() => other.LookForCombMap(8).Count == 1));
+                Assert.Equal(new[] { 8 }, other.LookForCombDevIDByRealDevID((byte)Classic, ClassicID));
+            }
+            _f.Mark();
+            C.SendDelCombMap(8);
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.DelCombMap));
         }
 
         // J45
 
-        [Fact]
-        public void ChannelMapToDbDeletesThenSetsAndRereadsTheDevice()
+        /// <summary>
+        /// Writes the map through the queued delete and set (107, 106) and waits for the re-read.
+        /// </summary>
+        private void SetChlMapDb(List<PacketChlMapList.ChlMap> old, List<PacketChlMapList.ChlMap> now)
         {
-            List<PacketDelChlMap.ChlMap> old = new List<PacketDelChlMap.ChlMap> { new PacketDelChlMap.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
-            List<PacketSetChlMapDb.ChlMap> now = new List<PacketSetChlMapDb.ChlMap> { new PacketSetChlMapDb.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
             _f.Mark();
             C.SendSetChlMapDb(Classic, ClassicID, old, now);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.successSetMapDb));
             Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic));
+        }
+
+        [Fact]
+        public void ChannelMapToDbDeletesThenSetsAndTheRereadShowsIt()
+        {
+            // An aux channel for channel 2-1, which has none, on a free real ID.
+            PacketChlMapList.ChlMap aux = new PacketChlMapList.ChlMap { SubDevID = 2, MainChlMap = 1, AuxChlMap = 1, RealChlID = 25, ChlType = (byte)ChlType.type.TempChl };
+            SetChlMapDb(new List<PacketChlMapList.ChlMap>(), new List<PacketChlMapList.ChlMap> { aux });
             Drain();
             // One success for the two stages.
             Assert.Single(Since(NetEvent.type.successSetMapDb));
             Assert.Empty(Since(NetEvent.type.failedSetMapDb));
-            Assert.True(StandInFixture.Wait(() => C.LookForChls(Classic, ClassicID).Count == 16));
+            Assert.Equal(25, Assert.Single(C.LookForChl(Classic, ClassicID, 2, 1).ListAuxChl).RealChlID);
+            Assert.Equal(16, C.LookForChls(Classic, ClassicID).Count);
+            SetChlMapDb(new List<PacketChlMapList.ChlMap> { aux }, new List<PacketChlMapList.ChlMap>());
+            Assert.Empty(C.LookForChl(Classic, ClassicID, 2, 1).ListAuxChl);
         }
 
         [Fact]
-        public void ChannelMapToDbExRereadsTheDevice()
+        public void ChannelMapToDbExWritesItsRowsAndTheRereadShowsThem()
         {
-            ProtocSetMapToDBEx.Types.ChlMap map = ProtocSetMapToDBEx.Types.ChlMap.CreateBuilder().SetSubDevID(1).SetMainChlMap(1).SetRealChlID(0).Build();
+            ProtocSetMapToDBEx.Types.ChlMap map = ProtocSetMapToDBEx.Types.ChlMap.CreateBuilder().SetSubDevID(2).SetMainChlMap(2).SetAuxChlMap(1)
+                .SetRealChlID(26).SetChlType((int)ChlType.type.TempChl).Build();
             _f.Mark();
             C.SendSetMapDbEx(Classic, ClassicID, new List<ProtocSetMapToDBEx.Types.ChlMap> { map });
             Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic));
             Assert.Empty(Since(NetEvent.type.failedSetMapDb));
-            Assert.True(StandInFixture.Wait(() => C.LookForChls(Classic, ClassicID).Count == 16));
+            AuxChl aux = Assert.Single(C.LookForChl(Classic, ClassicID, 2, 2).ListAuxChl);
+            Assert.Equal(Tuple.Create(26, ChlType.type.TempChl), Tuple.Create(aux.RealChlID, aux.ChlType));
+            SetChlMapDb(new List<PacketChlMapList.ChlMap> { new PacketChlMapList.ChlMap { SubDevID = 2, MainChlMap = 2, AuxChlMap = 1 } }, new List<PacketChlMapList.ChlMap>());
+            Assert.Empty(C.LookForChl(Classic, ClassicID, 2, 2).ListAuxChl);
         }
 
         [Fact]
@@ -572,13 +618,13 @@ namespace Network.Tests
 
         // J46
 
-        [Fact]
-        public void AuxMapOfAPlusDeviceSucceedsAndRereadsTheDeviceInfo()
+        /// <summary>
+        /// Sends the Plus device's aux map and waits for the device info it re-reads.
+        /// </summary>
+        private void SetMapPlus(IEnumerable<TProtoAuxChlMap> maps)
         {
-            TProtoAuxChlMap.Builder aux = TProtoAuxChlMap.CreateBuilder();
-            aux.MainChlID = 1;
             TPacketSetAuxMap.Builder b = TPacketSetAuxMap.CreateBuilder();
-            b.AuxChlMapList.Add(aux.Build());
+            maps.ToList().ForEach(m => b.AuxChlMapList.Add(m));
             _f.Mark();
             C.SendSetMapPlus(Plus, PlusID, b.Build());
             NetEvent e = _f.WaitEvent(NetEvent.type.successSendMap);
@@ -586,6 +632,24 @@ namespace Network.Tests
             Assert.Equal(PlusID, e.DevID);
             Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.DevInfoPlus && e2.DevID == PlusID));
             Assert.Empty(Since(NetEvent.type.failedSendMap));
+        }
+
+        [Fact]
+        public void AuxMapOfAPlusDeviceIsWhatTheRereadDeviceInfoShows()
+        {
+            List<TProtoAuxChlMap> before = C.LookForDev(Plus, PlusID).DevInfoPlus.DeviceInfo.AuxChlMapList.ToList();
+            // Channel 16 alone gets an aux channel: the first input of the aux box (ID 17).
+            TProtoAuxChl.Builder one = TProtoAuxChl.CreateBuilder();
+            one.AuxChlID = 17;
+            one.DataType = (TDataType)(ChlType.type.TempChl - 100);
+            TProtoAuxChlMap.Builder aux = TProtoAuxChlMap.CreateBuilder();
+            aux.MainChlID = 16;
+            aux.AuxChlList.Add(one.Build());
+            SetMapPlus(new[] { aux.Build() });
+            Assert.Equal(17, Assert.Single(PlusChannels(16)[0].ListAuxChl).AuxID);
+            Assert.Empty(PlusChannels(1)[0].ListAuxChl);
+            SetMapPlus(before);
+            Assert.Single(PlusChannels(1)[0].ListAuxChl);
         }
 
         [Fact]
@@ -616,29 +680,13 @@ namespace Network.Tests
         // J47
 
         [Fact]
-        public void PermissionsAreReadForTheAskerAndTheLastFragmentFreesTheQueue()
+        public void PermissionsAreWrittenAndReadBackForEachAskerInTurn()
         {
-            object first = new object();
-            object second = new object();
-            _f.Mark();
-            C.SendGetPopedom(new PacketGetPopedom(), first);
-            // Queued behind the first: sent only once its last fragment has come.
-            C.SendGetPopedom(new PacketGetPopedom(), second);
-            NetEvent e = _f.WaitEvent(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == second, 1);
-            Assert.NotNull(e);
-            NetEvent e1 = Assert.Single(Since(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == first));
-            Assert.Empty(Assert.IsType<List<PacketGetPopedomResp.UGroupInfo>>(e1.Msg1));
-            Assert.Empty(Assert.IsType<List<PacketGetPopedomResp.UserInfo>>(e1.Msg2));
-            Assert.Equal(0u, (uint)e1.Msg4);
-        }
-
-        [Fact]
-        public void PermissionsAreWritten()
-        {
+            PacketGetPopedomResp.UGroupInfo group = new PacketGetPopedomResp.UGroupInfo { IsAdmin = true, UserGroup = StrChg.StrToByte("ops") };
             PacketGetPopedomResp.UserInfo user = new PacketGetPopedomResp.UserInfo { User = StrChg.StrToByte("ann"), UserGroup = StrChg.StrToByte("ops") };
             PacketSetPopedom packet = new PacketSetPopedom
             {
-                DataBuf = PacketGetPopedomResp.EncodeBuf(new List<PacketGetPopedomResp.UGroupInfo>(), new List<PacketGetPopedomResp.UserInfo> { user }),
+                DataBuf = PacketGetPopedomResp.EncodeBuf(new List<PacketGetPopedomResp.UGroupInfo> { group }, new List<PacketGetPopedomResp.UserInfo> { user }),
             };
             object parent = new object();
             _f.Mark();
@@ -648,6 +696,19 @@ namespace Network.Tests
             Assert.Equal(0u, (uint)e.Msg1);
             Assert.Same(packet, Assert.IsType<CmdSetPopedom>(e.Msg2).Cmd);
             Assert.Same(parent, ((CmdSetPopedom)e.Msg2).ParentWnd);
+
+            object first = new object();
+            object second = new object();
+            _f.Mark();
+            C.SendGetPopedom(new PacketGetPopedom(), first);
+            // Queued behind the first: sent only once its last fragment has come.
+            C.SendGetPopedom(new PacketGetPopedom(), second);
+            Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == second, 1));
+            NetEvent e1 = Assert.Single(Since(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == first));
+            PacketGetPopedomResp.UGroupInfo groupBack = Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UGroupInfo>>(e1.Msg1));
+            Assert.Equal(Tuple.Create(true, "ops"), Tuple.Create(groupBack.IsAdmin, StrChg.ByteToStr(groupBack.UserGroup)));
+            Assert.Equal("ann", Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UserInfo>>(e1.Msg2)).UserStr);
+            Assert.Equal(0u, (uint)e1.Msg4);
         }
 
         // J48
