@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using BTSCS;
 using BTSPLUS;
 using Google.ProtocolBuffers;
@@ -144,7 +145,7 @@ namespace StandInServer
                 DeviceEntry d = _table.Find(req.DevType, req.DevID);
                 if (d != null)
                 {
-                    WorkState.Apply(d, req);
+                    WorkState.Apply(_table, d, req);
                 }
                 foreach (NetworkBase.Packet reply in Replies.Answer(this, req))
                 {
@@ -234,6 +235,14 @@ namespace StandInServer
             }
         }
 
+        /// <summary>
+        /// Sends what push makes after the delay, unless the client has gone by then.
+        /// </summary>
+        internal void Later(int milliseconds, Func<IEnumerable<NetworkBase.Packet>> push)
+        {
+            Task.Delay(milliseconds).ContinueWith(t => SendAll(push()));
+        }
+
         private void SendRealTime(object state)
         {
             List<Tuple<int, int>> selected;
@@ -242,14 +251,19 @@ namespace StandInServer
                 selected = _selected.ToList();
             }
             double seconds = (DateTime.Now - _start).TotalSeconds;
+            SendAll(selected.Select(s => _table.Find(s.Item1, s.Item2)).Where(d => d != null && d.Online).SelectMany(d => RealTime.Packets(d, seconds)));
+        }
+
+        /// <summary>
+        /// Writes packets the client did not ask for just now; a client that has gone gets none.
+        /// </summary>
+        private void SendAll(IEnumerable<NetworkBase.Packet> packets)
+        {
             try
             {
-                foreach (DeviceEntry d in selected.Select(s => _table.Find(s.Item1, s.Item2)).Where(d => d != null && d.Online))
+                foreach (NetworkBase.Packet packet in packets)
                 {
-                    foreach (NetworkBase.Packet packet in RealTime.Packets(d, seconds))
-                    {
-                        Send(packet);
-                    }
+                    Send(packet);
                 }
             }
             catch (IOException)

@@ -24,14 +24,22 @@ namespace StandInServer
             return Utf8(c.Table.BuildDate.ToString("yyyy-MM-dd HH:mm:ss"));
         }
 
+        /// <summary>
+        /// The devices; a push for each one the table marks abnormal follows.
+        /// </summary>
         private static IEnumerable<NetworkBase.Packet> PlusDeviceList(Connection c, Request req, NetworkBase.Packet reply)
         {
             TRespGetDeviceList.Builder b = TRespGetDeviceList.CreateBuilder();
             foreach (DeviceEntry d in c.Table.Devices)
             {
-                b.AddDevs(TDevParam.CreateBuilder().SetDevType(d.Type).SetDevID(d.ID).SetVersion(d.Version).SetOnLineStatus(d.Status).Build());
+                b.AddDevs(DevParam(d));
             }
-            return Proto(reply, b.Build());
+            return Proto(reply, b.Build()).Concat(Abnormal(c));
+        }
+
+        private static TDevParam DevParam(DeviceEntry d)
+        {
+            return TDevParam.CreateBuilder().SetDevType(d.Type).SetDevID(d.ID).SetVersion(d.Version).SetOnLineStatus(d.Status).Build();
         }
 
         /// <summary>

@@ -11,7 +11,8 @@ namespace StandInServer
     /// <summary>
     /// One round of real-time data for a device: classic devices get the 82/83 push (32980) per
     /// unit, Plus devices the RT push (<see cref="BTS.Cmd.CmdR.RT"/>). Every channel reports its
-    /// work state and step as the requests left them (<see cref="WorkState"/>); its voltage is 70 % of its unit's range plus 10 mV per real channel and a slow ripple, and each
+    /// work state and step as the requests left them (<see cref="WorkState"/>), a Plus row also its
+    /// alarm; its voltage is 70 % of its unit's range plus 10 mV per real channel and a slow ripple, and each
     /// aux input reads 25 (+ 0.5 per input). Classic rows carry volts, Plus rows whole 0.1 mV.
     /// </summary>
     internal static class RealTime
@@ -89,7 +90,7 @@ namespace StandInServer
             foreach (ChannelEntry chl in d.Channels())
             {
                 ChannelRun run = WorkState.Of(d, chl);
-                TProtoMainRt.Builder main = TProtoMainRt.CreateBuilder().SetChStatus(run.Raw(true))
+                TProtoMainRt.Builder main = TProtoMainRt.CreateBuilder().SetChStatus(run.Raw(true)).SetVoiceLightState(run.Alarm)
                     .SetVoltage((float)Math.Round(Volt(chl, seconds) * PlusVoltPerVolt))
                     .SetStepRunTime((ulong)seconds).SetTotolRunTime((ulong)seconds).SetReserveType(255);
                 if (run.StepID != 0)

@@ -44,6 +44,8 @@ namespace StandInServer
             { 111, Start70 },
             { 113, ChlInfo },
             { 119, Alarms },
+            { 145, Restart },
+            { 150, UpdateXwj },
             { 116, Popedom },
             { 133, (c, req, r) => Fill(r, "Ver", Text(Unit(c, req, req.UnitID).SoftVersion)) },
             { 180, VersionInfo },
@@ -71,6 +73,8 @@ namespace StandInServer
             { (ushort)Cmd.CmdPlus.START, (c, req, r) => Proto(r, TRespStart.CreateBuilder().SetTestId(NextTestID()).Build()) },
             { (ushort)Cmd.CmdPlus.SEND_GLOBAL_PRT, GlobalPrt },
             { (ushort)Cmd.CmdPlus.CALI, Calibration.Answer },
+            { (ushort)Cmd.CmdPlus.RESTART_ZWJ, Restart },
+            { (ushort)Cmd.CmdPlus.PUT_FILE, PutFile },
         };
 
         /// <summary>
@@ -213,13 +217,13 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// Every main channel of the device sounds its alarm (flag 1), so that a clear has
-        /// something to free.
+        /// Every main channel of the device with its alarm flags (<see cref="WorkState"/>).
         /// </summary>
         private static IEnumerable<NetworkBase.Packet> Alarms(Connection c, Request req, NetworkBase.Packet reply)
         {
-            ((PacketGetAlarmResp)reply).ListChl.AddRange(Dev(c, req).Channels()
-                .Select(chl => new AlarmChl { UnitID = (byte)chl.Unit.No, ChlID = (byte)chl.ChlID, Alarm = 1 }));
+            DeviceEntry d = Dev(c, req);
+            ((PacketGetAlarmResp)reply).ListChl.AddRange(d.Channels()
+                .Select(chl => new AlarmChl { UnitID = (byte)chl.Unit.No, ChlID = (byte)chl.ChlID, Alarm = (byte)WorkState.Of(d, chl).Alarm }));
             yield return reply;
         }
 
@@ -248,7 +252,7 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// The classic map: each main channel, then its aux channels.
+        /// The classic map: each main channel, then its aux channels; the aux ranges follow it.
         /// </summary>
         private static IEnumerable<NetworkBase.Packet> ChlMap(Connection c, Request req, NetworkBase.Packet reply)
         {
@@ -272,6 +276,10 @@ namespace StandInServer
                 }));
             }
             yield return reply;
+            foreach (NetworkBase.Packet frame in AuxRanges(d))
+            {
+                yield return frame;
+            }
         }
 
         private static IEnumerable<NetworkBase.Packet> SubDevList(Connection c, Request req, NetworkBase.Packet reply)

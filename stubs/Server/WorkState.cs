@@ -1,4 +1,5 @@
 // Part of the stand-in server: what each channel is doing, as the commands left it.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,7 @@ using Common;
 namespace StandInServer
 {
     /// <summary>
-    /// A main channel's test: whether it runs and at which step.
+    /// A main channel's test (whether it runs and at which step) and its sound/light alarm.
     /// </summary>
     public class ChannelRun
     {
@@ -18,6 +19,9 @@ namespace StandInServer
 
         /// <summary>The step the test is at; 0 while idle.</summary>
         public uint StepID { get; set; }
+
+        /// <summary>The alarm flags; 0 while the alarm is silent.</summary>
+        public uint Alarm { get; set; }
 
         /// <summary>
         /// The work state as the device reports it: Plus devices number their states otherwise
@@ -32,8 +36,12 @@ namespace StandInServer
     /// <summary>
     /// The channels' tests as the requests change them: a start sets its channels working at
     /// step 1, a stop stops the working ones, a continue sets the stopped ones working again, a
-    /// jump moves the working ones to its step, a clear makes them idle. The real-time data
-    /// reports them; a channel no request touched is idle.
+    /// jump moves the working ones to its step, a clear makes them idle; a move gives the
+    /// target the source's test and leaves the source idle; the continue of a move, upgrade
+    /// move, step reset or history (classic 179), a Plus step reset and a Plus history set
+    /// their channel working. The real-time data reports them; a channel no request touched is
+    /// idle. The alarms start as the table's units list them and change as the clears (classic
+    /// 120, Plus SET_ALARM) write them.
     /// </summary>
     internal static class WorkState
     {
@@ -42,7 +50,10 @@ namespace StandInServer
         private const ushort Continue = 13;
         private const ushort Start70 = 111;
         private const ushort Jump = 112;
+        private const ushort SetAlarm = 120;
         private const ushort ResetChlStatus = 151;
+        private const ushort Move = 178;
+        private const ushort SpecialContinue = 179;
         private const ushort Start80 = 189;
         private const ushort Jump83 = 236;
 
@@ -53,16 +64,17 @@ namespace StandInServer
         {
             lock (d.Runs)
             {
-                ChannelRun run;
-                return d.Runs.TryGetValue(chl.RealChlID, out run) ? new ChannelRun { Work = run.Work, StepID = run.StepID } : new ChannelRun();
+                ChannelRun run = Run(d, chl);
+                return new ChannelRun { Work = run.Work, StepID = run.StepID, Alarm = run.Alarm };
             }
         }
 
         /// <summary>
-        /// Changes the tests of the channels the request names, where the request starts, stops,
-        /// continues, jumps or clears.
+        /// Changes the tests or alarms of the channels the request names, where the request
+        /// starts, stops, continues, jumps, clears, moves or silences; a move's source may be on
+        /// another device of the table.
         /// </summary>
-        public static void Apply(DeviceEntry d, Request req)
+        public static void Apply(DeviceTable table, DeviceEntry d, Request req)
         {
             switch (req.Code)
             {
@@ -108,6 +120,82 @@ namespace StandInServer
                 case (ushort)Cmd.CmdPlus.CLEAR:
                     Set(d, Plus(d, req), null, WorkType.type.eNormal, 0);
                     break;
+                case Move:
+                    PacketMoveChl move = (PacketMoveChl)req.Packet;
+                    Carry(table.Find(move.FromDevType, move.FromDevID), c => c.Unit.No == move.FromUnitID && c.ChlID == move.FromChlID,
+                        table.Find(move.ToDevType, move.ToDevID), c => c.Unit.No == move.ToUnitID && c.ChlID == move.ToChlID);
+                    break;
+                case (ushort)Cmd.CmdPlus.MOVE:
+                    TPacketMove.Builder plusMove = ((TPacketMove)req.Message).ToBuilder();
+                    Carry(table.Find((int)plusMove.FromDevType, (int)plusMove.FromDevID), c => c.PlusChlID == plusMove.FromChNo,
+                        d, c => c.PlusChlID == plusMove.ToChNo);
+                    break;
+                case SpecialContinue:
+                    Set(d, Masked(d, req.UnitID, req.Mask("ChannelID")), null, WorkType.type.WorkingRecord, null);
+                    break;
+                case (ushort)Cmd.CmdPlus.RESET_STEP:
+                case (ushort)Cmd.CmdPlus.TF_CTNUE:
+                    Set(d, d.Channels().Where(c => c.PlusChlID == req.Number("ChNo")), null, WorkType.type.WorkingRecord, null);
+                    break;
+                case SetAlarm:
+                    foreach (AlarmChl a in Field<AlarmChl>(req, "ListChl"))
+                    {
+                        WriteAlarm(d, d.Channels().Where(c => c.Unit.No == a.UnitID && c.ChlID == a.ChlID), a.Alarm);
+                    }
+                    break;
+                case (ushort)Cmd.CmdPlus.SET_ALARM:
+                    foreach (TProtoVWResetOne one in Field<TProtoVWResetOne>(req, "VWSetList"))
+                    {
+                        WriteAlarm(d, d.Channels().Where(c => c.PlusChlID == one.ChNo), one.State);
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The channel's test, made when no request has touched it yet: idle, with the alarm the
+        /// table gives it. Call it with d.Runs locked.
+        /// </summary>
+        private static ChannelRun Run(DeviceEntry d, ChannelEntry chl)
+        {
+            ChannelRun run;
+            if (!d.Runs.TryGetValue(chl.RealChlID, out run))
+            {
+                uint alarm;
+                run = new ChannelRun { Alarm = chl.Unit.Alarms.TryGetValue(chl.ChlID, out alarm) ? alarm : 0 };
+                d.Runs.Add(chl.RealChlID, run);
+            }
+            return run;
+        }
+
+        /// <summary>
+        /// Moves the test of the source channel to the target channel; the source goes idle.
+        /// </summary>
+        private static void Carry(DeviceEntry from, Func<ChannelEntry, bool> source, DeviceEntry to, Func<ChannelEntry, bool> target)
+        {
+            if (from == null || to == null)
+            {
+                return;
+            }
+            foreach (ChannelEntry chl in from.Channels().Where(source))
+            {
+                ChannelRun run = Of(from, chl);
+                Set(from, new[] { chl }, null, WorkType.type.eNormal, 0);
+                Set(to, to.Channels().Where(target), null, run.Work, run.StepID);
+            }
+        }
+
+        /// <summary>
+        /// Gives the channels' alarms the flags written.
+        /// </summary>
+        private static void WriteAlarm(DeviceEntry d, IEnumerable<ChannelEntry> chls, uint alarm)
+        {
+            lock (d.Runs)
+            {
+                foreach (ChannelEntry chl in chls)
+                {
+                    Run(d, chl).Alarm = alarm;
+                }
             }
         }
 
@@ -121,12 +209,7 @@ namespace StandInServer
             {
                 foreach (ChannelEntry chl in chls)
                 {
-                    ChannelRun run;
-                    if (!d.Runs.TryGetValue(chl.RealChlID, out run))
-                    {
-                        run = new ChannelRun();
-                        d.Runs.Add(chl.RealChlID, run);
-                    }
+                    ChannelRun run = Run(d, chl);
                     if (from != null && run.Work != from)
                     {
                         continue;

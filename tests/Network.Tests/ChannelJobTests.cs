@@ -479,10 +479,12 @@ namespace Network.Tests
             Assert.Equal(0u, result.Result);
             Assert.Equal(chl.ChlID, result.ChlID);
             Assert.Same(step, result.Msg1);
+            Assert.True(StandInFixture.Wait(() => Now(chl)?.WorkTypee == WorkType.type.WorkingRecord));
         }
 
         private void MoveEndsOnTheTarget(Channel moveFrom, Channel moveTo)
         {
+            Running(moveFrom);
             _f.Mark();
 
             _f.Client.SendMoveChl(moveFrom, moveTo, false);
@@ -492,10 +494,13 @@ namespace Network.Tests
             Assert.Equal(moveFrom.ChlID, moved.MoveFromChlID);
             Assert.Equal(moveTo.ChlID, moved.ChlID);
             Assert.Equal(moveTo.ChlID, ((Channel)moved.Msg2).ChlID);
+            // The target goes on with the source's test, at the step the start set.
+            Assert.True(StandInFixture.Wait(() => Now(moveTo)?.WorkTypee == WorkType.type.WorkingRecord && Now(moveTo).StepID == 1));
         }
 
         private void UpgradeMoveEndsOnTheTarget(Channel moveFrom, Channel moveTo)
         {
+            Running(moveFrom);
             _f.Mark();
 
             _f.Client.SendUpgradeMove(moveFrom, moveTo, CcStep(), 7, Guid.NewGuid().ToByteArray());
@@ -504,6 +509,7 @@ namespace Network.Tests
             Assert.Equal(moveFrom.ChlID, moved.MoveFromChlID);
             Assert.Equal(moveTo.ChlID, moved.ChlID);
             Assert.Equal(7, moved.Msg3);
+            Assert.True(StandInFixture.Wait(() => Now(moveTo)?.WorkTypee == WorkType.type.WorkingRecord));
         }
 
         private void HistoryContinueReports(Channel chl, Channel hisChl)
@@ -519,6 +525,7 @@ namespace Network.Tests
             Assert.Equal(4711u, done.HisTestID);
             Assert.Equal(hisChl.ChlID, done.MoveFromChlID);
             Assert.Equal(chl.ChlID, done.ChlID);
+            Assert.True(StandInFixture.Wait(() => Now(chl)?.WorkTypee == WorkType.type.WorkingRecord));
         }
 
         /// <summary>
@@ -541,6 +548,15 @@ namespace Network.Tests
             Channel chl = _f.Client.LookForChl(type, devID, unitID, chlID);
             Assert.NotNull(chl);
             return chl;
+        }
+
+        /// <summary>
+        /// The channel as the client holds it now (a move reads the device's map again); null
+        /// while the map is rebuilt.
+        /// </summary>
+        private Channel Now(Channel chl)
+        {
+            return _f.Client.LookForChl(chl.DevType, chl.DevID, chl.UnitID, chl.ChlID);
         }
 
         /// <summary>

@@ -139,6 +139,7 @@ namespace Network.Tests
         public void ClassicDeviceIsReadAgainWithItsChannelsAuxChannelsAndRanges()
         {
             UnitEntry unit = Table.Find((int)Classic, ClassicID).Units[0];
+            UnitEntry box = Table.Find((int)Classic, ClassicID).Units.Single(u => u.Kind == UnitEntry.Aux);
             Chl(Classic, ClassicID, 1, 1).TestID = 77;
             _f.Mark();
             C.UpdateDevice((byte)Classic, ClassicID);
@@ -159,6 +160,9 @@ namespace Network.Tests
             AuxChl aux = Assert.Single(c1.ListAuxChl);
             Assert.Equal(ChlType.type.TempChl, aux.ChlType);
             Assert.Same(aux, c1.DicAuxChl[1]);
+            // The aux ranges come after the map.
+            Assert.Equal((uint)box.TempRange, aux.TempRange);
+            Assert.Equal((uint)box.VoltRange, aux.VoltRange);
             Assert.Empty(Chl(Classic, ClassicID, 2, 1).ListAuxChl);
         }
 
@@ -558,10 +562,21 @@ namespace Network.Tests
         // J28
 
         [Fact]
-        public void RestartGoesToClassicAndPlusDevices()
+        public void RestartGoesToClassicAndPlusDevicesWhichGoOfflineAndComeBack()
         {
-            Assert.Equal(ClassicID, Heard(145, 1, () => C.SendRestartZwj(Classic, ClassicID))[0].Item1.DevID);
+            _f.Mark();
+            Assert.Equal(Series83ID, Heard(145, 1, () => C.SendRestartZwj(Series83, Series83ID))[0].Item1.DevID);
             Assert.Equal(PlusID, Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESTART_ZWJ, 1, () => C.SendRestartZwj(Plus, PlusID))[0].Item1.DevID);
+            foreach (Tuple<DevType.type, ushort> dev in new[] { Tuple.Create(Series83, Series83ID), Tuple.Create(Plus, PlusID) })
+            {
+                Func<List<int>> status = () => Since(e => e.MsgType == NetEvent.type.OnUpDevStatus && e.DevType == (byte)dev.Item1 && e.DevID == dev.Item2)
+                    .Select(e => Convert.ToInt32(e.Msg1)).ToList();
+                Assert.True(StandInFixture.Wait(() => status().Count == 2));
+                Assert.Equal(new[] { 0, 1 }, status());
+                // Back online, the device is read again.
+                Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, dev.Item1, dev.Item2));
+                Assert.True(C.LookForDev(dev.Item1, dev.Item2).IsOnline);
+            }
         }
 
         // J29
@@ -583,18 +598,18 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void PlusAlarmResetGoesOnlyToChannelsThatSound()
+        public void PlusAlarmResetGoesOnlyToChannelsThatSoundAndSilencesThem()
         {
-            // Device 4 is offline: no real-time data overwrites the alarm state set here.
-            Channel p1 = Chl(Plus, 4, 0, 1);
-            Channel p2 = Chl(Plus, 4, 0, 2);
-            p1.VoiceLightState = 1;
-            p2.VoiceLightState = 0;
+            // The table sounds channel 2's alarm; the real-time data reports it.
+            uint flags = Table.Find((int)Plus, PlusID).Units[0].Alarms[2];
+            Assert.True(StandInFixture.Wait(() => Chl(Plus, PlusID, 0, 2)?.VoiceLightState == flags));
+            Assert.Equal(0u, Chl(Plus, PlusID, 0, 1).VoiceLightState);
             List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, 1,
-                () => C.SendSetAlarmPlus(new List<Channel> { p1, p2 }));
+                () => C.SendSetAlarmPlus(new List<Channel> { Chl(Plus, PlusID, 0, 1), Chl(Plus, PlusID, 0, 2) }));
             TProtoVWResetOne reset = Assert.Single(((TPacketVoiceWarmReset)sent[0].Item2).VWSetList);
-            Assert.Equal(1u, reset.ChNo);
+            Assert.Equal(2u, reset.ChNo);
             Assert.Equal(0u, reset.State);
+            Assert.True(StandInFixture.Wait(() => Chl(Plus, PlusID, 0, 2)?.VoiceLightState == 0));
         }
 
         // J30
@@ -689,6 +704,9 @@ namespace Network.Tests
             List<Channel> offline = c.LookForAllChls(DevType.type.BTS85).Where(chl => chl.DevID == 4).ToList();
             Assert.Equal(DeviceJobTests.Table.Find((int)DevType.type.BTS85, 4).Channels().Count, offline.Count);
             Assert.All(offline, chl => Assert.False(chl.IsOnline));
+            // The table marks it abnormal: the server says so after the device list.
+            TDevParam abnormal = (TDevParam)_f.WaitEvent(NetEvent.type.AbnormalDevStatus).Msg1;
+            Assert.Equal(Tuple.Create((uint)DevType.type.BTS85, 4u), Tuple.Create(abnormal.DevType, abnormal.DevID));
         }
     }
 

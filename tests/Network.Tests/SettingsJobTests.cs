@@ -80,6 +80,15 @@ namespace Network.Tests
         }
 
         /// <summary>
+        /// The progress of an upgrade of that many sub units reported since the last Mark, each as
+        /// "unit:percent".
+        /// </summary>
+        private List<string> XwjProgress(uint units)
+        {
+            return Since(e => e.MsgType == NetEvent.type.updateXwjProgress && (uint)e.Msg1 == units).Select(e => e.Msg2 + ":" + e.Msg3).ToList();
+        }
+
+        /// <summary>
         /// The requests of the code to the device that the server heard since the index from.
         /// </summary>
         private List<string> Heard(int from, ushort code, DevType.type devType, ushort devID)
@@ -142,20 +151,25 @@ namespace Network.Tests
         public void XwjFirmwareGoesOutInPartsToAClassicDevice()
         {
             _f.Mark();
-            C.SendUpdateXwj((byte)Classic, ClassicID, new List<byte> { 0x03 }, new byte[2048 + 1], ChlType.type.NONE);
+            C.SendUpdateXwj((byte)Classic, ClassicID, new List<byte> { 0x06 }, new byte[2048 + 1], ChlType.type.NONE);
             Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SendUpdateXwj).Count == 2));
             Assert.Equal(new[] { 1, 2 }, Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
             Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(2, (int)e.Msg3));
+            // Then each of units 1 and 2 reports its progress up to done.
+            Assert.True(StandInFixture.Wait(() => XwjProgress(2).Count == 4));
+            Assert.Equal(new[] { "1:50", "1:100", "2:50", "2:100" }, XwjProgress(2));
         }
 
         [Fact]
         public void XwjFirmwareGoesOutAsFileBlocksToAPlusDevice()
         {
             _f.Mark();
-            C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x01 }, new byte[2 * 2048 + 1], ChlType.type.NONE);
+            C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x06 }, new byte[2 * 2048 + 1], ChlType.type.NONE);
             Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SendUpdateXwj).Count == 3));
             Assert.Equal(new[] { 1, 2, 3 }, Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
             Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(3, (int)e.Msg3));
+            Assert.True(StandInFixture.Wait(() => XwjProgress(2).Count == 6));
+            Assert.Equal(new[] { "1:33", "1:66", "1:100", "2:33", "2:66", "2:100" }, XwjProgress(2));
         }
 
         // J34, J35

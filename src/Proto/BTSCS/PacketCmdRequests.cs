@@ -224,8 +224,20 @@ namespace BTSCS
         public byte[] Guid { get { return _guid; } set { _guid = value; } }
         /// <summary>The aux channels go with the test.</summary>
         public bool IsMoveAux { get { return _isMoveAux; } set { _isMoveAux = value; } }
+        /// <summary>Device type the test leaves.</summary>
+        public byte FromDevType { get { return _fromDevType; } }
+        /// <summary>Device ID the test leaves.</summary>
+        public ushort FromDevID { get { return _fromDevID; } }
+        /// <summary>Unit the test leaves.</summary>
+        public byte FromUnitID { get { return _fromUnitID; } }
         /// <summary>Channel ID the test leaves.</summary>
         public ushort FromChlID { get { return _fromChlID; } }
+        /// <summary>Device type the test goes to.</summary>
+        public byte ToDevType { get { return _toDevType; } }
+        /// <summary>Device ID the test goes to.</summary>
+        public ushort ToDevID { get { return _toDevID; } }
+        /// <summary>Unit the test goes to.</summary>
+        public byte ToUnitID { get { return _toUnitID; } }
         /// <summary>Channel ID the test goes to.</summary>
         public ushort ToChlID { get { return _toChlID; } }
 
