@@ -44,6 +44,8 @@ namespace StandInServer
             { 111, Start70 },
             { 113, ChlInfo },
             { 119, Alarms },
+            { 145, Restart },
+            { 150, UpdateXwj },
             { 133, (c, req, r) => Fill(r, "Ver", Text(Unit(c, req, req.UnitID).SoftVersion)) },
             { 180, VersionInfo },
             { 189, Start80 },
@@ -70,6 +72,8 @@ namespace StandInServer
             { (ushort)Cmd.CmdPlus.START, (c, req, r) => Proto(r, TRespStart.CreateBuilder().SetTestId(NextTestID()).Build()) },
             { (ushort)Cmd.CmdPlus.SEND_GLOBAL_PRT, GlobalPrt },
             { (ushort)Cmd.CmdPlus.CALI, Calibration.Answer },
+            { (ushort)Cmd.CmdPlus.RESTART_ZWJ, Restart },
+            { (ushort)Cmd.CmdPlus.PUT_FILE, PutFile },
         };
 
         /// <summary>
@@ -204,13 +208,13 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// Every main channel of the device sounds its alarm (flag 1), so that a clear has
-        /// something to free.
+        /// Every main channel of the device with its alarm flags (<see cref="WorkState"/>).
         /// </summary>
         private static IEnumerable<NetworkBase.Packet> Alarms(Connection c, Request req, NetworkBase.Packet reply)
         {
-            ((PacketGetAlarmResp)reply).ListChl.AddRange(Dev(c, req).Channels()
-                .Select(chl => new AlarmChl { UnitID = (byte)chl.Unit.No, ChlID = (byte)chl.ChlID, Alarm = 1 }));
+            DeviceEntry d = Dev(c, req);
+            ((PacketGetAlarmResp)reply).ListChl.AddRange(d.Channels()
+                .Select(chl => new AlarmChl { UnitID = (byte)chl.Unit.No, ChlID = (byte)chl.ChlID, Alarm = (byte)WorkState.Of(d, chl).Alarm }));
             yield return reply;
         }
 
@@ -238,10 +242,18 @@ namespace StandInServer
             }
         }
 
+        /// <summary>
+        /// The classic map as the device now holds it; the aux ranges follow it.
+        /// </summary>
         private static IEnumerable<NetworkBase.Packet> ChlMap(Connection c, Request req, NetworkBase.Packet reply)
         {
-            ((PacketGetMap612Resp)reply).ListChlMap.AddRange(MapRows(Dev(c, req)));
+            DeviceEntry d = Dev(c, req);
+            ((PacketGetMap612Resp)reply).ListChlMap.AddRange(MapRows(d));
             yield return reply;
+            foreach (NetworkBase.Packet frame in AuxRanges(d))
+            {
+                yield return frame;
+            }
         }
 
         /// <summary>
