@@ -68,6 +68,14 @@ namespace StandInServer
         }
 
         /// <summary>
+        /// Seconds since the client came, the time of its real-time data.
+        /// </summary>
+        internal double Seconds
+        {
+            get { return (DateTime.Now - _start).TotalSeconds; }
+        }
+
+        /// <summary>
         /// Reads frames until the client goes.
         /// </summary>
         public void Run()

@@ -154,8 +154,8 @@ namespace StandInServer
 
         /// <summary>
         /// The value as the type: as it is, a number of another size, an enum by its number,
-        /// bytes as ByteString and back, or a message as a message of another type with the
-        /// same-named fields.
+        /// bytes as ByteString and back, four bytes as a uint, or a message as a message of
+        /// another type with the same-named fields.
         /// </summary>
         public static bool TryConvert(object value, Type to, out object result)
         {
@@ -178,6 +178,10 @@ namespace StandInServer
                 else if (to == typeof(byte[]) && value is ByteString text)
                 {
                     result = text.ToByteArray();
+                }
+                else if (to == typeof(uint) && value is byte[] word && word.Length == 4)
+                {
+                    result = BitConverter.ToUInt32(word, 0);
                 }
                 else if (typeof(IMessage).IsAssignableFrom(to) && value is IMessage message)
                 {

@@ -34,12 +34,12 @@ namespace StandInServer
         /// <summary>
         /// The channel's voltage in volts.
         /// </summary>
-        private static float Volt(ChannelEntry chl, double seconds)
+        internal static float Volt(ChannelEntry chl, double seconds)
         {
             return (float)(0.7 * chl.Unit.VoltRange / 1000 + 0.01 * (chl.RealChlID + 1) + 0.005 * Math.Sin(seconds / 10));
         }
 
-        private static float AuxValue(AuxEntry aux)
+        internal static float AuxValue(AuxEntry aux)
         {
             return 25 + 0.5f * aux.Input;
         }

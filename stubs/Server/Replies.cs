@@ -85,11 +85,18 @@ namespace StandInServer
 
         /// <summary>
         /// The generic reply of the request with a failure result: 1 in its Result (and a Plus
-        /// reply's ResultEx).
+        /// reply's ResultEx); its message keeps no bytes of the request's (no calibration frame).
         /// </summary>
         public static NetworkBase.Packet Failure(Request req)
         {
             NetworkBase.Packet reply = Catalog.NewReply(req);
+            IMessage message = reply is PacketPlus plus ? (IMessage)plus.Proto : reply is PacketProto proto ? proto.Proto : null;
+            if (message != null)
+            {
+                Dictionary<string, object> fields = new Dictionary<string, object>();
+                Members.Read(message, fields, false);
+                reply = Proto(reply, Members.Build(message.GetType(), fields.Where(f => !(f.Value is ByteString)).ToDictionary(f => f.Key, f => f.Value))).Single();
+            }
             foreach (string name in new[] { "Result", "ResultEx" })
             {
                 PropertyInfo p = reply.GetType().GetProperty(name);

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BTSCS;
 using Common;
 using Common.Cail;
 using Common.Cail.Calculate;
 using Common.NewCali;
+using Google.ProtocolBuffers;
 using Network;
+using NetworkBase;
 using Xunit;
 using OldChannel = Common.Cail.CaliChannel;
 
@@ -14,9 +17,8 @@ namespace Network.Tests
     /// <summary>
     /// Calibration through the ZWJ fixture and the XWJ boxes (J49-J62), in both stacks: the old
     /// one (results in a CailMessage, CaliOk, CaliInfoRemove) and the new one (results in the
-    /// caller's CaliCmdReplyMsg). The stand-in server answers each pass-through with a reply of
-    /// the same packet type, Result 0 and zero reply fields; a reply class carries the request's
-    /// own fields back.
+    /// caller's CaliCmdReplyMsg). The stand-in server plays the fixture and the boxes of its
+    /// table: a get reads back what a set wrote, a measurement what the channel was driven to.
     /// </summary>
     public class CalibrationJobTests : IClassFixture<StandInFixture>
     {
@@ -24,6 +26,11 @@ namespace Network.Tests
         private const ushort ClassicID = 1;
         private const DevType.type Plus = DevType.type.BTS85;
         private const ushort PlusID = 3;
+
+        /// <summary>
+        /// The calibration fixture's box of both devices (their cali unit).
+        /// </summary>
+        private const int Tool = 4;
 
         private readonly StandInFixture _f;
 
@@ -62,10 +69,60 @@ namespace Network.Tests
             return r;
         }
 
-        [Fact]
-        public void J49_FixtureCheckWorkOccupancyAndOccupyReachTheCallerInBothStacks()
+        /// <summary>
+        /// Each value is the expected one to six places (the units convert in floating point).
+        /// </summary>
+        private static void Near(double[] expected, params double[] actual)
         {
-            Dictionary<int, byte> chls = new Dictionary<int, byte> { { 0, 0x05 } };
+            Assert.Equal(expected.Length, actual.Length);
+            for (int i = 0; i < expected.Length; i++)
+            {
+                Assert.Equal(expected[i], actual[i], 6);
+            }
+        }
+
+        /// <summary>
+        /// The XWJ packets the stand-in heard in the classic calibration requests while act ran.
+        /// </summary>
+        private List<CaliXWJPacket> HeardXwj(Action act)
+        {
+            List<CaliXWJPacket> heard = new List<CaliXWJPacket>();
+            Action<NetworkBase.Packet, IMessage> hear = (packet, message) =>
+            {
+                CaliPacketZWJMsgTransmitResp frame = new CaliPacketZWJMsgTransmitResp();
+                if (message is ProtocCali cali && frame.Decode(cali.CaliValue.ToByteArray()) >= 0
+                    && frame.CmdIDEx2 == (ushort)CailEnum.CaliPacketZWJType.zwjtpMsgTransmit)
+                {
+                    byte[] buf = frame.GetXwjMsgBuffer();
+                    CaliXWJPacket xwj = CaliPacketFactory.CreateXWJPrtclMsg((CailEnum.CaliXWJPacketType)buf[2], buf[0], buf[1]);
+                    xwj.Decode(buf);
+                    lock (heard)
+                    {
+                        heard.Add(xwj);
+                    }
+                }
+            };
+            _f.Server.Requested += hear;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                _f.Server.Requested -= hear;
+            }
+            lock (heard)
+            {
+                return heard.ToList();
+            }
+        }
+
+        [Fact]
+        public void J49_OccupiedChannelsAreReportedByTheOccupancyAndTheWorkCheckInBothStacks()
+        {
+            // Channels 0 and 2 (group 0, box 1) are occupied; the new stack then releases 2.
+            CailMessage occupy = Old(m => C.CailZWJOccupy(Classic, ClassicID, 1, new Dictionary<int, byte> { { 0, 0x05 } }, m));
+            Assert.Equal(CailEnum.CaliPacketZWJType.zwjtpOccupyCfg, occupy.zwjPackType);
             CailMessage work = new CailMessage();
             _f.Mark();
             C.CailZWJCheckWork(Classic, ClassicID, work);
@@ -73,309 +130,356 @@ namespace Network.Tests
             Assert.NotNull(ok);
             Assert.Equal((byte)Classic, ok.DevType);
             Assert.Equal(ClassicID, ok.DevID);
-            Assert.Equal(CailEnum.CaliPacketZWJType.zwjtpCaliWorkCheck, work.zwjPackType);
+            Assert.True(C.GetCailBox(Classic, ClassicID, 0).haveDevWork);
             Old(m => C.CailZWJCheckOccupy(Classic, ClassicID, m));
-            CailMessage occupy = Old(m => C.CailZWJOccupy(Classic, ClassicID, 1, chls, m));
-            Assert.Equal(CailEnum.CaliPacketZWJType.zwjtpOccupyCfg, occupy.zwjPackType);
+            Assert.Equal(new[] { true, false, true }, Enumerable.Range(0, 3).Select(i => C.GetCailChannel(Classic, ClassicID, i).IsOccupy));
 
+            New(r => C.CailZwjOccupy(Classic, ClassicID, 0, new Dictionary<int, byte> { { 0, 0x04 } }, r));
+            New(r => C.CailZwjQueryOccupy(Classic, ClassicID, r));
+            Assert.Equal(new[] { true, false, false }, Enumerable.Range(0, 3).Select(i => C.LookForCaliChl(Classic, ClassicID, i).IsOccupy));
             CaliCmdReplyMsg newWork = New(r => C.CailZwjCheckWork(Classic, ClassicID, r));
             Assert.Equal(CaliEnum.CaliZwjPacketTypes.QueryCaliState, newWork.ZwjPacketType);
-            New(r => C.CailZwjQueryOccupy(Classic, ClassicID, r));
-            CaliCmdReplyMsg newOccupy = New(r => C.CailZwjOccupy(Classic, ClassicID, 1, chls, r));
-            Assert.Equal(Classic, newOccupy.DevType);
-            Assert.Equal(ClassicID, newOccupy.DevID);
+            Assert.True(C.LookForCaliXwjBox(Classic, ClassicID, 1).IsWorking);
         }
 
         [Fact]
-        public void J50_ConnectThenBaseInfoBuildTheBoxVersionTextInBothStacks()
+        public void J50_ConnectAndBaseInfoDescribeTheFixtureBoxOfTheTableInBothStacks()
         {
-            CailMessage connect = Old(m => C.SendCaliXWJConnect(Classic, ClassicID, 1, m));
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
+            CailMessage connect = Old(m => C.SendCaliXWJConnect(Classic, ClassicID, Tool, m));
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
             Assert.Same(box, connect.box);
+            Assert.Equal(CailEnum.BoxType.BoxType_Tool, box.boxType);
             Assert.Equal("000000_000000", box.strVerStr);
-            Old(m => C.SendCaliSetCartonNo(Classic, ClassicID, 1, 2, m));
-            CailMessage info = Old(m => C.SendCaliXWJGetBaseInfo(Classic, ClassicID, 1, m));
+            Old(m => C.SendCaliSetCartonNo(Classic, ClassicID, Tool, 2, m));
+            CailMessage info = Old(m => C.SendCaliXWJGetBaseInfo(Classic, ClassicID, Tool, m));
             Assert.Same(box, info.box);
+            Assert.Equal(Tool - 1, box.BoardNo);
+            Assert.Equal(8, box.LogicChannelNum);
             Assert.Equal("A00000000_000000_000000", box.strVerStr);
 
-            New(r => C.SendCaliXwjConnect(Classic, ClassicID, 1, r));
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            Assert.Equal("000000_000000", xwj.VerStr);
-            New(r => C.SendCaliSetCartonNo(Classic, ClassicID, 1, 2, r));
-            CaliCmdReplyMsg newInfo = New(r => C.SendCaliXwjGetBaseInfo(Classic, ClassicID, 1, r));
-            Assert.Equal(1, newInfo.XwjID);
+            New(r => C.SendCaliXwjConnect(Plus, PlusID, Tool, r));
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Plus, PlusID, Tool);
+            Assert.Equal(CaliEnum.XwjTypes.CaliTool, xwj.XwjType);
+            New(r => C.SendCaliSetCartonNo(Plus, PlusID, Tool, 2, r));
+            New(r => C.SendCaliXwjGetBaseInfo(Plus, PlusID, Tool, r));
+            Assert.Equal(Tool - 1, xwj.XwjIndex);
+            Assert.Equal(8, xwj.ChlCount);
             Assert.Equal("A00000000_000000_000000", xwj.VerStr);
+            // A box the table does not have.
+            CaliCmdReplyMsg none = new CaliCmdReplyMsg();
+            C.SendCaliXwjGetBaseInfo(Plus, PlusID, Tool + 1, none);
+            Assert.True(StandInFixture.Wait(() => none.ReplyState != CaliCmdReplyMsg.ReplyStates.Waiting), "no reply");
+            Assert.Equal(CaliCmdReplyMsg.ReplyStates.Fail, none.ReplyState);
+            Assert.Equal(1u, none.Result);
         }
 
         [Fact]
-        public void J51_RangeBaseInfoIsFiledUnderTheRequestedRangeInBothStacks()
+        public void J51_LimitsSetAreTheLimitsReadUnderTheirRangeInBothStacks()
         {
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
-            box.CVRangeHigh[1] = 7;
-            box.CVRangeHigh[2] = 9;
-            box.CCRangeHigh[3] = 9;
-            box.DCRangeLow[1] = 9;
-            Old(m => C.SendCaliXWJGetVoltBaseInfo(Classic, ClassicID, 1, 2, m));
-            Old(m => C.SendCaliXWJGetChgCurrBaseInfo(Classic, ClassicID, 1, 3, m));
-            Old(m => C.SendCaliXWJGetDisChgCurrBaseInfo(Classic, ClassicID, 1, 1, m));
-            Assert.Equal(0, box.CVRangeHigh[2]);
-            Assert.Equal(7, box.CVRangeHigh[1]);
-            Assert.Equal(0, box.CCRangeHigh[3]);
-            Assert.Equal(0, box.DCRangeLow[1]);
-            Old(m => C.SendCaliXWJSetVoltMaxMinLimit(Classic, ClassicID, 1, 4.5, 0.5, 1, 2, m));
-            Old(m => C.SendCaliXWJSetChgCurrMaxMinLimit(Classic, ClassicID, 1, 10, 0.1, 1, 3, m));
-            Old(m => C.SendCaliXWJSetDisChgCurrMaxMinLimit(Classic, ClassicID, 1, 10, 0.1, 1, 1, m));
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
+            Old(m => C.SendCaliXWJSetVoltMaxMinLimit(Classic, ClassicID, Tool, 4.5, 0.5, 1, 2, m));
+            Old(m => C.SendCaliXWJSetChgCurrMaxMinLimit(Classic, ClassicID, Tool, 10, 0.1, 1, 3, m));
+            Old(m => C.SendCaliXWJSetDisChgCurrMaxMinLimit(Classic, ClassicID, Tool, 8, 0.2, 1, 1, m));
+            Old(m => C.SendCaliXWJGetVoltBaseInfo(Classic, ClassicID, Tool, 2, m));
+            Old(m => C.SendCaliXWJGetChgCurrBaseInfo(Classic, ClassicID, Tool, 3, m));
+            Old(m => C.SendCaliXWJGetDisChgCurrBaseInfo(Classic, ClassicID, Tool, 1, m));
+            Near(new[] { 4.5, 0.5, 10, 0.1, 8, 0.2 }, box.CVRangeHigh[2], box.CVRangeLow[2], box.CCRangeHigh[3], box.CCRangeLow[3], box.DCRangeHigh[1], box.DCRangeLow[1]);
 
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            xwj.VoltRange = null;
-            xwj.CurrRange = null;
-            New(r => C.SendCaliXwjGetVoltBaseInfo(Classic, ClassicID, 1, 2, r));
-            New(r => C.SendCaliXwjGetChgCurrBaseInfo(Classic, ClassicID, 1, 3, r));
-            New(r => C.SendCaliXwjGetDisChgCurrBaseInfo(Classic, ClassicID, 1, 1, r));
-            Assert.Equal(new[] { 2 }, xwj.VoltRange.Upper.Keys);
-            Assert.Equal(new[] { 3 }, xwj.CurrRange.ChargeUpper.Keys);
-            Assert.Equal(new[] { 1 }, xwj.CurrRange.DischargeLower.Keys);
-            New(r => C.SendCaliXwjSetVoltMaxMinLimit(Classic, ClassicID, 1, 4.5, 0.5, 1, 2, r));
-            New(r => C.SendCaliXwjSetChgCurrMaxMinLimit(Classic, ClassicID, 1, 10, 0.1, 1, 3, r));
-            New(r => C.SendCaliXwjSetDisChgCurrMaxMinLimit(Classic, ClassicID, 1, 10, 0.1, 1, 1, r));
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, Tool);
+            New(r => C.SendCaliXwjSetVoltMaxMinLimit(Classic, ClassicID, Tool, 4.4, 0.4, 1, 2, r));
+            New(r => C.SendCaliXwjSetChgCurrMaxMinLimit(Classic, ClassicID, Tool, 1, 0.1, 1, 3, r));
+            New(r => C.SendCaliXwjSetDisChgCurrMaxMinLimit(Classic, ClassicID, Tool, 0.8, 0.2, 1, 1, r));
+            New(r => C.SendCaliXwjGetVoltBaseInfo(Classic, ClassicID, Tool, 2, r));
+            New(r => C.SendCaliXwjGetChgCurrBaseInfo(Classic, ClassicID, Tool, 3, r));
+            New(r => C.SendCaliXwjGetDisChgCurrBaseInfo(Classic, ClassicID, Tool, 1, r));
+            Near(new[] { 4.4, 0.4, 1, 0.1, 0.8, 0.2 }, xwj.VoltRange.Upper[2], xwj.VoltRange.Lower[2], xwj.CurrRange.ChargeUpper[3],
+                xwj.CurrRange.ChargeLower[3], xwj.CurrRange.DischargeUpper[1], xwj.CurrRange.DischargeLower[1]);
         }
 
         [Fact]
-        public void J52_SegmentCountAndKBAreFiledUnderTheRequestedChannelRangeAndStepInBothStacks()
+        public void J52_SegmentCountAndKBSetAreReadBackForTheirChannelRangeAndStepInBothStacks()
         {
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
+            // Five segments set: the fifth (index 4) stays, the sixth is gone.
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
             box.BoardType = (byte)CailEnum.BoxType.Main;
-            box.LogicChannelNum = 1;
-            KBValue cv = new KBValue();
-            KBValue cvOther = new KBValue();
-            KBValue cc = new KBValue();
-            BoxKBCalc.SetChlCVKBVal(box, 1, 2, 0, cv);
-            BoxKBCalc.SetChlCVKBVal(box, 1, 1, 0, cvOther);
-            BoxKBCalc.SetChlCCKBVal(box, 1, 2, 0, cc);
-            Old(m => C.SendCaliXWJGetCaliSegment(Classic, ClassicID, 1, 1, CailEnum.StepADType.CV_H, 2, m));
-            Assert.NotSame(cv, BoxKBCalc.GetChlCVKBVal(box, 1, 2, 0));
-            Assert.Same(cvOther, BoxKBCalc.GetChlCVKBVal(box, 1, 1, 0));
-            Assert.Same(cc, BoxKBCalc.GetChlCCKBVal(box, 1, 2, 0));
+            box.LogicChannelNum = 3;
+            KBValue fifth = new KBValue();
+            KBValue sixth = new KBValue();
+            BoxKBCalc.SetChlCVKBVal(box, 3, 2, 4, fifth);
+            BoxKBCalc.SetChlCVKBVal(box, 3, 2, 5, sixth);
+            Old(m => C.SendCaliXWJSetCaliSegment(Classic, ClassicID, Tool, 3, CailEnum.StepADType.CV_H, 5, 0, 2, m));
+            Old(m => C.SendCaliXWJGetCaliSegment(Classic, ClassicID, Tool, 3, CailEnum.StepADType.CV_H, 2, m));
+            Assert.Same(fifth, BoxKBCalc.GetChlCVKBVal(box, 3, 2, 4));
+            Assert.NotSame(sixth, BoxKBCalc.GetChlCVKBVal(box, 3, 2, 5));
 
             box.BoardType = (byte)CailEnum.BoxType.Logic;
-            KBValue kb = new KBValue { lAD_K_Save = 5, lAD_B_Save = 6, lDA_K_Save = 7 };
-            BoxKBCalc.SetChlCVKBVal(box, 3, 1, 2, kb);
-            Old(m => C.SendCaliXWJGetCaliData(Classic, ClassicID, 1, 3, CailEnum.StepADType.电压清零AD, 2, 1, m));
-            Assert.Same(kb, BoxKBCalc.GetChlCVKBVal(box, 3, 1, 2));
-            Assert.Equal(0, kb.lAD_K_Save);
-            Assert.Equal(0, kb.lAD_B_Save);
-            Assert.Equal(7, kb.lDA_K_Save);
-            Old(m => C.SendCaliXWJSetCaliSegment(Classic, ClassicID, 1, 3, CailEnum.StepADType.CV_H, 2, 0, 1, m));
-            Old(m => C.SendSendCaliXWJSetCaliData(Classic, ClassicID, 1, 3, kb, true, 2, (byte)CailEnum.StepADType.CV_H, false, 1, m, false));
+            KBValue sent = new KBValue { lAD_K = 54321, lAD_B = -12 };
+            Old(m => C.SendSendCaliXWJSetCaliData(Classic, ClassicID, Tool, 3, sent, true, 2, (byte)CailEnum.StepADType.电压清零AD, false, 1, m, false));
+            Old(m => C.SendCaliXWJGetCaliData(Classic, ClassicID, Tool, 3, CailEnum.StepADType.电压清零AD, 2, 1, m));
+            KBValue read = BoxKBCalc.GetChlCVKBVal(box, 3, 1, 2);
+            Assert.Equal(54321, read.lAD_K_Save);
+            Assert.Equal(-12, read.lAD_B_Save);
 
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, Tool);
             xwj.XwjType = CaliEnum.XwjTypes.MainXwj;
-            xwj.ChlCount = 1;
-            CaliXwjKB seg = new CaliXwjKB();
-            CaliXwjKB segOther = new CaliXwjKB();
-            xwj.SetChlCVKBVal(1, 2, 0, seg);
-            xwj.SetChlCVKBVal(1, 1, 0, segOther);
-            New(r => C.SendCaliXwjGetCaliSegment(Classic, ClassicID, 1, 1, CaliEnum.StepADTypes.TempResIn, 2, r));
-            Assert.NotSame(seg, xwj.GetChlCVKBVal(1, 2, 0));
-            Assert.Same(segOther, xwj.GetChlCVKBVal(1, 1, 0));
+            xwj.ChlCount = 3;
+            CaliXwjKB fourth = new CaliXwjKB();
+            CaliXwjKB fifthNew = new CaliXwjKB();
+            xwj.SetChlCVKBVal(3, 2, 3, fourth);
+            xwj.SetChlCVKBVal(3, 2, 4, fifthNew);
+            New(r => C.SendCaliXwjSetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.TempResIn, 4, 0, 2, r));
+            New(r => C.SendCaliXwjGetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.TempResIn, 2, r));
+            Assert.Same(fourth, xwj.GetChlCVKBVal(3, 2, 3));
+            Assert.NotSame(fifthNew, xwj.GetChlCVKBVal(3, 2, 4));
 
             xwj.XwjType = CaliEnum.XwjTypes.Local_Xwj;
-            CaliXwjKB xkb = new CaliXwjKB();
-            xkb.IntBeforKB.AD_K = 5;
-            xkb.IntBeforKB.DA_K = 7;
-            xwj.SetChlCVKBVal(3, 1, 2, xkb);
-            New(r => C.SendCaliXwjGetCaliData(Classic, ClassicID, 1, 3, CaliEnum.StepADTypes.PrecCVStepUp_1, 2, 1, r));
-            Assert.Same(xkb, xwj.GetChlCVKBVal(3, 1, 2));
-            Assert.Equal(0, xkb.IntBeforKB.AD_K);
-            Assert.Equal(7, xkb.IntBeforKB.DA_K);
-            New(r => C.SendCaliXwjSetCaliSegment(Classic, ClassicID, 1, 3, CaliEnum.StepADTypes.PrecCVStepUp_1, 2, 0, 1, r));
-            New(r => C.SendCaliXwjSetCaliData(Classic, ClassicID, 1, 3, xkb, true, 2, (byte)CaliEnum.StepADTypes.PrecCVStepUp_1, false, 1, r, false));
+            CaliXwjKB kb = new CaliXwjKB();
+            kb.IntAfterKB.AD_K = 12345;
+            kb.IntAfterKB.AD_B = -7;
+            New(r => C.SendCaliXwjSetCaliData(Classic, ClassicID, Tool, 3, kb, true, 2, (byte)CaliEnum.StepADTypes.PrecCVStepUp_1, false, 1, r, false));
+            New(r => C.SendCaliXwjGetCaliData(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.PrecCVStepUp_1, 2, 1, r));
+            Assert.Equal(12345, xwj.GetChlCVKBVal(3, 1, 2).IntBeforKB.AD_K);
+            Assert.Equal(-7, xwj.GetChlCVKBVal(3, 1, 2).IntBeforKB.AD_B);
         }
 
         [Fact]
-        public void J53_CalibrationRecordIsWrittenAndReadBackInBothStacks()
+        public void J53_CalibrationRecordSetIsTheRecordReadInBothStacks()
         {
             byte[] time = { 24, 6, 1, 12, 0, 0 };
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
-            box.CaliPerson = "old";
-            box.CaliSoftVer = 5;
-            Old(m => C.SendCaliXWJSetCaliBaseInfo(Classic, ClassicID, 1, time, 3, 4, "Operator", m));
-            Old(m => C.SendCaliXWJGetCaliBaseInfo(Classic, ClassicID, 1, m));
-            Assert.Equal("UNKNOWN", box.CaliPerson);
-            Assert.Equal(0u, box.CaliSoftVer);
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
+            Old(m => C.SendCaliXWJSetCaliBaseInfo(Classic, ClassicID, Tool, time, 3, 4, "Operator", m));
+            Old(m => C.SendCaliXWJGetCaliBaseInfo(Classic, ClassicID, Tool, m));
+            Assert.Equal(Tuple.Create("Operator", 3u, 4u), Tuple.Create(box.CaliPerson, box.CaliSoftVer, box.ToolSoftVer));
+            Assert.Equal(time, box.CaliTime);
 
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            xwj.CaliPerson = "old";
-            xwj.CaliSoftVer = 5;
-            New(r => C.SendCaliXwjSetCaliBaseInfo(Classic, ClassicID, 1, time, 3, 4, "Operator", r));
-            New(r => C.SendCaliXwjGetCaliBaseInfo(Classic, ClassicID, 1, r));
-            Assert.Equal("UNKNOWN", xwj.CaliPerson);
-            Assert.Equal(0u, xwj.CaliSoftVer);
+            byte[] newTime = { 24, 7, 2, 8, 30, 0 };
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, Tool);
+            New(r => C.SendCaliXwjSetCaliBaseInfo(Classic, ClassicID, Tool, newTime, 5, 6, "Tester", r));
+            New(r => C.SendCaliXwjGetCaliBaseInfo(Classic, ClassicID, Tool, r));
+            Assert.Equal(Tuple.Create("Tester", 5u, 6u), Tuple.Create(xwj.CaliPerson, xwj.CaliSoftVer, xwj.ToolSoftVer));
+            Assert.Equal(newTime, xwj.CaliTime);
         }
 
         [Fact]
-        public void J54_StepsZeroPointAndShutOffAreAnsweredInBothStacks()
+        public void J54_StepsZeroPointAndShutOffReachTheBoxWithTheirChannelRangeAndValueInBothStacks()
         {
-            Old(m => C.SendCaliXWJSetStepCV(Classic, ClassicID, 1, 2, 1, 3600, m));
-            Old(m => C.SendCaliXWJSetStepDV(Classic, ClassicID, 1, 2, 1, 3600, m));
+            List<CaliXWJPacket> heard = HeardXwj(() =>
+            {
+                Old(m => C.SendCaliXWJSetStepCV(Classic, ClassicID, 1, 2, 1, 36000, m));
+                Old(m => C.SendCaliXWJSetStepDV(Classic, ClassicID, 1, 2, 1, 35000, m));
+                Old(m => C.SendCaliXWJSetStepCC(Classic, ClassicID, 1, 2, 1, 500, m));
+                Old(m => C.SendCaliXWJSetStepDC(Classic, ClassicID, 1, 2, 1, 400, m));
+                Old(m => C.SendCaliXWJStartZeroPoint(Classic, ClassicID, 1, 2, 1, 1, 0, m));
+                Old(m => C.SendCaliXWJSetChannelShut(Classic, ClassicID, 1, 2, m));
+
+                New(r => C.SendCaliXwjSetStepCV(Classic, ClassicID, 1, 2, 1, 36000, r));
+                New(r => C.SendCaliXwjSetStepDV(Classic, ClassicID, 1, 2, 1, 35000, r));
+                New(r => C.SendCaliXwjSetStepCC(Classic, ClassicID, 1, 2, 1, 500, r));
+                New(r => C.SendCaliXwjSetStepDC(Classic, ClassicID, 1, 2, 1, 400, r));
+                New(r => C.SendCaliXwjStartZeroPoint(Classic, ClassicID, 1, 2, 1, 1, 0, r));
+                New(r => C.SendCaliXwjSetChannelShut(Classic, ClassicID, 1, 2, r));
+            });
+            Assert.Equal(12, heard.Count);
+            foreach (List<CaliXWJPacket> stack in new[] { heard.GetRange(0, 6), heard.GetRange(6, 6) })
+            {
+                Assert.Equal(new byte[] { 0x11, 0x12, 0x13, 0x14, 0x2C, 0x16 }, stack.Select(p => p.XwjCmdID));
+                // Box 1, channel 2, both from 0.
+                Assert.All(stack, p => Assert.Equal(Tuple.Create((byte)0, (byte)1), Tuple.Create(p.BoardAddr, p.ChannelAddr)));
+                List<CaliXWJSetStep> steps = stack.Take(4).Cast<CaliXWJSetStep>().ToList();
+                Assert.Equal(new uint[] { 36000, 35000, 500, 400 }, steps.Select(s => s.SetValue));
+                Assert.All(steps, s => Assert.Equal(Tuple.Create((byte)1, (byte)1), Tuple.Create(s.CurRangeType, s.SelectRangeByUser)));
+                CaliXWJStartZeroPoint zero = Assert.IsAssignableFrom<CaliXWJStartZeroPoint>(stack[4]);
+                Assert.Equal(new byte[] { 1, 1, 0 }, new[] { zero.ZeroCaliType, zero.CurRangeType, zero.VolRangeType });
+            }
+        }
+
+        [Fact]
+        public void J55_MeasurementsAreTheValuesTheChannelWasDrivenToInBothStacks()
+        {
+            // Channel 2 of box 1 driven to 3.6 V and 0.5 A (old stack: mA, new stack: 0.1 uA).
+            Old(m => C.SendCaliXWJSetStepCV(Classic, ClassicID, 1, 2, 1, 36000, m));
             Old(m => C.SendCaliXWJSetStepCC(Classic, ClassicID, 1, 2, 1, 500, m));
-            Old(m => C.SendCaliXWJSetStepDC(Classic, ClassicID, 1, 2, 1, 500, m));
-            Old(m => C.SendCaliXWJStartZeroPoint(Classic, ClassicID, 1, 2, 1, 1, 0, m));
-            Old(m => C.SendCaliXWJSetChannelShut(Classic, ClassicID, 1, 2, m));
+            CailMessage sample = Old(m => C.SendCaliXWJGetSampleInfo(Classic, ClassicID, 1, 2, 0, m), new CailMessage { Result = 9 });
+            Near(new[] { 3.6, 0.5, 0 }, sample.VolValue, sample.CurrValue, sample.Result);
+            CailMessage vc = Old(m => C.SendCaliXWJGetVoltCurr(Classic, ClassicID, 1, 2, 0, m));
+            Near(new[] { 3.6, 0.5 }, vc.VolValue, vc.CurrValue);
+            // An aux input (box 3) reads its real-time value.
+            CailMessage aux = Old(m => C.SendCaliXWJGetAucChannelValue(Classic, ClassicID, 3, 2, m));
+            Assert.NotEqual(0, aux.TempValue);
 
-            New(r => C.SendCaliXwjSetStepCV(Classic, ClassicID, 1, 2, 1, 3600, r));
-            New(r => C.SendCaliXwjSetStepDV(Classic, ClassicID, 1, 2, 1, 3600, r));
-            New(r => C.SendCaliXwjSetStepCC(Classic, ClassicID, 1, 2, 1, 500, r));
-            New(r => C.SendCaliXwjSetStepDC(Classic, ClassicID, 1, 2, 1, 500, r));
-            New(r => C.SendCaliXwjStartZeroPoint(Classic, ClassicID, 1, 2, 1, 1, 0, r));
-            New(r => C.SendCaliXwjSetChannelShut(Classic, ClassicID, 1, 2, r));
+            New(r => C.SendCaliXwjSetStepDV(Classic, ClassicID, 1, 2, 1, 37000, r));
+            New(r => C.SendCaliXwjSetStepDC(Classic, ClassicID, 1, 2, 1, 6000000, r));
+            CaliCmdReplyMsg nSample = New(r => C.SendCaliXwjGetSampleInfo(Classic, ClassicID, 1, 2, 0, r));
+            Near(new[] { 3.7, 0.6 }, nSample.VoltValue, nSample.CurrValue);
+            CaliCmdReplyMsg nVc = New(r => C.SendCaliXwjGetVoltCurr(Classic, ClassicID, 1, 2, 0, r));
+            Near(new[] { 3.7, 0.6 }, nVc.VoltValue, nVc.CurrValue);
+            CaliCmdReplyMsg nAux = New(r => C.SendCaliXwjGetAucChannelValue(Classic, ClassicID, 3, 2, r));
+            Assert.NotEqual(0, nAux.TempValue);
         }
 
         [Fact]
-        public void J55_MeasurementsAreWrittenIntoTheCallersMessageInBothStacks()
+        public void J56_SensorTableTypeAndOffsetsSetAreReadBackInBothStacks()
         {
-            CailMessage sample = Old(m => C.SendCaliXWJGetSampleInfo(Classic, ClassicID, 1, 2, 0, m), new CailMessage { VolValue = 9, CurrValue = 9, Result = 9 });
-            Assert.Equal(0, sample.VolValue);
-            Assert.Equal(0, sample.CurrValue);
-            Assert.Equal(0, sample.Result);
-            CailMessage vc = Old(m => C.SendCaliXWJGetVoltCurr(Classic, ClassicID, 1, 2, 0, m), new CailMessage { VolValue = 9, CurrValue = 9 });
-            Assert.Equal(0, vc.VolValue);
-            Assert.Equal(0, vc.CurrValue);
-            CailMessage aux = Old(m => C.SendCaliXWJGetAucChannelValue(Classic, ClassicID, 1, 2, m), new CailMessage { VolValue = 9, TempValue = 9 });
-            Assert.Equal(0, aux.VolValue);
-            Assert.Equal(0, aux.TempValue);
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
-            box.TempRangeHigh[2] = 9;
-            Old(m => C.SendCaliXWJGetTemperatureValue(Classic, ClassicID, 1, m), new CailMessage { nRangeIndex = 2 });
-            Assert.Equal(0, box.TempRangeHigh[2]);
-
-            CaliCmdReplyMsg nSample = New(r => C.SendCaliXwjGetSampleInfo(Classic, ClassicID, 1, 2, 0, r), new CaliCmdReplyMsg { VoltValue = 9, CurrValue = 9 });
-            Assert.Equal(0, nSample.VoltValue);
-            Assert.Equal(0, nSample.CurrValue);
-            CaliCmdReplyMsg nVc = New(r => C.SendCaliXwjGetVoltCurr(Classic, ClassicID, 1, 2, 0, r), new CaliCmdReplyMsg { VoltValue = 9, CurrValue = 9 });
-            Assert.Equal(0, nVc.VoltValue);
-            Assert.Equal(0, nVc.CurrValue);
-            CaliCmdReplyMsg nAux = New(r => C.SendCaliXwjGetAucChannelValue(Classic, ClassicID, 1, 2, r), new CaliCmdReplyMsg { VoltValue = 9, TempValue = 9 });
-            Assert.Equal(0, nAux.VoltValue);
-            Assert.Equal(0, nAux.TempValue);
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            xwj.TempRange = null;
-            New(r => C.SendCaliXwjGetTemperatureValue(Classic, ClassicID, 1, r));
-            Assert.NotNull(xwj.TempRange);
-        }
-
-        [Fact]
-        public void J56_TemperatureOffsetsSentComeBackIntoTheBoxInBothStacks()
-        {
-            short[] offsets = { 1, 2, 3, 4, 5, 6, 7, 8 };
             int[] table = { 10, 11, 12, 13, 14, 15, 16 };
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
+            Old(m => C.SendCaliXWJSetTresistorTable(Classic, ClassicID, Tool, 0, 1, 150, -40, 1, m));
+            Old(m => C.SendCaliXWJSetTresistorTable(Classic, ClassicID, Tool, 1, 1, 0, table, m));
+            Old(m => C.SendCaliXWJSetTempType(Classic, ClassicID, Tool, (CailEnum.AuxTempType)2, m));
+            Old(m => C.SendCaliXWJGetTemperatureValue(Classic, ClassicID, Tool, m), new CailMessage { nRangeIndex = 2 });
+            Near(new[] { 15, -4.0 }, box.TempRangeHigh[2], box.TempRangeLow[2]);
+            Assert.Equal((CailEnum.AuxTempType)2, box.TempType);
+            short[] offsets = { 1, 2, 3, 4, 5, 6, 7, 8 };
             CailEnum.GetOrSetPresureOrTemp oldCmd = (CailEnum.GetOrSetPresureOrTemp)1;
-            Old(m => C.SendCaliXWJSetTresistorTable(Classic, ClassicID, 1, 0, 1, 150, -40, 1, m));
-            Old(m => C.SendCaliXWJSetTresistorTable(Classic, ClassicID, 1, 1, 1, 0, table, m));
-            Old(m => C.SendCaliXWJSetTempType(Classic, ClassicID, 1, (CailEnum.AuxTempType)1, m));
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
-            Old(m => C.SendCaliXWGetAuxTempOffsetOrPresure(Classic, ClassicID, 1, oldCmd, offsets, m));
+            Old(m => C.SendCaliXWGetAuxTempOffsetOrPresure(Classic, ClassicID, Tool, oldCmd, offsets, m));
+            Array.Clear(box.ArrayTempOffet);
+            Old(m => C.SendCaliXWGetAuxTempOffsetOrPresure(Classic, ClassicID, Tool, oldCmd, m));
             Assert.Equal(offsets, box.ArrayTempOffet);
-            Old(m => C.SendCaliXWGetAuxTempOffsetOrPresure(Classic, ClassicID, 1, oldCmd, m));
-            Assert.Equal(new short[8], box.ArrayTempOffet);
 
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, Tool);
+            New(r => C.SendCaliXwjSetTresistorTable(Classic, ClassicID, Tool, 0, 1, 120, -20, 1, r));
+            New(r => C.SendCaliXwjSetTresistorTable(Classic, ClassicID, Tool, 1, 1, 0, table, r));
+            New(r => C.SendCaliXwjSetTempType(Classic, ClassicID, Tool, (CaliEnum.TempComponentTypes)3, r));
+            New(r => C.SendCaliXwjGetTemperatureValue(Classic, ClassicID, Tool, r));
+            Near(new[] { 12, -2.0 }, xwj.TempRange.Upper, xwj.TempRange.Lower);
+            Assert.Equal((CaliEnum.TempComponentTypes)3, xwj.TempRange.TempType);
+            short[] newOffsets = { 11, 12, 13, 14, 15, 16, 17, 18 };
             CaliEnum.CaliXwjPressTempCmdTypes newCmd = (CaliEnum.CaliXwjPressTempCmdTypes)1;
-            New(r => C.SendCaliXwjSetTresistorTable(Classic, ClassicID, 1, 0, 1, 150, -40, 1, r));
-            New(r => C.SendCaliXwjSetTresistorTable(Classic, ClassicID, 1, 1, 1, 0, table, r));
-            New(r => C.SendCaliXwjSetTempType(Classic, ClassicID, 1, (CaliEnum.TempComponentTypes)1, r));
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            New(r => C.SendCaliXwjGetAuxTempOffsetOrPresure(Classic, ClassicID, 1, newCmd, offsets, r));
-            Assert.Equal(offsets, xwj.TempOffset);
-            New(r => C.SendCaliXwjGetAuxTempOffsetOrPresure(Classic, ClassicID, 1, newCmd, r));
-            Assert.Equal(new short[8], xwj.TempOffset);
+            New(r => C.SendCaliXwjGetAuxTempOffsetOrPresure(Classic, ClassicID, Tool, newCmd, newOffsets, r));
+            Array.Clear(xwj.TempOffset);
+            New(r => C.SendCaliXwjGetAuxTempOffsetOrPresure(Classic, ClassicID, Tool, newCmd, r));
+            Assert.Equal(newOffsets, xwj.TempOffset);
         }
 
         [Fact]
-        public void J57_CalibrationRunCommandsAreAnsweredInBothStacks()
+        public void J57_CalibrationRunCommandsReachTheBoxWithTheirChannelAndValuesInBothStacks()
         {
-            Old(m => C.SendCaliXWJBeginCali(Classic, ClassicID, 1, 2, m));
-            Old(m => C.SendCaliXWJCheckOperaResult(Classic, ClassicID, 1, 2, m));
-            Old(m => C.SendCaliXWJEndCali(Classic, ClassicID, 1, 2, m));
-            Old(m => C.SendCaliXWJInitEEPROM(Classic, ClassicID, 1, m));
-            Old(m => C.SendCaliXWJSetValidRangeNum(Classic, ClassicID, 1, 2, 3, m));
+            List<CaliXWJPacket> heard = HeardXwj(() =>
+            {
+                Old(m => C.SendCaliXWJBeginCali(Classic, ClassicID, 1, 2, m));
+                Old(m => C.SendCaliXWJCheckOperaResult(Classic, ClassicID, 1, 2, m, 3));
+                Old(m => C.SendCaliXWJEndCali(Classic, ClassicID, 1, 2, m));
+                Old(m => C.SendCaliXWJInitEEPROM(Classic, ClassicID, 1, m));
+                Old(m => C.SendCaliXWJSetValidRangeNum(Classic, ClassicID, 1, 2, 3, m));
 
-            New(r => C.SendCaliXwjBeginCali(Classic, ClassicID, 1, 2, r));
-            New(r => C.SendCaliXwjCheckOperaResult(Classic, ClassicID, 1, 2, r));
-            New(r => C.SendCaliXwjEndCali(Classic, ClassicID, 1, 2, r));
-            New(r => C.SendCaliXwjInitEEPROM(Classic, ClassicID, 1, r));
-            New(r => C.SendCaliXwjSetValidRangeNum(Classic, ClassicID, 1, 2, 3, r));
+                New(r => C.SendCaliXwjBeginCali(Classic, ClassicID, 1, 2, r));
+                New(r => C.SendCaliXwjCheckOperaResult(Classic, ClassicID, 1, 2, r, 3));
+                New(r => C.SendCaliXwjEndCali(Classic, ClassicID, 1, 2, r));
+                New(r => C.SendCaliXwjInitEEPROM(Classic, ClassicID, 1, r));
+                New(r => C.SendCaliXwjSetValidRangeNum(Classic, ClassicID, 1, 2, 3, r));
+            });
+            Assert.Equal(10, heard.Count);
+            foreach (List<CaliXWJPacket> stack in new[] { heard.GetRange(0, 5), heard.GetRange(5, 5) })
+            {
+                Assert.Equal(new byte[] { 0x1B, 0x1A, 0x1C, 0x1D, 0x1E }, stack.Select(p => p.XwjCmdID));
+                Assert.All(stack, p => Assert.Equal(0, p.BoardAddr));
+                // The channel commands name channel 2, the box commands none.
+                Assert.Equal(new byte[] { 1, 1, 1, 0, 0 }, stack.Select(p => p.ChannelAddr));
+                Assert.Equal(3, Assert.IsAssignableFrom<CaliXWJCheckOperaResult>(stack[1]).CheckType);
+                CaliXWJSetValidRangeNum ranges = Assert.IsAssignableFrom<CaliXWJSetValidRangeNum>(stack[4]);
+                Assert.Equal(Tuple.Create((byte)2, (byte)3), Tuple.Create(ranges.VolRangeNum, ranges.CurRangeNum));
+            }
         }
 
         [Fact]
-        public void J58_BoardConfigFixedInfoAndSpecialFunctionsAreReadIntoTheBoxInBothStacks()
+        public void J58_ConfigRightsBindingAndBorrowerSetAreReadBackWithTheFixedInfoInBothStacks()
         {
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
-            box.PSN = "PSN";
+            // A fixture box (type 5) sends its config; a gathering box (9) reads it.
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
+            box.BoardType = (byte)CailEnum.BoxType.BoxType_Tool;
+            Old(m => C.SendCaliToolSetDevConfig(Classic, ClassicID, Tool, 1, box, m, 2, 1, 16, 1, 24));
+            box.BoardType = (byte)CailEnum.BoxType.Gather;
+            Old(m => C.SendCaliToolSetDevConfig(Classic, ClassicID, Tool, 0, box, m));
+            Assert.Equal(Tuple.Create((ushort)16, (ushort)24), Tuple.Create(box.ToolLogicChlNum, box.ToolDesignChlNum));
+            box.Never = 1;
+            box.EfectiveDate = 20250101;
+            box.BindMutiMeterSn = new byte[] { 77, 49 };
+            box.BindTime = 20240501;
+            box.BorrowPerson = "Lender";
+            box.BorrowTime = 20240601;
+            Old(m => C.SendCaliXWJModifyLanguage(Classic, ClassicID, Tool, new byte[] { 1, 2 }, box, m));
+            Old(m => C.SendCaliToolInfo(Classic, ClassicID, Tool, box, CailEnum.eSetToolInfo.ESetToolInfo_BindDevice, m));
+            Old(m => C.SendCaliToolInfo(Classic, ClassicID, Tool, box, CailEnum.eSetToolInfo.ESetToolInfo_BindDate, m));
+            box.Never = 0;
+            box.EfectiveDate = 0;
+            box.BorrowPerson = string.Empty;
+            box.BindTime = 0;
+            foreach (CailEnum.eGetFixInfo kind in new[] { CailEnum.eGetFixInfo.psn, CailEnum.eGetFixInfo.deviceBind, CailEnum.eGetFixInfo.deviceBorrow })
+            {
+                Old(m => C.SendCaliXWJGetFixInfo(Classic, ClassicID, Tool, kind, m));
+            }
+            Assert.Equal("CAL-0001-4", box.PSN);
+            Assert.Equal(Tuple.Create((byte)1, 20250101u), Tuple.Create(box.Never, box.EfectiveDate));
+            Assert.Equal(new byte[] { 1, 2 }, box.FuncSet);
+            Assert.Equal(new byte[] { 77, 49 }, box.BindMutiMeterSn.Take(2));
+            Assert.Equal(20240501u, box.BindTime);
+            Assert.Equal(Tuple.Create("Lender", 20240601u), Tuple.Create(box.BorrowPerson, box.BorrowTime));
             box.MutiChlTool = true;
-            Old(m => C.SendCaliXWJSetDevConfig(Classic, ClassicID, 1, 0, box, m));
-            Old(m => C.SendCaliToolSetDevConfig(Classic, ClassicID, 1, 0, box, m));
-            Old(m => C.SendCaliXWJModifyLanguage(Classic, ClassicID, 1, new byte[] { 1 }, box, m));
-            Old(m => C.SendCaliToolInfo(Classic, ClassicID, 1, box, CailEnum.eSetToolInfo.ESetToolInfo_BindDate, m));
-            Old(m => C.SendCaliXWJGetFixInfo(Classic, ClassicID, 1, CailEnum.eGetFixInfo.psn, m));
-            Assert.Equal(string.Empty, box.PSN);
-            Old(m => C.SendCaliXWJPeculiarFunction(Classic, ClassicID, 1, m));
+            Old(m => C.SendCaliXWJPeculiarFunction(Classic, ClassicID, Tool, m));
             Assert.False(box.MutiChlTool);
 
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            xwj.FixedInfo.Psn = "PSN";
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, Tool);
+            xwj.XwjType = CaliEnum.XwjTypes.CaliTool;
+            New(r => C.SendCaliToolSetDevConfig(Classic, ClassicID, Tool, 1, xwj, r, 2, 1, 12, 1, 20));
+            xwj.XwjType = CaliEnum.XwjTypes.Local_Tool;
+            New(r => C.SendCaliToolSetDevConfig(Classic, ClassicID, Tool, 0, xwj, r));
+            Assert.Equal(Tuple.Create(12, 20), Tuple.Create(xwj.ToolLogicChlNum, xwj.ToolDesignChlNum));
+            xwj.FixedInfo = new XwjFixedInfo { Never = 1, EfectiveDate = 20260101, BindMultimeterSn = new byte[] { 78 }, BindMultimeterDate = 20240701, Borrower = "Keeper", BorrowTime = 20240801 };
+            New(r => C.SendCaliXwjModifyLanguage(Classic, ClassicID, Tool, new byte[] { 3 }, xwj, r));
+            New(r => C.SendCaliToolInfo(Classic, ClassicID, Tool, xwj, CaliEnum.XwjInfoSetTypes.MultimeterBins, r));
+            New(r => C.SendCaliToolInfo(Classic, ClassicID, Tool, xwj, CaliEnum.XwjInfoSetTypes.BorrowInfo, r));
+            xwj.FixedInfo = new XwjFixedInfo();
+            foreach (CaliEnum.GetXwjFixInfoTypes kind in new[] { CaliEnum.GetXwjFixInfoTypes.PSN_CHECK, CaliEnum.GetXwjFixInfoTypes.BindMultimeterSn, CaliEnum.GetXwjFixInfoTypes.Borrow_Name })
+            {
+                New(r => C.SendCaliXwjGetFixInfo(Classic, ClassicID, Tool, kind, r));
+            }
+            XwjFixedInfo info = xwj.FixedInfo;
+            Assert.Equal("CAL-0001-4", info.Psn);
+            Assert.Equal(Tuple.Create((byte)1, 20260101u), Tuple.Create(info.Never, info.EfectiveDate));
+            Assert.Equal(new byte[] { 3 }, info.FuncSet);
+            Assert.Equal(Tuple.Create((byte)78, 20240701u), Tuple.Create(info.BindMultimeterSn[0], info.BindMultimeterDate));
+            Assert.Equal(Tuple.Create("Keeper", 20240801u), Tuple.Create(info.Borrower, info.BorrowTime));
             xwj.SpecialFun = new XwjSpecialFun { IsMutiChlTool = true };
-            New(r => C.SendCaliXwjSetDevConfig(Classic, ClassicID, 1, 0, xwj, r));
-            New(r => C.SendCaliToolSetDevConfig(Classic, ClassicID, 1, 0, xwj, r));
-            New(r => C.SendCaliXwjModifyLanguage(Classic, ClassicID, 1, new byte[] { 1 }, xwj, r));
-            New(r => C.SendCaliXwjGetFixInfo(Classic, ClassicID, 1, CaliEnum.GetXwjFixInfoTypes.PSN_CHECK, r));
-            Assert.Equal(string.Empty, xwj.FixedInfo.Psn);
-            New(r => C.SendCaliXwjPeculiarFunction(Classic, ClassicID, 1, r));
+            New(r => C.SendCaliXwjPeculiarFunction(Classic, ClassicID, Tool, r));
             Assert.False(xwj.SpecialFun.IsMutiChlTool);
         }
 
         [Fact]
-        public void J59_PowerFixtureModeOutputAndRunTimeInfoInBothStacks()
+        public void J59_FixtureRunTimeInfoReportsTheLayerPowerAndTheOutputVoltageInBothStacks()
         {
-            Old(m => C.SendSendCaliXWJCtrlPower(Classic, ClassicID, 1, 2, 3, true, m));
-            Old(m => C.SendCaliXWJSetToolMode(Classic, ClassicID, 1, 2, 1, 1, 3.6, 0, m));
-            Old(m => C.SendCaliXWJSetToolOutPutVoltage(Classic, ClassicID, 1, 2, 3.6, 0, m));
-            CailMessage rt = Old(m => C.SendToolGetRTInfo(Classic, ClassicID, 1, 2, m), new CailMessage { GreenStatus = 9, pwrStatus = 9, Result = 9 });
-            Assert.Equal(0, rt.GreenStatus);
-            Assert.Equal(0, rt.pwrStatus);
-            Assert.Equal(0, rt.Result);
+            // Layer power off (status 1) and 3.6 V out on the fixture's channel 1.
+            Old(m => C.SendSendCaliXWJCtrlPower(Classic, ClassicID, Tool, 2, 3, false, m));
+            Old(m => C.SendCaliXWJSetToolMode(Classic, ClassicID, Tool, 1, 1, 1, 3.6, 0, m));
+            Old(m => C.SendCaliXWJSetToolOutPutVoltage(Classic, ClassicID, Tool, 1, 3.6, 0, m));
+            CailMessage rt = Old(m => C.SendToolGetRTInfo(Classic, ClassicID, Tool, 1, m), new CailMessage { GreenStatus = 9, Result = 9 });
+            Assert.Equal(Tuple.Create(1, 0, 0), Tuple.Create((int)rt.pwrStatus, (int)rt.GreenStatus, (int)rt.Result));
 
-            New(r => C.SendCaliXwjCtrlPower(Classic, ClassicID, 1, 2, 3, true, r));
-            New(r => C.SendCaliXwjSetToolMode(Classic, ClassicID, 1, 2, CaliEnum.ToolCaliModes.InnerResistanceParamter_50R, 1, 3.6, 0, r));
-            New(r => C.SendCaliXwjSetToolOutPutVoltage(Classic, ClassicID, 1, 2, 3.6, 0, r));
-            CaliCmdReplyMsg nRt = New(r => C.SendToolGetRTInfo(Classic, ClassicID, 1, 2, r), new CaliCmdReplyMsg { VoltValue = 9, CurrValue = 9 });
-            Assert.Equal(0, nRt.VoltValue);
-            Assert.Equal(0, nRt.CurrValue);
+            New(r => C.SendCaliXwjCtrlPower(Classic, ClassicID, Tool, 2, 3, true, r));
+            New(r => C.SendCaliXwjSetToolMode(Classic, ClassicID, Tool, 1, CaliEnum.ToolCaliModes.InnerResistanceParamter_50R, 1, 3.7, 0, r));
+            New(r => C.SendCaliXwjSetToolOutPutVoltage(Classic, ClassicID, Tool, 1, 3.7, 0, r));
+            CaliCmdReplyMsg nRt = New(r => C.SendToolGetRTInfo(Classic, ClassicID, Tool, 1, r));
+            Near(new[] { 3.7 }, nRt.VoltValue);
         }
 
         [Fact]
-        public void J60_MeterReadingAndShuntOfTheRequestedRangeInBothStacks()
+        public void J60_MeterReadsTheOutputVoltageAndTheShuntSetIsReadUnderItsChannelAndRangeInBothStacks()
         {
-            CailMessage meter = Old(m => C.SendCaliXWJGetMeterValue(Classic, ClassicID, 1, m), new CailMessage { VolValue = 9, CurrValue = 9 });
-            Assert.Equal(0, meter.VolValue);
-            Assert.Equal(0, meter.CurrValue);
-            CailBox box = C.GetCailBox(Classic, ClassicID, 0);
-            box.RangeType = CailEnum.eToolRangeType.CheckTool;
-            box.SplitFlowList[2] = 7;
-            box.SplitFlowList[3] = 9;
-            Old(m => C.SendCaliXWJGetResisValue(Classic, ClassicID, 1, 2, 3, m));
-            Assert.Equal(0, box.SplitFlowList[3]);
-            Assert.Equal(7, box.SplitFlowList[2]);
-            Old(m => C.SendCaliXWJSetResisValue(Classic, ClassicID, 1, 2, 3, 0.002, m));
+            Old(m => C.SendCaliXWJSetToolOutPutVoltage(Classic, ClassicID, Tool, 1, 3.6, 0, m));
+            CailMessage meter = Old(m => C.SendCaliXWJGetMeterValue(Classic, ClassicID, Tool, m));
+            Near(new[] { 3.6 }, meter.VolValue);
+            CailBox box = C.GetCailBox(Classic, ClassicID, Tool - 1);
+            box.RangeType = CailEnum.eToolRangeType.MultiRangeTool;
+            Old(m => C.SendCaliXWJSetResisValue(Classic, ClassicID, Tool, 2, 3, 0.002, m));
+            Old(m => C.SendCaliXWJGetResisValue(Classic, ClassicID, Tool, 2, 3, m));
+            Near(new[] { 0.002 }, box.DicChlSplitFlowList[1][3]);
 
-            CaliCmdReplyMsg nMeter = New(r => C.SendCaliXwjGetMeterValue(Classic, ClassicID, 1, r), new CaliCmdReplyMsg { VoltValue = 9, CurrValue = 9 });
-            Assert.Equal(0, nMeter.VoltValue);
-            Assert.Equal(0, nMeter.CurrValue);
-            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, 1);
-            xwj.ToolOrRangType = CaliEnum.ToolOrRangeTypes.CheckTool;
-            xwj.DicSplitFlow.Clear();
-            New(r => C.SendCaliXwjGetResisValue(Classic, ClassicID, 1, 2, 3, r));
-            Assert.Equal(new[] { 3 }, xwj.DicSplitFlow.Keys);
-            New(r => C.SendCaliXwjSetResisValue(Classic, ClassicID, 1, 2, 3, 0.002, r));
+            New(r => C.SendCaliXwjSetToolOutPutVoltage(Classic, ClassicID, Tool, 1, 3.7, 0, r));
+            CaliCmdReplyMsg nMeter = New(r => C.SendCaliXwjGetMeterValue(Classic, ClassicID, Tool, r));
+            Near(new[] { 3.7 }, nMeter.VoltValue);
+            CaliXwjBox xwj = C.LookForCaliXwjBox(Classic, ClassicID, Tool);
+            xwj.ToolOrRangType = CaliEnum.ToolOrRangeTypes.MultiRangeTool;
+            New(r => C.SendCaliXwjSetResisValue(Classic, ClassicID, Tool, 2, 3, 0.003, r));
+            New(r => C.SendCaliXwjGetResisValue(Classic, ClassicID, Tool, 2, 3, r));
+            Near(new[] { 0.003 }, xwj.DicChlSplitFlowList[1][3]);
         }
 
         [Fact]

@@ -320,10 +320,22 @@ namespace NetworkBase
     }
 
     /// <summary>
-    /// Reply to <see cref="CaliXWJGetToolRTInfo"/>.
+    /// Reply to <see cref="CaliXWJGetToolRTInfo"/>. The new stack reads it as a
+    /// <see cref="CaliXWJGetVoltCurrResp"/>, so voltage and current come first, behind a byte
+    /// where that reply has its sample type.
     /// </summary>
     public class CaliXWJGetToolRTInfoResp : CaliXWJGetToolRTInfo
     {
+        /// <summary>
+        /// Voltage of the fixture channel, in 0.1 mV.
+        /// </summary>
+        public int VolValue { get; set; }
+
+        /// <summary>
+        /// Current of the fixture channel, in the box's current unit.
+        /// </summary>
+        public int CurrValue { get; set; }
+
         /// <summary>
         /// Green lamp.
         /// </summary>
@@ -342,6 +354,9 @@ namespace NetworkBase
         protected override void Fields(PacketIO io)
         {
             base.Fields(io);
+            io.Walk((byte)0);
+            VolValue = io.Walk(VolValue);
+            CurrValue = io.Walk(CurrValue);
             GreenStatus = io.Walk(GreenStatus);
             RedStatus = io.Walk(RedStatus);
             pwrStatus = io.Walk(pwrStatus);
