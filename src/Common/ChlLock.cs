@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Common
 {
@@ -26,16 +24,6 @@ namespace Common
         public int ChlID { get; set; }
 
         /// <summary>
-        /// Who locked the channel.
-        /// </summary>
-        public string User { get; set; } = string.Empty;
-
-        /// <summary>
-        /// When the channel was locked.
-        /// </summary>
-        public DateTime LockTime { get; set; }
-
-        /// <summary>
         /// The locks of a device, keyed by <see cref="ValueValidate.MakeUint32"/>(unit, channel).
         /// Empty when none are kept.
         /// </summary>
@@ -51,14 +39,6 @@ namespace Common
                 }
             }
             return dic;
-        }
-
-        /// <summary>
-        /// Replaces the kept locks of a device with those of dic.
-        /// </summary>
-        public static void SaveLockedDic(string svrIP, byte devType, ushort devID, Dictionary<uint, ChlLock> dic)
-        {
-            BaseFolderFile.Write(BaseFolderFile.PathOf(Folder, svrIP, devType, devID), dic.Values.ToList());
         }
     }
 }

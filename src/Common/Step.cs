@@ -31,11 +31,6 @@ namespace Common
         public string Remark { get; set; } = string.Empty;
 
         /// <summary>
-        /// Who wrote the program.
-        /// </summary>
-        public string Creator { get; set; } = string.Empty;
-
-        /// <summary>
         /// Step the test starts at.
         /// </summary>
         public ushort StartStepID { get; set; }

@@ -82,7 +82,6 @@ namespace NetworkBase
         }
 
         public void U8(ref byte v) { v = (byte)Walk(v, 1); }
-        public void I8(ref sbyte v) { v = (sbyte)Walk((byte)v, 1); }
         public void Bool(ref bool v) { v = Walk(v ? 1UL : 0UL, 1) != 0; }
         public void U16(ref ushort v) { v = (ushort)Walk(v, 2); }
         public void I16(ref short v) { v = (short)Walk((ushort)v, 2); }
