@@ -30,9 +30,6 @@ namespace Network
         // The device set-up asks with the client itself as parent: the replies update the device
         // and are not meant for a window (OnRespGetXwjSn returns early for them).
 
-        /// <summary>
-        /// Reads the ZWJ IP of a device for the device record.
-        /// </summary>
         private void SendGetZwjIP(DevType.type devType, ushort sDevID)
         {
             SendGetZwjIP(devType, sDevID, this);
@@ -73,9 +70,6 @@ namespace Network
         #endregion
 
         #region 校准日志
-        /// <summary>
-        /// Log line of a calibration packet being sent.
-        /// </summary>
         private string GetstrPacket(List<byte> listBuf, int nzwjPackType, int nxwjPackType)
         {
             return GetstrPacket(listBuf, nzwjPackType, nxwjPackType, 0);

@@ -65,9 +65,6 @@ namespace Network
             SendEventMove(cmd, cmd.MoveFromChl, cmd.MoveToChl, cmd.ChlIndex);
         }
 
-        /// <summary>
-        /// A Plus move finished.
-        /// </summary>
         private void SendEventMove(CmdMovePlus cmd)
         {
             SendEventMove(cmd, cmd.MoveFromChl, cmd.MoveToChl, null);
@@ -119,9 +116,6 @@ namespace Network
                 cmd.Chl.DevType, cmd.Chl.DevID, cmd.Chl.UnitID, cmd.Chl.ChlID);
         }
 
-        /// <summary>
-        /// A history continue of a Plus device finished.
-        /// </summary>
         private void SendEventHisConginue(CmdHisContinue cmd)
         {
             Channel hisChl = cmd.HisContinueChl;

@@ -35,9 +35,6 @@ namespace Network
 
         public Step Step { get; set; }
 
-        /// <summary>
-        /// XML texts filed with the test.
-        /// </summary>
         public StepStartXmlInfo XmlInfo { get; set; }
 
 
@@ -45,9 +42,6 @@ namespace Network
 
         public SysConfigParam sysConfig { get; set; }
 
-        /// <summary>
-        /// The channels and step files to start.
-        /// </summary>
         public TPacketStartInfo StartInfo { get; set; }
 
         /// <summary>
@@ -60,9 +54,6 @@ namespace Network
         /// </summary>
         public uint ConfirmTestID { get; set; }
 
-        /// <summary>
-        /// Builds the stages from the fields as they are now.
-        /// </summary>
         public void SetCmds()
         {
             if (Guid == null)
@@ -72,9 +63,6 @@ namespace Network
             RebuildStages();
         }
 
-        /// <summary>
-        /// A Plus request to the command's device.
-        /// </summary>
         protected PacketPlus PlusPacket(Cmd.CmdPlus code, ProtoInterface proto)
         {
             PacketPlus packet = new PacketPlus((ushort)code, proto);
@@ -83,9 +71,6 @@ namespace Network
             return packet;
         }
 
-        /// <summary>
-        /// The channels of the start info.
-        /// </summary>
         protected IEnumerable<uint> StartChNos()
         {
             return StartInfo.ChAndStepList.SelectMany(p => p.ChsList).Select(p => p.ChNo);
@@ -124,9 +109,6 @@ namespace Network
             return true;
         }
 
-        /// <summary>
-        /// A resume of the channel chNo.
-        /// </summary>
         protected NetworkBase.Packet ResumePacket(uint chNo)
         {
             TPacketResume.Builder b = TPacketResume.CreateBuilder();
@@ -215,34 +197,16 @@ namespace Network
 
         public BackupParam BackupTask { get; set; }
 
-        /// <summary>
-        /// The channel that goes on.
-        /// </summary>
         public uint ChlID { get; set; }
 
-        /// <summary>
-        /// The channel whose history goes on.
-        /// </summary>
         public Channel HisContinueChl { get; set; }
 
-        /// <summary>
-        /// Test ID of the history.
-        /// </summary>
         public uint HisContinueTestID { get; set; }
 
-        /// <summary>
-        /// The ES file of the history.
-        /// </summary>
         public byte[] EsBuf { get; set; }
 
-        /// <summary>
-        /// The history's last record.
-        /// </summary>
         public TProtoOneDf.Builder LastDf { get; set; }
 
-        /// <summary>
-        /// Test ID of the channel that goes on.
-        /// </summary>
         public uint TestID { get; set; }
 
         /// <summary>
@@ -368,9 +332,6 @@ namespace Network
         /// </summary>
         public byte[] Guid { get; set; }
 
-        /// <summary>
-        /// The aux channels go with the test.
-        /// </summary>
         public bool IsMoveAux { get; set; }
 
         public StepStartXmlInfo XmlInfo { get; set; }
@@ -517,18 +478,12 @@ namespace Network
             UnitID = unitID;
         }
 
-        /// <summary>
-        /// The device that searched.
-        /// </summary>
         public DevType.type DeviceType { get; private set; }
 
         public ushort DevID { get; private set; }
 
         public byte UnitID { get; private set; }
 
-        /// <summary>
-        /// Kind of search the reply answers.
-        /// </summary>
         public uint SearchType { get; private set; }
 
         /// <summary>

@@ -18,9 +18,6 @@ namespace Network
             Cmd = cmd;
         }
 
-        /// <summary>
-        /// The request.
-        /// </summary>
         public T Cmd { get; set; }
 
         protected override void AddStages()
@@ -64,9 +61,6 @@ namespace Network
             ListRespBuf = new List<byte>();
         }
 
-        /// <summary>
-        /// Window that asked.
-        /// </summary>
         public object ParentWnd { get; set; }
 
         /// <summary>
@@ -104,9 +98,6 @@ namespace Network
         {
         }
 
-        /// <summary>
-        /// Window that asked.
-        /// </summary>
         public object ParentWnd { get; set; }
     }
 
@@ -308,17 +299,11 @@ namespace Network
             Cmd = BTSPLUS.TPacketGetVersionInfo.DefaultInstance;
         }
 
-        /// <summary>
-        /// The device.
-        /// </summary>
         public DevType.type DeviceType { get; set; }
 
         public ushort DevID { get; set; }
 
 
-        /// <summary>
-        /// The request's message.
-        /// </summary>
         public BTSPLUS.TPacketGetVersionInfo Cmd { get; set; }
 
         protected override void AddStages()
@@ -346,14 +331,8 @@ namespace Network
             CmdSetMap = new PacketSetChlMapDb();
         }
 
-        /// <summary>
-        /// The rows to delete.
-        /// </summary>
         public PacketDelChlMap CmdDelMap { get; private set; }
 
-        /// <summary>
-        /// The rows to set.
-        /// </summary>
         public PacketSetChlMapDb CmdSetMap { get; private set; }
 
         protected override void AddStages()

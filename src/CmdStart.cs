@@ -10,9 +10,6 @@ using StartChl = BTSCS.PacketSendStep80.StartChl;
 
 namespace Network
 {
-    /// <summary>
-    /// Encoding of steps and DBCs for the requests.
-    /// </summary>
     internal static class StepCoder
     {
         /// <summary>
@@ -161,9 +158,6 @@ namespace Network
 
         public string TestName { get; set; }
 
-        /// <summary>
-        /// Serial number of the step program.
-        /// </summary>
         public string SN { get; set; }
 
         /// <summary>
@@ -172,9 +166,6 @@ namespace Network
         public Step Step { get; set; }
 
 
-        /// <summary>
-        /// XML texts filed with the test.
-        /// </summary>
         public StepStartXmlInfo XmlInfo { get; set; }
 
         public SysConfigParam sysConfig { get; set; }
@@ -265,9 +256,6 @@ namespace Network
             return true;
         }
 
-        /// <summary>
-        /// Takes the barcodes of ListBarcode into the command.
-        /// </summary>
         public void SetBarcodeCmd()
         {
             _barcodeCmd = null;
@@ -339,9 +327,6 @@ namespace Network
             packet.UnitID = UnitID;
         }
 
-        /// <summary>
-        /// The names of the test.
-        /// </summary>
         protected StartNames Names()
         {
             StartNames names = new StartNames();
@@ -544,9 +529,6 @@ namespace Network
         }
     }
 
-    /// <summary>
-    /// Start of a test on channels of a 78-series unit.
-    /// </summary>
     public class CmdStart78 : CmdStart76
     {
         public CmdStart78(OnLineEx owner)
@@ -555,9 +537,6 @@ namespace Network
         }
     }
 
-    /// <summary>
-    /// Start of a test on channels of a 79-series unit.
-    /// </summary>
     public class CmdStart79 : CmdStart76
     {
         public CmdStart79(OnLineEx owner)
@@ -731,9 +710,6 @@ namespace Network
         }
     }
 
-    /// <summary>
-    /// Step reset of a channel of an 80-series unit.
-    /// </summary>
     public class CmdResetStep80 : CmdResetStep
     {
         public CmdResetStep80(OnLineEx owner)
@@ -742,9 +718,6 @@ namespace Network
         }
     }
 
-    /// <summary>
-    /// Step reset of a channel of an 81-series unit.
-    /// </summary>
     public class CmdResetStep81 : CmdResetStep
     {
         public CmdResetStep81(OnLineEx owner)
@@ -753,9 +726,6 @@ namespace Network
         }
     }
 
-    /// <summary>
-    /// Step reset of a channel of an 82-series device.
-    /// </summary>
     public class CmdResetStep82 : CmdResetStep
     {
         public CmdResetStep82(OnLineEx owner)
@@ -764,9 +734,6 @@ namespace Network
         }
     }
 
-    /// <summary>
-    /// Step reset of a channel of an 83-series device.
-    /// </summary>
     public class CmdResetStep83 : CmdResetStep
     {
         public CmdResetStep83(OnLineEx owner)
@@ -796,9 +763,6 @@ namespace Network
             ContinueType = PacketSpecialContinue.Type.RecoverStopStatus;
         }
 
-        /// <summary>
-        /// The channel that goes on.
-        /// </summary>
         public Channel Chl { get; private set; }
 
         /// <summary>
@@ -819,14 +783,8 @@ namespace Network
 
         public BackupParam BackupTask { get; set; }
 
-        /// <summary>
-        /// Test ID the history reply gave.
-        /// </summary>
         public uint TestID { get; set; }
 
-        /// <summary>
-        /// Takes the ES file of the history into the command.
-        /// </summary>
         public void SetEsFile(byte[] esBuf)
         {
             _esBuf = esBuf ?? new byte[0];
@@ -969,9 +927,6 @@ namespace Network
 
         public StepStartXmlInfo XmlInfo { get; set; }
 
-        /// <summary>
-        /// The aux channels go with the test.
-        /// </summary>
         public bool IsMoveAux { get; set; }
 
         /// <summary>

@@ -18,9 +18,6 @@ namespace Network
             _owner = owner;
         }
 
-        /// <summary>
-        /// The client the command's packets go out through.
-        /// </summary>
         protected OnLineEx Owner
         {
             get { return _owner; }
@@ -188,9 +185,6 @@ namespace Network
             }
         }
 
-        /// <summary>
-        /// Drops the stages added so far.
-        /// </summary>
         protected void RemoveStages()
         {
             _stages.Clear();
@@ -198,9 +192,6 @@ namespace Network
             _packet = null;
         }
 
-        /// <summary>
-        /// Drops the stages and adds them again from the fields as they are now.
-        /// </summary>
         protected void RebuildStages()
         {
             RemoveStages();
@@ -241,9 +232,6 @@ namespace Network
             Owner.SendCmd(_packet);
         }
 
-        /// <summary>
-        /// Sends the packet of the current stage.
-        /// </summary>
         public void SendCmd()
         {
             if (_packet == null && !Load(_index))
@@ -267,9 +255,6 @@ namespace Network
             return true;
         }
 
-        /// <summary>
-        /// Sends the current packet again.
-        /// </summary>
         public void ResendCmd()
         {
             _resendCount++;
@@ -327,9 +312,6 @@ namespace Network
     /// </summary>
     public static class NetWorkClient
     {
-        /// <summary>
-        /// Plus request codes.
-        /// </summary>
         public static class PacketCmdPlus
         {
             public enum eCmdCode : ushort

@@ -102,14 +102,8 @@ namespace Network
         /// </summary>
         public int PacketIndex { get; private set; }
 
-        /// <summary>
-        /// Number of parts.
-        /// </summary>
         public int PacketCount { get; private set; }
 
-        /// <summary>
-        /// A new request of the upgrade's kind.
-        /// </summary>
         protected abstract PacketUpdate NewPart();
 
         protected override void AddStages()
@@ -199,9 +193,6 @@ namespace Network
 
         public ushort DevID { get; set; }
 
-        /// <summary>
-        /// Sub units to upgrade.
-        /// </summary>
         public List<uint> ListXwjID { get; private set; }
 
         /// <summary>
@@ -209,9 +200,6 @@ namespace Network
         /// </summary>
         public int PacketIndex { get; private set; }
 
-        /// <summary>
-        /// Number of blocks.
-        /// </summary>
         public int PacketCount { get; private set; }
 
         /// <summary>

@@ -15,9 +15,6 @@ namespace Network
             _version = version;
         }
 
-        /// <summary>
-        /// Sends the login packet of this kind of link.
-        /// </summary>
         protected abstract void SendLogin();
 
         protected override void OnConnectSuccess()

@@ -45,9 +45,6 @@ namespace Network
         private int _connectCount;
         private bool _disposed;
 
-        /// <summary>
-        /// Raised with every NetEvent of this connection.
-        /// </summary>
         public event NetMsg OnLineMsg;
 
         /// <summary>
@@ -64,17 +61,11 @@ namespace Network
             }
         }
 
-        /// <summary>
-        /// Address of the server.
-        /// </summary>
         public string SvrIP
         {
             get { return _svrIP; }
         }
 
-        /// <summary>
-        /// True while the link is up.
-        /// </summary>
         public bool Connected
         {
             get { return _tcp != null && _tcp.Connected; }
@@ -350,9 +341,6 @@ namespace Network
             }
         }
 
-        /// <summary>
-        /// Writes one frame.
-        /// </summary>
         public bool SendCmd(Packet pkt)
         {
             return SendData(pkt.Encode());
@@ -392,9 +380,6 @@ namespace Network
             LogFile.LogDebug(string.Format("[{0}] {1}", _svrIP, msg));
         }
 
-        /// <summary>
-        /// A log line of the given area.
-        /// </summary>
         public void LogNetWork(Common.Log.Leaver level, string msg)
         {
             LogFile.LogHit(string.Format("[{0}] {1} {2}", _svrIP, level, msg));

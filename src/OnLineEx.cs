@@ -190,19 +190,10 @@ namespace Network
             SendMsgToParent(t, devType, devID, (byte)unit, m1, m2, m3);
         }
 
-        /// <summary>
-        /// Reads one device again from the server.
-        /// </summary>
         public abstract void UpdateDevice(byte devType, ushort devID);
 
-        /// <summary>
-        /// Stops the channels.
-        /// </summary>
         public abstract void SendStop(List<Channel> chls, bool bAllowStopWhenPause);
 
-        /// <summary>
-        /// Clears the channels' flags.
-        /// </summary>
         public abstract void SendClearFlag(List<Channel> chls);
     }
 }

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 
 namespace Common
 {
-    /// <summary>
-    /// Conversions of adapter data.
-    /// </summary>
     public static class AdapterConvert
     {
         /// <summary>

@@ -13,9 +13,6 @@ namespace Common
         /// </summary>
         public string GUID { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Every signal the adapter can read.
-        /// </summary>
         public List<AdapterReadElement> ListReadElement { get; set; } = new List<AdapterReadElement>();
     }
 }

@@ -6,9 +6,6 @@ namespace Common
     /// </summary>
     public class AdapterReadElement
     {
-        /// <summary>
-        /// PLC of the signal.
-        /// </summary>
         public int PlcIndex { get; set; }
 
         /// <summary>
@@ -21,9 +18,6 @@ namespace Common
         /// </summary>
         public int GloIndex { get; set; }
 
-        /// <summary>
-        /// A copy.
-        /// </summary>
         public AdapterReadElement Clone()
         {
             return (AdapterReadElement)MemberwiseClone();

@@ -9,9 +9,6 @@ namespace Common
     /// </summary>
     public class AdapterRtDf
     {
-        /// <summary>
-        /// No adapter data.
-        /// </summary>
         public AdapterRtDf()
         {
             ListSignal = new List<AdapterReadElement>();
@@ -31,9 +28,6 @@ namespace Common
         /// </summary>
         public uint AdapterID { get; private set; }
 
-        /// <summary>
-        /// The signals recorded.
-        /// </summary>
         public List<AdapterReadElement> ListSignal { get; private set; }
 
         /// <summary>

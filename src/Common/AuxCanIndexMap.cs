@@ -18,9 +18,6 @@ namespace Common
         /// </summary>
         public int UnitIDDisplay { get; set; }
 
-        /// <summary>
-        /// The channel.
-        /// </summary>
         public int ChlID { get; set; }
 
         /// <summary>

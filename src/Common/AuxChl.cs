@@ -7,14 +7,8 @@ namespace Common
     {
         #region Identity
 
-        /// <summary>
-        /// Type of the device the channel belongs to.
-        /// </summary>
         public DevType.type DevType { get; set; }
 
-        /// <summary>
-        /// Number of the device.
-        /// </summary>
         public ushort DevID { get; set; }
 
         /// <summary>
@@ -51,19 +45,10 @@ namespace Common
 
         #region Ranges
 
-        /// <summary>
-        /// Voltage range of the channel.
-        /// </summary>
         public uint VoltRange { get; set; }
 
-        /// <summary>
-        /// Temperature range.
-        /// </summary>
         public uint TempRange { get; set; }
 
-        /// <summary>
-        /// Internal-resistance range.
-        /// </summary>
         public uint IrRange { get; set; }
 
         #endregion
@@ -75,19 +60,10 @@ namespace Common
         /// </summary>
         public byte DataFlag { get; set; }
 
-        /// <summary>
-        /// Cycle of the running step.
-        /// </summary>
         public uint CycleID { get; set; }
 
-        /// <summary>
-        /// Number of the running step.
-        /// </summary>
         public short StepID { get; set; }
 
-        /// <summary>
-        /// Type of the running step.
-        /// </summary>
         public byte StepType { get; set; }
 
         /// <summary>
@@ -105,44 +81,20 @@ namespace Common
         /// </summary>
         public double TotalTime { get; set; }
 
-        /// <summary>
-        /// Voltage.
-        /// </summary>
         public double Volt { get; set; }
 
-        /// <summary>
-        /// Current.
-        /// </summary>
         public double Curr { get; set; }
 
-        /// <summary>
-        /// Temperature.
-        /// </summary>
         public short Temp { get; set; }
 
-        /// <summary>
-        /// Internal resistance.
-        /// </summary>
         public short IR { get; set; }
 
-        /// <summary>
-        /// Charge capacity.
-        /// </summary>
         public double CCap { get; set; }
 
-        /// <summary>
-        /// Discharge capacity.
-        /// </summary>
         public double DCap { get; set; }
 
-        /// <summary>
-        /// Charge energy.
-        /// </summary>
         public double CEng { get; set; }
 
-        /// <summary>
-        /// Discharge energy.
-        /// </summary>
         public double DEng { get; set; }
 
         /// <summary>
@@ -150,9 +102,6 @@ namespace Common
         /// </summary>
         public double Value { get; set; }
 
-        /// <summary>
-        /// Current range of the running step.
-        /// </summary>
         public float CurrStepRange { get; set; }
 
         /// <summary>
@@ -170,49 +119,22 @@ namespace Common
         /// </summary>
         public uint CurrSeqID { get; set; }
 
-        /// <summary>
-        /// Capacity of the whole test.
-        /// </summary>
         public double TotalCap { get; set; }
 
-        /// <summary>
-        /// Energy of the whole test.
-        /// </summary>
         public double TotalEng { get; set; }
 
-        /// <summary>
-        /// Voltage (floating point).
-        /// </summary>
         public float VoltF { get; set; }
 
-        /// <summary>
-        /// Current (floating point).
-        /// </summary>
         public float CurrF { get; set; }
 
-        /// <summary>
-        /// Charge capacity (floating point).
-        /// </summary>
         public float CCapF { get; set; }
 
-        /// <summary>
-        /// Discharge capacity (floating point).
-        /// </summary>
         public float DCapF { get; set; }
 
-        /// <summary>
-        /// Charge energy (floating point).
-        /// </summary>
         public double CEngF { get; set; }
 
-        /// <summary>
-        /// Discharge energy (floating point).
-        /// </summary>
         public double DEngF { get; set; }
 
-        /// <summary>
-        /// Current range of the running step (floating point).
-        /// </summary>
         public float CurrStepRangeF { get; set; }
 
         #endregion

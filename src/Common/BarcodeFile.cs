@@ -10,9 +10,6 @@ namespace Common
     /// </summary>
     public static class BarcodeFile
     {
-        /// <summary>
-        /// Folder under the base folder.
-        /// </summary>
         private const string Folder = "TempBarcode";
 
         /// <summary>

@@ -48,9 +48,6 @@ namespace Common
             }
         }
 
-        /// <summary>
-        /// Writes content as the file, replacing it.
-        /// </summary>
         public static void Write<T>(string path, T content)
         {
             lock (_sync)

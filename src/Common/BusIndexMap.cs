@@ -14,14 +14,8 @@ namespace Common
         /// </summary>
         public uint DevUid { get; set; }
 
-        /// <summary>
-        /// Unit of the channel.
-        /// </summary>
         public byte UnitID { get; set; }
 
-        /// <summary>
-        /// The channel.
-        /// </summary>
         public int ChlID { get; set; }
 
         /// <summary>

@@ -10,14 +10,8 @@ namespace Common
     {
         #region Identity
 
-        /// <summary>
-        /// Type of the device the channel belongs to.
-        /// </summary>
         public DevType.type DevType { get; set; }
 
-        /// <summary>
-        /// Number of the device.
-        /// </summary>
         public ushort DevID { get; set; }
 
         /// <summary>
@@ -56,14 +50,8 @@ namespace Common
             get { return Common.DevType.IsPlus(DevType) ? RealChlID / 8 + 1 : UnitID; }
         }
 
-        /// <summary>
-        /// Address of the server that runs the device.
-        /// </summary>
         public string SvrIP { get; set; }
 
-        /// <summary>
-        /// The device the channel belongs to.
-        /// </summary>
         public Device Dev { get; set; }
 
         /// <summary>
@@ -94,19 +82,10 @@ namespace Common
             get { return ListAuxChl.All(aux => aux.IsXwjOnline); }
         }
 
-        /// <summary>
-        /// The channel is being calibrated.
-        /// </summary>
         public bool IsCaling { get; set; }
 
-        /// <summary>
-        /// The channel is selected in the program.
-        /// </summary>
         public bool IsSelect { get; set; }
 
-        /// <summary>
-        /// The pointer is over the channel in the program.
-        /// </summary>
         public bool IsMouseIn { get; set; }
 
         /// <summary>
@@ -119,9 +98,6 @@ namespace Common
         /// </summary>
         public bool Is10000Accuracy { get; set; }
 
-        /// <summary>
-        /// The device forbids continuing the test.
-        /// </summary>
         public bool ForbidResume { get; set; }
 
         /// <summary>
@@ -164,9 +140,6 @@ namespace Common
             get { return ChgCurrRange * (ParallChls.Count + 1); }
         }
 
-        /// <summary>
-        /// Voltage range of the channel.
-        /// </summary>
         public uint VoltRange { get; set; }
 
         /// <summary>
@@ -174,23 +147,14 @@ namespace Common
         /// </summary>
         public List<float> ListStepRange { get; } = new List<float>();
 
-        /// <summary>
-        /// Current range of the running step.
-        /// </summary>
         public float CurrStepRange { get; set; }
 
         #endregion
 
         #region Live state and readings
 
-        /// <summary>
-        /// Cycle of the running step.
-        /// </summary>
         public uint Cycle { get; set; }
 
-        /// <summary>
-        /// Number of the running step.
-        /// </summary>
         public uint StepID { get; set; }
 
         /// <summary>
@@ -198,9 +162,6 @@ namespace Common
         /// </summary>
         public uint[] SubStepID { get; set; }
 
-        /// <summary>
-        /// Type of the running step.
-        /// </summary>
         public StepType.type StepType { get; set; }
 
         /// <summary>
@@ -231,44 +192,20 @@ namespace Common
         /// </summary>
         public double TotalTime { get; set; }
 
-        /// <summary>
-        /// Voltage.
-        /// </summary>
         public double Volt { get; set; }
 
-        /// <summary>
-        /// Current.
-        /// </summary>
         public double Curr { get; set; }
 
-        /// <summary>
-        /// Internal resistance.
-        /// </summary>
         public ushort IR { get; set; }
 
-        /// <summary>
-        /// Temperature.
-        /// </summary>
         public short Temp { get; set; }
 
-        /// <summary>
-        /// Charge capacity.
-        /// </summary>
         public double CCap { get; set; }
 
-        /// <summary>
-        /// Discharge capacity.
-        /// </summary>
         public double DCap { get; set; }
 
-        /// <summary>
-        /// Charge energy.
-        /// </summary>
         public double CEng { get; set; }
 
-        /// <summary>
-        /// Discharge energy.
-        /// </summary>
         public double DEng { get; set; }
 
         /// <summary>
@@ -281,14 +218,8 @@ namespace Common
         /// </summary>
         public ulong nDEng { get; set; }
 
-        /// <summary>
-        /// Capacity of the whole test.
-        /// </summary>
         public double TotalCap { get; set; }
 
-        /// <summary>
-        /// Energy of the whole test.
-        /// </summary>
         public double TotalEng { get; set; }
 
         /// <summary>
@@ -311,9 +242,6 @@ namespace Common
         /// </summary>
         public uint CurrSeqID { get; set; }
 
-        /// <summary>
-        /// ID of the test on the channel.
-        /// </summary>
         public uint TestID { get; set; }
 
         /// <summary>
@@ -359,24 +287,12 @@ namespace Common
 
         #region Start labels
 
-        /// <summary>
-        /// Barcode of the battery on the channel.
-        /// </summary>
         public string Barcode { get; set; }
 
-        /// <summary>
-        /// Remark given at the start.
-        /// </summary>
         public string StartRemark { get; set; }
 
-        /// <summary>
-        /// BDMS code of the battery.
-        /// </summary>
         public string BdmsBarcode { get; set; }
 
-        /// <summary>
-        /// Mass of the battery.
-        /// </summary>
         public string BatteryMass { get; set; }
 
         /// <summary>
@@ -388,9 +304,6 @@ namespace Common
 
         #region Collections
 
-        /// <summary>
-        /// Aux channels of the channel.
-        /// </summary>
         public List<AuxChl> ListAuxChl { get; } = new List<AuxChl>();
 
         /// <summary>
@@ -433,19 +346,10 @@ namespace Common
         /// </summary>
         public List<DBC> ListDbc { get; set; }
 
-        /// <summary>
-        /// SMBus data of the running test.
-        /// </summary>
         public SMBUS Smbus { get; set; }
 
-        /// <summary>
-        /// Adapter real-time data of the running test.
-        /// </summary>
         public AdapterRtDf AdapterRt { get; set; }
 
-        /// <summary>
-        /// Custom variables of the running test.
-        /// </summary>
         public Grouping CusVarGroup { get; set; }
 
         #endregion

@@ -5,9 +5,6 @@ namespace Common
     /// </summary>
     public class ChlBase
     {
-        /// <summary>
-        /// Kind of the channel.
-        /// </summary>
         public ChlType.type ChlType { get; set; }
 
         /// <summary>

@@ -8,19 +8,10 @@ namespace Common
     /// </summary>
     public class ChlLock
     {
-        /// <summary>
-        /// Folder under the base folder.
-        /// </summary>
         private const string Folder = "ChlLock";
 
-        /// <summary>
-        /// Unit of the channel.
-        /// </summary>
         public byte UnitID { get; set; }
 
-        /// <summary>
-        /// The channel.
-        /// </summary>
         public int ChlID { get; set; }
 
         /// <summary>

@@ -9,18 +9,12 @@ namespace Common
     /// </summary>
     public class DBC
     {
-        /// <summary>
-        /// Kind of bus.
-        /// </summary>
         public enum Type : byte
         {
             CAN = 0,
             RS485 = 1,
         }
 
-        /// <summary>
-        /// Kind of bus the message travels on.
-        /// </summary>
         public Type BusType { get; set; }
 
         /// <summary>
@@ -43,14 +37,8 @@ namespace Common
         /// </summary>
         public byte MsgChl { get; set; }
 
-        /// <summary>
-        /// CAN sampling point of an aux DBC.
-        /// </summary>
         public int SamplingIndex { get; set; }
 
-        /// <summary>
-        /// The message's signals.
-        /// </summary>
         public List<DbcSignal> ListSignal { get; set; } = new List<DbcSignal>();
 
         /// <summary>

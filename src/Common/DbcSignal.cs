@@ -1,13 +1,7 @@
 namespace Common
 {
-    /// <summary>
-    /// One signal of a DBC.
-    /// </summary>
     public class DbcSignal
     {
-        /// <summary>
-        /// The step reads the signal.
-        /// </summary>
         public bool IsRead { get; set; }
 
         /// <summary>
@@ -16,9 +10,6 @@ namespace Common
         /// </summary>
         public int CustomVarID { get; set; }
 
-        /// <summary>
-        /// A copy.
-        /// </summary>
         public DbcSignal Clone()
         {
             return (DbcSignal)MemberwiseClone();

@@ -44,9 +44,6 @@ namespace Common
         /// </summary>
         public class PlcN2Status
         {
-            /// <summary>
-            /// Status bits.
-            /// </summary>
             public ulong Status { get; set; }
 
             /// <summary>
@@ -70,9 +67,6 @@ namespace Common
         /// </summary>
         public class Plc432Status : PlcBase
         {
-            /// <summary>
-            /// Raw status words.
-            /// </summary>
             public int[] PlcStatuss { get; set; }
         }
 
@@ -81,9 +75,6 @@ namespace Common
         /// </summary>
         public class Plc112Status
         {
-            /// <summary>
-            /// Status words.
-            /// </summary>
             public ushort[] PlcStatuss { get; } = new ushort[16];
 
             /// <summary>
@@ -391,9 +382,6 @@ namespace Common
             public BedStatusType[] BedSttus { get; } = new BedStatusType[3];
             public AutoType Auto { get; set; }
             public SafeDoorType SafeDoor { get; set; }
-            /// <summary>
-            /// Smoke on any level.
-            /// </summary>
             public SmokeType SmokeAny { get; set; }
             public SmokeType[] Smoke { get; } = new SmokeType[3];
             public TrayStatusType[,] TrayStatus { get; } = new TrayStatusType[3, 4];
@@ -482,39 +470,18 @@ namespace Common
         /// </summary>
         public Plc112Status PlcStatuss { get; } = new Plc112Status();
 
-        /// <summary>
-        /// Small-cell PLC.
-        /// </summary>
         public PlcMiniCell PlcMiniCellStatus { get; } = new PlcMiniCell();
 
-        /// <summary>
-        /// 10PPM PLC.
-        /// </summary>
         public Plc10PPM Plc10PPMStatus { get; } = new Plc10PPM();
 
-        /// <summary>
-        /// M2AU PLC.
-        /// </summary>
         public PlcM2AU PlcM2AUStatus { get; } = new PlcM2AU();
 
-        /// <summary>
-        /// M2AU PLC, Plus view.
-        /// </summary>
         public PlcM2AU_Plus PlcM2AUStatus_Plus { get; } = new PlcM2AU_Plus();
 
-        /// <summary>
-        /// LY3PT PLC.
-        /// </summary>
         public PlcLY3PT Plc3PT { get; } = new PlcLY3PT();
 
-        /// <summary>
-        /// TFE press bed.
-        /// </summary>
         public PlcTFE PlcStatusTFE { get; } = new PlcTFE();
 
-        /// <summary>
-        /// JN PLC.
-        /// </summary>
         public PlcJNStatus PlcJN { get; } = new PlcJNStatus();
 
         /// <summary>
@@ -522,19 +489,10 @@ namespace Common
         /// </summary>
         public PlcShortingM PlcStatus_shortingM { get; } = new PlcShortingM();
 
-        /// <summary>
-        /// MTW PLC.
-        /// </summary>
         public PlcMTW PlcStatusMTWs { get; } = new PlcMTW();
 
-        /// <summary>
-        /// 200Ah needle bed state, set by <see cref="SetPlcStatus200Ah"/>.
-        /// </summary>
         public Plc200Ah PlcStatus200Ah { get; } = new Plc200Ah();
 
-        /// <summary>
-        /// Whole-machine fans and blowers.
-        /// </summary>
         public PlcWhole PlcWholeStatus { get; } = new PlcWhole();
 
         /// <summary>

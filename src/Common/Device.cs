@@ -8,9 +8,6 @@ namespace Common
     /// </summary>
     public partial class Device : Channel
     {
-        /// <summary>
-        /// Number of XWJ slots a device may have.
-        /// </summary>
         private const int MaxXwj = 256;
 
         /// <summary>
@@ -32,14 +29,8 @@ namespace Common
             /// </summary>
             public string Guid { get; set; }
 
-            /// <summary>
-            /// When the serial was given.
-            /// </summary>
             public string GuidTime { get; set; }
 
-            /// <summary>
-            /// Software version text of the XWJ.
-            /// </summary>
             public string Ver { get; set; }
 
             /// <summary>
@@ -53,9 +44,6 @@ namespace Common
             ChlType = Common.ChlType.type.AllAllChl;
         }
 
-        /// <summary>
-        /// Software version of the device.
-        /// </summary>
         public ushort Version { get; set; }
 
         /// <summary>
@@ -72,14 +60,8 @@ namespace Common
             set { DevStatus = (byte)(value ? 1 : 0); }
         }
 
-        /// <summary>
-        /// Address of the ZWJ.
-        /// </summary>
         public string IP { get; set; }
 
-        /// <summary>
-        /// The last device info of a Plus device.
-        /// </summary>
         public BTSPLUS.TRespGetDeviceInfo DevInfoPlus { get; set; }
 
         /// <summary>
@@ -87,9 +69,6 @@ namespace Common
         /// </summary>
         public string ZwjGuid { get; set; }
 
-        /// <summary>
-        /// Software version text of the ZWJ.
-        /// </summary>
         public string ZwjVer { get; set; }
 
         /// <summary>
@@ -144,29 +123,14 @@ namespace Common
         public Dictionary<OtherDev.type, List<TempBoxMapItem>> DicOtherDevMap { get; }
             = new Dictionary<OtherDev.type, List<TempBoxMapItem>>();
 
-        /// <summary>
-        /// IDs of the external water meters.
-        /// </summary>
         public List<int> ListWater { get; set; } = new List<int>();
 
-        /// <summary>
-        /// IDs of the external pressure meters.
-        /// </summary>
         public List<int> ListPressure { get; set; } = new List<int>();
 
-        /// <summary>
-        /// IDs of the external height gauges.
-        /// </summary>
         public List<int> ListHeightGuage { get; set; } = new List<int>();
 
-        /// <summary>
-        /// IDs of the ambient temperature boxes.
-        /// </summary>
         public List<int> ListTempMode { get; set; } = new List<int>();
 
-        /// <summary>
-        /// Kind of external adapter of the ZWJ.
-        /// </summary>
         public DevType.AdapterTypes AdapterType { get; set; }
 
         /// <summary>

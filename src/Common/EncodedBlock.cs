@@ -9,9 +9,6 @@ namespace Common
     /// </summary>
     internal static class EncodedBlock
     {
-        /// <summary>
-        /// The block of the fields.
-        /// </summary>
         public static byte[] Write(Action<PacketIO> fields)
         {
             PacketIO io = new PacketIO();
@@ -36,9 +33,6 @@ namespace Common
             return len;
         }
 
-        /// <summary>
-        /// Length of the block at offset of buf.
-        /// </summary>
         public static int Length(byte[] buf, int offset)
         {
             if (offset + 2 > buf.Length)

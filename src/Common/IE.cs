@@ -10,9 +10,6 @@ namespace Common
         /// </summary>
         public static class ZWJ
         {
-            /// <summary>
-            /// Device type of a Plus ZWJ.
-            /// </summary>
             public const DevType.type Type = DevType.type.BTS85;
         }
     }

@@ -5,9 +5,6 @@ namespace Common
     /// </summary>
     public static class LogCaliPacket
     {
-        /// <summary>
-        /// One calibration packet.
-        /// </summary>
         public static void LogHit(string msg)
         {
             LogFile.LogHit("[CaliPacket] " + msg);

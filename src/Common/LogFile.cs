@@ -10,9 +10,6 @@ namespace Common
     {
         private static readonly object _sync = new object();
 
-        /// <summary>
-        /// Folder of the daily log files.
-        /// </summary>
         public static string LogFolder
         {
             get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logData"); }

@@ -5,9 +5,6 @@ namespace Common
     /// </summary>
     public static class LogNC
     {
-        /// <summary>
-        /// An error of the new calibration stack.
-        /// </summary>
         public static void LogErr(string msg)
         {
             LogFile.LogErr("[NewCali] " + msg);

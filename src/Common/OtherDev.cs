@@ -19,7 +19,6 @@ namespace Common
             WaterTempbox = 1,
             /// <summary>Pressure box.</summary>
             PressuerTempbox = 2,
-            /// <summary>Height gauge.</summary>
             HeightGuageChl = 3,
             /// <summary>Insulation / ambient temperature box.</summary>
             IRTempbox = 4,

@@ -22,14 +22,8 @@ namespace Common
         /// </summary>
         public class ReservePauseStepOrCycle
         {
-            /// <summary>
-            /// Step to pause at.
-            /// </summary>
             public uint StepID { get; set; }
 
-            /// <summary>
-            /// Cycle to pause at.
-            /// </summary>
             public uint CycleID { get; set; }
 
             /// <summary>
@@ -49,9 +43,6 @@ namespace Common
             }
         }
 
-        /// <summary>
-        /// Steps and cycles to pause at.
-        /// </summary>
         public List<ReservePauseStepOrCycle> ListReserveStepOrCycle { get; set; } = new List<ReservePauseStepOrCycle>();
 
         /// <summary>

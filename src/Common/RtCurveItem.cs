@@ -17,9 +17,6 @@ namespace Common
         /// </summary>
         public double Curr { get; set; }
 
-        /// <summary>
-        /// Current range of the reading.
-        /// </summary>
         public float Range { get; set; }
 
         /// <summary>

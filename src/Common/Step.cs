@@ -10,44 +10,20 @@ namespace Common
     /// </summary>
     public class Step
     {
-        /// <summary>
-        /// File the program was loaded from.
-        /// </summary>
         public string StepFileName { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Name of the test.
-        /// </summary>
         public string TestName { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Serial number of the program.
-        /// </summary>
         public string SN { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Remark of the program.
-        /// </summary>
         public string Remark { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Step the test starts at.
-        /// </summary>
         public ushort StartStepID { get; set; }
 
-        /// <summary>
-        /// Identity of the program.
-        /// </summary>
         public Guid GUID { get; set; }
 
-        /// <summary>
-        /// The steps.
-        /// </summary>
         public List<StepItem> ListStep { get; set; } = new List<StepItem>();
 
-        /// <summary>
-        /// The DBCs the steps read.
-        /// </summary>
         public List<DBC> ListDbc { get; set; } = new List<DBC>();
 
         /// <summary>
@@ -56,9 +32,6 @@ namespace Common
         /// </summary>
         public SysGlobalPrt GlobalPrt { get; set; }
 
-        /// <summary>
-        /// Protection settings for the whole run.
-        /// </summary>
         public StepGlobalPrt StepGlobalPrt { get; set; }
 
         /// <summary>
@@ -96,9 +69,6 @@ namespace Common
                 && (!string.IsNullOrWhiteSpace(XmlInfo.StepXmlInfo) || !string.IsNullOrWhiteSpace(XmlInfo.AdvancedPrtXmlInfo));
         }
 
-        /// <summary>
-        /// Drops the XML texts.
-        /// </summary>
         public void ClearXmlInfo()
         {
             XmlInfo = null;

@@ -8,14 +8,8 @@ namespace Common
     /// </summary>
     public class StepCnd
     {
-        /// <summary>
-        /// Number of kinds.
-        /// </summary>
         public const int KindCount = 5;
 
-        /// <summary>
-        /// The value a condition watches.
-        /// </summary>
         public enum Kind : byte
         {
             Volt = 0,
@@ -25,9 +19,6 @@ namespace Common
             Eng = 4,
         }
 
-        /// <summary>
-        /// The value watched.
-        /// </summary>
         public Kind CndKind { get; set; }
 
         /// <summary>
@@ -35,9 +26,6 @@ namespace Common
         /// </summary>
         public double Value { get; set; }
 
-        /// <summary>
-        /// Step to go on to.
-        /// </summary>
         public ushort NextStep { get; set; }
 
         /// <summary>
@@ -69,9 +57,6 @@ namespace Common
             AuxID = auxID;
         }
 
-        /// <summary>
-        /// A copy.
-        /// </summary>
         public StepCnd Clone()
         {
             return (StepCnd)MemberwiseClone();

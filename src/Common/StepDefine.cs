@@ -7,24 +7,12 @@ namespace Common
     /// </summary>
     public class StepDefine
     {
-        /// <summary>
-        /// Device of the channel.
-        /// </summary>
         public ushort DevID { get; set; }
 
-        /// <summary>
-        /// Unit of the channel.
-        /// </summary>
         public byte UnitID { get; set; }
 
-        /// <summary>
-        /// The channel.
-        /// </summary>
         public int ChlID { get; set; }
 
-        /// <summary>
-        /// The channel's program.
-        /// </summary>
         public Step ChlStep { get; set; }
 
         /// <summary>

@@ -10,14 +10,8 @@ namespace Common
     /// </summary>
     public class StepItem
     {
-        /// <summary>
-        /// Number of the step.
-        /// </summary>
         public ushort StepID { get; set; }
 
-        /// <summary>
-        /// Kind of step.
-        /// </summary>
         public StepType.type StepType { get; set; }
 
         /// <summary>

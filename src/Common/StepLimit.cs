@@ -28,9 +28,6 @@ namespace Common
         /// </summary>
         public double Time { get; set; }
 
-        /// <summary>
-        /// The limit's fields, written or read through io.
-        /// </summary>
         public void Fields(PacketIO io)
         {
             bool accuracy = Is10000Accuracy;
@@ -51,9 +48,6 @@ namespace Common
             }
         }
 
-        /// <summary>
-        /// A copy.
-        /// </summary>
         public StepLimit Clone()
         {
             return (StepLimit)MemberwiseClone();

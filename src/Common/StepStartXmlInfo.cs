@@ -9,9 +9,6 @@ namespace Common
     /// </summary>
     public class StepStartXmlInfo
     {
-        /// <summary>
-        /// No texts yet.
-        /// </summary>
         public StepStartXmlInfo()
         {
         }
@@ -35,19 +32,10 @@ namespace Common
             Version = version;
         }
 
-        /// <summary>
-        /// File of the program.
-        /// </summary>
         public string StepFileName { get; set; } = string.Empty;
 
-        /// <summary>
-        /// The step program as XML.
-        /// </summary>
         public string StepXmlInfo { get; set; } = string.Empty;
 
-        /// <summary>
-        /// The advanced protection as XML.
-        /// </summary>
         public string AdvancedPrtXmlInfo { get; set; } = string.Empty;
 
         /// <summary>
@@ -55,9 +43,6 @@ namespace Common
         /// </summary>
         public string AdapterMapXmlInfo { get; set; } = string.Empty;
 
-        /// <summary>
-        /// The adapter configuration as XML.
-        /// </summary>
         public string AdapterXmlInfo { get; set; } = string.Empty;
 
         /// <summary>

@@ -9,14 +9,8 @@ namespace Common
     /// </summary>
     public class SysGlobalPrt
     {
-        /// <summary>
-        /// Fire temperature, upper limit.
-        /// </summary>
         public string FireTempH { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Fire temperature, lower limit.
-        /// </summary>
         public string FireTempL { get; set; } = string.Empty;
 
         /// <summary>
@@ -74,14 +68,8 @@ namespace Common
         /// </summary>
         public string CommunicateErrTime { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Fan on time.
-        /// </summary>
         public string FanOpenTime { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Fan off time.
-        /// </summary>
         public string FanCloseTime { get; set; } = string.Empty;
 
 

@@ -11,9 +11,6 @@ namespace Common
         private readonly object _sync = new object();
         private readonly List<TempBoxMapItem> _listMap = new List<TempBoxMapItem>();
 
-        /// <summary>
-        /// What a map request does.
-        /// </summary>
         public enum Action
         {
             /// <summary>Put the channels on the floor.</summary>

@@ -5,14 +5,8 @@ namespace Common
     /// </summary>
     public class TempBoxMapItem
     {
-        /// <summary>
-        /// Type of the device the channel belongs to.
-        /// </summary>
         public DevType.type DevType { get; set; }
 
-        /// <summary>
-        /// Number of the device.
-        /// </summary>
         public int DevID { get; set; }
 
         /// <summary>
@@ -35,9 +29,6 @@ namespace Common
         /// </summary>
         public int FloorID { get; set; }
 
-        /// <summary>
-        /// Kind of external device.
-        /// </summary>
         public OtherDev.type OtherDevType { get; set; }
 
         /// <summary>

@@ -10,9 +10,6 @@ namespace Common
     /// </summary>
     public static class TestSimuIni
     {
-        /// <summary>
-        /// Name of the file under the base folder.
-        /// </summary>
         private const string FileName = "TestSimu.ini";
 
         /// <summary>

@@ -21,9 +21,6 @@ namespace Common
             return SystemUnit.ToDisplayValue(double.Parse(text, NumberStyles.Float, CultureInfo.CurrentCulture), unit);
         }
 
-        /// <summary>
-        /// A value given in unit, in the base unit.
-        /// </summary>
         public static double ToBaseValue(this float value, Unit.UnitIndex unit)
         {
             return SystemUnit.ToBaseValue(value, unit);
@@ -37,9 +34,6 @@ namespace Common
             return BTS.ToUInt32(value);
         }
 
-        /// <summary>
-        /// The text as UTF-8 bytes.
-        /// </summary>
         public static byte[] UnicodeToUtf8(this string text)
         {
             return Encoding.UTF8.GetBytes(text ?? string.Empty);

@@ -8,19 +8,10 @@ namespace Common
     /// </summary>
     public class VirtualAuxChl
     {
-        /// <summary>
-        /// Number of the aux channel under its main channel.
-        /// </summary>
         public int AuxID { get; set; }
 
-        /// <summary>
-        /// Type of the device the channel belongs to.
-        /// </summary>
         public DevType.type DevType { get; set; }
 
-        /// <summary>
-        /// Number of the device.
-        /// </summary>
         public ushort DevID { get; set; }
 
         /// <summary>

@@ -10,9 +10,6 @@ namespace Common
     /// </summary>
     public static class WorkType
     {
-        /// <summary>
-        /// Work state of a channel.
-        /// </summary>
         public enum type
         {
             /// <summary>Idle: no test on the channel.</summary>
@@ -98,9 +95,6 @@ namespace Common
             return t == type.eNormal || t == type.Stop || t == type.Finish || IsProtected(t);
         }
 
-        /// <summary>
-        /// A running test may be stopped.
-        /// </summary>
         public static bool AllowStop(type t)
         {
             return t == type.WorkingRecord;

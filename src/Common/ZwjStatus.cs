@@ -7,25 +7,13 @@ namespace Common
     /// </summary>
     public class ZwjStatus
     {
-        /// <summary>
-        /// One disk of the ZWJ.
-        /// </summary>
         public class DiskInfo
         {
-            /// <summary>
-            /// Total size.
-            /// </summary>
             public double Total { get; set; }
 
-            /// <summary>
-            /// Used size.
-            /// </summary>
             public double Used { get; set; }
         }
 
-        /// <summary>
-        /// CPU load.
-        /// </summary>
         public class CpuInfo
         {
             /// <summary>
@@ -34,19 +22,10 @@ namespace Common
             public double Rate { get; set; }
         }
 
-        /// <summary>
-        /// Memory use.
-        /// </summary>
         public class MemoryInfo
         {
-            /// <summary>
-            /// Total size.
-            /// </summary>
             public double Total { get; set; }
 
-            /// <summary>
-            /// Used size.
-            /// </summary>
             public double Used { get; set; }
         }
 
@@ -61,19 +40,10 @@ namespace Common
             Low = 3,
         }
 
-        /// <summary>
-        /// CPU load.
-        /// </summary>
         public CpuInfo CpuInfoo { get; } = new CpuInfo();
 
-        /// <summary>
-        /// Memory use.
-        /// </summary>
         public MemoryInfo MemoryInfoo { get; } = new MemoryInfo();
 
-        /// <summary>
-        /// Disks of the ZWJ.
-        /// </summary>
         public List<DiskInfo> ListDiskInfo { get; set; } = new List<DiskInfo>();
 
         /// <summary>

@@ -126,9 +126,6 @@ namespace NetworkBase
             return buf[2] != 0;
         }
 
-        /// <summary>
-        /// Code of the frame at the head of the buffer.
-        /// </summary>
         public static ushort GetCodeFromData(List<byte> buf)
         {
             return (ushort)(buf[3] | (buf[4] << 8));

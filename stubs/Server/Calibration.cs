@@ -295,9 +295,6 @@ namespace StandInServer
             return readings;
         }
 
-        /// <summary>
-        /// The get a request of the type is kept for.
-        /// </summary>
         private static XwjType GetOf(XwjType type)
         {
             XwjType get;

@@ -33,9 +33,6 @@ namespace StandInServer
         /// </summary>
         private static readonly Dictionary<ushort, Type> Packets = new Dictionary<ushort, Type>();
 
-        /// <summary>
-        /// Message classes by name.
-        /// </summary>
         private static readonly Dictionary<string, Type> Messages = new Dictionary<string, Type>();
 
         /// <summary>
@@ -147,9 +144,6 @@ namespace StandInServer
             return name != null && Messages.TryGetValue(name, out t) ? t : null;
         }
 
-        /// <summary>
-        /// How a request of the code travels.
-        /// </summary>
         public static RequestKind KindOf(ushort code)
         {
             if (Enum.IsDefined(typeof(Cmd.CmdPlus), code) && code < 0x8000)

@@ -60,9 +60,6 @@ namespace StandInServer
             _server = server;
         }
 
-        /// <summary>
-        /// The device table the replies come from.
-        /// </summary>
         internal DeviceTable Table
         {
             get { return _table; }

@@ -76,9 +76,6 @@ namespace StandInServer
             { (ushort)Cmd.CmdPlus.PUT_FILE, PutFile },
         };
 
-        /// <summary>
-        /// The packets that answer the request.
-        /// </summary>
         public static IEnumerable<NetworkBase.Packet> Answer(Connection c, Request req)
         {
             NetworkBase.Packet reply = Catalog.NewReply(req);
@@ -160,9 +157,6 @@ namespace StandInServer
             yield return reply;
         }
 
-        /// <summary>
-        /// The protobuf or Plus reply carrying the message.
-        /// </summary>
         private static IEnumerable<NetworkBase.Packet> Proto(NetworkBase.Packet reply, IMessage message)
         {
             if (reply is PacketPlus plus)

@@ -29,21 +29,15 @@ namespace StandInServer
             }
         }
 
-        /// <summary>The request's code.</summary>
         public ushort Code { get; }
 
-        /// <summary>How it travelled.</summary>
         public RequestKind Kind { get; }
 
-        /// <summary>The decoded packet.</summary>
         public NetworkBase.Packet Packet { get; }
 
         /// <summary>The decoded message; null for a binary request or an unknown message.</summary>
         public IMessage Message { get; }
 
-        /// <summary>
-        /// Members by name.
-        /// </summary>
         public Dictionary<string, object> Fields { get; } = new Dictionary<string, object>();
 
         /// <summary>
@@ -54,19 +48,16 @@ namespace StandInServer
             get { return (Message != null ? Message.GetType() : Packet.GetType()).Name; }
         }
 
-        /// <summary>The device type it names.</summary>
         public int DevType
         {
             get { return Number("DevType"); }
         }
 
-        /// <summary>The device ID it names.</summary>
         public int DevID
         {
             get { return Number("DevID"); }
         }
 
-        /// <summary>The unit it names.</summary>
         public int UnitID
         {
             get { return Number("UnitID"); }

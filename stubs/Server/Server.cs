@@ -146,9 +146,6 @@ namespace StandInServer
             }
         }
 
-        /// <summary>
-        /// Stops listening and drops every client.
-        /// </summary>
         public void Stop()
         {
             _listener.Stop();

@@ -57,9 +57,6 @@ namespace StandInServer
         private const ushort Start80 = 189;
         private const ushort Jump83 = 236;
 
-        /// <summary>
-        /// The test on the channel.
-        /// </summary>
         public static ChannelRun Of(DeviceEntry d, ChannelEntry chl)
         {
             lock (d.Runs)

@@ -21,9 +21,6 @@ namespace Common.Cail
         /// </summary>
         private const int SplitFlowRangeCount = 6;
 
-        /// <summary>
-        /// Temperature offsets of a box.
-        /// </summary>
         private const int TempOffsetCount = 8;
 
         private byte _clientType;
@@ -40,14 +37,8 @@ namespace Common.Cail
             XwjIndex = xwjIndex;
         }
 
-        /// <summary>
-        /// Type of the device.
-        /// </summary>
         public DevType.type DevType { get; }
 
-        /// <summary>
-        /// ID of the device.
-        /// </summary>
         public ushort DevID { get; }
 
         /// <summary>
@@ -91,9 +82,6 @@ namespace Common.Cail
 
         #region Board
 
-        /// <summary>
-        /// Logical channels of the board.
-        /// </summary>
         public byte LogicChannelNum { get; set; }
 
         /// <summary>
@@ -114,14 +102,8 @@ namespace Common.Cail
             }
         }
 
-        /// <summary>
-        /// Board number.
-        /// </summary>
         public byte BoardNo { get; set; }
 
-        /// <summary>
-        /// Software version of the board.
-        /// </summary>
         public uint SoftVer { get; set; }
 
         /// <summary>
@@ -129,24 +111,12 @@ namespace Common.Cail
         /// </summary>
         public byte[] MaxSampleRate { get; set; } = Array.Empty<byte>();
 
-        /// <summary>
-        /// Step types the board supports.
-        /// </summary>
         public byte[] SupportStepType { get; set; } = Array.Empty<byte>();
 
-        /// <summary>
-        /// Unique ID of the board.
-        /// </summary>
         public byte[] BoardGUID { get; set; } = Array.Empty<byte>();
 
-        /// <summary>
-        /// Voltage ranges of the board.
-        /// </summary>
         public byte VoltRangeNum { get; set; }
 
-        /// <summary>
-        /// Current ranges of the board.
-        /// </summary>
         public byte CurrRangeNum { get; set; }
 
         #endregion
@@ -163,9 +133,6 @@ namespace Common.Cail
         /// </summary>
         public double[] CVRangeLow { get; } = new double[MaxRangeCount];
 
-        /// <summary>
-        /// Voltage precision per range.
-        /// </summary>
         public int[] CVPrecision { get; } = new int[MaxRangeCount];
 
         /// <summary>
@@ -178,9 +145,6 @@ namespace Common.Cail
         /// </summary>
         public double[] CCRangeLow { get; } = new double[MaxRangeCount];
 
-        /// <summary>
-        /// Charge-current precision per range.
-        /// </summary>
         public int[] CCPrecision { get; } = new int[MaxRangeCount];
 
         /// <summary>
@@ -193,9 +157,6 @@ namespace Common.Cail
         /// </summary>
         public double[] DCRangeLow { get; } = new double[MaxRangeCount];
 
-        /// <summary>
-        /// Discharge-current precision per range.
-        /// </summary>
         public int[] DCPrecision { get; } = new int[MaxRangeCount];
 
         /// <summary>
@@ -208,14 +169,8 @@ namespace Common.Cail
         /// </summary>
         public double[] TempRangeLow { get; } = new double[MaxRangeCount];
 
-        /// <summary>
-        /// Temperature precision per range.
-        /// </summary>
         public int[] TempPrecision { get; } = new int[MaxRangeCount];
 
-        /// <summary>
-        /// Temperature sensor type.
-        /// </summary>
         public CailEnum.AuxTempType TempType { get; set; }
 
         #endregion
@@ -227,9 +182,6 @@ namespace Common.Cail
         /// </summary>
         public string strVerStr { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Protocol version of the box.
-        /// </summary>
         public byte protocolVer { get; set; }
 
         /// <summary>
@@ -250,14 +202,8 @@ namespace Common.Cail
         /// </summary>
         public byte[] caliDateTime { get; set; } = Array.Empty<byte>();
 
-        /// <summary>
-        /// AD converter of the box.
-        /// </summary>
         public CailEnum.eADtype ADtype { get; set; }
 
-        /// <summary>
-        /// DA converter of the box.
-        /// </summary>
         public CailEnum.eDAtype DAtype { get; set; }
 
         /// <summary>
@@ -265,9 +211,6 @@ namespace Common.Cail
         /// </summary>
         public CailEnum.eToolRangeType RangeType { get; set; }
 
-        /// <summary>
-        /// Sampling of the box.
-        /// </summary>
         public CailEnum.eSampleType SampleType { get; set; }
 
         /// <summary>
@@ -279,9 +222,6 @@ namespace Common.Cail
 
         #region Fixture information
 
-        /// <summary>
-        /// Unique ID of the fixture.
-        /// </summary>
         public string UniqueGUID { get; set; } = string.Empty;
 
         /// <summary>
@@ -339,9 +279,6 @@ namespace Common.Cail
         /// </summary>
         public uint BindTime { get; set; }
 
-        /// <summary>
-        /// Who borrowed the fixture.
-        /// </summary>
         public string BorrowPerson { get; set; } = string.Empty;
 
         /// <summary>
@@ -353,128 +290,56 @@ namespace Common.Cail
 
         #region Special functions
 
-        /// <summary>
-        /// High-precision grade (16-bit boards).
-        /// </summary>
         public bool HighPrecVer { get; set; }
 
-        /// <summary>
-        /// 24-bit high precision.
-        /// </summary>
         public bool HighPrecision_24 { get; set; }
 
-        /// <summary>
-        /// 24-bit high precision in compatibility mode.
-        /// </summary>
         public bool HighPrecision_24_Compatibility { get; set; }
 
-        /// <summary>
-        /// The fixture drives several channels.
-        /// </summary>
         public bool MutiChlTool { get; set; }
 
-        /// <summary>
-        /// The fixture has a special voltage source.
-        /// </summary>
         public bool ToolSupportSpecPower { get; set; }
 
-        /// <summary>
-        /// Discharge-voltage coefficients are copied from the charge-voltage ones.
-        /// </summary>
         public bool DVCopyCV { get; set; }
 
-        /// <summary>
-        /// Discharge-current coefficients are copied from the charge-current ones.
-        /// </summary>
         public bool DCCopyCC { get; set; }
 
-        /// <summary>
-        /// The box sends reduced data.
-        /// </summary>
         public bool ReducedXwjDateContent { get; set; }
 
-        /// <summary>
-        /// The box supports reverse-voltage calibration.
-        /// </summary>
         public bool SupportReverseCalibration { get; set; }
 
-        /// <summary>
-        /// Reverse-voltage calibration is on.
-        /// </summary>
         public bool ReverseCalibrationStatus { get; set; }
 
-        /// <summary>
-        /// State of the coefficient EEPROM.
-        /// </summary>
         public bool EEStatus { get; set; }
 
-        /// <summary>
-        /// The box can check its EEPROM.
-        /// </summary>
         public bool SupportEECheck { get; set; }
 
-        /// <summary>
-        /// The box supports zero-point calibration.
-        /// </summary>
         public bool SupportZeroPointCali { get; set; }
 
         #endregion
 
         #region Meter and config
 
-        /// <summary>
-        /// Voltage range of the multimeter.
-        /// </summary>
         public uint MeterVoltRange { get; set; }
 
-        /// <summary>
-        /// Voltage precision of the multimeter.
-        /// </summary>
         public byte MeterVoltPrecision { get; set; }
 
-        /// <summary>
-        /// Current range of the multimeter.
-        /// </summary>
         public uint MeterCurrRange { get; set; }
 
-        /// <summary>
-        /// Current precision of the multimeter.
-        /// </summary>
         public byte MeterCurrPrecision { get; set; }
 
-        /// <summary>
-        /// Sampling of the multimeter.
-        /// </summary>
         public byte MeterSampleType { get; set; }
 
-        /// <summary>
-        /// Sample rate of the board.
-        /// </summary>
         public CailEnum.eSampRType SampleRate { get; set; }
 
-        /// <summary>
-        /// Discharge-voltage support of the config.
-        /// </summary>
         public byte ByteDVSupport { get; set; }
 
-        /// <summary>
-        /// First logical channel.
-        /// </summary>
         public byte LogicStart { get; set; }
 
-        /// <summary>
-        /// Channels the board is designed for.
-        /// </summary>
         public byte DesignChlNum { get; set; }
 
-        /// <summary>
-        /// Logical channels of a fixture.
-        /// </summary>
         public ushort ToolLogicChlNum { get; set; }
 
-        /// <summary>
-        /// Channels a fixture is designed for.
-        /// </summary>
         public ushort ToolDesignChlNum { get; set; }
 
         #endregion

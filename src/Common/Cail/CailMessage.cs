@@ -11,14 +11,8 @@ namespace Common.Cail
         /// </summary>
         public uint SessionID { get; set; }
 
-        /// <summary>
-        /// Type of the ZWJ frame sent.
-        /// </summary>
         public CailEnum.CaliPacketZWJType zwjPackType { get; set; }
 
-        /// <summary>
-        /// Type of the XWJ packet sent inside it.
-        /// </summary>
         public CailEnum.CaliXWJPacketType xwjPackType { get; set; }
 
         /// <summary>
@@ -31,9 +25,6 @@ namespace Common.Cail
         /// </summary>
         public int nSegIndex { get; set; }
 
-        /// <summary>
-        /// Calibration step the request is about.
-        /// </summary>
         public CailEnum.StepADType stepADType { get; set; }
 
         /// <summary>
@@ -41,19 +32,10 @@ namespace Common.Cail
         /// </summary>
         public int Result { get; set; }
 
-        /// <summary>
-        /// Green lamp of the fixture.
-        /// </summary>
         public byte GreenStatus { get; set; }
 
-        /// <summary>
-        /// Red lamp of the fixture.
-        /// </summary>
         public byte RedStatus { get; set; }
 
-        /// <summary>
-        /// Power state of the fixture.
-        /// </summary>
         public byte pwrStatus { get; set; }
 
         /// <summary>
@@ -66,14 +48,8 @@ namespace Common.Cail
         /// </summary>
         public double CurrValue { get; set; }
 
-        /// <summary>
-        /// Temperature read, as the box sent it.
-        /// </summary>
         public double TempValue { get; set; }
 
-        /// <summary>
-        /// The box the reply updated.
-        /// </summary>
         public CailBox box { get; set; }
     }
 }

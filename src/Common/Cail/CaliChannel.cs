@@ -6,9 +6,6 @@ namespace Common.Cail
     /// </summary>
     public class CaliChannel
     {
-        /// <summary>
-        /// Channels on one box.
-        /// </summary>
         private const int ChannelsPerBox = 8;
 
         /// <param name="devType">type of the device</param>
@@ -21,14 +18,8 @@ namespace Common.Cail
             xwjIndex = realIndex / ChannelsPerBox;
         }
 
-        /// <summary>
-        /// Type of the device.
-        /// </summary>
         public DevType.type DevType { get; }
 
-        /// <summary>
-        /// ID of the device.
-        /// </summary>
         public ushort DevID { get; }
 
         /// <summary>
@@ -44,14 +35,8 @@ namespace Common.Cail
             get { return xwjIndex + 1; }
         }
 
-        /// <summary>
-        /// The channel's box.
-        /// </summary>
         public CailBox Box { get; set; }
 
-        /// <summary>
-        /// True while the channel is occupied by a calibration.
-        /// </summary>
         public bool IsOccupy { get; set; }
     }
 }

@@ -8,14 +8,8 @@ namespace Common.Nda
     /// </summary>
     public class NdaDefine
     {
-        /// <summary>
-        /// A calendar time, field by field.
-        /// </summary>
         public struct SYSTEMTIME
         {
-            /// <summary>
-            /// Year.
-            /// </summary>
             public ushort wYear;
 
             /// <summary>
@@ -28,29 +22,14 @@ namespace Common.Nda
             /// </summary>
             public ushort wDayOfWeek;
 
-            /// <summary>
-            /// Day of the month.
-            /// </summary>
             public ushort wDay;
 
-            /// <summary>
-            /// Hour.
-            /// </summary>
             public ushort wHour;
 
-            /// <summary>
-            /// Minute.
-            /// </summary>
             public ushort wMinute;
 
-            /// <summary>
-            /// Second.
-            /// </summary>
             public ushort wSecond;
 
-            /// <summary>
-            /// Millisecond.
-            /// </summary>
             public ushort wMilliseconds;
         }
 
@@ -77,20 +56,11 @@ namespace Common.Nda
             /// <summary>32 slots, the first btAuxXwjCount of them used.</summary>
             public NdaAuxXwjVer[] auxXwjVer;
 
-            /// <summary>
-            /// Number of aux sub units.
-            /// </summary>
             public byte btAuxXwjCount;
         }
 
-        /// <summary>
-        /// Version of one aux sub unit.
-        /// </summary>
         public struct NdaAuxXwjVer
         {
-            /// <summary>
-            /// Sub unit.
-            /// </summary>
             public byte btXwjID;
 
             /// <summary>30 bytes.</summary>
@@ -105,19 +75,10 @@ namespace Common.Nda
             /// <summary>16 bytes.</summary>
             public byte[] btGuid;
 
-            /// <summary>
-            /// When the GUID was given.
-            /// </summary>
             public SYSTEMTIME stGuidTime;
 
-            /// <summary>
-            /// Serial number.
-            /// </summary>
             public byte[] btSN;
 
-            /// <summary>
-            /// When the unit was made.
-            /// </summary>
             public SYSTEMTIME stProductionTime;
 
             /// <summary>
@@ -154,17 +115,11 @@ namespace Common.Nda
             /// <summary>16 bytes.</summary>
             public byte[] btGuid;
 
-            /// <summary>
-            /// When the GUID was given.
-            /// </summary>
             public SYSTEMTIME stGuidTime;
 
             /// <summary>13 bytes.</summary>
             public byte[] btSN;
 
-            /// <summary>
-            /// When the unit was made.
-            /// </summary>
             public SYSTEMTIME stProductionTime;
 
             /// <summary>

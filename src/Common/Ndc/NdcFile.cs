@@ -71,65 +71,41 @@ namespace Common.Ndc
             io.U32(ref _seqID);
         }
 
-        /// <summary>
-        /// Voltage in unit.
-        /// </summary>
         public double Volt(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_volt, unit);
         }
 
-        /// <summary>
-        /// Current in unit.
-        /// </summary>
         public double Curr(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_curr, unit);
         }
 
-        /// <summary>
-        /// Charge capacity in unit.
-        /// </summary>
         public double CCap(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_cCap, unit);
         }
 
-        /// <summary>
-        /// Discharge capacity in unit.
-        /// </summary>
         public double DCap(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_dCap, unit);
         }
 
-        /// <summary>
-        /// Charge energy in unit.
-        /// </summary>
         public double CEng(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_cEng, unit);
         }
 
-        /// <summary>
-        /// Discharge energy in unit.
-        /// </summary>
         public double DEng(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_dEng, unit);
         }
 
-        /// <summary>
-        /// Total capacity in unit.
-        /// </summary>
         public double TotalCap(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_totalCap, unit);
         }
 
-        /// <summary>
-        /// Total energy in unit.
-        /// </summary>
         public double TotalEng(Unit.UnitIndex unit)
         {
             return SystemUnit.ToDisplayValue(_totalEng, unit);
@@ -151,17 +127,11 @@ namespace Common.Ndc
             return _totalTime;
         }
 
-        /// <summary>
-        /// When the record was taken.
-        /// </summary>
         public DateTime ATime()
         {
             return new DateTime(_aTime);
         }
 
-        /// <summary>
-        /// The running cycle.
-        /// </summary>
         public uint CycleID()
         {
             return _cycleID;
@@ -175,25 +145,16 @@ namespace Common.Ndc
             return _stepIndex;
         }
 
-        /// <summary>
-        /// Number of running sub-step IDs.
-        /// </summary>
         public int SubStepCount()
         {
             return _listSubStepID.Count;
         }
 
-        /// <summary>
-        /// The index-th running sub-step ID.
-        /// </summary>
         public uint SubStepID(int index)
         {
             return _listSubStepID[index];
         }
 
-        /// <summary>
-        /// Kind of the running step.
-        /// </summary>
         public StepType.type StepType()
         {
             return (StepType.type)_stepType;

@@ -5,9 +5,6 @@ namespace Common.NewCali
     /// </summary>
     public class CaliXwjChannel
     {
-        /// <summary>
-        /// True while the channel is occupied by a calibration.
-        /// </summary>
         public bool IsOccupy { get; set; }
     }
 
@@ -16,9 +13,6 @@ namespace Common.NewCali
     /// </summary>
     public class CaliChannel : CaliXwjChannel
     {
-        /// <summary>
-        /// Channels on one box.
-        /// </summary>
         private const int ChannelsPerBox = 8;
 
         /// <param name="box">the channel's box</param>

@@ -7,9 +7,6 @@ namespace Common.NewCali
     /// </summary>
     public class CaliCmdReplyMsg
     {
-        /// <summary>
-        /// How a command ended.
-        /// </summary>
         public enum ReplyStates
         {
             /// <summary>
@@ -17,9 +14,6 @@ namespace Common.NewCali
             /// </summary>
             Waiting,
 
-            /// <summary>
-            /// The box carried the command out.
-            /// </summary>
             Success,
 
             /// <summary>
@@ -33,14 +27,8 @@ namespace Common.NewCali
             Exception,
         }
 
-        /// <summary>
-        /// Type of the device.
-        /// </summary>
         public DevType.type DevType { get; set; }
 
-        /// <summary>
-        /// ID of the device.
-        /// </summary>
         public ushort DevID { get; set; }
 
         /// <summary>
@@ -53,14 +41,8 @@ namespace Common.NewCali
         /// </summary>
         public uint SessionID { get; set; }
 
-        /// <summary>
-        /// Type of the ZWJ frame sent.
-        /// </summary>
         public CaliEnum.CaliZwjPacketTypes ZwjPacketType { get; set; }
 
-        /// <summary>
-        /// Type of the XWJ packet sent inside it.
-        /// </summary>
         public CaliEnum.CaliXwjPacketTypes XwjPacketType { get; set; }
 
         /// <summary>
@@ -73,9 +55,6 @@ namespace Common.NewCali
         /// </summary>
         public int SegIndex { get; set; }
 
-        /// <summary>
-        /// Calibration step the command is about.
-        /// </summary>
         public CaliEnum.StepADTypes StepADType { get; set; }
 
         /// <summary>
@@ -88,9 +67,6 @@ namespace Common.NewCali
         /// </summary>
         public double CurrValue { get; set; }
 
-        /// <summary>
-        /// Temperature read, as the box sent it.
-        /// </summary>
         public double TempValue { get; set; }
 
         /// <summary>
@@ -98,22 +74,13 @@ namespace Common.NewCali
         /// </summary>
         public uint Result { get; set; }
 
-        /// <summary>
-        /// How the command ended.
-        /// </summary>
         public ReplyStates ReplyState { get; private set; }
 
-        /// <summary>
-        /// Marks the command as carried out.
-        /// </summary>
         public void SetRespSuccess()
         {
             ReplyState = ReplyStates.Success;
         }
 
-        /// <summary>
-        /// Marks the command as refused or failed.
-        /// </summary>
         public void SetRespFail()
         {
             ReplyState = ReplyStates.Fail;

@@ -13,9 +13,6 @@ namespace Common.NewCali
     /// </summary>
     public class CaliXwjBox
     {
-        /// <summary>
-        /// Temperature offsets of a box.
-        /// </summary>
         private const int TempOffsetCount = 8;
 
         private readonly SegmentTable<CaliXwjKB> _cvTable = new SegmentTable<CaliXwjKB>();
@@ -43,26 +40,14 @@ namespace Common.NewCali
         /// </summary>
         public int XwjIndex { get; set; }
 
-        /// <summary>
-        /// Type of the device.
-        /// </summary>
         public DevType.type DevType { get; }
 
-        /// <summary>
-        /// ID of the device.
-        /// </summary>
         public ushort DevID { get; }
 
         #region Identity and version
 
-        /// <summary>
-        /// Kind of box.
-        /// </summary>
         public CaliEnum.XwjTypes XwjType { get; set; }
 
-        /// <summary>
-        /// Protocol version of the box.
-        /// </summary>
         public byte protocolVer { get; set; }
 
         /// <summary>
@@ -70,29 +55,14 @@ namespace Common.NewCali
         /// </summary>
         public byte[] SoftwareDateTime { get; set; } = Array.Empty<byte>();
 
-        /// <summary>
-        /// AD converter of the box.
-        /// </summary>
         public CaliEnum.ADTypes AD { get; set; }
 
-        /// <summary>
-        /// DA converter of the box.
-        /// </summary>
         public CaliEnum.DATypes DA { get; set; }
 
-        /// <summary>
-        /// Shunt arrangement of the fixture.
-        /// </summary>
         public CaliEnum.ToolOrRangeTypes ToolOrRangType { get; set; }
 
-        /// <summary>
-        /// Sampling of the box.
-        /// </summary>
         public CaliEnum.SampleTypes SampleType { get; set; }
 
-        /// <summary>
-        /// Sample rate of the board.
-        /// </summary>
         public CaliEnum.SampRateTypes SampleRate { get; set; }
 
         /// <summary>
@@ -100,9 +70,6 @@ namespace Common.NewCali
         /// </summary>
         public bool IsSupportDischargeVolt { get; set; }
 
-        /// <summary>
-        /// Discharge-voltage support of the device config.
-        /// </summary>
         public byte DvSupport { get; set; }
 
         /// <summary>
@@ -110,73 +77,34 @@ namespace Common.NewCali
         /// </summary>
         public string VerStr { get; set; } = string.Empty;
 
-        /// <summary>
-        /// Software version of the board.
-        /// </summary>
         public uint SoftwareVer { get; set; }
 
-        /// <summary>
-        /// Highest sample frequency of the board.
-        /// </summary>
         public uint MaxSampleFrequency { get; set; }
 
         #endregion
 
         #region Channels and ranges
 
-        /// <summary>
-        /// Logical channels of the box.
-        /// </summary>
         public int ChlCount { get; set; }
 
-        /// <summary>
-        /// First logical channel.
-        /// </summary>
         public int LogicStart { get; set; }
 
-        /// <summary>
-        /// Channels the board is designed for.
-        /// </summary>
         public int DesignChlNum { get; set; }
 
-        /// <summary>
-        /// Logical channels of a fixture.
-        /// </summary>
         public int ToolLogicChlNum { get; set; }
 
-        /// <summary>
-        /// Channels a fixture is designed for.
-        /// </summary>
         public int ToolDesignChlNum { get; set; }
 
-        /// <summary>
-        /// Step types the board supports.
-        /// </summary>
         public List<byte> ListSupportStepType { get; set; } = new List<byte>();
 
-        /// <summary>
-        /// Voltage ranges of the board.
-        /// </summary>
         public int VoltRangeNum { get; set; }
 
-        /// <summary>
-        /// Current ranges of the board.
-        /// </summary>
         public int CurrRangeNum { get; set; }
 
-        /// <summary>
-        /// Voltage limits, once read.
-        /// </summary>
         public CaliVoltRange VoltRange { get; set; }
 
-        /// <summary>
-        /// Current limits, once read.
-        /// </summary>
         public CaliCurrRange CurrRange { get; set; }
 
-        /// <summary>
-        /// Temperature limits, once read.
-        /// </summary>
         public CaliTempRange TempRange { get; set; }
 
         #endregion
@@ -251,14 +179,8 @@ namespace Common.NewCali
         /// </summary>
         public XwjSpecialFun SpecialFun { get; set; }
 
-        /// <summary>
-        /// The multimeter of a multimeter box.
-        /// </summary>
         public XwjMultimeterInfo XwjMultimeter { get; set; } = new XwjMultimeterInfo();
 
-        /// <summary>
-        /// Fixed information of the box.
-        /// </summary>
         public XwjFixedInfo FixedInfo { get; set; } = new XwjFixedInfo();
 
         #endregion
@@ -294,57 +216,36 @@ namespace Common.NewCali
             return _cvTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Charge-current coefficients of a segment.
-        /// </summary>
         public CaliXwjKB GetChlCCKBVal(int chl, int range, int seg)
         {
             return _ccTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Discharge-voltage coefficients of a segment.
-        /// </summary>
         public CaliXwjKB GetChlDVKBVal(int chl, int range, int seg)
         {
             return _dvTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Discharge-current coefficients of a segment.
-        /// </summary>
         public CaliXwjKB GetChlDCKBVal(int chl, int range, int seg)
         {
             return _dcTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Stores the charge-voltage coefficients of a segment.
-        /// </summary>
         public void SetChlCVKBVal(int chl, int range, int seg, CaliXwjKB kb)
         {
             _cvTable.Set(chl, range, seg, kb);
         }
 
-        /// <summary>
-        /// Stores the charge-current coefficients of a segment.
-        /// </summary>
         public void SetChlCCKBVal(int chl, int range, int seg, CaliXwjKB kb)
         {
             _ccTable.Set(chl, range, seg, kb);
         }
 
-        /// <summary>
-        /// Stores the discharge-voltage coefficients of a segment.
-        /// </summary>
         public void SetChlDVKBVal(int chl, int range, int seg, CaliXwjKB kb)
         {
             _dvTable.Set(chl, range, seg, kb);
         }
 
-        /// <summary>
-        /// Stores the discharge-current coefficients of a segment.
-        /// </summary>
         public void SetChlDCKBVal(int chl, int range, int seg, CaliXwjKB kb)
         {
             _dcTable.Set(chl, range, seg, kb);

@@ -5,9 +5,6 @@ namespace Common.Resource
     /// </summary>
     internal static class ResourceText
     {
-        /// <summary>
-        /// The text of the language.
-        /// </summary>
         public static string Pick(string chinese, string english)
         {
             return BTS.Language == SysConfigParam.Language_Tpye.CN ? chinese : english;

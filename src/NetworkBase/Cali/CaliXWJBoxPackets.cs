@@ -13,14 +13,8 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Protocol version of the box.
-        /// </summary>
         public byte protocolVer { get; set; }
 
-        /// <summary>
-        /// Kind of box.
-        /// </summary>
         public byte ClientType { get; set; }
 
         /// <summary>
@@ -38,14 +32,8 @@ namespace NetworkBase
         /// </summary>
         public byte[] BoxName { get; set; }
 
-        /// <summary>
-        /// AD converter code.
-        /// </summary>
         public byte ADtype { get; set; }
 
-        /// <summary>
-        /// DA converter code.
-        /// </summary>
         public byte DAtype { get; set; }
 
         /// <summary>
@@ -53,9 +41,6 @@ namespace NetworkBase
         /// </summary>
         public byte RangeType { get; set; }
 
-        /// <summary>
-        /// Sampling code.
-        /// </summary>
         public byte SampleType { get; set; }
 
         /// <summary>
@@ -101,9 +86,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliSetCartonNo"/>.
-    /// </summary>
     public class CaliSetCartonNoResp : CaliSetCartonNo
     {
         /// <summary>
@@ -125,9 +107,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Kind of board.
-        /// </summary>
         public byte BoardType { get; set; }
 
         /// <summary>
@@ -135,9 +114,6 @@ namespace NetworkBase
         /// </summary>
         public byte BoardNo { get; set; }
 
-        /// <summary>
-        /// Logical channels of the board.
-        /// </summary>
         public byte LogicChannelNum { get; set; }
 
         /// <summary>
@@ -150,14 +126,8 @@ namespace NetworkBase
         /// </summary>
         public byte[] MaxSampleRate { get; set; }
 
-        /// <summary>
-        /// Voltage ranges.
-        /// </summary>
         public byte VoltRangeNum { get; set; }
 
-        /// <summary>
-        /// Current ranges.
-        /// </summary>
         public byte CurrRangeNum { get; set; }
 
         /// <summary>
@@ -165,9 +135,6 @@ namespace NetworkBase
         /// </summary>
         public byte[] BoardGUID { get; set; }
 
-        /// <summary>
-        /// Step types the board supports.
-        /// </summary>
         public byte[] SupportStepType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -207,9 +174,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetVoltBaseInfo"/>.
-    /// </summary>
     public class CaliXWJGetVoltBaseInfoResp : CaliXWJGetVoltBaseInfo
     {
         /// <summary>
@@ -222,9 +186,6 @@ namespace NetworkBase
         /// </summary>
         public int minLimit { get; set; }
 
-        /// <summary>
-        /// Precision.
-        /// </summary>
         public byte precision { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -258,9 +219,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetChgCurrBaseInfo"/>.
-    /// </summary>
     public class CaliXWJGetChgCurrBaseInfoResp : CaliXWJGetChgCurrBaseInfo
     {
         /// <summary>
@@ -273,9 +231,6 @@ namespace NetworkBase
         /// </summary>
         public int minLimit { get; set; }
 
-        /// <summary>
-        /// Precision.
-        /// </summary>
         public byte precision { get; set; }
 
         /// <summary>
@@ -317,9 +272,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetDisChgCurrBaseInfo"/>.
-    /// </summary>
     public class CaliXWJGetDisChgCurrBaseInfoResp : CaliXWJGetDisChgCurrBaseInfo
     {
         /// <summary>
@@ -332,9 +284,6 @@ namespace NetworkBase
         /// </summary>
         public int minLimit { get; set; }
 
-        /// <summary>
-        /// Precision.
-        /// </summary>
         public byte precision { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -357,14 +306,8 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Upper limit.
-        /// </summary>
         public int maxLimit { get; set; }
 
-        /// <summary>
-        /// Lower limit.
-        /// </summary>
         public int minLimit { get; set; }
 
         /// <summary>

@@ -17,9 +17,6 @@ namespace NetworkBase
         /// </summary>
         public byte rangeIndex { get; set; }
 
-        /// <summary>
-        /// Calibration step.
-        /// </summary>
         public byte CaliType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -30,14 +27,8 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetCaliSegment"/>.
-    /// </summary>
     public class CaliXWJGetCaliSegmentResp : CaliXWJGetCaliSegment
     {
-        /// <summary>
-        /// Number of segments.
-        /// </summary>
         public byte CaliSegment { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -57,9 +48,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Calibration step.
-        /// </summary>
         public byte CaliType { get; set; }
 
         /// <summary>
@@ -87,9 +75,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetCaliSegment"/>.
-    /// </summary>
     public class CaliXWJSetCaliSegmentResp : CaliXWJSetCaliSegment
     {
         /// <summary>
@@ -116,9 +101,6 @@ namespace NetworkBase
         /// </summary>
         public byte rangeIndex { get; set; }
 
-        /// <summary>
-        /// Calibration step.
-        /// </summary>
         public byte CaliType { get; set; }
 
         /// <summary>
@@ -135,19 +117,10 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetCaliData"/>.
-    /// </summary>
     public class CaliXWJGetCaliDataResp : CaliXWJGetCaliData
     {
-        /// <summary>
-        /// Slope.
-        /// </summary>
         public uint KValue { get; set; }
 
-        /// <summary>
-        /// Offset.
-        /// </summary>
         public int BValue { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -173,34 +146,16 @@ namespace NetworkBase
         /// </summary>
         public bool IsfloatKB { get; set; }
 
-        /// <summary>
-        /// Integer slope.
-        /// </summary>
         public uint KValue { get; set; }
 
-        /// <summary>
-        /// Integer offset.
-        /// </summary>
         public int BValue { get; set; }
 
-        /// <summary>
-        /// Float slope.
-        /// </summary>
         public float fKValue { get; set; }
 
-        /// <summary>
-        /// Float offset.
-        /// </summary>
         public float fBValue { get; set; }
 
-        /// <summary>
-        /// High calibration point.
-        /// </summary>
         public uint HighPoint { get; set; }
 
-        /// <summary>
-        /// Low calibration point.
-        /// </summary>
         public uint LowPoint { get; set; }
 
         /// <summary>
@@ -208,14 +163,8 @@ namespace NetworkBase
         /// </summary>
         public byte CaliPlace1 { get; set; }
 
-        /// <summary>
-        /// Points of the fit.
-        /// </summary>
         public byte CaliPoints { get; set; }
 
-        /// <summary>
-        /// Calibration step.
-        /// </summary>
         public byte CaliType { get; set; }
 
         /// <summary>
@@ -246,9 +195,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetCaliData"/>.
-    /// </summary>
     public class CaliXWJSetCaliDataResp : CaliXWJSetCaliData
     {
         /// <summary>
@@ -285,14 +231,8 @@ namespace NetworkBase
         /// </summary>
         public byte[] CaliDateTime { get; set; }
 
-        /// <summary>
-        /// Version of the calibration software.
-        /// </summary>
         public uint CaliSoftVer { get; set; }
 
-        /// <summary>
-        /// Version of the fixture software.
-        /// </summary>
         public uint CaliToolSoftVer { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -305,9 +245,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetCaliBaseInfo"/>.
-    /// </summary>
     public class CaliXWJSetCaliBaseInfoResp : CaliXWJSetCaliBaseInfo
     {
         /// <summary>
@@ -335,19 +272,10 @@ namespace NetworkBase
         /// </summary>
         public byte[] CaliPersion { get; set; }
 
-        /// <summary>
-        /// Time of the calibration.
-        /// </summary>
         public byte[] CaliDateTime { get; set; }
 
-        /// <summary>
-        /// Version of the calibration software.
-        /// </summary>
         public uint CaliSoftVer { get; set; }
 
-        /// <summary>
-        /// Version of the fixture software.
-        /// </summary>
         public uint CaliToolSoftVer { get; set; }
 
         /// <summary>

@@ -22,64 +22,28 @@ namespace NetworkBase
         /// </summary>
         public byte Type { get; set; }
 
-        /// <summary>
-        /// True for a multimeter box.
-        /// </summary>
         public bool isMeterDev { get; set; }
 
-        /// <summary>
-        /// Sample rate code.
-        /// </summary>
         public byte SampleRate { get; set; }
 
-        /// <summary>
-        /// Discharge-voltage support.
-        /// </summary>
         public byte CVDSupport { get; set; }
 
-        /// <summary>
-        /// Logical channels of a board.
-        /// </summary>
         public byte LogicChlNum { get; set; }
 
-        /// <summary>
-        /// First logical channel.
-        /// </summary>
         public byte LogicStart { get; set; }
 
-        /// <summary>
-        /// Channels a board is designed for.
-        /// </summary>
         public byte DesignChlNum { get; set; }
 
-        /// <summary>
-        /// Logical channels of a fixture.
-        /// </summary>
         public ushort ToolLogicChlNum { get; set; }
 
-        /// <summary>
-        /// Channels a fixture is designed for.
-        /// </summary>
         public ushort ToolDesignChlNum { get; set; }
 
-        /// <summary>
-        /// Voltage range of the multimeter.
-        /// </summary>
         public uint MultimeterVoltRange { get; set; }
 
-        /// <summary>
-        /// Voltage precision of the multimeter.
-        /// </summary>
         public byte MultimeterVoltPrecision { get; set; }
 
-        /// <summary>
-        /// Current range of the multimeter.
-        /// </summary>
         public uint MultimeterCurrRange { get; set; }
 
-        /// <summary>
-        /// Current precision of the multimeter.
-        /// </summary>
         public byte MultimeterCurrPrecision { get; set; }
 
         /// <summary>
@@ -149,9 +113,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// What is set.
-        /// </summary>
         public byte setType { get; set; }
 
         /// <summary>
@@ -225,9 +186,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Which information.
-        /// </summary>
         public byte infoType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -243,14 +201,8 @@ namespace NetworkBase
     /// </summary>
     public class CaliXWJGetFixInfoResp : CaliXWJGetFixInfo
     {
-        /// <summary>
-        /// Unique ID.
-        /// </summary>
         public string GuidCode { get; set; }
 
-        /// <summary>
-        /// Date the ID was written.
-        /// </summary>
         public uint GUIDDate { get; set; }
 
         /// <summary>
@@ -258,9 +210,6 @@ namespace NetworkBase
         /// </summary>
         public string PSN { get; set; }
 
-        /// <summary>
-        /// Date the serial number was written.
-        /// </summary>
         public uint PSNDate { get; set; }
 
         /// <summary>
@@ -283,14 +232,8 @@ namespace NetworkBase
         /// </summary>
         public string CPN { get; set; }
 
-        /// <summary>
-        /// Date the part number was written.
-        /// </summary>
         public uint CPN_PSN_Date { get; set; }
 
-        /// <summary>
-        /// Date of the first calibration.
-        /// </summary>
         public uint firstCaliTime { get; set; }
 
         /// <summary>
@@ -298,9 +241,6 @@ namespace NetworkBase
         /// </summary>
         public byte[] BindMutiMeterSn { get; set; }
 
-        /// <summary>
-        /// Date of the binding.
-        /// </summary>
         public uint BindTime { get; set; }
 
         /// <summary>
@@ -308,9 +248,6 @@ namespace NetworkBase
         /// </summary>
         public byte[] BorrowPerson { get; set; }
 
-        /// <summary>
-        /// Date of the borrowing.
-        /// </summary>
         public uint BorrowTime { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -398,9 +335,6 @@ namespace NetworkBase
         /// </summary>
         public bool ReducedXwjDateContent { get; set; }
 
-        /// <summary>
-        /// The box supports reverse-voltage calibration.
-        /// </summary>
         public bool SupportReverseCalibration { get; set; }
 
         /// <summary>
@@ -413,14 +347,8 @@ namespace NetworkBase
         /// </summary>
         public bool EEStatus { get; set; }
 
-        /// <summary>
-        /// The box can check its EEPROM.
-        /// </summary>
         public bool SupportEECheck { get; set; }
 
-        /// <summary>
-        /// The box supports zero-point calibration.
-        /// </summary>
         public bool SupportZeroPointCali { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -482,9 +410,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJCtrlPower"/>.
-    /// </summary>
     public class CaliXWJCtrlPowerResp : CaliXWJCtrlPower
     {
     }

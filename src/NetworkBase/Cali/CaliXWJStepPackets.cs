@@ -18,9 +18,6 @@ namespace NetworkBase
         /// </summary>
         public byte CurRangeType { get; set; }
 
-        /// <summary>
-        /// Set value of the step.
-        /// </summary>
         public uint SetValue { get; set; }
 
         /// <summary>
@@ -98,9 +95,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// What to sample.
-        /// </summary>
         public byte SampleType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -110,9 +104,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetSampleInfo"/>.
-    /// </summary>
     public class CaliXWJGetSampleInfoResp : CaliXWJGetSampleInfo
     {
         /// <summary>
@@ -151,9 +142,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// What to sample.
-        /// </summary>
         public byte SampleType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -163,9 +151,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetVoltCurr"/>.
-    /// </summary>
     public class CaliXWJGetVoltCurrResp : CaliXWJGetVoltCurr
     {
         /// <summary>
@@ -196,9 +181,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// What to zero.
-        /// </summary>
         public byte ZeroCaliType { get; set; }
 
         /// <summary>
@@ -220,9 +202,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJStartZeroPoint"/>.
-    /// </summary>
     public class CaliXWJGetStartZeroPointResp : CaliXWJStartZeroPoint
     {
         /// <summary>
@@ -260,9 +239,6 @@ namespace NetworkBase
         /// </summary>
         public int VolValue { get; set; }
 
-        /// <summary>
-        /// Temperature, as the box measures it.
-        /// </summary>
         public int TempValue { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -293,14 +269,8 @@ namespace NetworkBase
         /// </summary>
         public short MinTemperatureLimit { get; set; }
 
-        /// <summary>
-        /// Precision.
-        /// </summary>
         public byte TemperaturePrecision { get; set; }
 
-        /// <summary>
-        /// Sensor type.
-        /// </summary>
         public byte TemperatureType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -324,59 +294,26 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Number of the package.
-        /// </summary>
         public byte PackageNo { get; set; }
 
-        /// <summary>
-        /// Sensor type.
-        /// </summary>
         public byte SensorType { get; set; }
 
-        /// <summary>
-        /// Table value 1.
-        /// </summary>
         public int Data0 { get; set; }
 
-        /// <summary>
-        /// Table value 2.
-        /// </summary>
         public int Data1 { get; set; }
 
-        /// <summary>
-        /// Table value 3.
-        /// </summary>
         public int Data2 { get; set; }
 
-        /// <summary>
-        /// Table value 4.
-        /// </summary>
         public int Data3 { get; set; }
 
-        /// <summary>
-        /// Table value 5.
-        /// </summary>
         public int Data4 { get; set; }
 
-        /// <summary>
-        /// Table value 6.
-        /// </summary>
         public int Data5 { get; set; }
 
-        /// <summary>
-        /// Table value 7.
-        /// </summary>
         public int Data6 { get; set; }
 
-        /// <summary>
-        /// Highest temperature of the table.
-        /// </summary>
         public short MaxTemprature { get; set; }
 
-        /// <summary>
-        /// Lowest temperature of the table.
-        /// </summary>
         public short MinTemprature { get; set; }
 
         /// <summary>
@@ -402,9 +339,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetTresistorTable"/>.
-    /// </summary>
     public class CaliXWJSetTresistorTableResp : CaliXWJSetTresistorTable
     {
         /// <summary>
@@ -426,9 +360,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Which operation.
-        /// </summary>
         public byte CheckType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -438,9 +369,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJCheckOperaResult"/>.
-    /// </summary>
     public class CaliXWJCheckOperaResultResp : CaliXWJCheckOperaResult
     {
     }
@@ -474,14 +402,8 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Voltage ranges.
-        /// </summary>
         public byte VolRangeNum { get; set; }
 
-        /// <summary>
-        /// Current ranges.
-        /// </summary>
         public byte CurRangeNum { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -492,9 +414,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetValidRangeNum"/>.
-    /// </summary>
     public class CaliXWJSetValidRangeNumResp : CaliXWJSetValidRangeNum
     {
         /// <summary>
@@ -516,9 +435,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Sensor type.
-        /// </summary>
         public byte TempType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -528,9 +444,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetTempType"/>.
-    /// </summary>
     public class CaliXWJSetTempTypeResp : CaliXWJSetTempType
     {
         /// <summary>

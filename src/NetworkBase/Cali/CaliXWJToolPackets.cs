@@ -13,9 +13,6 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// Mode.
-        /// </summary>
         public byte CalMode { get; set; }
 
         /// <summary>
@@ -28,9 +25,6 @@ namespace NetworkBase
         /// </summary>
         public short Chl { get; set; }
 
-        /// <summary>
-        /// Voltage reference.
-        /// </summary>
         public byte VolRef { get; set; }
 
         /// <summary>
@@ -38,9 +32,6 @@ namespace NetworkBase
         /// </summary>
         public int Voltage { get; set; }
 
-        /// <summary>
-        /// Power source of the output.
-        /// </summary>
         public byte PwrSrcType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -55,9 +46,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetToolMode"/>.
-    /// </summary>
     public class CaliXWJSetToolModeResp : CaliXWJSetToolMode
     {
         /// <summary>
@@ -84,9 +72,6 @@ namespace NetworkBase
         /// </summary>
         public uint Voltage { get; set; }
 
-        /// <summary>
-        /// Power source of the output.
-        /// </summary>
         public byte PwrSrcType { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -97,9 +82,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetToolOutPutVoltage"/>.
-    /// </summary>
     public class CaliXWJSetToolOutPutVoltageResp : CaliXWJSetToolOutPutVoltage
     {
         /// <summary>
@@ -163,9 +145,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJGetResisValue"/>.
-    /// </summary>
     public class CaliXWJGetResisValueResp : CaliXWJGetResisValue
     {
         /// <summary>
@@ -209,9 +188,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetResisValue"/>.
-    /// </summary>
     public class CaliXWJSetResisValueResp : CaliXWJSetResisValue
     {
         /// <summary>
@@ -234,49 +210,22 @@ namespace NetworkBase
         {
         }
 
-        /// <summary>
-        /// What to read or set.
-        /// </summary>
         public CailEnum.GetOrSetPresureOrTemp CmdType { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 1.
-        /// </summary>
         public short tempOffset1 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 2.
-        /// </summary>
         public short tempOffset2 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 3.
-        /// </summary>
         public short tempOffset3 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 4.
-        /// </summary>
         public short tempOffset4 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 5.
-        /// </summary>
         public short tempOffset5 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 6.
-        /// </summary>
         public short tempOffset6 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 7.
-        /// </summary>
         public short tempOffset7 { get; set; }
 
-        /// <summary>
-        /// Temperature offset of aux channel 8.
-        /// </summary>
         public short tempOffset8 { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -336,19 +285,10 @@ namespace NetworkBase
         /// </summary>
         public int CurrValue { get; set; }
 
-        /// <summary>
-        /// Green lamp.
-        /// </summary>
         public byte GreenStatus { get; set; }
 
-        /// <summary>
-        /// Red lamp.
-        /// </summary>
         public byte RedStatus { get; set; }
 
-        /// <summary>
-        /// Power state.
-        /// </summary>
         public byte pwrStatus { get; set; }
 
         protected override void Fields(PacketIO io)
@@ -374,9 +314,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJSetResetValue"/>.
-    /// </summary>
     public class CaliXWJSetResetValueResp : CaliXWJSetResetValue
     {
     }
@@ -392,9 +329,6 @@ namespace NetworkBase
         }
     }
 
-    /// <summary>
-    /// Reply to <see cref="CaliXWJCheckDevStatus"/>.
-    /// </summary>
     public class CaliXWJCheckDevStatusResp : CaliXWJCheckDevStatus
     {
         /// <summary>

@@ -8,65 +8,41 @@ namespace Common.Cail.Calculate
     /// </summary>
     public static class BoxKBCalc
     {
-        /// <summary>
-        /// Charge-voltage coefficients of a segment.
-        /// </summary>
         public static KBValue GetChlCVKBVal(CailBox box, int chl, int range, int seg)
         {
             return box.CVTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Charge-current coefficients of a segment.
-        /// </summary>
         public static KBValue GetChlCCKBVal(CailBox box, int chl, int range, int seg)
         {
             return box.CCTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Discharge-voltage coefficients of a segment.
-        /// </summary>
         public static KBValue GetChlDVKBVal(CailBox box, int chl, int range, int seg)
         {
             return box.DVTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Discharge-current coefficients of a segment.
-        /// </summary>
         public static KBValue GetChlDCKBVal(CailBox box, int chl, int range, int seg)
         {
             return box.DCTable.Get(chl, range, seg);
         }
 
-        /// <summary>
-        /// Stores the charge-voltage coefficients of a segment.
-        /// </summary>
         public static void SetChlCVKBVal(CailBox box, int chl, int range, int seg, KBValue kb)
         {
             box.CVTable.Set(chl, range, seg, kb);
         }
 
-        /// <summary>
-        /// Stores the charge-current coefficients of a segment.
-        /// </summary>
         public static void SetChlCCKBVal(CailBox box, int chl, int range, int seg, KBValue kb)
         {
             box.CCTable.Set(chl, range, seg, kb);
         }
 
-        /// <summary>
-        /// Stores the discharge-voltage coefficients of a segment.
-        /// </summary>
         public static void SetChlDVKBVal(CailBox box, int chl, int range, int seg, KBValue kb)
         {
             box.DVTable.Set(chl, range, seg, kb);
         }
 
-        /// <summary>
-        /// Stores the discharge-current coefficients of a segment.
-        /// </summary>
         public static void SetChlDCKBVal(CailBox box, int chl, int range, int seg, KBValue kb)
         {
             box.DCTable.Set(chl, range, seg, kb);
