@@ -66,20 +66,11 @@ namespace Google.ProtocolBuffers
         /// <summary>int64 (varint).</summary>
         public void Int64(int field, ref long value) => One(field, ref value, Codecs.Int64);
 
-        /// <summary>repeated int64.</summary>
-        public void Int64(int field, PopsicleList<long> list) => Many(field, list, Codecs.Int64);
-
         /// <summary>uint64 (varint).</summary>
         public void UInt64(int field, ref ulong value) => One(field, ref value, Codecs.UInt64);
 
-        /// <summary>repeated uint64.</summary>
-        public void UInt64(int field, PopsicleList<ulong> list) => Many(field, list, Codecs.UInt64);
-
         /// <summary>bool (varint).</summary>
         public void Bool(int field, ref bool value) => One(field, ref value, Codecs.Bool);
-
-        /// <summary>repeated bool.</summary>
-        public void Bool(int field, PopsicleList<bool> list) => Many(field, list, Codecs.Bool);
 
         /// <summary>float (fixed32).</summary>
         public void Float(int field, ref float value) => One(field, ref value, Codecs.Float);
@@ -89,9 +80,6 @@ namespace Google.ProtocolBuffers
 
         /// <summary>double (fixed64).</summary>
         public void Double(int field, ref double value) => One(field, ref value, Codecs.Double);
-
-        /// <summary>repeated double.</summary>
-        public void Double(int field, PopsicleList<double> list) => Many(field, list, Codecs.Double);
 
         /// <summary>string (UTF-8).</summary>
         public void String(int field, ref string value) => One(field, ref value, Codecs.String);
@@ -109,12 +97,6 @@ namespace Google.ProtocolBuffers
         public void Enum<T>(int field, ref T value) where T : struct, System.Enum
         {
             One(field, ref value, EnumCodec<T>.Codec);
-        }
-
-        /// <summary>repeated enum.</summary>
-        public void Enum<T>(int field, PopsicleList<T> list) where T : struct, System.Enum
-        {
-            Many(field, list, EnumCodec<T>.Codec);
         }
 
         /// <summary>nested message.</summary>

@@ -42,8 +42,8 @@ namespace Google.ProtocolBuffers
     /// </code>
     /// The field number in <c>Has</c> and <c>Set</c> is the one in <c>Fields</c>. Kinds: Int32,
     /// UInt32, Int64, UInt64, Bool, Float, Double, String, Bytes, Enum, Message; passing a
-    /// PopsicleList instead of a ref makes the field repeated. Give a message only the members
-    /// its callers use.
+    /// PopsicleList instead of a ref makes the field repeated (Int32, UInt32, Float, String, Bytes
+    /// and Message so far). Give a message only the members its callers use.
     /// </summary>
     public abstract class GeneratedMessage<TMessage, TBuilder> : AbstractMessage
         where TMessage : GeneratedMessage<TMessage, TBuilder>, new()

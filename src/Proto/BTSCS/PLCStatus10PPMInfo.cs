@@ -86,47 +86,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="CoolStation"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<CoolStation, Builder>
                 {
-                    /// <summary>Sets <see cref="CoolStation.Status"/>.</summary>
-                    public Builder SetStatus(int value)
-                    {
-                        return Set(1, ref Edit()._status, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.TempIn"/>.</summary>
-                    public Builder SetTempIn(int value)
-                    {
-                        return Set(2, ref Edit()._tempIn, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.TempOut1"/>.</summary>
-                    public Builder SetTempOut1(int value)
-                    {
-                        return Set(3, ref Edit()._tempOut1, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.TempOut2"/>.</summary>
-                    public Builder SetTempOut2(int value)
-                    {
-                        return Set(4, ref Edit()._tempOut2, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.Press"/>.</summary>
-                    public Builder SetPress(int value)
-                    {
-                        return Set(5, ref Edit()._press, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.PressSet"/>.</summary>
-                    public Builder SetPressSet(int value)
-                    {
-                        return Set(6, ref Edit()._pressSet, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.ComeFrom"/>.</summary>
-                    public Builder SetComeFrom(int value)
-                    {
-                        return Set(7, ref Edit()._comeFrom, value);
-                    }
                 }
             }
         }
@@ -134,23 +93,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="PLCStatus10PPMInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatus10PPMInfo, Builder>
         {
-            /// <summary>Sets <see cref="PLCStatus10PPMInfo.ConnectStatus"/>.</summary>
-            public Builder SetConnectStatus(int value)
-            {
-                return Set(1, ref Edit()._connectStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatus10PPMInfo.HotStatusList"/>.</summary>
-            public Builder AddHotStatus(int value)
-            {
-                return Add(Edit()._hotStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatus10PPMInfo.CoolStatusList"/>.</summary>
-            public Builder AddCoolStatus(Types.CoolStation value)
-            {
-                return Add(Edit()._coolStatus, value);
-            }
         }
     }
 }

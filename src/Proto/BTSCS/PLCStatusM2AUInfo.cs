@@ -55,14 +55,8 @@ namespace BTSCS
         /// <summary>Battery serial number at each hot station.</summary>
         public IList<int> HotBarcodeIndexList => _hotBarcodeIndex;
 
-        /// <summary>Number of entries in <see cref="HotBarcodeIndexList"/>.</summary>
-        public int HotBarcodeIndexCount => _hotBarcodeIndex.Count;
-
         /// <summary>Battery serial number at each cooling station.</summary>
         public IList<int> CoolBarcodeIndexList => _coolBarcodeIndex;
-
-        /// <summary>Number of entries in <see cref="CoolBarcodeIndexList"/>.</summary>
-        public int CoolBarcodeIndexCount => _coolBarcodeIndex.Count;
 
         /// <summary>Number of other ZWJs whose hot status is reported.</summary>
         public int OtherZwj => _otherZwj;
@@ -111,11 +105,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="BarcodeInfo"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<BarcodeInfo, Builder>
                 {
-                    /// <summary>Appends an entry to <see cref="BarcodeInfo.BarcodeList"/>.</summary>
-                    public Builder AddBarcode(string value)
-                    {
-                        return Add(Edit()._barcode, value);
-                    }
                 }
             }
 
@@ -160,35 +149,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="CoolStation"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<CoolStation, Builder>
                 {
-                    /// <summary>Sets <see cref="CoolStation.Status"/>.</summary>
-                    public Builder SetStatus(int value)
-                    {
-                        return Set(1, ref Edit()._status, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.Press"/>.</summary>
-                    public Builder SetPress(int value)
-                    {
-                        return Set(2, ref Edit()._press, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.PressSet"/>.</summary>
-                    public Builder SetPressSet(int value)
-                    {
-                        return Set(3, ref Edit()._pressSet, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.ComeFrom"/>.</summary>
-                    public Builder SetComeFrom(int value)
-                    {
-                        return Set(4, ref Edit()._comeFrom, value);
-                    }
-
-                    /// <summary>Appends an entry to <see cref="CoolStation.TempList"/>.</summary>
-                    public Builder AddTemp(int value)
-                    {
-                        return Add(Edit()._temp, value);
-                    }
                 }
             }
         }
@@ -196,65 +156,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="PLCStatusM2AUInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatusM2AUInfo, Builder>
         {
-            /// <summary>Sets <see cref="PLCStatusM2AUInfo.ConnectStatus"/>.</summary>
-            public Builder SetConnectStatus(int value)
-            {
-                return Set(1, ref Edit()._connectStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.HotStatusList"/>.</summary>
-            public Builder AddHotStatus(int value)
-            {
-                return Add(Edit()._hotStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.BarcodeInfoList"/>.</summary>
-            public Builder AddBarcodeInfo(Types.BarcodeInfo value)
-            {
-                return Add(Edit()._barcodeInfo, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.CoolStatusList"/>.</summary>
-            public Builder AddCoolStatus(Types.CoolStation value)
-            {
-                return Add(Edit()._coolStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.BatteryLocList"/>.</summary>
-            public Builder AddBatteryLoc(int value)
-            {
-                return Add(Edit()._batteryLoc, value);
-            }
-
-            /// <summary>Sets BarcodeIndex.</summary>
-            public Builder SetBarcodeIndex(bool value)
-            {
-                return Set(6, ref Edit()._barcodeIndex, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.HotBarcodeIndexList"/>.</summary>
-            public Builder AddHotBarcodeIndex(int value)
-            {
-                return Add(Edit()._hotBarcodeIndex, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.CoolBarcodeIndexList"/>.</summary>
-            public Builder AddCoolBarcodeIndex(int value)
-            {
-                return Add(Edit()._coolBarcodeIndex, value);
-            }
-
-            /// <summary>Sets <see cref="PLCStatusM2AUInfo.OtherZwj"/>.</summary>
-            public Builder SetOtherZwj(int value)
-            {
-                return Set(9, ref Edit()._otherZwj, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusM2AUInfo.OtherZwjHotStatusList"/>.</summary>
-            public Builder AddOtherZwjHotStatus(int value)
-            {
-                return Add(Edit()._otherZwjHotStatus, value);
-            }
         }
     }
 }

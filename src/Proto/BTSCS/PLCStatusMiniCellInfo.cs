@@ -63,41 +63,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="PLCStatusMiniCellInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatusMiniCellInfo, Builder>
         {
-            /// <summary>Sets <see cref="PLCStatusMiniCellInfo.ConnectStatus"/>.</summary>
-            public Builder SetConnectStatus(int value)
-            {
-                return Set(1, ref Edit()._connectStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressureList"/>.</summary>
-            public Builder AddPressure(int value)
-            {
-                return Add(Edit()._pressure, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressSetting1List"/>.</summary>
-            public Builder AddPressSetting1(int value)
-            {
-                return Add(Edit()._pressSetting1, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressSetting2List"/>.</summary>
-            public Builder AddPressSetting2(int value)
-            {
-                return Add(Edit()._pressSetting2, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.PressSetting3List"/>.</summary>
-            public Builder AddPressSetting3(int value)
-            {
-                return Add(Edit()._pressSetting3, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatusMiniCellInfo.StatusList"/>.</summary>
-            public Builder AddStatus(int value)
-            {
-                return Add(Edit()._status, value);
-            }
         }
     }
 }

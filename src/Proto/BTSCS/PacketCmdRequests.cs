@@ -60,13 +60,6 @@ namespace BTSCS
                 _bdmsBarcode = bc.BdmsBarcode ?? string.Empty;
             }
 
-            /// <summary>Unit.</summary>
-            public byte UnitID { get { return _unitID; } }
-            /// <summary>Channel ID.</summary>
-            public ushort ChlID { get { return _chlID; } }
-            /// <summary>Battery barcode.</summary>
-            public string Barcode { get { return _barcode; } }
-
             /// <summary>The row's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
@@ -429,9 +422,6 @@ namespace BTSCS
 
         /// <summary>Channel that goes on.</summary>
         public uint ChlID => _chlID;
-
-        /// <summary>Test ID of the history.</summary>
-        public uint HisTestID => _hisTestID;
 
         protected override void Fields(FieldWalker w)
         {

@@ -27,9 +27,6 @@ namespace BTSCS
         /// <summary>The levels.</summary>
         public IList<Types.Level> StatusList => _status;
 
-        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
-        public int StatusCount => _status.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, ref _connectStatus);
@@ -114,77 +111,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="Level"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Level, Builder>
                 {
-                    /// <summary>Sets <see cref="Level.Status"/>.</summary>
-                    public Builder SetStatus(int value)
-                    {
-                        return Set(1, ref Edit()._status, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.Press"/>.</summary>
-                    public Builder SetPress(int value)
-                    {
-                        return Set(2, ref Edit()._press, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp"/>.</summary>
-                    public Builder SetEvnTemp(int value)
-                    {
-                        return Set(3, ref Edit()._evnTemp, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.CtrlType"/>.</summary>
-                    public Builder SetCtrlType(int value)
-                    {
-                        return Set(4, ref Edit()._ctrlType, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.ErrCode"/>.</summary>
-                    public Builder SetErrCode(int value)
-                    {
-                        return Set(5, ref Edit()._errCode, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTempRight"/>.</summary>
-                    public Builder SetEvnTempRight(int value)
-                    {
-                        return Set(6, ref Edit()._evnTempRight, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp3"/>.</summary>
-                    public Builder SetEvnTemp3(int value)
-                    {
-                        return Set(7, ref Edit()._evnTemp3, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp4"/>.</summary>
-                    public Builder SetEvnTemp4(int value)
-                    {
-                        return Set(8, ref Edit()._evnTemp4, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp5"/>.</summary>
-                    public Builder SetEvnTemp5(int value)
-                    {
-                        return Set(9, ref Edit()._evnTemp5, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp6"/>.</summary>
-                    public Builder SetEvnTemp6(int value)
-                    {
-                        return Set(10, ref Edit()._evnTemp6, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp7"/>.</summary>
-                    public Builder SetEvnTemp7(int value)
-                    {
-                        return Set(11, ref Edit()._evnTemp7, value);
-                    }
-
-                    /// <summary>Sets <see cref="Level.EvnTemp8"/>.</summary>
-                    public Builder SetEvnTemp8(int value)
-                    {
-                        return Set(12, ref Edit()._evnTemp8, value);
-                    }
                 }
             }
         }
@@ -192,29 +118,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="PlcStatus3PTInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatus3PTInfo, Builder>
         {
-            /// <summary>Sets <see cref="PlcStatus3PTInfo.ConnectStatus"/>.</summary>
-            public Builder SetConnectStatus(int value)
-            {
-                return Set(1, ref Edit()._connectStatus, value);
-            }
-
-            /// <summary>Sets <see cref="PlcStatus3PTInfo.GeneralStatus"/>.</summary>
-            public Builder SetGeneralStatus(int value)
-            {
-                return Set(2, ref Edit()._generalStatus, value);
-            }
-
-            /// <summary>Sets <see cref="PlcStatus3PTInfo.WholeStatus"/>.</summary>
-            public Builder SetWholeStatus(int value)
-            {
-                return Set(3, ref Edit()._wholeStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatus3PTInfo.StatusList"/>.</summary>
-            public Builder AddStatus(Types.Level value)
-            {
-                return Add(Edit()._status, value);
-            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Google.ProtocolBuffers;
 using Google.ProtocolBuffers.Collections;
 
@@ -17,9 +16,6 @@ namespace BTSCS
         private readonly PopsicleList<int> _rotateStatus = new PopsicleList<int>();
         private readonly PopsicleList<int> _processStatus = new PopsicleList<int>();
 
-        /// <summary>Status of each position.</summary>
-        public IList<int> StatusList => _status;
-
         /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
         public int StatusCount => _status.Count;
 
@@ -28,9 +24,6 @@ namespace BTSCS
         {
             return _status[index];
         }
-
-        /// <summary>Channel position under test at each position.</summary>
-        public IList<int> LocationList => _location;
 
         /// <summary>Number of entries in <see cref="LocationList"/>.</summary>
         public int LocationCount => _location.Count;
@@ -41,9 +34,6 @@ namespace BTSCS
             return _location[index];
         }
 
-        /// <summary>Manual or automatic, per position.</summary>
-        public IList<int> AutoList => _auto;
-
         /// <summary>Number of entries in <see cref="AutoList"/>.</summary>
         public int AutoCount => _auto.Count;
 
@@ -52,9 +42,6 @@ namespace BTSCS
         {
             return _auto[index];
         }
-
-        /// <summary>Tray state of each position.</summary>
-        public IList<int> TrayStatusList => _trayStatus;
 
         /// <summary>Number of entries in <see cref="TrayStatusList"/>.</summary>
         public int TrayStatusCount => _trayStatus.Count;
@@ -65,9 +52,6 @@ namespace BTSCS
             return _trayStatus[index];
         }
 
-        /// <summary>Roller-line state of each position.</summary>
-        public IList<int> RotateStatusList => _rotateStatus;
-
         /// <summary>Number of entries in <see cref="RotateStatusList"/>.</summary>
         public int RotateStatusCount => _rotateStatus.Count;
 
@@ -76,9 +60,6 @@ namespace BTSCS
         {
             return _rotateStatus[index];
         }
-
-        /// <summary>Process state of each position.</summary>
-        public IList<int> ProcessStatusList => _processStatus;
 
         /// <summary>Number of entries in <see cref="ProcessStatusList"/>.</summary>
         public int ProcessStatusCount => _processStatus.Count;
@@ -102,41 +83,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="PlcStatusJNInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatusJNInfo, Builder>
         {
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.StatusList"/>.</summary>
-            public Builder AddStatus(int value)
-            {
-                return Add(Edit()._status, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.LocationList"/>.</summary>
-            public Builder AddLocation(int value)
-            {
-                return Add(Edit()._location, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.AutoList"/>.</summary>
-            public Builder AddAuto(int value)
-            {
-                return Add(Edit()._auto, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.TrayStatusList"/>.</summary>
-            public Builder AddTrayStatus(int value)
-            {
-                return Add(Edit()._trayStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.RotateStatusList"/>.</summary>
-            public Builder AddRotateStatus(int value)
-            {
-                return Add(Edit()._rotateStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.ProcessStatusList"/>.</summary>
-            public Builder AddProcessStatus(int value)
-            {
-                return Add(Edit()._processStatus, value);
-            }
         }
     }
 }

@@ -14,9 +14,6 @@ namespace BTSCS
         /// <summary>Status values of the level.</summary>
         public IList<int> StatusList => _status;
 
-        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
-        public int StatusCount => _status.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, _status);
@@ -25,11 +22,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="PlcStatusMTWInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatusMTWInfo, Builder>
         {
-            /// <summary>Appends an entry to <see cref="PlcStatusMTWInfo.StatusList"/>.</summary>
-            public Builder AddStatus(int value)
-            {
-                return Add(Edit()._status, value);
-            }
         }
     }
 }

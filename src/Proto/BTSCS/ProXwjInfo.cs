@@ -10,12 +10,6 @@ namespace BTSCS
         private int _xwjID;
         private ByteString _version = ByteString.Empty;
 
-        /// <summary>XWJ ID.</summary>
-        public int XwjID => _xwjID;
-
-        /// <summary>Version text as the XWJ reports it.</summary>
-        public ByteString Version => _version;
-
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, ref _xwjID);

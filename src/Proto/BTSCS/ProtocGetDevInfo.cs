@@ -60,26 +60,14 @@ namespace BTSCS
         /// <summary>IDs of the water devices.</summary>
         public IList<int> WaterDevIDList => _waterDevID;
 
-        /// <summary>Number of entries in <see cref="WaterDevIDList"/>.</summary>
-        public int WaterDevIDCount => _waterDevID.Count;
-
         /// <summary>IDs of the pressure devices.</summary>
         public IList<int> PressureDevIDList => _pressureDevID;
-
-        /// <summary>Number of entries in <see cref="PressureDevIDList"/>.</summary>
-        public int PressureDevIDCount => _pressureDevID.Count;
 
         /// <summary>IDs of the height gauges.</summary>
         public IList<int> HeightGuageDevIDList => _heightGuageDevID;
 
-        /// <summary>Number of entries in <see cref="HeightGuageDevIDList"/>.</summary>
-        public int HeightGuageDevIDCount => _heightGuageDevID.Count;
-
         /// <summary>IDs of the temperature devices.</summary>
         public IList<int> TempDevIDList => _tempDevID;
-
-        /// <summary>Number of entries in <see cref="TempDevIDList"/>.</summary>
-        public int TempDevIDCount => _tempDevID.Count;
 
         protected override void Fields(FieldWalker w)
         {
@@ -97,30 +85,6 @@ namespace BTSCS
             public Builder SetRemark(ByteString value)
             {
                 return Set(1, ref Edit()._remark, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.WaterDevIDList"/>.</summary>
-            public Builder AddWaterDevID(int value)
-            {
-                return Add(Edit()._waterDevID, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.PressureDevIDList"/>.</summary>
-            public Builder AddPressureDevID(int value)
-            {
-                return Add(Edit()._pressureDevID, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.HeightGuageDevIDList"/>.</summary>
-            public Builder AddHeightGuageDevID(int value)
-            {
-                return Add(Edit()._heightGuageDevID, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.TempDevIDList"/>.</summary>
-            public Builder AddTempDevID(int value)
-            {
-                return Add(Edit()._tempDevID, value);
             }
         }
     }

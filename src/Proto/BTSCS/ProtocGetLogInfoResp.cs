@@ -9,9 +9,6 @@ namespace BTSCS
     {
         private ulong _fileLen;
 
-        /// <summary>Length in bytes of the archive a log-data request would send.</summary>
-        public ulong FileLen => _fileLen;
-
         protected override void Fields(FieldWalker w)
         {
             w.UInt64(1, ref _fileLen);

@@ -89,9 +89,6 @@ namespace BTSCS
         private int _reserveStopBufLen;
         private ByteString _reserveStopBuf = ByteString.Empty;
 
-        /// <summary>Unit ID.</summary>
-        public int UnitID => _unitID;
-
         /// <summary>Channel ID.</summary>
         public int ChannelID => _channelID;
 
@@ -116,12 +113,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="ProtocGetReserveStop82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetReserveStop82Resp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocGetReserveStop82Resp.UnitID"/>.</summary>
-            public Builder SetUnitID(int value)
-            {
-                return Set(1, ref Edit()._unitID, value);
-            }
-
             /// <summary>Sets <see cref="ProtocGetReserveStop82Resp.ChannelID"/>.</summary>
             public Builder SetChannelID(int value)
             {

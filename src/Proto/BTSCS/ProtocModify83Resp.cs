@@ -25,17 +25,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="ProtocModify83Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocModify83Resp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocModify83Resp.ChlID"/>.</summary>
-            public Builder SetChlID(int value)
-            {
-                return Set(1, ref Edit()._chlID, value);
-            }
-
-            /// <summary>Sets <see cref="ProtocModify83Resp.Guid"/>.</summary>
-            public Builder SetGuid(ByteString value)
-            {
-                return Set(2, ref Edit()._guid, value);
-            }
         }
     }
 }

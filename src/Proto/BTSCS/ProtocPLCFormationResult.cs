@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Google.ProtocolBuffers;
 using Google.ProtocolBuffers.Collections;
 
@@ -33,12 +32,6 @@ namespace BTSCS
 
         /// <summary>All-NG flag, or the flag or control type that the PLC kind puts here.</summary>
         public int AllNg => _allNg;
-
-        /// <summary>Result words.</summary>
-        public IList<int> FormationResultList => _formationResult;
-
-        /// <summary>Number of entries in <see cref="FormationResultList"/>.</summary>
-        public int FormationResultCount => _formationResult.Count;
 
         /// <summary>One result per byte, for the PLC kinds that take bytes.</summary>
         public ByteString FormationResultEx => _formationResultEx;

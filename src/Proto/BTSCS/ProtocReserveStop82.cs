@@ -31,9 +31,6 @@ namespace BTSCS
         /// <summary>The channels, one entry per unit.</summary>
         public IList<UnitChl64Info> UnitChlList => _unitChl;
 
-        /// <summary>Number of entries in <see cref="UnitChlList"/>.</summary>
-        public int UnitChlCount => _unitChl.Count;
-
         /// <summary>Number of UnitChl entries.</summary>
         public int UnitCount => _unitCount;
 

@@ -15,14 +15,8 @@ namespace BTSCS
         /// <summary>BTS82 rows.</summary>
         public IList<RTData82> RTDataList => _rtData;
 
-        /// <summary>Number of entries in <see cref="RTDataList"/>.</summary>
-        public int RTDataCount => _rtData.Count;
-
         /// <summary>BTS83 rows.</summary>
         public IList<RTData83> RTData83List => _rtData83;
-
-        /// <summary>Number of entries in <see cref="RTData83List"/>.</summary>
-        public int RTData83Count => _rtData83.Count;
 
         protected override void Fields(FieldWalker w)
         {

@@ -22,9 +22,6 @@ namespace BTSCS
         /// <summary>The map rows.</summary>
         public IList<Types.ChlMap> ChlMapInfoList => _chlMapInfo;
 
-        /// <summary>Number of entries in <see cref="ChlMapInfoList"/>.</summary>
-        public int ChlMapInfoCount => _chlMapInfo.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, ref _devType);

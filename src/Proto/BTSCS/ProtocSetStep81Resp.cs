@@ -30,17 +30,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="ProtocSetStep81Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetStep81Resp, Builder>
         {
-            /// <summary>Appends an entry to <see cref="ProtocSetStep81Resp.StartChlInfoList"/>.</summary>
-            public Builder AddStartChlInfo(StartChlInfo value)
-            {
-                return Add(Edit()._startChlInfo, value);
-            }
-
-            /// <summary>Sets <see cref="ProtocSetStep81Resp.PackIndex"/>.</summary>
-            public Builder SetPackIndex(int value)
-            {
-                return Set(2, ref Edit()._packIndex, value);
-            }
         }
     }
 }

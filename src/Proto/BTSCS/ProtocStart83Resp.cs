@@ -18,9 +18,6 @@ namespace BTSCS
         /// <summary>The started channels.</summary>
         public IList<StartChlInfo> StartChlInfoList => _startChlInfo;
 
-        /// <summary>Number of entries in <see cref="StartChlInfoList"/>.</summary>
-        public int StartChlInfoCount => _startChlInfo.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Bytes(1, ref _guid);

@@ -18,9 +18,6 @@ namespace BTSCS
         /// <summary>The confirmed channels.</summary>
         public IList<ConfirmChl> ChlsList => _chls;
 
-        /// <summary>Number of entries in <see cref="ChlsList"/>.</summary>
-        public int ChlsCount => _chls.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Bytes(1, ref _guid);

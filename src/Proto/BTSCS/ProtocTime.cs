@@ -11,15 +11,6 @@ namespace BTSCS
         private int _month;
         private int _day;
 
-        /// <summary>Year, e.g. 2024; 0 when unset.</summary>
-        public int Year => _year;
-
-        /// <summary>Month, 1 to 12.</summary>
-        public int Month => _month;
-
-        /// <summary>Day of the month, 1 to 31.</summary>
-        public int Day => _day;
-
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, ref _year);

@@ -53,9 +53,6 @@ namespace BTSCS
         /// <summary>Version of each XWJ.</summary>
         public IList<ProXwjInfo> XwjVerList => _xwjVer;
 
-        /// <summary>Number of entries in <see cref="XwjVerList"/>.</summary>
-        public int XwjVerCount => _xwjVer.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Message(1, _xwjVer);

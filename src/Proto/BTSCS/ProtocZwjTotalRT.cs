@@ -20,26 +20,14 @@ namespace BTSCS
         /// <summary>State of each fan; 2 is a fault.</summary>
         public IList<int> PanStatusList => _panStatus;
 
-        /// <summary>Number of entries in <see cref="PanStatusList"/>.</summary>
-        public int PanStatusCount => _panStatus.Count;
-
         /// <summary>State of each blower.</summary>
         public IList<int> DraughtFanList => _draughtFan;
-
-        /// <summary>Number of entries in <see cref="DraughtFanList"/>.</summary>
-        public int DraughtFanCount => _draughtFan.Count;
 
         /// <summary>Temperature sensors.</summary>
         public IList<Types.Temperature> TemperatureList => _temperature;
 
-        /// <summary>Number of entries in <see cref="TemperatureList"/>.</summary>
-        public int TemperatureCount => _temperature.Count;
-
         /// <summary>Disks.</summary>
         public IList<Types.Disk> DiskList => _disk;
-
-        /// <summary>Number of entries in <see cref="DiskList"/>.</summary>
-        public int DiskCount => _disk.Count;
 
         /// <summary>CPU load.</summary>
         public Types.Cpu Cpu => _cpu ?? Types.Cpu.DefaultInstance;
@@ -94,23 +82,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="Temperature"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Temperature, Builder>
                 {
-                    /// <summary>Sets <see cref="Temperature.Type"/>.</summary>
-                    public Builder SetType(int value)
-                    {
-                        return Set(1, ref Edit()._type, value);
-                    }
-
-                    /// <summary>Sets <see cref="Temperature.Status"/>.</summary>
-                    public Builder SetStatus(int value)
-                    {
-                        return Set(2, ref Edit()._status, value);
-                    }
-
-                    /// <summary>Sets <see cref="Temperature.ErrCode"/>.</summary>
-                    public Builder SetErrCode(int value)
-                    {
-                        return Set(3, ref Edit()._errCode, value);
-                    }
                 }
             }
 
@@ -137,17 +108,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="Disk"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Disk, Builder>
                 {
-                    /// <summary>Sets <see cref="Disk.Total"/>.</summary>
-                    public Builder SetTotal(double value)
-                    {
-                        return Set(1, ref Edit()._total, value);
-                    }
-
-                    /// <summary>Sets <see cref="Disk.Used"/>.</summary>
-                    public Builder SetUsed(double value)
-                    {
-                        return Set(2, ref Edit()._used, value);
-                    }
                 }
             }
 
@@ -169,11 +129,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="Cpu"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Cpu, Builder>
                 {
-                    /// <summary>Sets <see cref="Cpu.Rate"/>.</summary>
-                    public Builder SetRate(double value)
-                    {
-                        return Set(1, ref Edit()._rate, value);
-                    }
                 }
             }
 
@@ -200,17 +155,6 @@ namespace BTSCS
                 /// <summary>Builds a <see cref="Memory"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Memory, Builder>
                 {
-                    /// <summary>Sets <see cref="Memory.Total"/>.</summary>
-                    public Builder SetTotal(double value)
-                    {
-                        return Set(1, ref Edit()._total, value);
-                    }
-
-                    /// <summary>Sets <see cref="Memory.Used"/>.</summary>
-                    public Builder SetUsed(double value)
-                    {
-                        return Set(2, ref Edit()._used, value);
-                    }
                 }
             }
         }
@@ -218,41 +162,6 @@ namespace BTSCS
         /// <summary>Builds a <see cref="ProtocZwjTotalRT"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocZwjTotalRT, Builder>
         {
-            /// <summary>Appends an entry to <see cref="ProtocZwjTotalRT.PanStatusList"/>.</summary>
-            public Builder AddPanStatus(int value)
-            {
-                return Add(Edit()._panStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocZwjTotalRT.DraughtFanList"/>.</summary>
-            public Builder AddDraughtFan(int value)
-            {
-                return Add(Edit()._draughtFan, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocZwjTotalRT.TemperatureList"/>.</summary>
-            public Builder AddTemperature(Types.Temperature value)
-            {
-                return Add(Edit()._temperature, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocZwjTotalRT.DiskList"/>.</summary>
-            public Builder AddDisk(Types.Disk value)
-            {
-                return Add(Edit()._disk, value);
-            }
-
-            /// <summary>Sets <see cref="ProtocZwjTotalRT.Cpu"/>.</summary>
-            public Builder SetCpu(Types.Cpu value)
-            {
-                return Set(5, ref Edit()._cpu, value);
-            }
-
-            /// <summary>Sets <see cref="ProtocZwjTotalRT.Memory"/>.</summary>
-            public Builder SetMemory(Types.Memory value)
-            {
-                return Set(6, ref Edit()._memory, value);
-            }
         }
     }
 }

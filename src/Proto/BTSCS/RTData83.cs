@@ -170,28 +170,10 @@ namespace BTSCS
                 return Set(2, ref Edit()._chlID, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.DataFlag"/>.</summary>
-            public Builder SetDataFlag(uint value)
-            {
-                return Set(3, ref Edit()._dataFlag, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.Cycle"/>.</summary>
-            public Builder SetCycle(uint value)
-            {
-                return Set(4, ref Edit()._cycle, value);
-            }
-
             /// <summary>Sets <see cref="RTData83.StepID"/>.</summary>
             public Builder SetStepID(uint value)
             {
                 return Set(5, ref Edit()._stepID, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.StepType"/>.</summary>
-            public Builder SetStepType(uint value)
-            {
-                return Set(6, ref Edit()._stepType, value);
             }
 
             /// <summary>Sets <see cref="RTData83.WorkType"/>.</summary>
@@ -212,58 +194,10 @@ namespace BTSCS
                 return Set(9, ref Edit()._volt, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.Curr"/>.</summary>
-            public Builder SetCurr(float value)
-            {
-                return Set(10, ref Edit()._curr, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.IR"/>.</summary>
-            public Builder SetIR(uint value)
-            {
-                return Set(11, ref Edit()._ir, value);
-            }
-
             /// <summary>Sets <see cref="RTData83.Temp"/>.</summary>
             public Builder SetTemp(int value)
             {
                 return Set(12, ref Edit()._temp, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.CCap"/>.</summary>
-            public Builder SetCCap(float value)
-            {
-                return Set(13, ref Edit()._cCap, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.DCCap"/>.</summary>
-            public Builder SetDCCap(float value)
-            {
-                return Set(14, ref Edit()._dcCap, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.CEng"/>.</summary>
-            public Builder SetCEng(double value)
-            {
-                return Set(15, ref Edit()._cEng, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.DCEng"/>.</summary>
-            public Builder SetDCEng(double value)
-            {
-                return Set(16, ref Edit()._dcEng, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.CurStepRange"/>.</summary>
-            public Builder SetCurStepRange(float value)
-            {
-                return Set(17, ref Edit()._curStepRange, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.PrtCode"/>.</summary>
-            public Builder SetPrtCode(uint value)
-            {
-                return Set(18, ref Edit()._prtCode, value);
             }
 
             /// <summary>Sets <see cref="RTData83.TotalTime"/>.</summary>
@@ -272,52 +206,10 @@ namespace BTSCS
                 return Set(19, ref Edit()._totalTime, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.SeqID"/>.</summary>
-            public Builder SetSeqID(uint value)
-            {
-                return Set(20, ref Edit()._seqID, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.DfSeqIDCurr"/>.</summary>
-            public Builder SetDfSeqIDCurr(uint value)
-            {
-                return Set(21, ref Edit()._dfSeqIDCurr, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.TestID"/>.</summary>
-            public Builder SetTestID(uint value)
-            {
-                return Set(22, ref Edit()._testID, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.ReserveStopStep"/>.</summary>
-            public Builder SetReserveStopStep(uint value)
-            {
-                return Set(23, ref Edit()._reserveStopStep, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.ReserveStopCycle"/>.</summary>
-            public Builder SetReserveStopCycle(uint value)
-            {
-                return Set(24, ref Edit()._reserveStopCycle, value);
-            }
-
             /// <summary>Sets <see cref="RTData83.ReserveStopType"/>.</summary>
             public Builder SetReserveStopType(uint value)
             {
                 return Set(25, ref Edit()._reserveStopType, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.TotalCap"/>.</summary>
-            public Builder SetTotalCap(double value)
-            {
-                return Set(26, ref Edit()._totalCap, value);
-            }
-
-            /// <summary>Sets <see cref="RTData83.TotalEng"/>.</summary>
-            public Builder SetTotalEng(double value)
-            {
-                return Set(27, ref Edit()._totalEng, value);
             }
         }
     }

@@ -90,30 +90,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TRespClientHeart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespClientHeart, Builder>
         {
-            /// <summary>Sets <see cref="TRespClientHeart.DiskStatus"/>.</summary>
-            public Builder SetDiskStatus(int value)
-            {
-                return Set(1, ref Edit()._diskStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TRespClientHeart.MemoryStatus"/>.</summary>
-            public Builder SetMemoryStatus(int value)
-            {
-                return Set(2, ref Edit()._memoryStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TRespClientHeart.ThreadStatus"/>.</summary>
-            public Builder SetThreadStatus(int value)
-            {
-                return Set(3, ref Edit()._threadStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TRespClientHeart.MysqlStatus"/>.</summary>
-            public Builder SetMysqlStatus(int value)
-            {
-                return Set(4, ref Edit()._mysqlStatus, value);
-            }
-
             /// <summary>Sets <see cref="TRespClientHeart.NdcRootFreeDisk"/>.</summary>
             public Builder SetNdcRootFreeDisk(int value)
             {

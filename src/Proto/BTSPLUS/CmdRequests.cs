@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Google.ProtocolBuffers;
 using Google.ProtocolBuffers.Collections;
-using NetworkBase;
 
 // Plus requests that the queued commands send; each reply is named in its summary.
 namespace BTSPLUS
@@ -41,9 +40,6 @@ namespace BTSPLUS
 
         /// <summary>Number of blocks.</summary>
         public uint BlockCount => _blockCount;
-
-        /// <summary>This block.</summary>
-        public ByteString Data => _data;
 
         protected override void Fields(FieldWalker w)
         {
@@ -182,12 +178,6 @@ namespace BTSPLUS
         /// <summary>The move's GUID.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>Channel the test leaves.</summary>
-        public uint FromChNo => _fromChNo;
-
-        /// <summary>Channel the test goes to.</summary>
-        public uint ToChNo => _toChNo;
-
         protected override void Fields(FieldWalker w)
         {
             w.Bytes(1, ref _guid);
@@ -232,9 +222,6 @@ namespace BTSPLUS
 
         /// <summary>Channel that goes on.</summary>
         public uint ChNo => _chNo;
-
-        /// <summary>Test ID of the history.</summary>
-        public uint HisTestID => _hisTestID;
 
         protected override void Fields(FieldWalker w)
         {
@@ -281,9 +268,6 @@ namespace BTSPLUS
         /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
-        /// <summary>0 to send the frames, otherwise a Network.CmdSendDBC.StopType.</summary>
-        public uint StopType => _stopType;
-
         protected override void Fields(FieldWalker w)
         {
             w.UInt32(1, _chNo);
@@ -318,9 +302,6 @@ namespace BTSPLUS
 
         /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
-
-        /// <summary>Number of IDs searched.</summary>
-        public uint ItemCount => _itemCount;
 
         protected override void Fields(FieldWalker w)
         {

@@ -29,11 +29,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TRespGetBmsSearch"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespGetBmsSearch, Builder>
         {
-            /// <summary>Sets <see cref="TRespGetBmsSearch.SearchType"/>.</summary>
-            public Builder SetSearchType(uint value)
-            {
-                return Set(1, ref Edit()._searchType, value);
-            }
         }
     }
 }

@@ -86,12 +86,6 @@ namespace BTSPLUS
                 return Set(1, ref Edit()._xwjNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.Function"/>.</summary>
-            public Builder SetFunction(uint value)
-            {
-                return Set(2, ref Edit()._function, value);
-            }
-
             /// <summary>Sets <see cref="TProtoXwjInfo83.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
@@ -315,35 +309,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TProtoTempBox83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoTempBox83, Builder>
         {
-            /// <summary>Sets <see cref="TProtoTempBox83.OtherDevType"/>.</summary>
-            public Builder SetOtherDevType(uint value)
-            {
-                return Set(1, ref Edit()._otherDevType, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoTempBox83.UnitID"/>.</summary>
-            public Builder SetUnitID(uint value)
-            {
-                return Set(2, ref Edit()._unitID, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoTempBox83.ChlID"/>.</summary>
-            public Builder SetChlID(uint value)
-            {
-                return Set(3, ref Edit()._chlID, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoTempBox83.TempBoxID"/>.</summary>
-            public Builder SetTempBoxID(uint value)
-            {
-                return Set(4, ref Edit()._tempBoxID, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoTempBox83.FloorID"/>.</summary>
-            public Builder SetFloorID(uint value)
-            {
-                return Set(5, ref Edit()._floorID, value);
-            }
         }
     }
 
@@ -437,18 +402,6 @@ namespace BTSPLUS
             public Builder AddParalInfo(TProtoParalInfo83 value)
             {
                 return Add(Edit()._paralInfo, value);
-            }
-
-            /// <summary>Appends to <see cref="DevInfo83.TempBoxList"/>.</summary>
-            public Builder AddTempBox(TProtoTempBox83 value)
-            {
-                return Add(Edit()._tempBox, value);
-            }
-
-            /// <summary>Sets <see cref="DevInfo83.ExtAdapter"/>.</summary>
-            public Builder SetExtAdapter(ByteString value)
-            {
-                return Set(8, ref Edit()._extAdapter, value);
             }
         }
     }

@@ -140,12 +140,6 @@ namespace BTSPLUS
                 return Set(1, ref Edit()._xwjNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.Language"/>.</summary>
-            public Builder SetLanguage(uint value)
-            {
-                return Set(2, ref Edit()._language, value);
-            }
-
             /// <summary>Sets <see cref="TProtoXwjInfo.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
@@ -241,13 +235,6 @@ namespace BTSPLUS
                 get { return Peek().DataType; }
                 set { Set(2, ref Edit()._dataType, value); }
             }
-
-            /// <summary>Type ID within the kind.</summary>
-            public uint TypeID
-            {
-                get { return Peek().TypeID; }
-                set { Set(3, ref Edit()._typeID, value); }
-            }
         }
     }
 
@@ -311,17 +298,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TProtoExternalDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoExternalDev, Builder>
         {
-            /// <summary>Sets <see cref="TProtoExternalDev.DevType"/>.</summary>
-            public Builder SetDevType(uint value)
-            {
-                return Set(1, ref Edit()._devType, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoExternalDev.DevIDsList"/>.</summary>
-            public Builder AddDevIDs(uint value)
-            {
-                return Add(Edit()._devIDs, value);
-            }
         }
     }
 
@@ -504,18 +480,6 @@ namespace BTSPLUS
             public Builder AddParallel(TParallelMap value)
             {
                 return Add(Edit()._parallel, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.ThermostatList"/>.</summary>
-            public Builder AddThermostat(TThermostatMap value)
-            {
-                return Add(Edit()._thermostat, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.ExternalDevList"/>.</summary>
-            public Builder AddExternalDev(TProtoExternalDev value)
-            {
-                return Add(Edit()._externalDev, value);
             }
 
             /// <summary>Appends to <see cref="TProtoDeviceInfo.ExtAdapterList"/>.</summary>

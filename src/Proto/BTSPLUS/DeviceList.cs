@@ -101,12 +101,6 @@ namespace BTSPLUS
             {
                 return Add(Edit()._devs, value);
             }
-
-            /// <summary>Appends to <see cref="TRespGetDeviceList.AbnDevsList"/>.</summary>
-            public Builder AddAbnDevs(TDevParam value)
-            {
-                return Add(Edit()._abnDevs, value);
-            }
         }
     }
 

@@ -172,9 +172,6 @@ namespace BTSPLUS
         /// <summary>Number of steps run.</summary>
         public uint RunStepCnt => _runStepCnt;
 
-        /// <summary>Step number, then the sub-step numbers.</summary>
-        public IList<uint> StepNoList => _stepNo;
-
         /// <summary>Step type.</summary>
         public TStepType StepType => _stepType;
 
@@ -344,12 +341,6 @@ namespace BTSPLUS
 
         /// <summary>Progress of the test.</summary>
         public TProtoTestInfo TestInfo => _testInfo ?? TProtoTestInfo.DefaultInstance;
-
-        /// <summary>Protection log state (test recovery only).</summary>
-        public IList<TProtoLogData> LogDataList => _logData;
-
-        /// <summary>Idle-data state (test recovery only).</summary>
-        public IList<TProtoFreeData> FreeDataList => _freeData;
 
         protected override void Fields(FieldWalker w)
         {

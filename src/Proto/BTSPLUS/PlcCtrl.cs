@@ -70,15 +70,6 @@ namespace BTSPLUS
         /// <summary>Value of the control (on/off, a result, ...).</summary>
         public uint Process => _process;
 
-        /// <summary>Fixture levels it applies to.</summary>
-        public IList<uint> LevelList => _level;
-
-        /// <summary>Extra values.</summary>
-        public IList<float> FloatValuesList => _floatValues;
-
-        /// <summary>Per-battery results, four bytes (int, little-endian) each.</summary>
-        public ByteString ByteValues => _byteValues;
-
         protected override void Fields(FieldWalker w)
         {
             w.Enum(1, ref _ctrlType);
@@ -141,9 +132,6 @@ namespace BTSPLUS
         /// <summary>1 if every battery of the level failed.</summary>
         public uint AllNG => _allNG;
 
-        /// <summary>Per-battery results.</summary>
-        public ByteString Result => _result;
-
         protected override void Fields(FieldWalker w)
         {
             w.UInt32(1, ref _levelNo);
@@ -182,9 +170,6 @@ namespace BTSPLUS
     {
         private TProtoPlcResult_N112 _n112Result;
         private uint _plcType;
-
-        /// <summary>The results, N112 layout.</summary>
-        public TProtoPlcResult_N112 N112Result => _n112Result ?? TProtoPlcResult_N112.DefaultInstance;
 
         /// <summary>Layout of the result (a TPlcResultType value).</summary>
         public uint PlcType => _plcType;

@@ -185,12 +185,6 @@ namespace BTSPLUS
         /// <summary>Time-out; absent if none.</summary>
         public uint TimeOut => _timeOut;
 
-        /// <summary>1 if the pause comes at the preset time.</summary>
-        public uint IsPresetTimeReserve => _isPresetTimeReserve;
-
-        /// <summary>Last operation: 1 set, 2 cancelled.</summary>
-        public uint Operation => _operation;
-
         protected override void Fields(FieldWalker w)
         {
             w.UInt32(1, ref _chNo);
@@ -219,18 +213,6 @@ namespace BTSPLUS
             public Builder SetTimeOut(uint value)
             {
                 return Set(3, ref Edit()._timeOut, value);
-            }
-
-            /// <summary>Sets <see cref="TRespReserveGet.IsPresetTimeReserve"/>.</summary>
-            public Builder SetIsPresetTimeReserve(uint value)
-            {
-                return Set(4, ref Edit()._isPresetTimeReserve, value);
-            }
-
-            /// <summary>Sets <see cref="TRespReserveGet.Operation"/>.</summary>
-            public Builder SetOperation(uint value)
-            {
-                return Set(5, ref Edit()._operation, value);
             }
         }
     }

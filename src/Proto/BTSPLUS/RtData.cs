@@ -152,40 +152,16 @@ namespace BTSPLUS
                 return Set(1, ref Edit()._chStatus, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.LogInfo"/>.</summary>
-            public Builder SetLogInfo(uint value)
-            {
-                return Set(2, ref Edit()._logInfo, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.CycleNo"/>.</summary>
-            public Builder SetCycleNo(uint value)
-            {
-                return Set(3, ref Edit()._cycleNo, value);
-            }
-
             /// <summary>Appends to <see cref="TProtoMainRt.StepNoList"/>.</summary>
             public Builder AddStepNo(uint value)
             {
                 return Add(Edit()._stepNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.StepType"/>.</summary>
-            public Builder SetStepType(Common.StepType.type value)
-            {
-                return Set(5, ref Edit()._stepType, value);
-            }
-
             /// <summary>Sets <see cref="TProtoMainRt.StepRunTime"/>.</summary>
             public Builder SetStepRunTime(ulong value)
             {
                 return Set(6, ref Edit()._stepRunTime, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.CurRange"/>.</summary>
-            public Builder SetCurRange(uint value)
-            {
-                return Set(7, ref Edit()._curRange, value);
             }
 
             /// <summary>Sets <see cref="TProtoMainRt.TotolRunTime"/>.</summary>
@@ -200,100 +176,16 @@ namespace BTSPLUS
                 return Set(9, ref Edit()._voltage, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.Current"/>.</summary>
-            public Builder SetCurrent(float value)
-            {
-                return Set(10, ref Edit()._current, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.ChgCap"/>.</summary>
-            public Builder SetChgCap(float value)
-            {
-                return Set(11, ref Edit()._chgCap, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.DchgCap"/>.</summary>
-            public Builder SetDchgCap(float value)
-            {
-                return Set(12, ref Edit()._dchgCap, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.ChgEnergy"/>.</summary>
-            public Builder SetChgEnergy(float value)
-            {
-                return Set(13, ref Edit()._chgEnergy, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.DchgEEnergy"/>.</summary>
-            public Builder SetDchgEEnergy(float value)
-            {
-                return Set(14, ref Edit()._dchgEEnergy, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMainRt.LogValueList"/>.</summary>
-            public Builder AddLogValue(uint value)
-            {
-                return Add(Edit()._logValue, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.TotalCap"/>.</summary>
-            public Builder SetTotalCap(float value)
-            {
-                return Set(16, ref Edit()._totalCap, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.TotalEng"/>.</summary>
-            public Builder SetTotalEng(float value)
-            {
-                return Set(17, ref Edit()._totalEng, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.ReserveStepNo"/>.</summary>
-            public Builder SetReserveStepNo(uint value)
-            {
-                return Set(18, ref Edit()._reserveStepNo, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.ReserveCycle"/>.</summary>
-            public Builder SetReserveCycle(uint value)
-            {
-                return Set(19, ref Edit()._reserveCycle, value);
-            }
-
             /// <summary>Sets <see cref="TProtoMainRt.ReserveType"/>.</summary>
             public Builder SetReserveType(uint value)
             {
                 return Set(20, ref Edit()._reserveType, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.ReserveTime"/>.</summary>
-            public Builder SetReserveTime(uint value)
-            {
-                return Set(21, ref Edit()._reserveTime, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.ReserveTimeOut"/>.</summary>
-            public Builder SetReserveTimeOut(uint value)
-            {
-                return Set(22, ref Edit()._reserveTimeOut, value);
-            }
-
             /// <summary>Sets <see cref="TProtoMainRt.VoiceLightState"/>.</summary>
             public Builder SetVoiceLightState(uint value)
             {
                 return Set(23, ref Edit()._voiceLightState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.ForbidResume"/>.</summary>
-            public Builder SetForbidResume(uint value)
-            {
-                return Set(24, ref Edit()._forbidResume, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMainRt.IsCali"/>.</summary>
-            public Builder SetIsCali(uint value)
-            {
-                return Set(25, ref Edit()._isCali, value);
             }
         }
     }
@@ -341,12 +233,6 @@ namespace BTSPLUS
                 return Set(2, ref Edit()._auxChNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoAuxRt.TypeID"/>.</summary>
-            public Builder SetTypeID(uint value)
-            {
-                return Set(3, ref Edit()._typeID, value);
-            }
-
             /// <summary>Sets <see cref="TProtoAuxRt.Value"/>.</summary>
             public Builder SetValue(float value)
             {
@@ -376,17 +262,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TProtoDbcRt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoDbcRt, Builder>
         {
-            /// <summary>Sets <see cref="TProtoDbcRt.AuxChlNo"/>.</summary>
-            public Builder SetAuxChlNo(uint value)
-            {
-                return Set(1, ref Edit()._auxChlNo, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoDbcRt.DbcBuf"/>.</summary>
-            public Builder SetDbcBuf(ByteString value)
-            {
-                return Set(2, ref Edit()._dbcBuf, value);
-            }
         }
     }
 
@@ -446,18 +321,6 @@ namespace BTSPLUS
             {
                 return Add(Edit()._auxRt, value);
             }
-
-            /// <summary>Appends to <see cref="TProtoRtData.DbcRtList"/>.</summary>
-            public Builder AddDbcRt(TProtoDbcRt value)
-            {
-                return Add(Edit()._dbcRt, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoRtData.SmbusRtList"/>.</summary>
-            public Builder AddSmbusRt(TProtoDbcRt value)
-            {
-                return Add(Edit()._smbusRt, value);
-            }
         }
     }
 
@@ -483,17 +346,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TProtoWholeMachineRt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoWholeMachineRt, Builder>
         {
-            /// <summary>Appends to <see cref="TProtoWholeMachineRt.FanStatusList"/>.</summary>
-            public Builder AddFanStatus(int value)
-            {
-                return Add(Edit()._fanStatus, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoWholeMachineRt.DraughtFanList"/>.</summary>
-            public Builder AddDraughtFan(int value)
-            {
-                return Add(Edit()._draughtFan, value);
-            }
         }
     }
 
@@ -518,17 +370,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TProtoDiskInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoDiskInfo, Builder>
         {
-            /// <summary>Sets <see cref="TProtoDiskInfo.TotalDisk"/>.</summary>
-            public Builder SetTotalDisk(double value)
-            {
-                return Set(1, ref Edit()._totalDisk, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoDiskInfo.UsedDisk"/>.</summary>
-            public Builder SetUsedDisk(double value)
-            {
-                return Set(2, ref Edit()._usedDisk, value);
-            }
         }
     }
 
@@ -569,35 +410,6 @@ namespace BTSPLUS
         /// <summary>Builds a <see cref="TProtoZwjSysInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoZwjSysInfo, Builder>
         {
-            /// <summary>Sets <see cref="TProtoZwjSysInfo.CupRate"/>.</summary>
-            public Builder SetCupRate(double value)
-            {
-                return Set(1, ref Edit()._cupRate, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoZwjSysInfo.TotalMemory"/>.</summary>
-            public Builder SetTotalMemory(double value)
-            {
-                return Set(2, ref Edit()._totalMemory, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoZwjSysInfo.UsedMemory"/>.</summary>
-            public Builder SetUsedMemory(double value)
-            {
-                return Set(3, ref Edit()._usedMemory, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoZwjSysInfo.DiskInfoList"/>.</summary>
-            public Builder AddDiskInfo(TProtoDiskInfo value)
-            {
-                return Add(Edit()._diskInfo, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoZwjSysInfo.BatteryStatus"/>.</summary>
-            public Builder SetBatteryStatus(uint value)
-            {
-                return Set(5, ref Edit()._batteryStatus, value);
-            }
         }
     }
 
@@ -640,18 +452,6 @@ namespace BTSPLUS
             public Builder AddRtData(TProtoRtData value)
             {
                 return Add(Edit()._rtData, value);
-            }
-
-            /// <summary>Sets <see cref="TPacketRtData.WholeMachineRt"/>.</summary>
-            public Builder SetWholeMachineRt(TProtoWholeMachineRt value)
-            {
-                return Set(2, ref Edit()._wholeMachineRt, value);
-            }
-
-            /// <summary>Sets <see cref="TPacketRtData.ZwjSysInfo"/>.</summary>
-            public Builder SetZwjSysInfo(TProtoZwjSysInfo value)
-            {
-                return Set(3, ref Edit()._zwjSysInfo, value);
             }
         }
     }

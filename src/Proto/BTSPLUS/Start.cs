@@ -76,13 +76,6 @@ namespace BTSPLUS
 
             /// <summary>The channels.</summary>
             public IList<TStartChl> ChsList => Edit()._chs;
-
-            /// <summary>In a reply: non-zero if the device already holds the step file.</summary>
-            public uint IsExist
-            {
-                get { return Peek().IsExist; }
-                set { Set(3, ref Edit()._isExist, value); }
-            }
         }
     }
 

@@ -80,9 +80,6 @@ namespace BTSPLUS
         /// <summary>PLC index.</summary>
         public uint Index => _index;
 
-        /// <summary>Level of each signal, from 0.</summary>
-        public IList<uint> LevelList => _level;
-
         /// <summary>Global index of each signal.</summary>
         public IList<uint> SignalList => _signal;
 
@@ -198,9 +195,6 @@ namespace BTSPLUS
 
         /// <summary>Sensor maps.</summary>
         public IList<TThermostatMap> DevsList => _devs;
-
-        /// <summary>Adapter maps (DevType 5).</summary>
-        public IList<TExternalDevMapInfo> ExternalDevMapInfoList => _externalDevMapInfo;
 
         protected override void Fields(FieldWalker w)
         {

@@ -124,12 +124,6 @@ namespace BTSPLUS
             {
                 return Set(6, ref Edit()._factoryTime, value);
             }
-
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.Language"/>.</summary>
-            public Builder SetLanguage(uint value)
-            {
-                return Set(7, ref Edit()._language, value);
-            }
         }
     }
 
@@ -274,28 +268,10 @@ namespace BTSPLUS
                 return Set(9, ref Edit()._factoryTime, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.CopyCounter"/>.</summary>
-            public Builder SetCopyCounter(uint value)
-            {
-                return Set(10, ref Edit()._copyCounter, value);
-            }
-
             /// <summary>Sets <see cref="TRespGetVersionInfo.CNPTime"/>.</summary>
             public Builder SetCNPTime(ByteString value)
             {
                 return Set(11, ref Edit()._cnpTime, value);
-            }
-
-            /// <summary>Sets <see cref="TRespGetVersionInfo.CNPLanguage"/>.</summary>
-            public Builder SetCNPLanguage(uint value)
-            {
-                return Set(12, ref Edit()._cnpLanguage, value);
-            }
-
-            /// <summary>Sets <see cref="TRespGetVersionInfo.CNPCompatib"/>.</summary>
-            public Builder SetCNPCompatib(uint value)
-            {
-                return Set(13, ref Edit()._cnpCompatib, value);
             }
 
             /// <summary>Sets <see cref="TRespGetVersionInfo.MainXwjInfo"/>.</summary>
