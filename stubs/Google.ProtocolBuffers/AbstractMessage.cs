@@ -56,9 +56,6 @@ namespace Google.ProtocolBuffers
             return (byte[])Encoded().Clone();
         }
 
-        /// <summary>
-        /// Writes the encoding to the stream.
-        /// </summary>
         public void WriteTo(Stream output)
         {
             byte[] data = Encoded();

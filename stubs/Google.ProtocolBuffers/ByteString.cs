@@ -44,9 +44,6 @@ namespace Google.ProtocolBuffers
             return new ByteString(Encoding.UTF8.GetBytes(text));
         }
 
-        /// <summary>
-        /// A copy of the bytes.
-        /// </summary>
         public byte[] ToByteArray()
         {
             return (byte[])_bytes.Clone();

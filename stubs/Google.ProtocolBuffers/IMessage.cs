@@ -14,14 +14,8 @@ namespace Google.ProtocolBuffers
         /// </summary>
         int SerializedSize { get; }
 
-        /// <summary>
-        /// The encoding.
-        /// </summary>
         byte[] ToByteArray();
 
-        /// <summary>
-        /// Writes the encoding to the stream.
-        /// </summary>
         void WriteTo(Stream output);
     }
 }

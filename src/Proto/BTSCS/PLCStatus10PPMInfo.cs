@@ -19,13 +19,10 @@ namespace BTSCS
         /// <summary>Status of each hot station.</summary>
         public IList<int> HotStatusList => _hotStatus;
 
-        /// <summary>Number of entries in <see cref="HotStatusList"/>.</summary>
         public int HotStatusCount => _hotStatus.Count;
 
-        /// <summary>The cooling stations.</summary>
         public IList<Types.CoolStation> CoolStatusList => _coolStatus;
 
-        /// <summary>Number of entries in <see cref="CoolStatusList"/>.</summary>
         public int CoolStatusCount => _coolStatus.Count;
 
         protected override void Fields(FieldWalker w)
@@ -35,7 +32,6 @@ namespace BTSCS
             w.Message(3, _coolStatus);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>
@@ -51,22 +47,16 @@ namespace BTSCS
                 private int _pressSet;
                 private int _comeFrom;
 
-                /// <summary>Status of the station.</summary>
                 public int Status => _status;
 
-                /// <summary>Inlet temperature.</summary>
                 public int TempIn => _tempIn;
 
-                /// <summary>Outlet temperature 1.</summary>
                 public int TempOut1 => _tempOut1;
 
-                /// <summary>Outlet temperature 2.</summary>
                 public int TempOut2 => _tempOut2;
 
-                /// <summary>Pressure.</summary>
                 public int Press => _press;
 
-                /// <summary>Pressure setting.</summary>
                 public int PressSet => _pressSet;
 
                 /// <summary>Hot station the battery came from.</summary>
@@ -83,14 +73,12 @@ namespace BTSCS
                     w.Int32(7, ref _comeFrom);
                 }
 
-                /// <summary>Builds a <see cref="CoolStation"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<CoolStation, Builder>
                 {
                 }
             }
         }
 
-        /// <summary>Builds a <see cref="PLCStatus10PPMInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatus10PPMInfo, Builder>
         {
         }

@@ -28,25 +28,20 @@ namespace BTSCS
         /// <summary>Status bits of each hot station (Device.PlcM2AU.type).</summary>
         public IList<int> HotStatusList => _hotStatus;
 
-        /// <summary>Number of entries in <see cref="HotStatusList"/>.</summary>
         public int HotStatusCount => _hotStatus.Count;
 
         /// <summary>Barcodes of each hot station.</summary>
         public IList<Types.BarcodeInfo> BarcodeInfoList => _barcodeInfo;
 
-        /// <summary>Number of entries in <see cref="BarcodeInfoList"/>.</summary>
         public int BarcodeInfoCount => _barcodeInfo.Count;
 
-        /// <summary>The cooling stations.</summary>
         public IList<Types.CoolStation> CoolStatusList => _coolStatus;
 
-        /// <summary>Number of entries in <see cref="CoolStatusList"/>.</summary>
         public int CoolStatusCount => _coolStatus.Count;
 
         /// <summary>Location address of the battery at each hot station.</summary>
         public IList<int> BatteryLocList => _batteryLoc;
 
-        /// <summary>Number of entries in <see cref="BatteryLocList"/>.</summary>
         public int BatteryLocCount => _batteryLoc.Count;
 
         /// <summary>True if HotBarcodeIndex and CoolBarcodeIndex carry battery serial numbers.</summary>
@@ -64,7 +59,6 @@ namespace BTSCS
         /// <summary>Hot status reported by the other ZWJs.</summary>
         public IList<int> OtherZwjHotStatusList => _otherZwjHotStatus;
 
-        /// <summary>Number of entries in <see cref="OtherZwjHotStatusList"/>.</summary>
         public int OtherZwjHotStatusCount => _otherZwjHotStatus.Count;
 
         protected override void Fields(FieldWalker w)
@@ -81,7 +75,6 @@ namespace BTSCS
             w.Int32(10, _otherZwjHotStatus);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>
@@ -94,7 +87,6 @@ namespace BTSCS
                 /// <summary>Barcodes, in battery order.</summary>
                 public IList<string> BarcodeList => _barcode;
 
-                /// <summary>Number of entries in <see cref="BarcodeList"/>.</summary>
                 public int BarcodeCount => _barcode.Count;
 
                 protected override void Fields(FieldWalker w)
@@ -102,7 +94,6 @@ namespace BTSCS
                     w.String(1, _barcode);
                 }
 
-                /// <summary>Builds a <see cref="BarcodeInfo"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<BarcodeInfo, Builder>
                 {
                 }
@@ -122,19 +113,15 @@ namespace BTSCS
                 /// <summary>Status bits (Device.PlcM2AU.type).</summary>
                 public int Status => _status;
 
-                /// <summary>Pressure.</summary>
                 public int Press => _press;
 
-                /// <summary>Pressure setting.</summary>
                 public int PressSet => _pressSet;
 
                 /// <summary>Hot station the battery came from.</summary>
                 public int ComeFrom => _comeFrom;
 
-                /// <summary>Temperatures of the station.</summary>
                 public IList<int> TempList => _temp;
 
-                /// <summary>Number of entries in <see cref="TempList"/>.</summary>
                 public int TempCount => _temp.Count;
 
                 protected override void Fields(FieldWalker w)
@@ -146,14 +133,12 @@ namespace BTSCS
                     w.Int32(5, _temp);
                 }
 
-                /// <summary>Builds a <see cref="CoolStation"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<CoolStation, Builder>
                 {
                 }
             }
         }
 
-        /// <summary>Builds a <see cref="PLCStatusM2AUInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatusM2AUInfo, Builder>
         {
         }

@@ -23,31 +23,26 @@ namespace BTSCS
         /// <summary>Pressure of each station.</summary>
         public IList<int> PressureList => _pressure;
 
-        /// <summary>Number of entries in <see cref="PressureList"/>.</summary>
         public int PressureCount => _pressure.Count;
 
         /// <summary>Pressure setting 1 of each station.</summary>
         public IList<int> PressSetting1List => _pressSetting1;
 
-        /// <summary>Number of entries in <see cref="PressSetting1List"/>.</summary>
         public int PressSetting1Count => _pressSetting1.Count;
 
         /// <summary>Pressure setting 2 of each station.</summary>
         public IList<int> PressSetting2List => _pressSetting2;
 
-        /// <summary>Number of entries in <see cref="PressSetting2List"/>.</summary>
         public int PressSetting2Count => _pressSetting2.Count;
 
         /// <summary>Pressure setting 3 of each station.</summary>
         public IList<int> PressSetting3List => _pressSetting3;
 
-        /// <summary>Number of entries in <see cref="PressSetting3List"/>.</summary>
         public int PressSetting3Count => _pressSetting3.Count;
 
         /// <summary>Status words.</summary>
         public IList<int> StatusList => _status;
 
-        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
         public int StatusCount => _status.Count;
 
         protected override void Fields(FieldWalker w)
@@ -60,7 +55,6 @@ namespace BTSCS
             w.Int32(6, _status);
         }
 
-        /// <summary>Builds a <see cref="PLCStatusMiniCellInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatusMiniCellInfo, Builder>
         {
         }

@@ -80,7 +80,6 @@ namespace BTSCS
         /// <summary>Smoke alarm of the lower level.</summary>
         public int SmokeLower => _smokeLower;
 
-        /// <summary>Temperature alarm.</summary>
         public int TempAlarm => _tempAlarm;
 
         /// <summary>State of tray 1, upper level.</summary>
@@ -218,7 +217,6 @@ namespace BTSCS
             w.Int32(41, ref _lowVacuumLower);
         }
 
-        /// <summary>Builds a <see cref="PLCStatusTFEInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatusTFEInfo, Builder>
         {
         }

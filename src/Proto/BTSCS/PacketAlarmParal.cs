@@ -12,9 +12,7 @@ namespace BTSCS
         private byte _chlID;
         private byte _alarm;
 
-        /// <summary>Unit.</summary>
         public byte UnitID { get { return _unitID; } set { _unitID = value; } }
-        /// <summary>Channel ID.</summary>
         public byte ChlID { get { return _chlID; } set { _chlID = value; } }
         /// <summary>Alarm flags, one bit per alarm; 0 = no alarm.</summary>
         public byte Alarm { get { return _alarm; } set { _alarm = value; } }
@@ -27,7 +25,6 @@ namespace BTSCS
             _alarm = 0;
         }
 
-        /// <summary>The entry's fields, walked both ways.</summary>
         public void Fields(PacketIO io)
         {
             io.U8(ref _unitID);
@@ -44,12 +41,9 @@ namespace BTSCS
         private byte _unitID;
         private byte _chlID;
 
-        /// <summary>Unit.</summary>
         public byte UnitID { get { return _unitID; } set { _unitID = value; } }
-        /// <summary>Channel ID.</summary>
         public byte ChlID { get { return _chlID; } set { _chlID = value; } }
 
-        /// <summary>The entry's fields, walked both ways.</summary>
         public void Fields(PacketIO io)
         {
             io.U8(ref _unitID);
@@ -147,7 +141,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The channels.</summary>
         public List<ParalUnitChl> ListParalChl { get { return _listParalChl; } set { _listParalChl = value; } }
 
         protected override void Fields(PacketIO io)
@@ -167,12 +160,9 @@ namespace BTSCS
 
             /// <summary>When the group was stored; the same for every channel of a group.</summary>
             public uint InsetTime { get { return _insetTime; } set { _insetTime = value; } }
-            /// <summary>Unit.</summary>
             public byte UnitID { get { return _unitID; } set { _unitID = value; } }
-            /// <summary>Channel ID.</summary>
             public byte ChlID { get { return _chlID; } set { _chlID = value; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U32(ref _insetTime);
@@ -239,9 +229,7 @@ namespace BTSCS
         {
         }
 
-        /// <summary>Unit of the main channel.</summary>
         public byte ParalMainUnit { get { return _paralMainUnit; } set { _paralMainUnit = value; } }
-        /// <summary>Main channel ID.</summary>
         public byte ParalMainChl { get { return _paralMainChl; } set { _paralMainChl = value; } }
 
         protected override void Fields(PacketIO io)

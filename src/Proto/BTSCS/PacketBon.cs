@@ -57,17 +57,11 @@ namespace BTSCS
 
         /// <summary>State bits of the bed.</summary>
         public uint BonStatus { get { return _bonStatus; } set { _bonStatus = value; } }
-        /// <summary>Pressure 1.</summary>
         public int Pressure1 { get { return _pressure1; } set { _pressure1 = value; } }
-        /// <summary>Pressure 2.</summary>
         public int Pressure2 { get { return _pressure2; } set { _pressure2 = value; } }
-        /// <summary>Pressure 3.</summary>
         public int Pressure3 { get { return _pressure3; } set { _pressure3 = value; } }
-        /// <summary>Pressure 4.</summary>
         public int Pressure4 { get { return _pressure4; } set { _pressure4 = value; } }
-        /// <summary>Pressure 5.</summary>
         public int Pressure5 { get { return _pressure5; } set { _pressure5 = value; } }
-        /// <summary>Pressure 6.</summary>
         public int Pressure6 { get { return _pressure6; } set { _pressure6 = value; } }
         /// <summary>Further state value.</summary>
         public uint Param { get { return _param; } set { _param = value; } }

@@ -102,7 +102,6 @@ namespace BTSCS
 
         /// <summary>The request's channel mask.</summary>
         public ulong ChannelID { get { return _channelID; } set { _channelID = value; } }
-        /// <summary>The request's light flag.</summary>
         public byte Light { get { return _light; } set { _light = value; } }
 
         protected override void Fields(PacketIO io)
@@ -130,14 +129,12 @@ namespace BTSCS
         public byte OtherDevType { get { return _otherDevType; } set { _otherDevType = value; } }
         /// <summary>Unit of the channel.</summary>
         public byte UnitID { get { return _unitID; } set { _unitID = value; } }
-        /// <summary>Channel ID.</summary>
         public ushort ChlID { get { return _chlID; } set { _chlID = value; } }
         /// <summary>Chamber ID.</summary>
         public ushort TempBoxID { get { return _tempBoxID; } set { _tempBoxID = value; } }
         /// <summary>Floor of the chamber, or the sensor's ID.</summary>
         public ushort FloorID { get { return _floorID; } set { _floorID = value; } }
 
-        /// <summary>The entry's fields, walked both ways.</summary>
         public void Fields(PacketIO io)
         {
             io.U8(ref _otherDevType);
@@ -258,7 +255,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>Channel ID.</summary>
         public ushort ChlID { get { return _chlID; } set { _chlID = value; } }
         /// <summary>Time of the last record.</summary>
         public NdaDefine.SYSTEMTIME LastTime { get { return _lastTime; } set { _lastTime = value; } }

@@ -25,7 +25,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The rows.</summary>
         public List<Row> ListRow { get { return _listRow; } set { _listRow = value; } }
 
         protected override void Fields(PacketIO io)
@@ -60,7 +59,6 @@ namespace BTSCS
                 _bdmsBarcode = bc.BdmsBarcode ?? string.Empty;
             }
 
-            /// <summary>The row's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _unitID);
@@ -100,14 +98,11 @@ namespace BTSCS
         public byte[] Guid { get { return _guid; } set { _guid = value; } }
         /// <summary>Current range of the channels, A.</summary>
         public float CurrRange { get { return _currRange; } set { _currRange = value; } }
-        /// <summary>Step file.</summary>
         public string StepFileName { get { return _stepFileName; } set { _stepFileName = value ?? string.Empty; } }
-        /// <summary>Test name.</summary>
         public string TestName { get { return _testName; } set { _testName = value ?? string.Empty; } }
         /// <summary>Serial number of the step program.</summary>
         public string SN { get { return _sn; } set { _sn = value ?? string.Empty; } }
 
-        /// <summary>The fields, walked both ways.</summary>
         public void Fields(PacketIO io)
         {
             io.Bytes(ref _guid, 16);
@@ -131,7 +126,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The test's names.</summary>
         public StartNames Names { get { return _names; } set { _names = value; } }
 
         protected override void Fields(PacketIO io)
@@ -157,7 +151,6 @@ namespace BTSCS
 
         /// <summary>The channels, one entry per unit.</summary>
         public List<PacketSendStep80.StartChl> ListStartChl { get { return _listStartChl; } set { _listStartChl = value; } }
-        /// <summary>The test's names.</summary>
         public StartNames Names { get { return _names; } set { _names = value; } }
 
         protected override void Fields(PacketIO io)
@@ -331,7 +324,6 @@ namespace BTSCS
             w.String(4, ref _testName);
         }
 
-        /// <summary>Builds a <see cref="ProtocStart83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocStart83, Builder>
         {
             /// <summary>The test's GUID.</summary>
@@ -344,14 +336,12 @@ namespace BTSCS
             /// <summary>The channels, one entry per unit.</summary>
             public IList<StartChlInfo> StartChlInfoList => Edit()._startChlInfo;
 
-            /// <summary>Step file.</summary>
             public string StepFileName
             {
                 get { return Peek()._stepFileName; }
                 set { Set(3, ref Edit()._stepFileName, value); }
             }
 
-            /// <summary>Test name.</summary>
             public string TestName
             {
                 get { return Peek()._testName; }
@@ -381,7 +371,6 @@ namespace BTSCS
             w.Message(2, _chls);
         }
 
-        /// <summary>Builds a <see cref="ProtocStartConfirm"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocStartConfirm, Builder>
         {
             /// <summary>The test's GUID.</summary>
@@ -441,7 +430,6 @@ namespace BTSCS
             w.Bytes(14, ref _esBuf);
         }
 
-        /// <summary>Builds a <see cref="ProtocHisContinueMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocHisContinueMap, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }

@@ -19,17 +19,11 @@ namespace BTSCS
 
         /// <summary>Type of the real device.</summary>
         public byte DevType { get { return _devType; } set { _devType = value; } }
-        /// <summary>Combined device ID.</summary>
         public ushort CombDevID { get { return _combDevID; } set { _combDevID = value; } }
-        /// <summary>Combined unit.</summary>
         public byte CombUnitID { get { return _combUnitID; } set { _combUnitID = value; } }
-        /// <summary>Combined channel ID.</summary>
         public ushort CombChlID { get { return _combChlID; } set { _combChlID = value; } }
-        /// <summary>Real device ID.</summary>
         public ushort RealDevID { get { return _realDevID; } set { _realDevID = value; } }
-        /// <summary>Real unit.</summary>
         public byte RealUnitID { get { return _realUnitID; } set { _realUnitID = value; } }
-        /// <summary>Real channel ID.</summary>
         public ushort RealChlID { get { return _realChlID; } set { _realChlID = value; } }
 
         /// <summary>A copy of this entry.</summary>
@@ -38,7 +32,6 @@ namespace BTSCS
             return (CombMap)MemberwiseClone();
         }
 
-        /// <summary>The entry's fields, walked both ways.</summary>
         public void Fields(PacketIO io)
         {
             io.U8(ref _devType);

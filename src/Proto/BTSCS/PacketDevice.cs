@@ -26,9 +26,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>
-        /// The devices.
-        /// </summary>
         public List<DevInfo> ListDevInfo
         {
             get { return _listDevInfo; }
@@ -50,7 +47,6 @@ namespace BTSCS
             private ushort _version;
             private byte _status;
 
-            /// <summary>Device ID.</summary>
             public ushort DevID { get { return _devID; } set { _devID = value; } }
             /// <summary>Firmware version.</summary>
             /// <summary>Firmware version.</summary>
@@ -59,7 +55,6 @@ namespace BTSCS
             /// <summary>1 = online.</summary>
         public byte Status { get { return _status; } set { _status = value; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U16(ref _devID);
@@ -207,7 +202,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The new device ID.</summary>
         public byte NewDevID { get { return _newDevID; } set { _newDevID = value; } }
 
         protected override void Fields(PacketIO io)

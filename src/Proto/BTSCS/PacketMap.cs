@@ -16,7 +16,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The map rows.</summary>
         public List<ChlMap> ListChlMap
         {
             get { return _listChlMap; }
@@ -41,7 +40,6 @@ namespace BTSCS
             private ushort _realChlID;
             private byte _chlType;
 
-            /// <summary>Unit.</summary>
             public byte SubDevID { get { return _subDevID; } set { _subDevID = value; } }
             /// <summary>Main channel ID.</summary>
             public ushort MainChlMap { get { return _mainChlMap; } set { _mainChlMap = value; } }
@@ -52,7 +50,6 @@ namespace BTSCS
             /// <summary>A ChlType.type value.</summary>
             public byte ChlType { get { return _chlType; } set { _chlType = value; } }
 
-            /// <summary>The row's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _subDevID);
@@ -200,7 +197,6 @@ namespace BTSCS
 
         /// <summary>Low byte of DevID.</summary>
         public byte DeviceID { get { return _deviceID; } set { _deviceID = value; } }
-        /// <summary>The unit.</summary>
         public byte SubDevID { get { return _subDevID; } set { _subDevID = value; } }
 
         protected override void Fields(PacketIO io)
@@ -223,7 +219,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>One entry per channel.</summary>
         public List<ChlInfo> ListChlInfo { get { return _listChlInfo; } set { _listChlInfo = value; } }
 
         protected override void Fields(PacketIO io)
@@ -244,22 +239,17 @@ namespace BTSCS
             private uint _voltRange;
             private float[] _currStepRange = new float[0];
 
-            /// <summary>Unit.</summary>
             public byte SubDevID { get { return _subDevID; } set { _subDevID = value; } }
-            /// <summary>Channel ID.</summary>
             public ushort ChlID { get { return _chlID; } set { _chlID = value; } }
             /// <summary>Charge current range.</summary>
             public float ChgRange { get { return _chgRange; } set { _chgRange = value; } }
             /// <summary>Discharge current range.</summary>
             public float DChgRange { get { return _dChgRange; } set { _dChgRange = value; } }
-            /// <summary>Voltage range.</summary>
             public uint VoltRange { get { return _voltRange; } set { _voltRange = value; } }
             /// <summary>The current ranges a step can pick.</summary>
             public float[] CurrStepRange { get { return _currStepRange; } set { _currStepRange = value; } }
-            /// <summary>Count of <see cref="CurrStepRange"/>.</summary>
             public int CurrStepRangeCount { get { return _currStepRange.Length; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _subDevID);
@@ -342,24 +332,16 @@ namespace BTSCS
             private uint _tempRange;
             private uint _irRange;
 
-            /// <summary>Device type.</summary>
             public byte DevType { get { return _devType; } set { _devType = value; } }
-            /// <summary>Device ID.</summary>
             public ushort DevID { get { return _devID; } set { _devID = value; } }
-            /// <summary>Unit.</summary>
             public byte SubDevID { get { return _subDevID; } set { _subDevID = value; } }
             /// <summary>Main channel ID.</summary>
             public ushort ChlID { get { return _chlID; } set { _chlID = value; } }
-            /// <summary>Aux channel ID.</summary>
             public ushort AuxChlID { get { return _auxChlID; } set { _auxChlID = value; } }
-            /// <summary>Voltage range.</summary>
             public uint VoltRange { get { return _voltRange; } set { _voltRange = value; } }
-            /// <summary>Temperature range.</summary>
             public uint TempRange { get { return _tempRange; } set { _tempRange = value; } }
-            /// <summary>Resistance range.</summary>
             public uint IrRange { get { return _irRange; } set { _irRange = value; } }
 
-            /// <summary>The row's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _devType);

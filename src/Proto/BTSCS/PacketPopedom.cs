@@ -90,7 +90,6 @@ namespace BTSCS
             /// <summary>Name of the group, UTF-8.</summary>
             public byte[] UserGroup { get { return _userGroup; } set { _userGroup = value; } }
 
-            /// <summary>The group's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.Bool(ref _isAdmin);
@@ -98,9 +97,6 @@ namespace BTSCS
             }
         }
 
-        /// <summary>
-        /// A user.
-        /// </summary>
         public class UserInfo
         {
             private byte[] _user = new byte[0];
@@ -116,7 +112,6 @@ namespace BTSCS
             /// <summary>User name as text.</summary>
             public string UserStr { get { return Common.StrChg.ByteToStr(_user); } }
 
-            /// <summary>The user's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.Blob(ref _user);

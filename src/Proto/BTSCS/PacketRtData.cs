@@ -26,13 +26,10 @@ namespace BTSCS
 
         /// <summary>Aux channel ID; 0 for the main channel.</summary>
         public byte AuxChlID { get { return _auxChlID; } set { _auxChlID = value; } }
-        /// <summary>Channel ID.</summary>
         public byte ChlID { get { return _chlID; } set { _chlID = value; } }
         /// <summary>Kind of aux reading.</summary>
         public byte DataFlag { get { return _dataFlag; } set { _dataFlag = value; } }
-        /// <summary>Cycle number.</summary>
         public uint Cycle { get { return _cycle; } set { _cycle = value; } }
-        /// <summary>Step number.</summary>
         public ushort StepID { get { return _stepID; } set { _stepID = value; } }
         /// <summary>A StepType.type value.</summary>
         public byte StepType { get { return _stepType; } set { _stepType = value; } }
@@ -40,20 +37,15 @@ namespace BTSCS
         public byte WorkType { get { return _workType; } set { _workType = value; } }
         /// <summary>Time in the step, seconds.</summary>
         public double TestTime { get { return _testTime; } set { _testTime = value; } }
-        /// <summary>Voltage.</summary>
         public float Volt { get { return _volt; } set { _volt = value; } }
-        /// <summary>Current.</summary>
         public float Curr { get { return _curr; } set { _curr = value; } }
         /// <summary>Internal resistance.</summary>
         public ushort IR { get { return _ir; } set { _ir = value; } }
-        /// <summary>Temperature.</summary>
         public short Temp { get { return _temp; } set { _temp = value; } }
-        /// <summary>Current range of the step.</summary>
         public float CurrStepRange { get { return _currStepRange; } set { _currStepRange = value; } }
         /// <summary>Protection code; 0 = none.</summary>
         public uint PrtCode { get { return _prtCode; } set { _prtCode = value; } }
 
-        /// <summary>The row's fields, walked both ways.</summary>
         public virtual void Fields(PacketIO io)
         {
             io.U8(ref _auxChlID);
@@ -85,7 +77,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The rows.</summary>
         public List<T> ListRtData { get { return _listRtData; } set { _listRtData = value; } }
 
         protected override void Fields(PacketIO io)
@@ -117,7 +108,6 @@ namespace BTSCS
         {
             private float _cap;
 
-            /// <summary>Capacity.</summary>
             public float Cap { get { return _cap; } set { _cap = value; } }
 
             public override void Fields(PacketIO io)
@@ -164,13 +154,9 @@ namespace BTSCS
             private float _cEng;
             private float _dEng;
 
-            /// <summary>Charge capacity.</summary>
             public float CCap { get { return _cCap; } set { _cCap = value; } }
-            /// <summary>Discharge capacity.</summary>
             public float DCap { get { return _dCap; } set { _dCap = value; } }
-            /// <summary>Charge energy.</summary>
             public float CEng { get { return _cEng; } set { _cEng = value; } }
-            /// <summary>Discharge energy.</summary>
             public float DEng { get { return _dEng; } set { _dEng = value; } }
 
             public override void Fields(PacketIO io)
@@ -219,15 +205,12 @@ namespace BTSCS
             private double _totalTime;
             private uint _seqID;
 
-            /// <summary>Charge capacity.</summary>
             public float CCap { get { return _cCap; } set { _cCap = value; } }
-            /// <summary>Discharge capacity.</summary>
             public float DCap { get { return _dCap; } set { _dCap = value; } }
             /// <summary>Charge energy, the unit's integer value.</summary>
             public ulong CEng { get { return _cEng; } set { _cEng = value; } }
             /// <summary>Discharge energy, the unit's integer value.</summary>
             public ulong DEng { get { return _dEng; } set { _dEng = value; } }
-            /// <summary>Test ID.</summary>
             public uint TestID { get { return _testID; } set { _testID = value; } }
             /// <summary>Time since the test started, seconds.</summary>
             public double TotalTime { get { return _totalTime; } set { _totalTime = value; } }

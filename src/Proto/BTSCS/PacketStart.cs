@@ -15,7 +15,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>The map rows.</summary>
         public List<ChlMap> ListChlMap { get { return _listChlMap; } set { _listChlMap = value; } }
 
         protected override void Fields(PacketIO io)
@@ -35,7 +34,6 @@ namespace BTSCS
             private byte _auxChlIDMap;
             private byte _realChlID;
 
-            /// <summary>Unit.</summary>
             public byte UnitIDMap { get { return _unitIDMap; } set { _unitIDMap = value; } }
             /// <summary>Main channel ID.</summary>
             public byte ChlIDMap { get { return _chlIDMap; } set { _chlIDMap = value; } }
@@ -44,7 +42,6 @@ namespace BTSCS
             /// <summary>Index of the channel in the device.</summary>
             public byte RealChlID { get { return _realChlID; } set { _realChlID = value; } }
 
-            /// <summary>The row's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _unitIDMap);
@@ -215,12 +212,10 @@ namespace BTSCS
             private byte _unitID;
             private uint _chlID;
 
-            /// <summary>Unit.</summary>
             public byte btUnitID { get { return _unitID; } set { _unitID = value; } }
             /// <summary>Channel mask.</summary>
             public uint nChlID { get { return _chlID; } set { _chlID = value; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _unitID);
@@ -328,20 +323,14 @@ namespace BTSCS
             io.Items(_listTestID, () => new ChlTestID(), (w, t) => t.Fields(w));
         }
 
-        /// <summary>
-        /// A channel and its test ID.
-        /// </summary>
         public class ChlTestID
         {
             private int _chlID;
             private uint _testID;
 
-            /// <summary>Channel ID.</summary>
             public int ChlID { get { return _chlID; } set { _chlID = value; } }
-            /// <summary>Test ID.</summary>
             public uint TestID { get { return _testID; } set { _testID = value; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.I32(ref _chlID);
@@ -362,7 +351,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>Channel ID.</summary>
         public ushort ChlID { get { return _chlID; } set { _chlID = value; } }
 
         protected override void Fields(PacketIO io)

@@ -23,7 +23,6 @@ namespace BTSCS
         public type UpdateCmdType { get { return (type)_updateCmdType; } set { _updateCmdType = (byte)value; } }
         /// <summary>Number of this part, from 0.</summary>
         public ushort PacketIndex { get { return _packetIndex; } set { _packetIndex = value; } }
-        /// <summary>Number of parts.</summary>
         public ushort PacketCount { get { return _packetCount; } set { _packetCount = value; } }
         /// <summary>This part of the firmware.</summary>
         public byte[] Data { get { return _data; } set { _data = value; } }

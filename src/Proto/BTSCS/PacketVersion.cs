@@ -19,7 +19,6 @@ namespace BTSCS
         {
         }
 
-        /// <summary>Channel ID.</summary>
         public byte ChlID { get { return _chlID; } set { _chlID = value; } }
         /// <summary>Test ID; 0 for the device itself.</summary>
         public uint TestID { get { return _testID; } set { _testID = value; } }
@@ -45,9 +44,7 @@ namespace BTSCS
         {
         }
 
-        /// <summary>Channel ID of the request.</summary>
         public byte ChlID { get { return _chlID; } set { _chlID = value; } }
-        /// <summary>Test ID of the request.</summary>
         public uint TestID { get { return _testID; } set { _testID = value; } }
 
         protected override void Fields(PacketIO io)
@@ -131,7 +128,6 @@ namespace BTSCS
             /// <summary>Version, 30 bytes.</summary>
             public byte[] Version { get { return _version; } set { _version = value; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U8(ref _xwjID);
@@ -200,10 +196,8 @@ namespace BTSCS
             public NdaDefine.SYSTEMTIME CnpTime { get { return _cnpTime; } set { _cnpTime = value; } }
             /// <summary>Customer language.</summary>
             public byte CnpLanguate { get { return _cnpLanguate; } set { _cnpLanguate = value; } }
-            /// <summary>Compatibility level.</summary>
             public byte Compatibility { get { return _compatibility; } set { _compatibility = value; } }
 
-            /// <summary>The record's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.Bytes(ref _guid, 16);
@@ -287,9 +281,7 @@ namespace BTSCS
             public uint XwjFuncTion { get { return _xwjFuncTion; } set { _xwjFuncTion = value; } }
             /// <summary>How often the K/B table was changed.</summary>
             public uint KbChangeCount { get { return _kbChangeCount; } set { _kbChangeCount = value; } }
-            /// <summary>First calibration.</summary>
             public NdaDefine.SYSTEMTIME FirstCaliTime { get { return _firstCaliTime; } set { _firstCaliTime = value; } }
-            /// <summary>Latest calibration.</summary>
             public NdaDefine.SYSTEMTIME LatestCaliTime { get { return _latestCaliTime; } set { _latestCaliTime = value; } }
             /// <summary>Software version of the latest calibration.</summary>
             public uint LatestCaliSoftWareVer { get { return _latestCaliSoftWareVer; } set { _latestCaliSoftWareVer = value; } }
@@ -302,7 +294,6 @@ namespace BTSCS
             /// <summary>When the customer code was set.</summary>
             public NdaDefine.SYSTEMTIME CnpTime { get { return _cnpTime; } set { _cnpTime = value; } }
 
-            /// <summary>The record's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.I32(ref _xwjID);
@@ -366,7 +357,6 @@ namespace BTSCS
             /// <summary>The address.</summary>
             public uint Ip1 { get { return _ip1; } set { _ip1 = value; } }
 
-            /// <summary>The entry's fields, walked both ways.</summary>
             public void Fields(PacketIO io)
             {
                 io.U32(ref _ip1);

@@ -35,7 +35,6 @@ namespace BTSCS
             w.Message(4, _status);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>
@@ -65,31 +64,22 @@ namespace BTSCS
                 /// <summary>Ambient temperature, left.</summary>
                 public int EvnTemp => _evnTemp;
 
-                /// <summary>Control type.</summary>
                 public int CtrlType => _ctrlType;
 
-                /// <summary>Error code.</summary>
                 public int ErrCode => _errCode;
 
-                /// <summary>Ambient temperature, right.</summary>
                 public int EvnTempRight => _evnTempRight;
 
-                /// <summary>Ambient temperature 3.</summary>
                 public int EvnTemp3 => _evnTemp3;
 
-                /// <summary>Ambient temperature 4.</summary>
                 public int EvnTemp4 => _evnTemp4;
 
-                /// <summary>Ambient temperature 5.</summary>
                 public int EvnTemp5 => _evnTemp5;
 
-                /// <summary>Ambient temperature 6.</summary>
                 public int EvnTemp6 => _evnTemp6;
 
-                /// <summary>Ambient temperature 7.</summary>
                 public int EvnTemp7 => _evnTemp7;
 
-                /// <summary>Ambient temperature 8.</summary>
                 public int EvnTemp8 => _evnTemp8;
 
                 protected override void Fields(FieldWalker w)
@@ -108,14 +98,12 @@ namespace BTSCS
                     w.Int32(12, ref _evnTemp8);
                 }
 
-                /// <summary>Builds a <see cref="Level"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Level, Builder>
                 {
                 }
             }
         }
 
-        /// <summary>Builds a <see cref="PlcStatus3PTInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatus3PTInfo, Builder>
         {
         }

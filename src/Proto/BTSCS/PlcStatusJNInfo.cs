@@ -16,55 +16,49 @@ namespace BTSCS
         private readonly PopsicleList<int> _rotateStatus = new PopsicleList<int>();
         private readonly PopsicleList<int> _processStatus = new PopsicleList<int>();
 
-        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
         public int StatusCount => _status.Count;
 
-        /// <summary>The entry of <see cref="StatusList"/> at index.</summary>
+        /// <summary>Status of the position at index.</summary>
         public int GetStatus(int index)
         {
             return _status[index];
         }
 
-        /// <summary>Number of entries in <see cref="LocationList"/>.</summary>
         public int LocationCount => _location.Count;
 
-        /// <summary>The entry of <see cref="LocationList"/> at index.</summary>
+        /// <summary>Channel position under test at the position at index.</summary>
         public int GetLocation(int index)
         {
             return _location[index];
         }
 
-        /// <summary>Number of entries in <see cref="AutoList"/>.</summary>
         public int AutoCount => _auto.Count;
 
-        /// <summary>The entry of <see cref="AutoList"/> at index.</summary>
+        /// <summary>Manual or automatic, at the position at index.</summary>
         public int GetAuto(int index)
         {
             return _auto[index];
         }
 
-        /// <summary>Number of entries in <see cref="TrayStatusList"/>.</summary>
         public int TrayStatusCount => _trayStatus.Count;
 
-        /// <summary>The entry of <see cref="TrayStatusList"/> at index.</summary>
+        /// <summary>Tray state of the position at index.</summary>
         public int GetTrayStatus(int index)
         {
             return _trayStatus[index];
         }
 
-        /// <summary>Number of entries in <see cref="RotateStatusList"/>.</summary>
         public int RotateStatusCount => _rotateStatus.Count;
 
-        /// <summary>The entry of <see cref="RotateStatusList"/> at index.</summary>
+        /// <summary>Roller-line state of the position at index.</summary>
         public int GetRotateStatus(int index)
         {
             return _rotateStatus[index];
         }
 
-        /// <summary>Number of entries in <see cref="ProcessStatusList"/>.</summary>
         public int ProcessStatusCount => _processStatus.Count;
 
-        /// <summary>The entry of <see cref="ProcessStatusList"/> at index.</summary>
+        /// <summary>Process state of the position at index.</summary>
         public int GetProcessStatus(int index)
         {
             return _processStatus[index];
@@ -80,7 +74,6 @@ namespace BTSCS
             w.Int32(6, _processStatus);
         }
 
-        /// <summary>Builds a <see cref="PlcStatusJNInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatusJNInfo, Builder>
         {
         }

@@ -19,7 +19,6 @@ namespace BTSCS
             w.Int32(1, _status);
         }
 
-        /// <summary>Builds a <see cref="PlcStatusMTWInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatusMTWInfo, Builder>
         {
         }

@@ -16,16 +16,14 @@ namespace BTSCS
             w.Bytes(2, ref _version);
         }
 
-        /// <summary>Builds a <see cref="ProXwjInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProXwjInfo, Builder>
         {
-            /// <summary>Sets <see cref="ProXwjInfo.XwjID"/>.</summary>
             public Builder SetXwjID(int value)
             {
                 return Set(1, ref Edit()._xwjID, value);
             }
 
-            /// <summary>Sets <see cref="ProXwjInfo.Version"/>.</summary>
+            /// <summary>Version text as the XWJ reports it.</summary>
             public Builder SetVersion(ByteString value)
             {
                 return Set(2, ref Edit()._version, value);

@@ -18,7 +18,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>High-vacuum control of a floor.</summary>
@@ -39,7 +38,6 @@ namespace BTSCS
             w.Int32(5, ref _mocorPositivePressureCtrl);
         }
 
-        /// <summary>Builds a <see cref="ProtocBonCtrl81"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocBonCtrl81, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -49,7 +47,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -84,7 +81,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocBonCtrl81Resp : GeneratedMessage<ProtocBonCtrl81Resp, ProtocBonCtrl81Resp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocBonCtrl81Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocBonCtrl81Resp, Builder>
         {
             // The message has no fields to set.

@@ -82,7 +82,6 @@ namespace BTSCS
             w.Int32(14, ref _fireAlarmTemp4);
         }
 
-        /// <summary>Builds a <see cref="ProtocBonStatus81"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocBonStatus81, Builder>
         {
         }

@@ -15,7 +15,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>The encoded calibration packet.</summary>
@@ -28,7 +27,6 @@ namespace BTSCS
             w.Bytes(3, ref _caliValue);
         }
 
-        /// <summary>Builds a <see cref="ProtocCali"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocCali, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -38,7 +36,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -70,10 +67,8 @@ namespace BTSCS
             w.Bytes(1, ref _caliValue);
         }
 
-        /// <summary>Builds a <see cref="ProtocCaliResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocCaliResp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocCaliResp.CaliValue"/>.</summary>
             public Builder SetCaliValue(ByteString value)
             {
                 return Set(1, ref Edit()._caliValue, value);

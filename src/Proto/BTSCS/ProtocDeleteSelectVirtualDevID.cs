@@ -19,7 +19,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         protected override void Fields(FieldWalker w)
@@ -29,7 +28,6 @@ namespace BTSCS
             w.Int32(3, ref _devID);
         }
 
-        /// <summary>Builds a <see cref="ProtocDeleteSelectVirtualDevID"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocDeleteSelectVirtualDevID, Builder>
         {
             /// <summary>Number of devices named; 0 with no device named clears the whole selection.</summary>
@@ -46,7 +44,6 @@ namespace BTSCS
                 set { Set(2, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -60,7 +57,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocDeleteSelectVirtualDevIDResp : GeneratedMessage<ProtocDeleteSelectVirtualDevIDResp, ProtocDeleteSelectVirtualDevIDResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocDeleteSelectVirtualDevIDResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocDeleteSelectVirtualDevIDResp, Builder>
         {
             // The message has no fields to set.

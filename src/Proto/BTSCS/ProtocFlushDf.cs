@@ -14,7 +14,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         protected override void Fields(FieldWalker w)
@@ -23,7 +22,6 @@ namespace BTSCS
             w.Int32(2, ref _devID);
         }
 
-        /// <summary>Builds a <see cref="ProtocFlushDf"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocFlushDf, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -33,7 +31,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }

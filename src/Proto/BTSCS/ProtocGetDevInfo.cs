@@ -15,7 +15,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         protected override void Fields(FieldWalker w)
@@ -24,7 +23,6 @@ namespace BTSCS
             w.Int32(2, ref _devID);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetDevInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetDevInfo, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -34,7 +32,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -57,16 +54,12 @@ namespace BTSCS
         /// <summary>The device's remark, UTF-8.</summary>
         public ByteString Remark => _remark;
 
-        /// <summary>IDs of the water devices.</summary>
         public IList<int> WaterDevIDList => _waterDevID;
 
-        /// <summary>IDs of the pressure devices.</summary>
         public IList<int> PressureDevIDList => _pressureDevID;
 
-        /// <summary>IDs of the height gauges.</summary>
         public IList<int> HeightGuageDevIDList => _heightGuageDevID;
 
-        /// <summary>IDs of the temperature devices.</summary>
         public IList<int> TempDevIDList => _tempDevID;
 
         protected override void Fields(FieldWalker w)
@@ -78,10 +71,8 @@ namespace BTSCS
             w.Int32(5, _tempDevID);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetDevInfoResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetDevInfoResp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocGetDevInfoResp.Remark"/>.</summary>
             public Builder SetRemark(ByteString value)
             {
                 return Set(1, ref Edit()._remark, value);

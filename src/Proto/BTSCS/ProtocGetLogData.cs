@@ -23,7 +23,6 @@ namespace BTSCS
             w.Message(2, ref _endTime);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetLogData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetLogData, Builder>
         {
             /// <summary>First day of the range.</summary>

@@ -23,7 +23,6 @@ namespace BTSCS
             w.Bytes(1, ref _dataBuf);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>Step of the download, carried in the reply's Result.</summary>
@@ -35,7 +34,6 @@ namespace BTSCS
             }
         }
 
-        /// <summary>Builds a <see cref="ProtocGetLogDataResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetLogDataResp, Builder>
         {
             /// <summary>Sets the step's data.</summary>

@@ -14,10 +14,9 @@ namespace BTSCS
             w.UInt64(1, ref _fileLen);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetLogInfoResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetLogInfoResp, Builder>
         {
-            /// <summary>Sets the archive length.</summary>
+            /// <summary>Length in bytes of the archive a log-data request would send.</summary>
             public Builder SetFileLen(ulong value)
             {
                 return Set(1, ref Edit()._fileLen, value);

@@ -16,13 +16,10 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
-        /// <summary>Unit ID.</summary>
         public int UnitID => _unitID;
 
-        /// <summary>Channel ID.</summary>
         public int ChannelID => _channelID;
 
         /// <summary>GUID of the command (16 bytes).</summary>
@@ -37,7 +34,6 @@ namespace BTSCS
             w.Bytes(5, ref _guid);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetReserveStop82"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetReserveStop82, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -47,21 +43,18 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
                 set { Set(2, ref Edit()._devID, value); }
             }
 
-            /// <summary>Unit ID.</summary>
             public int UnitID
             {
                 get { return Peek().UnitID; }
                 set { Set(3, ref Edit()._unitID, value); }
             }
 
-            /// <summary>Channel ID.</summary>
             public int ChannelID
             {
                 get { return Peek().ChannelID; }
@@ -89,7 +82,6 @@ namespace BTSCS
         private int _reserveStopBufLen;
         private ByteString _reserveStopBuf = ByteString.Empty;
 
-        /// <summary>Channel ID.</summary>
         public int ChannelID => _channelID;
 
         /// <summary>The last operation on the reserved pause (ReservePause.Action).</summary>
@@ -110,28 +102,23 @@ namespace BTSCS
             w.Bytes(5, ref _reserveStopBuf);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetReserveStop82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetReserveStop82Resp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocGetReserveStop82Resp.ChannelID"/>.</summary>
             public Builder SetChannelID(int value)
             {
                 return Set(2, ref Edit()._channelID, value);
             }
 
-            /// <summary>Sets <see cref="ProtocGetReserveStop82Resp.ReserveStopOpType"/>.</summary>
             public Builder SetReserveStopOpType(int value)
             {
                 return Set(3, ref Edit()._reserveStopOpType, value);
             }
 
-            /// <summary>Sets <see cref="ProtocGetReserveStop82Resp.ReserveStopBufLen"/>.</summary>
             public Builder SetReserveStopBufLen(int value)
             {
                 return Set(4, ref Edit()._reserveStopBufLen, value);
             }
 
-            /// <summary>Sets <see cref="ProtocGetReserveStop82Resp.ReserveStopBuf"/>.</summary>
             public Builder SetReserveStopBuf(ByteString value)
             {
                 return Set(5, ref Edit()._reserveStopBuf, value);

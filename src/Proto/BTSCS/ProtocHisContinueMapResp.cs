@@ -17,10 +17,8 @@ namespace BTSCS
             w.UInt32(1, ref _testID);
         }
 
-        /// <summary>Builds a <see cref="ProtocHisContinueMapResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocHisContinueMapResp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocHisContinueMapResp.TestID"/>.</summary>
             public Builder SetTestID(uint value)
             {
                 return Set(1, ref Edit()._testID, value);

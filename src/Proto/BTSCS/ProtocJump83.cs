@@ -16,10 +16,8 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
-        /// <summary>Unit ID.</summary>
         public int UnitID => _unitID;
 
         /// <summary>Channel bit mask (bit n = channel n + 1), all 64 bits.</summary>
@@ -37,7 +35,6 @@ namespace BTSCS
             w.Int32(5, ref _stepID);
         }
 
-        /// <summary>Builds a <see cref="ProtocJump83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocJump83, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -47,14 +44,12 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
                 set { Set(2, ref Edit()._devID, value); }
             }
 
-            /// <summary>Unit ID.</summary>
             public int UnitID
             {
                 get { return Peek().UnitID; }
@@ -92,10 +87,8 @@ namespace BTSCS
             w.Int64(1, ref _channel);
         }
 
-        /// <summary>Builds a <see cref="ProtocJump83Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocJump83Resp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocJump83Resp.Channel"/>.</summary>
             public Builder SetChannel(long value)
             {
                 return Set(1, ref Edit()._channel, value);

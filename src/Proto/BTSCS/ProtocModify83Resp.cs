@@ -10,7 +10,6 @@ namespace BTSCS
         private int _chlID;
         private ByteString _guid = ByteString.Empty;
 
-        /// <summary>Channel ID.</summary>
         public int ChlID => _chlID;
 
         /// <summary>GUID of the reset command (16 bytes).</summary>
@@ -22,7 +21,6 @@ namespace BTSCS
             w.Bytes(2, ref _guid);
         }
 
-        /// <summary>Builds a <see cref="ProtocModify83Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocModify83Resp, Builder>
         {
         }

@@ -21,7 +21,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>PLC kind (PlcDeviceType.type), which selects the layout.</summary>
@@ -47,7 +46,6 @@ namespace BTSCS
             w.Bytes(7, ref _formationResultEx);
         }
 
-        /// <summary>Builds a <see cref="ProtocPLCFormationResult"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocPLCFormationResult, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -57,7 +55,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -85,7 +82,6 @@ namespace BTSCS
                 set { Set(5, ref Edit()._allNg, value); }
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocPLCFormationResult.FormationResultList"/>.</summary>
             public Builder AddFormationResult(int value)
             {
                 return Add(Edit()._formationResult, value);
@@ -105,7 +101,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocPLCFormationResultResp : GeneratedMessage<ProtocPLCFormationResultResp, ProtocPLCFormationResultResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocPLCFormationResultResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocPLCFormationResultResp, Builder>
         {
             // The message has no fields to set.

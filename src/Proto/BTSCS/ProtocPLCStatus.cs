@@ -55,58 +55,44 @@ namespace BTSCS
         /// <summary>WCell 112 status words.</summary>
         public IList<int> PLCStatusList => _plcStatus;
 
-        /// <summary>Number of entries in <see cref="PLCStatusList"/>.</summary>
         public int PLCStatusCount => _plcStatus.Count;
 
         /// <summary>Where each WCell 112 barcode came from.</summary>
         public IList<int> BarcodeComeFromList => _barcodeComeFrom;
 
-        /// <summary>Number of entries in <see cref="BarcodeComeFromList"/>.</summary>
         public int BarcodeComeFromCount => _barcodeComeFrom.Count;
 
         /// <summary>Fixture shield flag.</summary>
         public int FixtureScreen => _fixtureScreen;
 
-        /// <summary>Fixture temperature flag.</summary>
         public int FixtureTemp => _fixtureTemp;
 
-        /// <summary>Pressure-change flag.</summary>
         public int PressureChange => _pressureChange;
 
-        /// <summary>Step-finished flag.</summary>
         public int StepFinish => _stepFinish;
 
         /// <summary>Battery present at position 2.</summary>
         public int WithOrWithoutBattery2 => _withOrWithoutBattery2;
 
-        /// <summary>Move 1-2 flag.</summary>
         public int Move12 => _move12;
 
-        /// <summary>IC or AG flag.</summary>
         public int IcOrAg => _icOrAg;
 
-        /// <summary>Move 2-2 flag.</summary>
         public int Move22 => _move22;
 
-        /// <summary>All-NG flag.</summary>
         public int AllNG => _allNG;
 
-        /// <summary>Barcode validity flag.</summary>
         public int BarcodeValid => _barcodeValid;
 
         /// <summary>Pre-charge finished flag.</summary>
         public int CapFinish => _capFinish;
 
-        /// <summary>Channel 5 V error flag.</summary>
         public int Chl5VErr => _chl5VErr;
 
-        /// <summary>Pressure error flag.</summary>
         public int PressureErr => _pressureErr;
 
-        /// <summary>Temperature heating switch.</summary>
         public int TempHeatingSwitch => _tempHeatingSwitch;
 
-        /// <summary>Polarity flag.</summary>
         public int Polarity => _polarity;
 
         /// <summary>WCell 112 flag 1 (automatic mode).</summary>
@@ -145,55 +131,46 @@ namespace BTSCS
         /// <summary>Small-cell PLC block.</summary>
         public PLCStatusMiniCellInfo PLCStatusMiniCell => _plcStatusMiniCell ?? PLCStatusMiniCellInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="PLCStatusMiniCell"/> was sent.</summary>
         public bool HasPLCStatusMiniCell => Has(30);
 
         /// <summary>10PPM PLC block.</summary>
         public PLCStatus10PPMInfo PLCStatus10PPM => _plcStatus10PPM ?? PLCStatus10PPMInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="PLCStatus10PPM"/> was sent.</summary>
         public bool HasPLCStatus10PPM => Has(31);
 
         /// <summary>M2AU PLC block.</summary>
         public PLCStatusM2AUInfo PLCStatusM2AU => _plcStatusM2AU ?? PLCStatusM2AUInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="PLCStatusM2AU"/> was sent.</summary>
         public bool HasPLCStatusM2AU => Has(32);
 
         /// <summary>LY3PT PLC block.</summary>
         public PlcStatus3PTInfo PlcStatus3PT => _plcStatus3PT ?? PlcStatus3PTInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="PlcStatus3PT"/> was sent.</summary>
         public bool HasPlcStatus3PT => Has(33);
 
         /// <summary>TFE press-bed block.</summary>
         public PLCStatusTFEInfo PLCStatusTFE => _plcStatusTFE ?? PLCStatusTFEInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="PLCStatusTFE"/> was sent.</summary>
         public bool HasPLCStatusTFE => Has(34);
 
         /// <summary>JN PLC block.</summary>
         public PlcStatusJNInfo PlcStatusJN => _plcStatusJN ?? PlcStatusJNInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="PlcStatusJN"/> was sent.</summary>
         public bool HasPlcStatusJN => Has(35);
 
         /// <summary>WCell 432/384 status words; for the short-circuit tester, entries 0 and 1 are the low and high halves of its 64 status bits.</summary>
         public IList<int> PLCStatus432List => _plcStatus432;
 
-        /// <summary>Number of entries in <see cref="PLCStatus432List"/>.</summary>
         public int PLCStatus432Count => _plcStatus432.Count;
 
         /// <summary>Link between the ZWJ and the PLC (Device.PlcBase.ConnectType), for the kinds without a block of their own.</summary>
         public int ConnectStatus => _connectStatus;
 
-        /// <summary>True if <see cref="ConnectStatus"/> was sent.</summary>
         public bool HasConnectStatus => Has(37);
 
         /// <summary>MTW PLC levels.</summary>
         public IList<PlcStatusMTWInfo> PlcStatusMTWList => _plcStatusMTW;
 
-        /// <summary>Number of entries in <see cref="PlcStatusMTWList"/>.</summary>
         public int PlcStatusMTWCount => _plcStatusMTW.Count;
 
         protected override void Fields(FieldWalker w)
@@ -238,7 +215,6 @@ namespace BTSCS
             w.Message(38, _plcStatusMTW);
         }
 
-        /// <summary>Builds a <see cref="ProtocPLCStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocPLCStatus, Builder>
         {
         }

@@ -22,13 +22,11 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>GUID of the command (16 bytes).</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>The channels, one entry per unit.</summary>
         public IList<UnitChl64Info> UnitChlList => _unitChl;
 
         /// <summary>Number of UnitChl entries.</summary>
@@ -55,7 +53,6 @@ namespace BTSCS
             w.Bytes(8, ref _reserveStopBuf);
         }
 
-        /// <summary>Builds a <see cref="ProtocReserveStop82"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocReserveStop82, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -65,7 +62,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -79,13 +75,11 @@ namespace BTSCS
                 set { Set(3, ref Edit()._guid, value); }
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocReserveStop82.UnitChlList"/>.</summary>
             public Builder AddUnitChl(UnitChl64Info value)
             {
                 return Add(Edit()._unitChl, value);
             }
 
-            /// <summary>Number of entries added to <see cref="ProtocReserveStop82.UnitChlList"/> so far.</summary>
             public int UnitChlCount => Peek()._unitChl.Count;
 
             /// <summary>Number of UnitChl entries.</summary>
@@ -123,7 +117,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocReserveStop82Resp : GeneratedMessage<ProtocReserveStop82Resp, ProtocReserveStop82Resp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocReserveStop82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocReserveStop82Resp, Builder>
         {
             // The message has no fields to set.

@@ -16,16 +16,12 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
-        /// <summary>Unit ID.</summary>
         public int UnitID => _unitID;
 
-        /// <summary>Channel ID.</summary>
         public int ChlID => _chlID;
 
-        /// <summary>The control.</summary>
         public int CtrlType => _ctrlType;
 
         protected override void Fields(FieldWalker w)
@@ -37,7 +33,6 @@ namespace BTSCS
             w.Int32(5, ref _ctrlType);
         }
 
-        /// <summary>Builds a <see cref="ProtocSendChlCtrl"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSendChlCtrl, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -47,28 +42,24 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
                 set { Set(2, ref Edit()._devID, value); }
             }
 
-            /// <summary>Unit ID.</summary>
             public int UnitID
             {
                 get { return Peek().UnitID; }
                 set { Set(3, ref Edit()._unitID, value); }
             }
 
-            /// <summary>Channel ID.</summary>
             public int ChlID
             {
                 get { return Peek().ChlID; }
                 set { Set(4, ref Edit()._chlID, value); }
             }
 
-            /// <summary>The control.</summary>
             public int CtrlType
             {
                 get { return Peek().CtrlType; }
@@ -82,7 +73,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSendChlCtrlResp : GeneratedMessage<ProtocSendChlCtrlResp, ProtocSendChlCtrlResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocSendChlCtrlResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSendChlCtrlResp, Builder>
         {
             // The message has no fields to set.

@@ -24,16 +24,13 @@ namespace BTSCS
             w.Message(2, _rtData83);
         }
 
-        /// <summary>Builds a <see cref="ProtocSendRTData82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSendRTData82Resp, Builder>
         {
-            /// <summary>Appends an entry to <see cref="ProtocSendRTData82Resp.RTDataList"/>.</summary>
             public Builder AddRTData(RTData82 value)
             {
                 return Add(Edit()._rtData, value);
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocSendRTData82Resp.RTData83List"/>.</summary>
             public Builder AddRTData83(RTData83 value)
             {
                 return Add(Edit()._rtData83, value);

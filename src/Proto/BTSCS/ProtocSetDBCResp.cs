@@ -7,7 +7,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetDBCResp : GeneratedMessage<ProtocSetDBCResp, ProtocSetDBCResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocSetDBCResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetDBCResp, Builder>
         {
             // The message has no fields to set.

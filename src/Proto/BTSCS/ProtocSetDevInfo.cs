@@ -14,7 +14,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>The remark, UTF-8.</summary>
@@ -27,7 +26,6 @@ namespace BTSCS
             w.Bytes(3, ref _remark);
         }
 
-        /// <summary>Builds a <see cref="ProtocSetDevInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetDevInfo, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -37,7 +35,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -58,7 +55,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetDevInfoResp : GeneratedMessage<ProtocSetDevInfoResp, ProtocSetDevInfoResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocSetDevInfoResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetDevInfoResp, Builder>
         {
             // The message has no fields to set.

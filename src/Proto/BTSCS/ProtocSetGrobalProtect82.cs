@@ -14,7 +14,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>The encoded settings.</summary>
@@ -27,7 +26,6 @@ namespace BTSCS
             w.Bytes(3, ref _dataBuf);
         }
 
-        /// <summary>Builds a <see cref="ProtocSetGrobalProtect82"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetGrobalProtect82, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -37,14 +35,12 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
                 set { Set(2, ref Edit()._devID, value); }
             }
 
-            /// <summary>Sets <see cref="ProtocSetGrobalProtect82.DataBuf"/>.</summary>
             public Builder SetDataBuf(ByteString value)
             {
                 return Set(3, ref Edit()._dataBuf, value);
@@ -57,7 +53,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetGrobalProtect82Resp : GeneratedMessage<ProtocSetGrobalProtect82Resp, ProtocSetGrobalProtect82Resp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocSetGrobalProtect82Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetGrobalProtect82Resp, Builder>
         {
             // The message has no fields to set.

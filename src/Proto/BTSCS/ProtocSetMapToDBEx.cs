@@ -16,10 +16,8 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
-        /// <summary>The map rows.</summary>
         public IList<Types.ChlMap> ChlMapInfoList => _chlMapInfo;
 
         protected override void Fields(FieldWalker w)
@@ -29,7 +27,6 @@ namespace BTSCS
             w.Message(3, _chlMapInfo);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>
@@ -56,7 +53,6 @@ namespace BTSCS
                 /// <summary>Channel index on the unit.</summary>
                 public int RealChlID => _realChlID;
 
-                /// <summary>Channel type.</summary>
                 public int ChlType => _chlType;
 
                 protected override void Fields(FieldWalker w)
@@ -68,34 +64,28 @@ namespace BTSCS
                     w.Int32(5, ref _chlType);
                 }
 
-                /// <summary>Builds a <see cref="ChlMap"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<ChlMap, Builder>
                 {
-                    /// <summary>Sets <see cref="ChlMap.SubDevID"/>.</summary>
                     public Builder SetSubDevID(int value)
                     {
                         return Set(1, ref Edit()._subDevID, value);
                     }
 
-                    /// <summary>Sets <see cref="ChlMap.MainChlMap"/>.</summary>
                     public Builder SetMainChlMap(int value)
                     {
                         return Set(2, ref Edit()._mainChlMap, value);
                     }
 
-                    /// <summary>Sets <see cref="ChlMap.AuxChlMap"/>.</summary>
                     public Builder SetAuxChlMap(int value)
                     {
                         return Set(3, ref Edit()._auxChlMap, value);
                     }
 
-                    /// <summary>Sets <see cref="ChlMap.RealChlID"/>.</summary>
                     public Builder SetRealChlID(int value)
                     {
                         return Set(4, ref Edit()._realChlID, value);
                     }
 
-                    /// <summary>Sets <see cref="ChlMap.ChlType"/>.</summary>
                     public Builder SetChlType(int value)
                     {
                         return Set(5, ref Edit()._chlType, value);
@@ -104,7 +94,6 @@ namespace BTSCS
             }
         }
 
-        /// <summary>Builds a <see cref="ProtocSetMapToDBEx"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetMapToDBEx, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -114,14 +103,12 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
                 set { Set(2, ref Edit()._devID, value); }
             }
 
-            /// <summary>Appends entries to <see cref="ProtocSetMapToDBEx.ChlMapInfoList"/>.</summary>
             public Builder AddRangeChlMapInfo(IEnumerable<Types.ChlMap> values)
             {
                 return AddRange(Edit()._chlMapInfo, values);
@@ -134,7 +121,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetMapToDBExResp : GeneratedMessage<ProtocSetMapToDBExResp, ProtocSetMapToDBExResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocSetMapToDBExResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetMapToDBExResp, Builder>
         {
             // The message has no fields to set.

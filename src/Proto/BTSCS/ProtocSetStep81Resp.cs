@@ -12,10 +12,8 @@ namespace BTSCS
         private readonly PopsicleList<StartChlInfo> _startChlInfo = new PopsicleList<StartChlInfo>();
         private int _packIndex;
 
-        /// <summary>The channels.</summary>
         public IList<StartChlInfo> StartChlInfoList => _startChlInfo;
 
-        /// <summary>Number of entries in <see cref="StartChlInfoList"/>.</summary>
         public int StartChlInfoCount => _startChlInfo.Count;
 
         /// <summary>Index of the step packet.</summary>
@@ -27,7 +25,6 @@ namespace BTSCS
             w.Int32(2, ref _packIndex);
         }
 
-        /// <summary>Builds a <see cref="ProtocSetStep81Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetStep81Resp, Builder>
         {
         }

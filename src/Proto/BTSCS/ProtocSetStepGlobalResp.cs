@@ -7,7 +7,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocSetStepGlobalResp : GeneratedMessage<ProtocSetStepGlobalResp, ProtocSetStepGlobalResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocSetStepGlobalResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocSetStepGlobalResp, Builder>
         {
             // The message has no fields to set.

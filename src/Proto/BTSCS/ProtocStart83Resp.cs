@@ -24,16 +24,13 @@ namespace BTSCS
             w.Message(2, _startChlInfo);
         }
 
-        /// <summary>Builds a <see cref="ProtocStart83Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocStart83Resp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocStart83Resp.Guid"/>.</summary>
             public Builder SetGuid(ByteString value)
             {
                 return Set(1, ref Edit()._guid, value);
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocStart83Resp.StartChlInfoList"/>.</summary>
             public Builder AddStartChlInfo(StartChlInfo value)
             {
                 return Add(Edit()._startChlInfo, value);

@@ -24,16 +24,13 @@ namespace BTSCS
             w.Message(2, _chls);
         }
 
-        /// <summary>Builds a <see cref="ProtocStartConfirmResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocStartConfirmResp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocStartConfirmResp.Guid"/>.</summary>
             public Builder SetGuid(ByteString value)
             {
                 return Set(1, ref Edit()._guid, value);
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocStartConfirmResp.ChlsList"/>.</summary>
             public Builder AddChls(ConfirmChl value)
             {
                 return Add(Edit()._chls, value);

@@ -18,22 +18,21 @@ namespace BTSCS
             w.Int32(3, ref _day);
         }
 
-        /// <summary>Builds a <see cref="ProtocTime"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocTime, Builder>
         {
-            /// <summary>Sets the year.</summary>
+            /// <summary>Year, e.g. 2024.</summary>
             public Builder SetYear(int value)
             {
                 return Set(1, ref Edit()._year, value);
             }
 
-            /// <summary>Sets the month.</summary>
+            /// <summary>Month, 1 to 12.</summary>
             public Builder SetMonth(int value)
             {
                 return Set(2, ref Edit()._month, value);
             }
 
-            /// <summary>Sets the day.</summary>
+            /// <summary>Day of the month, 1 to 31.</summary>
             public Builder SetDay(int value)
             {
                 return Set(3, ref Edit()._day, value);

@@ -15,7 +15,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         protected override void Fields(FieldWalker w)
@@ -24,7 +23,6 @@ namespace BTSCS
             w.Int32(2, ref _devID);
         }
 
-        /// <summary>Builds a <see cref="ProtocXwjVerEx"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocXwjVerEx, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -34,7 +32,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -50,7 +47,6 @@ namespace BTSCS
     {
         private readonly PopsicleList<ProXwjInfo> _xwjVer = new PopsicleList<ProXwjInfo>();
 
-        /// <summary>Version of each XWJ.</summary>
         public IList<ProXwjInfo> XwjVerList => _xwjVer;
 
         protected override void Fields(FieldWalker w)
@@ -58,10 +54,8 @@ namespace BTSCS
             w.Message(1, _xwjVer);
         }
 
-        /// <summary>Builds a <see cref="ProtocXwjVerExResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocXwjVerExResp, Builder>
         {
-            /// <summary>Appends an entry to <see cref="ProtocXwjVerExResp.XwjVerList"/>.</summary>
             public Builder AddXwjVer(ProXwjInfo value)
             {
                 return Add(Edit()._xwjVer, value);

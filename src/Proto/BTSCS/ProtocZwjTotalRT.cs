@@ -23,22 +23,17 @@ namespace BTSCS
         /// <summary>State of each blower.</summary>
         public IList<int> DraughtFanList => _draughtFan;
 
-        /// <summary>Temperature sensors.</summary>
         public IList<Types.Temperature> TemperatureList => _temperature;
 
-        /// <summary>Disks.</summary>
         public IList<Types.Disk> DiskList => _disk;
 
         /// <summary>CPU load.</summary>
         public Types.Cpu Cpu => _cpu ?? Types.Cpu.DefaultInstance;
 
-        /// <summary>True if <see cref="Cpu"/> was sent.</summary>
         public bool HasCpu => Has(5);
 
-        /// <summary>Memory use.</summary>
         public Types.Memory Memory => _memory ?? Types.Memory.DefaultInstance;
 
-        /// <summary>True if <see cref="Memory"/> was sent.</summary>
         public bool HasMemory => Has(6);
 
         protected override void Fields(FieldWalker w)
@@ -51,7 +46,6 @@ namespace BTSCS
             w.Message(6, ref _memory);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>
@@ -63,13 +57,10 @@ namespace BTSCS
                 private int _status;
                 private int _errCode;
 
-                /// <summary>Sensor type.</summary>
                 public int Type => _type;
 
-                /// <summary>Sensor state.</summary>
                 public int Status => _status;
 
-                /// <summary>Error code.</summary>
                 public int ErrCode => _errCode;
 
                 protected override void Fields(FieldWalker w)
@@ -79,7 +70,6 @@ namespace BTSCS
                     w.Int32(3, ref _errCode);
                 }
 
-                /// <summary>Builds a <see cref="Temperature"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Temperature, Builder>
                 {
                 }
@@ -93,10 +83,8 @@ namespace BTSCS
                 private double _total;
                 private double _used;
 
-                /// <summary>Size.</summary>
                 public double Total => _total;
 
-                /// <summary>Space used.</summary>
                 public double Used => _used;
 
                 protected override void Fields(FieldWalker w)
@@ -105,7 +93,6 @@ namespace BTSCS
                     w.Double(2, ref _used);
                 }
 
-                /// <summary>Builds a <see cref="Disk"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Disk, Builder>
                 {
                 }
@@ -126,7 +113,6 @@ namespace BTSCS
                     w.Double(1, ref _rate);
                 }
 
-                /// <summary>Builds a <see cref="Cpu"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Cpu, Builder>
                 {
                 }
@@ -140,10 +126,8 @@ namespace BTSCS
                 private double _total;
                 private double _used;
 
-                /// <summary>Size.</summary>
                 public double Total => _total;
 
-                /// <summary>Memory used.</summary>
                 public double Used => _used;
 
                 protected override void Fields(FieldWalker w)
@@ -152,14 +136,12 @@ namespace BTSCS
                     w.Double(2, ref _used);
                 }
 
-                /// <summary>Builds a <see cref="Memory"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<Memory, Builder>
                 {
                 }
             }
         }
 
-        /// <summary>Builds a <see cref="ProtocZwjTotalRT"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocZwjTotalRT, Builder>
         {
         }

@@ -37,13 +37,11 @@ namespace BTSCS
         /// <summary>Aux channel ID; 0 for a main-channel row.</summary>
         public uint AuxChlID => _auxChlID;
 
-        /// <summary>Channel ID.</summary>
         public uint ChlID => _chlID;
 
         /// <summary>Kind of aux row (DATAFLAG).</summary>
         public uint DataFlag => _dataFlag;
 
-        /// <summary>Cycle number.</summary>
         public uint Cycle => _cycle;
 
         /// <summary>Step number (8 bits).</summary>
@@ -52,28 +50,22 @@ namespace BTSCS
         /// <summary>Step type (StepType.type).</summary>
         public uint StepType => _stepType;
 
-        /// <summary>Work state.</summary>
         public uint WorkType => _workType;
 
         /// <summary>Time in the step.</summary>
         public double TestTime => _testTime;
 
-        /// <summary>Voltage.</summary>
         public float Volt => _volt;
 
-        /// <summary>Current.</summary>
         public float Curr => _curr;
 
         /// <summary>Internal resistance.</summary>
         public uint IR => _ir;
 
-        /// <summary>Temperature.</summary>
         public int Temp => _temp;
 
-        /// <summary>Charge capacity.</summary>
         public float CCap => _cCap;
 
-        /// <summary>Discharge capacity.</summary>
         public float DCCap => _dcCap;
 
         /// <summary>Charge energy, in the device's integer units.</summary>
@@ -82,10 +74,8 @@ namespace BTSCS
         /// <summary>Discharge energy, in the device's integer units.</summary>
         public ulong DCEng => _dcEng;
 
-        /// <summary>Current range of the step.</summary>
         public uint CurStepRange => _curStepRange;
 
-        /// <summary>Protection code.</summary>
         public uint PrtCode => _prtCode;
 
         /// <summary>Time since the test started.</summary>
@@ -97,7 +87,6 @@ namespace BTSCS
         /// <summary>Sequence number of the data file's current record.</summary>
         public uint DfSeqIDCurr => _dfSeqIDCurr;
 
-        /// <summary>Test ID.</summary>
         public uint TestID => _testID;
 
         /// <summary>Step of the reserved pause.</summary>
@@ -138,58 +127,48 @@ namespace BTSCS
             w.UInt32(25, ref _reserveStopType);
         }
 
-        /// <summary>Builds a <see cref="RTData82"/>.</summary>
         public sealed class Builder : GeneratedBuilder<RTData82, Builder>
         {
-            /// <summary>Sets <see cref="RTData82.AuxChlID"/>.</summary>
             public Builder SetAuxChlID(uint value)
             {
                 return Set(1, ref Edit()._auxChlID, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.ChlID"/>.</summary>
             public Builder SetChlID(uint value)
             {
                 return Set(2, ref Edit()._chlID, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.StepID"/>.</summary>
             public Builder SetStepID(uint value)
             {
                 return Set(5, ref Edit()._stepID, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.WorkType"/>.</summary>
             public Builder SetWorkType(uint value)
             {
                 return Set(7, ref Edit()._workType, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.TestTime"/>.</summary>
             public Builder SetTestTime(double value)
             {
                 return Set(8, ref Edit()._testTime, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.Volt"/>.</summary>
             public Builder SetVolt(float value)
             {
                 return Set(9, ref Edit()._volt, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.Temp"/>.</summary>
             public Builder SetTemp(int value)
             {
                 return Set(12, ref Edit()._temp, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.TotalTime"/>.</summary>
             public Builder SetTotalTime(double value)
             {
                 return Set(19, ref Edit()._totalTime, value);
             }
 
-            /// <summary>Sets <see cref="RTData82.ReserveStopType"/>.</summary>
             public Builder SetReserveStopType(uint value)
             {
                 return Set(25, ref Edit()._reserveStopType, value);

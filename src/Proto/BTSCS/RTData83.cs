@@ -40,13 +40,11 @@ namespace BTSCS
         /// <summary>Aux channel ID; 0 for a main-channel row.</summary>
         public uint AuxChlID => _auxChlID;
 
-        /// <summary>Channel ID.</summary>
         public uint ChlID => _chlID;
 
         /// <summary>Kind of aux row (DATAFLAG).</summary>
         public uint DataFlag => _dataFlag;
 
-        /// <summary>Cycle number.</summary>
         public uint Cycle => _cycle;
 
         /// <summary>Step number (16 bits).</summary>
@@ -55,40 +53,30 @@ namespace BTSCS
         /// <summary>Step type (StepType.type).</summary>
         public uint StepType => _stepType;
 
-        /// <summary>Work state.</summary>
         public uint WorkType => _workType;
 
         /// <summary>Time in the step.</summary>
         public double TestTime => _testTime;
 
-        /// <summary>Voltage.</summary>
         public float Volt => _volt;
 
-        /// <summary>Current.</summary>
         public float Curr => _curr;
 
         /// <summary>Internal resistance.</summary>
         public uint IR => _ir;
 
-        /// <summary>Temperature.</summary>
         public int Temp => _temp;
 
-        /// <summary>Charge capacity.</summary>
         public float CCap => _cCap;
 
-        /// <summary>Discharge capacity.</summary>
         public float DCCap => _dcCap;
 
-        /// <summary>Charge energy.</summary>
         public double CEng => _cEng;
 
-        /// <summary>Discharge energy.</summary>
         public double DCEng => _dcEng;
 
-        /// <summary>Current range of the step.</summary>
         public float CurStepRange => _curStepRange;
 
-        /// <summary>Protection code.</summary>
         public uint PrtCode => _prtCode;
 
         /// <summary>Time since the test started.</summary>
@@ -100,7 +88,6 @@ namespace BTSCS
         /// <summary>Sequence number of the data file's current record.</summary>
         public uint DfSeqIDCurr => _dfSeqIDCurr;
 
-        /// <summary>Test ID.</summary>
         public uint TestID => _testID;
 
         /// <summary>Step of the reserved pause.</summary>
@@ -115,13 +102,11 @@ namespace BTSCS
         /// <summary>Accumulated capacity.</summary>
         public double TotalCap => _totalCap;
 
-        /// <summary>True if <see cref="TotalCap"/> was sent.</summary>
         public bool HasTotalCap => Has(26);
 
         /// <summary>Accumulated energy.</summary>
         public double TotalEng => _totalEng;
 
-        /// <summary>True if <see cref="TotalEng"/> was sent.</summary>
         public bool HasTotalEng => Has(27);
 
         protected override void Fields(FieldWalker w)
@@ -155,58 +140,48 @@ namespace BTSCS
             w.Double(27, ref _totalEng);
         }
 
-        /// <summary>Builds a <see cref="RTData83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<RTData83, Builder>
         {
-            /// <summary>Sets <see cref="RTData83.AuxChlID"/>.</summary>
             public Builder SetAuxChlID(uint value)
             {
                 return Set(1, ref Edit()._auxChlID, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.ChlID"/>.</summary>
             public Builder SetChlID(uint value)
             {
                 return Set(2, ref Edit()._chlID, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.StepID"/>.</summary>
             public Builder SetStepID(uint value)
             {
                 return Set(5, ref Edit()._stepID, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.WorkType"/>.</summary>
             public Builder SetWorkType(uint value)
             {
                 return Set(7, ref Edit()._workType, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.TestTime"/>.</summary>
             public Builder SetTestTime(double value)
             {
                 return Set(8, ref Edit()._testTime, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.Volt"/>.</summary>
             public Builder SetVolt(float value)
             {
                 return Set(9, ref Edit()._volt, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.Temp"/>.</summary>
             public Builder SetTemp(int value)
             {
                 return Set(12, ref Edit()._temp, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.TotalTime"/>.</summary>
             public Builder SetTotalTime(double value)
             {
                 return Set(19, ref Edit()._totalTime, value);
             }
 
-            /// <summary>Sets <see cref="RTData83.ReserveStopType"/>.</summary>
             public Builder SetReserveStopType(uint value)
             {
                 return Set(25, ref Edit()._reserveStopType, value);

@@ -11,10 +11,8 @@ namespace BTSCS
         private int _chlID;
         private uint _testID;
 
-        /// <summary>Unit ID.</summary>
         public int UnitID => _unitID;
 
-        /// <summary>Channel ID.</summary>
         public int ChlID => _chlID;
 
         /// <summary>Test ID the start gave the channel.</summary>
@@ -27,22 +25,18 @@ namespace BTSCS
             w.UInt32(3, ref _testID);
         }
 
-        /// <summary>Builds a <see cref="StartChlInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<StartChlInfo, Builder>
         {
-            /// <summary>Sets <see cref="StartChlInfo.UnitID"/>.</summary>
             public Builder SetUnitID(int value)
             {
                 return Set(1, ref Edit()._unitID, value);
             }
 
-            /// <summary>Sets <see cref="StartChlInfo.ChlID"/>.</summary>
             public Builder SetChlID(int value)
             {
                 return Set(2, ref Edit()._chlID, value);
             }
 
-            /// <summary>Sets <see cref="StartChlInfo.TestID"/>.</summary>
             public Builder SetTestID(uint value)
             {
                 return Set(3, ref Edit()._testID, value);

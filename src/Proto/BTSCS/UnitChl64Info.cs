@@ -10,7 +10,6 @@ namespace BTSCS
         private int _unitID;
         private ulong _chlID;
 
-        /// <summary>Unit ID.</summary>
         public int UnitID => _unitID;
 
         /// <summary>Channel bit mask.</summary>
@@ -22,10 +21,8 @@ namespace BTSCS
             w.UInt64(2, ref _chlID);
         }
 
-        /// <summary>Builds a <see cref="UnitChl64Info"/>.</summary>
         public sealed class Builder : GeneratedBuilder<UnitChl64Info, Builder>
         {
-            /// <summary>Unit ID.</summary>
             public int UnitID
             {
                 get { return Peek().UnitID; }

@@ -6,7 +6,6 @@ namespace BTSPLUS
     public sealed class TPacketGetAdapterConfig
         : GeneratedMessage<TPacketGetAdapterConfig, TPacketGetAdapterConfig.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TPacketGetAdapterConfig"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetAdapterConfig, Builder>
         {
         }
@@ -21,7 +20,6 @@ namespace BTSPLUS
         /// <summary>GUID of the configuration (16 bytes); absent if none.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>True if <see cref="Guid"/> is present.</summary>
         public bool HasGuid => Has(1);
 
         protected override void Fields(FieldWalker w)
@@ -29,10 +27,8 @@ namespace BTSPLUS
             w.Bytes(1, ref _guid);
         }
 
-        /// <summary>Builds a <see cref="TRespGetAdapterConfig"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespGetAdapterConfig, Builder>
         {
-            /// <summary>Sets <see cref="TRespGetAdapterConfig.Guid"/>.</summary>
             public Builder SetGuid(ByteString value)
             {
                 return Set(1, ref Edit()._guid, value);

@@ -18,7 +18,6 @@ namespace BTSPLUS
             w.Message(1, _auxChlMap);
         }
 
-        /// <summary>Builds a <see cref="TPacketSetAuxMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketSetAuxMap, Builder>
         {
             /// <summary>One entry per main channel.</summary>
@@ -26,11 +25,9 @@ namespace BTSPLUS
         }
     }
 
-    /// <summary>Reply RESP_SET_MAP.</summary>
     public sealed class TRespSetAuxMap
         : GeneratedMessage<TRespSetAuxMap, TRespSetAuxMap.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespSetAuxMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetAuxMap, Builder>
         {
         }

@@ -18,7 +18,6 @@ namespace BTSPLUS
             w.Bytes(1, ref _buf);
         }
 
-        /// <summary>Builds a <see cref="TPacketCali"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketCali, Builder>
         {
             /// <summary>The calibration packet.</summary>
@@ -43,10 +42,8 @@ namespace BTSPLUS
             w.Bytes(1, ref _buf);
         }
 
-        /// <summary>Builds a <see cref="TRespCali"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespCali, Builder>
         {
-            /// <summary>Sets <see cref="TRespCali.Buf"/>.</summary>
             public Builder SetBuf(ByteString value)
             {
                 return Set(1, ref Edit()._buf, value);

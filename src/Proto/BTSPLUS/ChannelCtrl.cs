@@ -10,7 +10,6 @@ namespace BTSPLUS
     {
         private readonly PopsicleList<uint> _chNo = new PopsicleList<uint>();
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -18,18 +17,14 @@ namespace BTSPLUS
             w.UInt32(1, _chNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketStop"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStop, Builder>
         {
-            /// <summary>Channel IDs.</summary>
             public IList<uint> ChNoList => Edit()._chNo;
         }
     }
 
-    /// <summary>Reply RESP_STOP.</summary>
     public sealed class TRespStop : GeneratedMessage<TRespStop, TRespStop.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespStop"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStop, Builder>
         {
         }
@@ -41,7 +36,6 @@ namespace BTSPLUS
     {
         private readonly PopsicleList<uint> _chNo = new PopsicleList<uint>();
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -49,10 +43,8 @@ namespace BTSPLUS
             w.UInt32(1, _chNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketResume"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketResume, Builder>
         {
-            /// <summary>Channel IDs.</summary>
             public IList<uint> ChNoList => Edit()._chNo;
         }
     }
@@ -61,7 +53,6 @@ namespace BTSPLUS
     public sealed class TRespResume
         : GeneratedMessage<TRespResume, TRespResume.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespResume"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespResume, Builder>
         {
         }
@@ -74,7 +65,6 @@ namespace BTSPLUS
         private readonly PopsicleList<uint> _chNo = new PopsicleList<uint>();
         private readonly PopsicleList<uint> _stepNo = new PopsicleList<uint>();
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         /// <summary>Target step number, then its sub-step numbers.</summary>
@@ -86,10 +76,8 @@ namespace BTSPLUS
             w.UInt32(2, _stepNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketJump"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketJump, Builder>
         {
-            /// <summary>Channel IDs.</summary>
             public IList<uint> ChNoList => Edit()._chNo;
 
             /// <summary>Target step number, then its sub-step numbers.</summary>
@@ -97,10 +85,8 @@ namespace BTSPLUS
         }
     }
 
-    /// <summary>Reply RESP_JUMP.</summary>
     public sealed class TRespJump : GeneratedMessage<TRespJump, TRespJump.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespJump"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespJump, Builder>
         {
         }
@@ -112,7 +98,6 @@ namespace BTSPLUS
     {
         private readonly PopsicleList<uint> _chNo = new PopsicleList<uint>();
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -120,38 +105,30 @@ namespace BTSPLUS
             w.UInt32(1, _chNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketClear"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketClear, Builder>
         {
-            /// <summary>Channel IDs.</summary>
             public IList<uint> ChNoList => Edit()._chNo;
         }
     }
 
-    /// <summary>Reply RESP_CLEAR.</summary>
     public sealed class TRespClear
         : GeneratedMessage<TRespClear, TRespClear.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespClear"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespClear, Builder>
         {
         }
     }
 
-    /// <summary>Reply RESP_RESET_STEP.</summary>
     public sealed class TRespStepReset
         : GeneratedMessage<TRespStepReset, TRespStepReset.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespStepReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStepReset, Builder>
         {
         }
     }
 
-    /// <summary>Reply RESP_MOVE.</summary>
     public sealed class TRespMove : GeneratedMessage<TRespMove, TRespMove.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespMove"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespMove, Builder>
         {
         }
@@ -181,22 +158,18 @@ namespace BTSPLUS
             w.UInt32(3, ref _blockIndex);
         }
 
-        /// <summary>Builds a <see cref="TRespPutFile"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespPutFile, Builder>
         {
-            /// <summary>Sets <see cref="TRespPutFile.FileType"/>.</summary>
             public Builder SetFileType(uint value)
             {
                 return Set(1, ref Edit()._fileType, value);
             }
 
-            /// <summary>Sets <see cref="TRespPutFile.BlockCount"/>.</summary>
             public Builder SetBlockCount(uint value)
             {
                 return Set(2, ref Edit()._blockCount, value);
             }
 
-            /// <summary>Sets <see cref="TRespPutFile.BlockIndex"/>.</summary>
             public Builder SetBlockIndex(uint value)
             {
                 return Set(3, ref Edit()._blockIndex, value);
@@ -230,22 +203,18 @@ namespace BTSPLUS
             w.UInt32(3, ref _processPercent);
         }
 
-        /// <summary>Builds a <see cref="TPacketXwjUpdateState"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketXwjUpdateState, Builder>
         {
-            /// <summary>Sets <see cref="TPacketXwjUpdateState.XwjCount"/>.</summary>
             public Builder SetXwjCount(uint value)
             {
                 return Set(1, ref Edit()._xwjCount, value);
             }
 
-            /// <summary>Sets <see cref="TPacketXwjUpdateState.CurrXwjIndex"/>.</summary>
             public Builder SetCurrXwjIndex(uint value)
             {
                 return Set(2, ref Edit()._currXwjIndex, value);
             }
 
-            /// <summary>Sets <see cref="TPacketXwjUpdateState.ProcessPercent"/>.</summary>
             public Builder SetProcessPercent(uint value)
             {
                 return Set(3, ref Edit()._processPercent, value);

@@ -16,7 +16,6 @@ namespace BTSPLUS
             w.UInt32(1, ref _counter);
         }
 
-        /// <summary>Builds a <see cref="TPacketClientHeart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketClientHeart, Builder>
         {
             /// <summary>Counts up with every heartbeat.</summary>
@@ -87,40 +86,33 @@ namespace BTSPLUS
             w.String(10, ref _ndcRoot);
         }
 
-        /// <summary>Builds a <see cref="TRespClientHeart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespClientHeart, Builder>
         {
-            /// <summary>Sets <see cref="TRespClientHeart.NdcRootFreeDisk"/>.</summary>
             public Builder SetNdcRootFreeDisk(int value)
             {
                 return Set(5, ref Edit()._ndcRootFreeDisk, value);
             }
 
-            /// <summary>Sets <see cref="TRespClientHeart.NdcRootTotalDisk"/>.</summary>
             public Builder SetNdcRootTotalDisk(int value)
             {
                 return Set(6, ref Edit()._ndcRootTotalDisk, value);
             }
 
-            /// <summary>Sets <see cref="TRespClientHeart.DbRootFreeDisk"/>.</summary>
             public Builder SetDbRootFreeDisk(int value)
             {
                 return Set(7, ref Edit()._dbRootFreeDisk, value);
             }
 
-            /// <summary>Sets <see cref="TRespClientHeart.DbRootTotalDisk"/>.</summary>
             public Builder SetDbRootTotalDisk(int value)
             {
                 return Set(8, ref Edit()._dbRootTotalDisk, value);
             }
 
-            /// <summary>Sets <see cref="TRespClientHeart.DbRoot"/>.</summary>
             public Builder SetDbRoot(string value)
             {
                 return Set(9, ref Edit()._dbRoot, value);
             }
 
-            /// <summary>Sets <see cref="TRespClientHeart.NdcRoot"/>.</summary>
             public Builder SetNdcRoot(string value)
             {
                 return Set(10, ref Edit()._ndcRoot, value);

@@ -130,85 +130,58 @@ namespace BTSPLUS
             /// </summary>
             GET_ADAPTER_CONFIG = 0x22A,
 
-            /// <summary>Reply to GET_DEVICE_INFO.</summary>
             RESP_GET_DEVICE_INFO = 0x8000 + GET_DEVICE_INFO,
 
-            /// <summary>Reply to START_INFO.</summary>
             RESP_START_INFO = 0x8000 + START_INFO,
 
-            /// <summary>Reply to START_REMARK_INFO.</summary>
             RESP_START_REMARK_INFO = 0x8000 + START_REMARK_INFO,
 
-            /// <summary>Reply to SEND_STEP.</summary>
             RESP_SEND_STEP = 0x8000 + SEND_STEP,
 
-            /// <summary>Reply to SET_STEP_DBC.</summary>
             RESP_SET_STEP_DBC = 0x8000 + SET_STEP_DBC,
 
-            /// <summary>Reply to START.</summary>
             RESP_START = 0x8000 + START,
 
-            /// <summary>Reply to START_CONFIRM.</summary>
             RESP_START_CONFIRM = 0x8000 + START_CONFIRM,
 
-            /// <summary>Reply to STOP.</summary>
             RESP_STOP = 0x8000 + STOP,
 
-            /// <summary>Reply to CTNUE.</summary>
             RESP_CTNUE = 0x8000 + CTNUE,
 
-            /// <summary>Reply to JUMP.</summary>
             RESP_JUMP = 0x8000 + JUMP,
 
-            /// <summary>Reply to CLEAR.</summary>
             RESP_CLEAR = 0x8000 + CLEAR,
 
-            /// <summary>Reply to GET_VERSION_INFO.</summary>
             RESP_GET_VERSION_INFO = 0x8000 + GET_VERSION_INFO,
 
-            /// <summary>Reply to SET_MAP.</summary>
             RESP_SET_MAP = 0x8000 + SET_MAP,
 
-            /// <summary>Reply to PUT_FILE.</summary>
             RESP_PUT_FILE = 0x8000 + PUT_FILE,
 
-            /// <summary>Reply to RESET_STEP.</summary>
             RESP_RESET_STEP = 0x8000 + RESET_STEP,
 
-            /// <summary>Reply to MOVE.</summary>
             RESP_MOVE = 0x8000 + MOVE,
 
-            /// <summary>Reply to HEART_BEAT.</summary>
             RESP_HEART_BEAT = 0x8000 + HEART_BEAT,
 
-            /// <summary>Reply to SEND_TFTP.</summary>
             RESP_SEND_TFTP = 0x8000 + SEND_TFTP,
 
-            /// <summary>Reply to SET_PARALDB.</summary>
             RESP_SET_PARALDB = 0x8000 + SET_PARALDB,
 
-            /// <summary>Reply to RESERVE_PAUSE.</summary>
             RESP_RESERVE_PAUSE = 0x8000 + RESERVE_PAUSE,
 
-            /// <summary>Reply to GET_RESERVE_PAUSE.</summary>
             RESP_GET_RESERVE_PAUSE = 0x8000 + GET_RESERVE_PAUSE,
 
-            /// <summary>Reply to SET_DEVICEID.</summary>
             RESP_SET_DEVICEID = 0x8000 + SET_DEVICEID,
 
-            /// <summary>Reply to RESTART_ZWJ.</summary>
             RESP_RESTART_ZWJ = 0x8000 + RESTART_ZWJ,
 
-            /// <summary>Reply to LIGHT.</summary>
             RESP_LIGHT = 0x8000 + LIGHT,
 
-            /// <summary>Reply to TF_CTNUE.</summary>
             RESP_TF_CTNUE = 0x8000 + TF_CTNUE,
 
-            /// <summary>Reply to SEND_TEMP_MAP.</summary>
             RESP_SEND_TEMP_MAP = 0x8000 + SEND_TEMP_MAP,
 
-            /// <summary>Reply to GET_DEV_LIST.</summary>
             RESP_GET_DEV_LIST = 0x8000 + GET_DEV_LIST,
 
             /// <summary>Push: a device turned abnormal (TRespAbnormalDevStatus).</summary>
@@ -217,25 +190,18 @@ namespace BTSPLUS
             /// <summary>Push: a device's state changed (TRespUpdateDevStatus).</summary>
             RESP_UPDATEDEVSTATUS = 0x821D,
 
-            /// <summary>Reply to DELOFFLINEDEV.</summary>
             RESP_DELOFFLINEDEV = 0x8000 + DELOFFLINEDEV,
 
-            /// <summary>Reply to SELECTDEV.</summary>
             RESP_SELECTDEV = 0x8000 + SELECTDEV,
 
-            /// <summary>Reply to SEND_GLOBAL_PRT.</summary>
             RESP_SEND_GLOBAL_PRT = 0x8000 + SEND_GLOBAL_PRT,
 
-            /// <summary>Reply to SET_ALARM.</summary>
             RESP_SET_ALARM = 0x8000 + SET_ALARM,
 
-            /// <summary>Reply to SET_RTC.</summary>
             RESP_SET_RTC = 0x8000 + SET_RTC,
 
-            /// <summary>Reply to DBC.</summary>
             RESP_DBC = 0x8000 + DBC,
 
-            /// <summary>Reply to SEARCH_BMS.</summary>
             RESP_SEARCH_BMS = 0x8000 + SEARCH_BMS,
 
             /// <summary>Push: state of the press bed (TPacketPlcStatus).</summary>

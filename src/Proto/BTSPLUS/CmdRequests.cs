@@ -38,7 +38,6 @@ namespace BTSPLUS
         /// <summary>Number of the block, from 1.</summary>
         public uint BlockIndex => _blockIndex;
 
-        /// <summary>Number of blocks.</summary>
         public uint BlockCount => _blockCount;
 
         protected override void Fields(FieldWalker w)
@@ -53,7 +52,6 @@ namespace BTSPLUS
             w.UInt32(8, ref _chlType);
         }
 
-        /// <summary>Builds a <see cref="TPacketPutFile"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketPutFile, Builder>
         {
             public uint FileType { get { return Peek()._fileType; } set { Set(1, ref Edit()._fileType, value); } }
@@ -83,7 +81,6 @@ namespace BTSPLUS
         /// <summary>The test's GUID.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -92,7 +89,6 @@ namespace BTSPLUS
             w.UInt32(2, _chNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketStart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStart, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -121,7 +117,6 @@ namespace BTSPLUS
             w.UInt32(2, ref _testId);
         }
 
-        /// <summary>Builds a <see cref="TPacketStartConfirm"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStartConfirm, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -142,7 +137,6 @@ namespace BTSPLUS
         /// <summary>GUID of the new steps.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -152,7 +146,6 @@ namespace BTSPLUS
             w.UInt32(3, ref _startStepID);
         }
 
-        /// <summary>Builds a <see cref="TPacketStepReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStepReset, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -188,7 +181,6 @@ namespace BTSPLUS
             w.Bool(6, ref _isMoveAux);
         }
 
-        /// <summary>Builds a <see cref="TPacketMove"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketMove, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -236,7 +228,6 @@ namespace BTSPLUS
             w.Message(9, ref _lastDf);
         }
 
-        /// <summary>Builds a <see cref="TPacketESFileInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketESFileInfo, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -265,7 +256,6 @@ namespace BTSPLUS
         private string _svrIP = string.Empty;
         private uint _stopType;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -277,7 +267,6 @@ namespace BTSPLUS
             w.UInt32(5, ref _stopType);
         }
 
-        /// <summary>Builds a <see cref="TPacketSetDbc"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketSetDbc, Builder>
         {
             public IList<uint> ChNoList => Edit()._chNo;
@@ -300,7 +289,6 @@ namespace BTSPLUS
         private readonly PopsicleList<uint> _chNo = new PopsicleList<uint>();
         private uint _itemCount;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -309,7 +297,6 @@ namespace BTSPLUS
             w.UInt32(2, ref _itemCount);
         }
 
-        /// <summary>Builds a <see cref="TPacketBmsSearch"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketBmsSearch, Builder>
         {
             public IList<uint> ChNoList => Edit()._chNo;

@@ -54,10 +54,8 @@ namespace BTSPLUS
         /// <summary>Voltage range, in mV.</summary>
         public float VolRange => _volRange;
 
-        /// <summary>Temperature range.</summary>
         public float TempRange => _tempRange;
 
-        /// <summary>Internal resistance range.</summary>
         public float InnerResRange => _innerResRange;
 
         protected override void Fields(FieldWalker w)
@@ -77,76 +75,63 @@ namespace BTSPLUS
             w.Float(13, ref _innerResRange);
         }
 
-        /// <summary>Builds a <see cref="TProtoXwjInfo83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoXwjInfo83, Builder>
         {
-            /// <summary>Sets <see cref="TProtoXwjInfo83.XwjNo"/>.</summary>
             public Builder SetXwjNo(uint value)
             {
                 return Set(1, ref Edit()._xwjNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
                 return Set(3, ref Edit()._guidNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.GuidTime"/>.</summary>
             public Builder SetGuidTime(ByteString value)
             {
                 return Set(4, ref Edit()._guidTime, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.SoftVersion"/>.</summary>
             public Builder SetSoftVersion(ByteString value)
             {
                 return Set(5, ref Edit()._softVersion, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.ChlType"/>.</summary>
             public Builder SetChlType(uint value)
             {
                 return Set(6, ref Edit()._chlType, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.XwjChannel"/>.</summary>
             public Builder SetXwjChannel(uint value)
             {
                 return Set(7, ref Edit()._xwjChannel, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.ChgRange"/>.</summary>
             public Builder SetChgRange(float value)
             {
                 return Set(8, ref Edit()._chgRange, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.DChgRange"/>.</summary>
             public Builder SetDChgRange(float value)
             {
                 return Set(9, ref Edit()._dChgRange, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoXwjInfo83.CurrRangeList"/>.</summary>
             public Builder AddCurrRange(float value)
             {
                 return Add(Edit()._currRange, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.VolRange"/>.</summary>
             public Builder SetVolRange(float value)
             {
                 return Set(11, ref Edit()._volRange, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.TempRange"/>.</summary>
             public Builder SetTempRange(float value)
             {
                 return Set(12, ref Edit()._tempRange, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo83.InnerResRange"/>.</summary>
             public Builder SetInnerResRange(float value)
             {
                 return Set(13, ref Edit()._innerResRange, value);
@@ -168,7 +153,6 @@ namespace BTSPLUS
         /// <summary>Aux ID; 0 for a main channel.</summary>
         public uint AuxID => _auxID;
 
-        /// <summary>Unit ID.</summary>
         public uint UnitID => _unitID;
 
         /// <summary>Channel ID (of the main channel for an aux channel).</summary>
@@ -189,34 +173,28 @@ namespace BTSPLUS
             w.UInt32(5, ref _chlType);
         }
 
-        /// <summary>Builds a <see cref="TProtoChlMap83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoChlMap83, Builder>
         {
-            /// <summary>Sets <see cref="TProtoChlMap83.AuxID"/>.</summary>
             public Builder SetAuxID(uint value)
             {
                 return Set(1, ref Edit()._auxID, value);
             }
 
-            /// <summary>Sets <see cref="TProtoChlMap83.UnitID"/>.</summary>
             public Builder SetUnitID(uint value)
             {
                 return Set(2, ref Edit()._unitID, value);
             }
 
-            /// <summary>Sets <see cref="TProtoChlMap83.ChlID"/>.</summary>
             public Builder SetChlID(uint value)
             {
                 return Set(3, ref Edit()._chlID, value);
             }
 
-            /// <summary>Sets <see cref="TProtoChlMap83.RealChlID"/>.</summary>
             public Builder SetRealChlID(uint value)
             {
                 return Set(4, ref Edit()._realChlID, value);
             }
 
-            /// <summary>Sets <see cref="TProtoChlMap83.ChlType"/>.</summary>
             public Builder SetChlType(uint value)
             {
                 return Set(5, ref Edit()._chlType, value);
@@ -237,10 +215,8 @@ namespace BTSPLUS
         /// <summary>Group ID.</summary>
         public uint ParalID => _paralID;
 
-        /// <summary>Unit ID.</summary>
         public uint UnitID => _unitID;
 
-        /// <summary>Channel ID.</summary>
         public uint ChlID => _chlID;
 
         protected override void Fields(FieldWalker w)
@@ -250,22 +226,18 @@ namespace BTSPLUS
             w.UInt32(3, ref _chlID);
         }
 
-        /// <summary>Builds a <see cref="TProtoParalInfo83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoParalInfo83, Builder>
         {
-            /// <summary>Sets <see cref="TProtoParalInfo83.ParalID"/>.</summary>
             public Builder SetParalID(uint value)
             {
                 return Set(1, ref Edit()._paralID, value);
             }
 
-            /// <summary>Sets <see cref="TProtoParalInfo83.UnitID"/>.</summary>
             public Builder SetUnitID(uint value)
             {
                 return Set(2, ref Edit()._unitID, value);
             }
 
-            /// <summary>Sets <see cref="TProtoParalInfo83.ChlID"/>.</summary>
             public Builder SetChlID(uint value)
             {
                 return Set(3, ref Edit()._chlID, value);
@@ -285,16 +257,13 @@ namespace BTSPLUS
         /// <summary>Kind of device (an OtherDev.type value; 0 is a chamber).</summary>
         public uint OtherDevType => _otherDevType;
 
-        /// <summary>Unit ID.</summary>
         public uint UnitID => _unitID;
 
-        /// <summary>Channel ID.</summary>
         public uint ChlID => _chlID;
 
         /// <summary>Chamber (or device) ID.</summary>
         public uint TempBoxID => _tempBoxID;
 
-        /// <summary>Floor ID.</summary>
         public uint FloorID => _floorID;
 
         protected override void Fields(FieldWalker w)
@@ -306,7 +275,6 @@ namespace BTSPLUS
             w.UInt32(5, ref _floorID);
         }
 
-        /// <summary>Builds a <see cref="TProtoTempBox83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoTempBox83, Builder>
         {
         }
@@ -333,13 +301,11 @@ namespace BTSPLUS
         /// <summary>Function bytes of the main unit, one per entry.</summary>
         public IList<uint> ZwjFuncList => _zwjFunc;
 
-        /// <summary>Its XWJs.</summary>
         public IList<TProtoXwjInfo83> XwjInfoList => _xwjInfo;
 
         /// <summary>Channel map; a main channel comes before its aux channels.</summary>
         public IList<TProtoChlMap83> ChlMapList => _chlMap;
 
-        /// <summary>Parallel groups.</summary>
         public IList<TProtoParalInfo83> ParalInfoList => _paralInfo;
 
         /// <summary>Chamber and external-device maps.</summary>
@@ -350,7 +316,6 @@ namespace BTSPLUS
         /// </summary>
         public ByteString ExtAdapter => _extAdapter;
 
-        /// <summary>True if <see cref="ExtAdapter"/> is present.</summary>
         public bool HasExtAdapter => Has(8);
 
         protected override void Fields(FieldWalker w)
@@ -365,40 +330,33 @@ namespace BTSPLUS
             w.Bytes(8, ref _extAdapter);
         }
 
-        /// <summary>Builds a <see cref="DevInfo83"/>.</summary>
         public sealed class Builder : GeneratedBuilder<DevInfo83, Builder>
         {
-            /// <summary>Sets <see cref="DevInfo83.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
                 return Set(1, ref Edit()._guidNo, value);
             }
 
-            /// <summary>Sets <see cref="DevInfo83.SoftVersion"/>.</summary>
             public Builder SetSoftVersion(ByteString value)
             {
                 return Set(2, ref Edit()._softVersion, value);
             }
 
-            /// <summary>Appends to <see cref="DevInfo83.ZwjFuncList"/>.</summary>
             public Builder AddZwjFunc(uint value)
             {
                 return Add(Edit()._zwjFunc, value);
             }
 
-            /// <summary>Appends to <see cref="DevInfo83.XwjInfoList"/>.</summary>
             public Builder AddXwjInfo(TProtoXwjInfo83 value)
             {
                 return Add(Edit()._xwjInfo, value);
             }
 
-            /// <summary>Appends to <see cref="DevInfo83.ChlMapList"/>.</summary>
             public Builder AddChlMap(TProtoChlMap83 value)
             {
                 return Add(Edit()._chlMap, value);
             }
 
-            /// <summary>Appends to <see cref="DevInfo83.ParalInfoList"/>.</summary>
             public Builder AddParalInfo(TProtoParalInfo83 value)
             {
                 return Add(Edit()._paralInfo, value);

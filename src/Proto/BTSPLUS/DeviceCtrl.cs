@@ -10,7 +10,6 @@ namespace BTSPLUS
     {
         private uint _newDevID;
 
-        /// <summary>The new ID.</summary>
         public uint NewDevID => _newDevID;
 
         protected override void Fields(FieldWalker w)
@@ -18,10 +17,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _newDevID);
         }
 
-        /// <summary>Builds a <see cref="TPacketSetDevID"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketSetDevID, Builder>
         {
-            /// <summary>The new ID.</summary>
             public uint NewDevID
             {
                 get { return Peek().NewDevID; }
@@ -34,7 +31,6 @@ namespace BTSPLUS
     public sealed class TRespSetDevID
         : GeneratedMessage<TRespSetDevID, TRespSetDevID.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespSetDevID"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetDevID, Builder>
         {
         }
@@ -44,7 +40,6 @@ namespace BTSPLUS
     public sealed class TPacketRestart
         : GeneratedMessage<TPacketRestart, TPacketRestart.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TPacketRestart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketRestart, Builder>
         {
         }
@@ -54,7 +49,6 @@ namespace BTSPLUS
     public sealed class TRespRestart
         : GeneratedMessage<TRespRestart, TRespRestart.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespRestart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespRestart, Builder>
         {
         }
@@ -67,7 +61,6 @@ namespace BTSPLUS
         private uint _chNo;
         private uint _state;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         /// <summary>1 lights it, 0 turns it off.</summary>
@@ -79,10 +72,8 @@ namespace BTSPLUS
             w.UInt32(2, ref _state);
         }
 
-        /// <summary>Builds a <see cref="TProtoLightenOne"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoLightenOne, Builder>
         {
-            /// <summary>Channel ID.</summary>
             public uint ChNo
             {
                 get { return Peek().ChNo; }
@@ -112,7 +103,6 @@ namespace BTSPLUS
             w.Message(1, _light);
         }
 
-        /// <summary>Builds a <see cref="TPacketLighten"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketLighten, Builder>
         {
             /// <summary>One entry per channel.</summary>
@@ -124,7 +114,6 @@ namespace BTSPLUS
     public sealed class TRespLighten
         : GeneratedMessage<TRespLighten, TRespLighten.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespLighten"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespLighten, Builder>
         {
         }
@@ -137,7 +126,6 @@ namespace BTSPLUS
         private uint _chNo;
         private uint _state;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         /// <summary>New state; 0 resets the alarm.</summary>
@@ -149,10 +137,8 @@ namespace BTSPLUS
             w.UInt32(2, ref _state);
         }
 
-        /// <summary>Builds a <see cref="TProtoVWResetOne"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoVWResetOne, Builder>
         {
-            /// <summary>Channel ID.</summary>
             public uint ChNo
             {
                 get { return Peek().ChNo; }
@@ -182,7 +168,6 @@ namespace BTSPLUS
             w.Message(1, _vwSet);
         }
 
-        /// <summary>Builds a <see cref="TPacketVoiceWarmReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketVoiceWarmReset, Builder>
         {
             /// <summary>One entry per channel.</summary>
@@ -194,7 +179,6 @@ namespace BTSPLUS
     public sealed class TRespVoiceWarmReset
         : GeneratedMessage<TRespVoiceWarmReset, TRespVoiceWarmReset.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespVoiceWarmReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespVoiceWarmReset, Builder>
         {
         }
@@ -229,7 +213,6 @@ namespace BTSPLUS
             w.Int32(4, ref _timeZone);
         }
 
-        /// <summary>Builds a <see cref="TPacketRtc"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketRtc, Builder>
         {
             /// <summary>2 sets the clock.</summary>
@@ -262,10 +245,8 @@ namespace BTSPLUS
         }
     }
 
-    /// <summary>Reply RESP_SET_RTC.</summary>
     public sealed class TRespRtc : GeneratedMessage<TRespRtc, TRespRtc.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespRtc"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespRtc, Builder>
         {
         }

@@ -27,7 +27,6 @@ namespace BTSPLUS
     public sealed class TPacketGetDeviceInfo
         : GeneratedMessage<TPacketGetDeviceInfo, TPacketGetDeviceInfo.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TPacketGetDeviceInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetDeviceInfo, Builder>
         {
         }
@@ -38,7 +37,6 @@ namespace BTSPLUS
     {
         private TDataType _dataType;
 
-        /// <summary>The kind of data.</summary>
         public TDataType DataType => _dataType;
 
         protected override void Fields(FieldWalker w)
@@ -46,10 +44,8 @@ namespace BTSPLUS
             w.Enum(1, ref _dataType);
         }
 
-        /// <summary>Builds a <see cref="TAuxData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TAuxData, Builder>
         {
-            /// <summary>Sets <see cref="TAuxData.DataType"/>.</summary>
             public Builder SetDataType(TDataType value)
             {
                 return Set(1, ref Edit()._dataType, value);
@@ -87,7 +83,6 @@ namespace BTSPLUS
         /// <summary>Software version (text).</summary>
         public ByteString SoftVersion => _softVersion;
 
-        /// <summary>Kind of XWJ.</summary>
         public TProtoXWJType XwjType => _xwjType;
 
         /// <summary>
@@ -95,7 +90,6 @@ namespace BTSPLUS
         /// </summary>
         public IList<TAuxData> DataTypeList => _dataType;
 
-        /// <summary>Number of entries in <see cref="DataTypeList"/>.</summary>
         public int DataTypeCount => _dataType.Count;
 
         /// <summary>Number of main channels; at most 8 are used.</summary>
@@ -104,13 +98,11 @@ namespace BTSPLUS
         /// <summary>Charge current ranges, in mA; the last is the channel range.</summary>
         public IList<float> ChgCurRangeList => _chgCurRange;
 
-        /// <summary>Number of entries in <see cref="ChgCurRangeList"/>.</summary>
         public int ChgCurRangeCount => _chgCurRange.Count;
 
         /// <summary>Discharge current ranges, in mA; the last is the channel range.</summary>
         public IList<float> DchgCurRangeList => _dchgCurRange;
 
-        /// <summary>Number of entries in <see cref="DchgCurRangeList"/>.</summary>
         public int DchgCurRangeCount => _dchgCurRange.Count;
 
         /// <summary>Voltage range, in mV.</summary>
@@ -131,64 +123,53 @@ namespace BTSPLUS
             w.Float(11, ref _volRange);
         }
 
-        /// <summary>Builds a <see cref="TProtoXwjInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoXwjInfo, Builder>
         {
-            /// <summary>Sets <see cref="TProtoXwjInfo.XwjNo"/>.</summary>
             public Builder SetXwjNo(uint value)
             {
                 return Set(1, ref Edit()._xwjNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
                 return Set(3, ref Edit()._guidNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.GuidTime"/>.</summary>
             public Builder SetGuidTime(ByteString value)
             {
                 return Set(4, ref Edit()._guidTime, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.SoftVersion"/>.</summary>
             public Builder SetSoftVersion(ByteString value)
             {
                 return Set(5, ref Edit()._softVersion, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.XwjType"/>.</summary>
             public Builder SetXwjType(TProtoXWJType value)
             {
                 return Set(6, ref Edit()._xwjType, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoXwjInfo.DataTypeList"/>.</summary>
             public Builder AddDataType(TAuxData value)
             {
                 return Add(Edit()._dataType, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.XwjChannel"/>.</summary>
             public Builder SetXwjChannel(uint value)
             {
                 return Set(8, ref Edit()._xwjChannel, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoXwjInfo.ChgCurRangeList"/>.</summary>
             public Builder AddChgCurRange(float value)
             {
                 return Add(Edit()._chgCurRange, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoXwjInfo.DchgCurRangeList"/>.</summary>
             public Builder AddDchgCurRange(float value)
             {
                 return Add(Edit()._dchgCurRange, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjInfo.VolRange"/>.</summary>
             public Builder SetVolRange(float value)
             {
                 return Set(11, ref Edit()._volRange, value);
@@ -219,7 +200,6 @@ namespace BTSPLUS
             w.UInt32(3, ref _typeID);
         }
 
-        /// <summary>Builds a <see cref="TProtoAuxChl"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAuxChl, Builder>
         {
             /// <summary>Aux channel ID, from 1.</summary>
@@ -247,10 +227,8 @@ namespace BTSPLUS
         /// <summary>Main channel ID, from 1.</summary>
         public uint MainChlID => _mainChlID;
 
-        /// <summary>Its aux channels.</summary>
         public IList<TProtoAuxChl> AuxChlList => _auxChl;
 
-        /// <summary>Number of entries in <see cref="AuxChlList"/>.</summary>
         public int AuxChlCount => _auxChl.Count;
 
         protected override void Fields(FieldWalker w)
@@ -259,7 +237,6 @@ namespace BTSPLUS
             w.Message(2, _auxChl);
         }
 
-        /// <summary>Builds a <see cref="TProtoAuxChlMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAuxChlMap, Builder>
         {
             /// <summary>Main channel ID, from 1.</summary>
@@ -269,7 +246,6 @@ namespace BTSPLUS
                 set { Set(1, ref Edit()._mainChlID, value); }
             }
 
-            /// <summary>Its aux channels.</summary>
             public IList<TProtoAuxChl> AuxChlList => Edit()._auxChl;
         }
     }
@@ -286,7 +262,6 @@ namespace BTSPLUS
         /// </summary>
         public uint DevType => _devType;
 
-        /// <summary>Their IDs.</summary>
         public IList<uint> DevIDsList => _devIDs;
 
         protected override void Fields(FieldWalker w)
@@ -295,7 +270,6 @@ namespace BTSPLUS
             w.UInt32(2, _devIDs);
         }
 
-        /// <summary>Builds a <see cref="TProtoExternalDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoExternalDev, Builder>
         {
         }
@@ -325,22 +299,18 @@ namespace BTSPLUS
             w.Bytes(3, ref _adapterConfigFileGUID);
         }
 
-        /// <summary>Builds a <see cref="TProtoExtAdapter"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoExtAdapter, Builder>
         {
-            /// <summary>Sets <see cref="TProtoExtAdapter.AdapterType"/>.</summary>
             public Builder SetAdapterType(uint value)
             {
                 return Set(1, ref Edit()._adapterType, value);
             }
 
-            /// <summary>Sets <see cref="TProtoExtAdapter.AdapterZwjIP"/>.</summary>
             public Builder SetAdapterZwjIP(ByteString value)
             {
                 return Set(2, ref Edit()._adapterZwjIP, value);
             }
 
-            /// <summary>Sets <see cref="TProtoExtAdapter.AdapterConfigFileGUID"/>.</summary>
             public Builder SetAdapterConfigFileGUID(ByteString value)
             {
                 return Set(3, ref Edit()._adapterConfigFileGUID, value);
@@ -357,7 +327,6 @@ namespace BTSPLUS
         /// <summary>One entry per mapped channel.</summary>
         public IList<TExternalDevMapInfo> ExtDevMapInfoList => _extDevMapInfo;
 
-        /// <summary>Number of entries in <see cref="ExtDevMapInfoList"/>.</summary>
         public int ExtDevMapInfoCount => _extDevMapInfo.Count;
 
         protected override void Fields(FieldWalker w)
@@ -365,12 +334,8 @@ namespace BTSPLUS
             w.Message(1, _extDevMapInfo);
         }
 
-        /// <summary>Builds a <see cref="TProtoExtDevConfigInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoExtDevConfigInfo, Builder>
         {
-            /// <summary>
-            /// Appends to <see cref="TProtoExtDevConfigInfo.ExtDevMapInfoList"/>.
-            /// </summary>
             public Builder AddExtDevMapInfo(TExternalDevMapInfo value)
             {
                 return Add(Edit()._extDevMapInfo, value);
@@ -402,22 +367,17 @@ namespace BTSPLUS
         /// <summary>Function words of the main unit.</summary>
         public IList<uint> ZwjFuncList => _zwjFunc;
 
-        /// <summary>Number of entries in <see cref="ZwjFuncList"/>.</summary>
         public int ZwjFuncCount => _zwjFunc.Count;
 
-        /// <summary>Its XWJs.</summary>
         public IList<TProtoXwjInfo> XwjInfoList => _xwjInfo;
 
-        /// <summary>Aux channel map.</summary>
         public IList<TProtoAuxChlMap> AuxChlMapList => _auxChlMap;
 
-        /// <summary>Parallel groups.</summary>
         public IList<TParallelMap> ParallelList => _parallel;
 
         /// <summary>Chamber (DevType 0), fan (1) and sensor maps.</summary>
         public IList<TThermostatMap> ThermostatList => _thermostat;
 
-        /// <summary>External devices.</summary>
         public IList<TProtoExternalDev> ExternalDevList => _externalDev;
 
         /// <summary>External adapters; the first one counts.</summary>
@@ -426,7 +386,6 @@ namespace BTSPLUS
         /// <summary>External-device mapping.</summary>
         public TProtoExtDevConfigInfo ExtDevConfigInfo => _extDevConfigInfo ?? TProtoExtDevConfigInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="ExtDevConfigInfo"/> is present.</summary>
         public bool HasExtDevConfigInfo => Has(10);
 
         protected override void Fields(FieldWalker w)
@@ -443,52 +402,43 @@ namespace BTSPLUS
             w.Message(10, ref _extDevConfigInfo);
         }
 
-        /// <summary>Builds a <see cref="TProtoDeviceInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoDeviceInfo, Builder>
         {
-            /// <summary>Sets <see cref="TProtoDeviceInfo.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
                 return Set(1, ref Edit()._guidNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoDeviceInfo.SoftVersion"/>.</summary>
             public Builder SetSoftVersion(ByteString value)
             {
                 return Set(2, ref Edit()._softVersion, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.ZwjFuncList"/>.</summary>
             public Builder AddZwjFunc(uint value)
             {
                 return Add(Edit()._zwjFunc, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.XwjInfoList"/>.</summary>
             public Builder AddXwjInfo(TProtoXwjInfo value)
             {
                 return Add(Edit()._xwjInfo, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.AuxChlMapList"/>.</summary>
             public Builder AddAuxChlMap(TProtoAuxChlMap value)
             {
                 return Add(Edit()._auxChlMap, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.ParallelList"/>.</summary>
             public Builder AddParallel(TParallelMap value)
             {
                 return Add(Edit()._parallel, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoDeviceInfo.ExtAdapterList"/>.</summary>
             public Builder AddExtAdapter(TProtoExtAdapter value)
             {
                 return Add(Edit()._extAdapter, value);
             }
 
-            /// <summary>Sets <see cref="TProtoDeviceInfo.ExtDevConfigInfo"/>.</summary>
             public Builder SetExtDevConfigInfo(TProtoExtDevConfigInfo value)
             {
                 return Set(10, ref Edit()._extDevConfigInfo, value);
@@ -533,34 +483,28 @@ namespace BTSPLUS
             w.Message(5, ref _deviceInfo83);
         }
 
-        /// <summary>Builds a <see cref="TRespGetDeviceInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespGetDeviceInfo, Builder>
         {
-            /// <summary>Sets <see cref="TRespGetDeviceInfo.Version"/>.</summary>
             public Builder SetVersion(uint value)
             {
                 return Set(1, ref Edit()._version, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetDeviceInfo.IP"/>.</summary>
             public Builder SetIP(ByteString value)
             {
                 return Set(2, ref Edit()._ip, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetDeviceInfo.Remark"/>.</summary>
             public Builder SetRemark(ByteString value)
             {
                 return Set(3, ref Edit()._remark, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetDeviceInfo.DeviceInfo"/>.</summary>
             public Builder SetDeviceInfo(TProtoDeviceInfo value)
             {
                 return Set(4, ref Edit()._deviceInfo, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetDeviceInfo.DeviceInfo83"/>.</summary>
             public Builder SetDeviceInfo83(DevInfo83 value)
             {
                 return Set(5, ref Edit()._deviceInfo83, value);

@@ -8,7 +8,6 @@ namespace BTSPLUS
     public sealed class TPacketGetDeviceList
         : GeneratedMessage<TPacketGetDeviceList, TPacketGetDeviceList.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TPacketGetDeviceList"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetDeviceList, Builder>
         {
         }
@@ -25,7 +24,6 @@ namespace BTSPLUS
         /// <summary>Device type (a DevType.type value).</summary>
         public uint DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public uint DevID => _devID;
 
         /// <summary>Protocol version of the device.</summary>
@@ -42,28 +40,23 @@ namespace BTSPLUS
             w.UInt32(4, ref _onLineStatus);
         }
 
-        /// <summary>Builds a <see cref="TDevParam"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TDevParam, Builder>
         {
-            /// <summary>Sets <see cref="TDevParam.DevType"/>.</summary>
             public Builder SetDevType(uint value)
             {
                 return Set(1, ref Edit()._devType, value);
             }
 
-            /// <summary>Sets <see cref="TDevParam.DevID"/>.</summary>
             public Builder SetDevID(uint value)
             {
                 return Set(2, ref Edit()._devID, value);
             }
 
-            /// <summary>Sets <see cref="TDevParam.Version"/>.</summary>
             public Builder SetVersion(uint value)
             {
                 return Set(3, ref Edit()._version, value);
             }
 
-            /// <summary>Sets <see cref="TDevParam.OnLineStatus"/>.</summary>
             public Builder SetOnLineStatus(uint value)
             {
                 return Set(4, ref Edit()._onLineStatus, value);
@@ -93,10 +86,8 @@ namespace BTSPLUS
             w.Message(2, _abnDevs);
         }
 
-        /// <summary>Builds a <see cref="TRespGetDeviceList"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespGetDeviceList, Builder>
         {
-            /// <summary>Appends to <see cref="TRespGetDeviceList.DevsList"/>.</summary>
             public Builder AddDevs(TDevParam value)
             {
                 return Add(Edit()._devs, value);
@@ -118,10 +109,8 @@ namespace BTSPLUS
             w.Message(1, ref _status);
         }
 
-        /// <summary>Builds a <see cref="TRespAbnormalDevStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespAbnormalDevStatus, Builder>
         {
-            /// <summary>Sets <see cref="TRespAbnormalDevStatus.Status"/>.</summary>
             public Builder SetStatus(TDevParam value)
             {
                 return Set(1, ref Edit()._status, value);
@@ -145,10 +134,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _status);
         }
 
-        /// <summary>Builds a <see cref="TRespUpdateDevStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespUpdateDevStatus, Builder>
         {
-            /// <summary>Sets <see cref="TRespUpdateDevStatus.Status"/>.</summary>
             public Builder SetStatus(uint value)
             {
                 return Set(1, ref Edit()._status, value);
@@ -162,7 +149,6 @@ namespace BTSPLUS
     public sealed class TPacketDeleteOfflineDev
         : GeneratedMessage<TPacketDeleteOfflineDev, TPacketDeleteOfflineDev.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TPacketDeleteOfflineDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketDeleteOfflineDev, Builder>
         {
         }
@@ -172,7 +158,6 @@ namespace BTSPLUS
     public sealed class TRespDeleteOfflineDev
         : GeneratedMessage<TRespDeleteOfflineDev, TRespDeleteOfflineDev.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespDeleteOfflineDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespDeleteOfflineDev, Builder>
         {
         }
@@ -185,7 +170,6 @@ namespace BTSPLUS
     public sealed class TPacketSelectDev
         : GeneratedMessage<TPacketSelectDev, TPacketSelectDev.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TPacketSelectDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketSelectDev, Builder>
         {
         }
@@ -195,7 +179,6 @@ namespace BTSPLUS
     public sealed class TRespSelectDev
         : GeneratedMessage<TRespSelectDev, TRespSelectDev.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespSelectDev"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSelectDev, Builder>
         {
         }

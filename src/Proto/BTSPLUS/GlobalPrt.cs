@@ -32,7 +32,6 @@ namespace BTSPLUS
             w.UInt32(4, ref _t2);
         }
 
-        /// <summary>Builds a <see cref="TReleaseAirPressureTimeOut"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TReleaseAirPressureTimeOut, Builder>
         {
             /// <summary>First pressure.</summary>
@@ -83,7 +82,6 @@ namespace BTSPLUS
             w.Float(2, ref _volt);
         }
 
-        /// <summary>Builds a <see cref="TIdleVoltPress"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TIdleVoltPress, Builder>
         {
             /// <summary>Pressure condition.</summary>
@@ -120,7 +118,6 @@ namespace BTSPLUS
             w.UInt32(2, ref _closeTime);
         }
 
-        /// <summary>Builds a <see cref="TProtoFanCtrl"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoFanCtrl, Builder>
         {
             /// <summary>Time the fan stays on.</summary>
@@ -162,82 +159,62 @@ namespace BTSPLUS
         private UInt32Value _ccDelaySampling;
         private UInt32Value _processType;
 
-        /// <summary>Upper fire temperature.</summary>
         public FloatValue FireTempUpper => _fireTempUpper ?? FloatValue.DefaultInstance;
 
-        /// <summary>True if <see cref="FireTempUpper"/> is present.</summary>
         public bool HasFireTempUpper => Has(1);
 
-        /// <summary>Lower fire temperature.</summary>
         public FloatValue FireTempLower => _fireTempLower ?? FloatValue.DefaultInstance;
 
-        /// <summary>True if <see cref="FireTempLower"/> is present.</summary>
         public bool HasFireTempLower => Has(2);
 
-        /// <summary>Upper fixture fault voltage.</summary>
         public FloatValue FixErrVoltUpper => _fixErrVoltUpper ?? FloatValue.DefaultInstance;
 
-        /// <summary>True if <see cref="FixErrVoltUpper"/> is present.</summary>
         public bool HasFixErrVoltUpper => Has(3);
 
-        /// <summary>Lower fixture fault voltage.</summary>
         public FloatValue FixErrVoltLower => _fixErrVoltLower ?? FloatValue.DefaultInstance;
 
-        /// <summary>True if <see cref="FixErrVoltLower"/> is present.</summary>
         public bool HasFixErrVoltLower => Has(4);
 
         /// <summary>Air-pressure release protection.</summary>
         public TReleaseAirPressureTimeOut ReleaseAirPressureTimeOut => _releaseAirPressureTimeOut ?? TReleaseAirPressureTimeOut.DefaultInstance;
 
-        /// <summary>True if <see cref="ReleaseAirPressureTimeOut"/> is present.</summary>
         public bool HasReleaseAirPressureTimeOut => Has(5);
 
-        /// <summary>Upper fixture fault aux voltage.</summary>
         public FloatValue FixErrAuxVoltUpper => _fixErrAuxVoltUpper ?? FloatValue.DefaultInstance;
 
-        /// <summary>True if <see cref="FixErrAuxVoltUpper"/> is present.</summary>
         public bool HasFixErrAuxVoltUpper => Has(6);
 
-        /// <summary>Lower fixture fault aux voltage.</summary>
         public FloatValue FixErrAuxVoltLower => _fixErrAuxVoltLower ?? FloatValue.DefaultInstance;
 
-        /// <summary>True if <see cref="FixErrAuxVoltLower"/> is present.</summary>
         public bool HasFixErrAuxVoltLower => Has(7);
 
         /// <summary>Idle voltage check under pressure.</summary>
         public TIdleVoltPress IdleVoltPress => _idleVoltPress ?? TIdleVoltPress.DefaultInstance;
 
-        /// <summary>True if <see cref="IdleVoltPress"/> is present.</summary>
         public bool HasIdleVoltPress => Has(8);
 
         /// <summary>Fan control times.</summary>
         public TProtoFanCtrl FanCtrl => _fanCtrl ?? TProtoFanCtrl.DefaultInstance;
 
-        /// <summary>True if <see cref="FanCtrl"/> is present.</summary>
         public bool HasFanCtrl => Has(9);
 
-        /// <summary>Zero-record time.</summary>
         public UInt32Value RecordZeroTime => _recordZeroTime ?? UInt32Value.DefaultInstance;
 
-        /// <summary>True if <see cref="RecordZeroTime"/> is present.</summary>
         public bool HasRecordZeroTime => Has(10);
 
         /// <summary>Time-out of a broken link.</summary>
         public UInt32Value CommAbnormalTimeout => _commAbnormalTimeout ?? UInt32Value.DefaultInstance;
 
-        /// <summary>True if <see cref="CommAbnormalTimeout"/> is present.</summary>
         public bool HasCommAbnormalTimeout => Has(11);
 
         /// <summary>Protection on a fan fault at a step switch.</summary>
         public UInt32Value StepSwitchProtWhenFanAbor => _stepSwitchProtWhenFanAbor ?? UInt32Value.DefaultInstance;
 
-        /// <summary>True if <see cref="StepSwitchProtWhenFanAbor"/> is present.</summary>
         public bool HasStepSwitchProtWhenFanAbor => Has(12);
 
         /// <summary>1 if step time counts from the XWJ data.</summary>
         public UInt32Value StepSwitchCountTimeWhenRecvXwjData => _stepSwitchCountTimeWhenRecvXwjData ?? UInt32Value.DefaultInstance;
 
-        /// <summary>True if <see cref="StepSwitchCountTimeWhenRecvXwjData"/> is present.</summary>
         public bool HasStepSwitchCountTimeWhenRecvXwjData => Has(13);
 
         /// <summary>1 if CC sampling is delayed.</summary>
@@ -265,31 +242,26 @@ namespace BTSPLUS
             w.Message(15, ref _processType);
         }
 
-        /// <summary>Builds a <see cref="TPacketGlobalPrt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGlobalPrt, Builder>
         {
-            /// <summary>Upper fire temperature.</summary>
             public FloatValue FireTempUpper
             {
                 get { return Peek().FireTempUpper; }
                 set { Set(1, ref Edit()._fireTempUpper, value); }
             }
 
-            /// <summary>Lower fire temperature.</summary>
             public FloatValue FireTempLower
             {
                 get { return Peek().FireTempLower; }
                 set { Set(2, ref Edit()._fireTempLower, value); }
             }
 
-            /// <summary>Upper fixture fault voltage.</summary>
             public FloatValue FixErrVoltUpper
             {
                 get { return Peek().FixErrVoltUpper; }
                 set { Set(3, ref Edit()._fixErrVoltUpper, value); }
             }
 
-            /// <summary>Lower fixture fault voltage.</summary>
             public FloatValue FixErrVoltLower
             {
                 get { return Peek().FixErrVoltLower; }
@@ -303,14 +275,12 @@ namespace BTSPLUS
                 set { Set(5, ref Edit()._releaseAirPressureTimeOut, value); }
             }
 
-            /// <summary>Upper fixture fault aux voltage.</summary>
             public FloatValue FixErrAuxVoltUpper
             {
                 get { return Peek().FixErrAuxVoltUpper; }
                 set { Set(6, ref Edit()._fixErrAuxVoltUpper, value); }
             }
 
-            /// <summary>Lower fixture fault aux voltage.</summary>
             public FloatValue FixErrAuxVoltLower
             {
                 get { return Peek().FixErrAuxVoltLower; }
@@ -331,7 +301,6 @@ namespace BTSPLUS
                 set { Set(9, ref Edit()._fanCtrl, value); }
             }
 
-            /// <summary>Zero-record time.</summary>
             public UInt32Value RecordZeroTime
             {
                 get { return Peek().RecordZeroTime; }
@@ -381,7 +350,6 @@ namespace BTSPLUS
     {
         private TPacketGlobalPrt _respGlobalPrt;
 
-        /// <summary>The protection.</summary>
         public TPacketGlobalPrt RespGlobalPrt => _respGlobalPrt ?? TPacketGlobalPrt.DefaultInstance;
 
         protected override void Fields(FieldWalker w)
@@ -389,10 +357,8 @@ namespace BTSPLUS
             w.Message(1, ref _respGlobalPrt);
         }
 
-        /// <summary>Builds a <see cref="TRespGlobalPrt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespGlobalPrt, Builder>
         {
-            /// <summary>Sets <see cref="TRespGlobalPrt.RespGlobalPrt"/>.</summary>
             public Builder SetRespGlobalPrt(TPacketGlobalPrt value)
             {
                 return Set(1, ref Edit()._respGlobalPrt, value);

@@ -37,28 +37,20 @@ namespace BTSPLUS
         private double _totalEng;
         private uint _statusSwitchNum;
 
-        /// <summary>Voltage.</summary>
         public float Voltage => _voltage;
 
-        /// <summary>Current.</summary>
         public float Current => _current;
 
-        /// <summary>Charge capacity.</summary>
         public double ChgCap => _chgCap;
 
-        /// <summary>Discharge capacity.</summary>
         public double DchgCap => _dchgCap;
 
-        /// <summary>Charge energy.</summary>
         public double ChgEnergy => _chgEnergy;
 
-        /// <summary>Discharge energy.</summary>
         public double DchgEnergy => _dchgEnergy;
 
-        /// <summary>Total capacity.</summary>
         public double TotalCap => _totalCap;
 
-        /// <summary>Total energy.</summary>
         public double TotalEng => _totalEng;
 
         /// <summary>Sequence number from which the state data is valid.</summary>
@@ -77,59 +69,50 @@ namespace BTSPLUS
             w.UInt32(9, ref _statusSwitchNum);
         }
 
-        /// <summary>Builds a <see cref="TProtoMainData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoMainData, Builder>
         {
-            /// <summary>Voltage.</summary>
             public float Voltage
             {
                 get { return Peek().Voltage; }
                 set { Set(1, ref Edit()._voltage, value); }
             }
 
-            /// <summary>Current.</summary>
             public float Current
             {
                 get { return Peek().Current; }
                 set { Set(2, ref Edit()._current, value); }
             }
 
-            /// <summary>Charge capacity.</summary>
             public double ChgCap
             {
                 get { return Peek().ChgCap; }
                 set { Set(3, ref Edit()._chgCap, value); }
             }
 
-            /// <summary>Discharge capacity.</summary>
             public double DchgCap
             {
                 get { return Peek().DchgCap; }
                 set { Set(4, ref Edit()._dchgCap, value); }
             }
 
-            /// <summary>Charge energy.</summary>
             public double ChgEnergy
             {
                 get { return Peek().ChgEnergy; }
                 set { Set(5, ref Edit()._chgEnergy, value); }
             }
 
-            /// <summary>Discharge energy.</summary>
             public double DchgEnergy
             {
                 get { return Peek().DchgEnergy; }
                 set { Set(6, ref Edit()._dchgEnergy, value); }
             }
 
-            /// <summary>Total capacity.</summary>
             public double TotalCap
             {
                 get { return Peek().TotalCap; }
                 set { Set(7, ref Edit()._totalCap, value); }
             }
 
-            /// <summary>Total energy.</summary>
             public double TotalEng
             {
                 get { return Peek().TotalEng; }
@@ -157,7 +140,6 @@ namespace BTSPLUS
         private TStepType _stepType;
         private ulong _stepRunTime;
 
-        /// <summary>Number of step switches.</summary>
         public uint StepSwitchNum => _stepSwitchNum;
 
         /// <summary>Time of the whole test, in ms.</summary>
@@ -166,13 +148,10 @@ namespace BTSPLUS
         /// <summary>Time of the record, in seconds since 1970.</summary>
         public uint RealTime => _realTime;
 
-        /// <summary>Cycle number.</summary>
         public uint CycleNo => _cycleNo;
 
-        /// <summary>Number of steps run.</summary>
         public uint RunStepCnt => _runStepCnt;
 
-        /// <summary>Step type.</summary>
         public TStepType StepType => _stepType;
 
         /// <summary>Time in the step, in ms.</summary>
@@ -190,10 +169,8 @@ namespace BTSPLUS
             w.UInt64(8, ref _stepRunTime);
         }
 
-        /// <summary>Builds a <see cref="TProtoRunInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoRunInfo, Builder>
         {
-            /// <summary>Number of step switches.</summary>
             public uint StepSwitchNum
             {
                 get { return Peek().StepSwitchNum; }
@@ -214,14 +191,12 @@ namespace BTSPLUS
                 set { Set(3, ref Edit()._realTime, value); }
             }
 
-            /// <summary>Cycle number.</summary>
             public uint CycleNo
             {
                 get { return Peek().CycleNo; }
                 set { Set(4, ref Edit()._cycleNo, value); }
             }
 
-            /// <summary>Number of steps run.</summary>
             public uint RunStepCnt
             {
                 get { return Peek().RunStepCnt; }
@@ -231,7 +206,6 @@ namespace BTSPLUS
             /// <summary>Step number, then the sub-step numbers.</summary>
             public IList<uint> StepNoList => Edit()._stepNo;
 
-            /// <summary>Step type.</summary>
             public TStepType StepType
             {
                 get { return Peek().StepType; }
@@ -260,7 +234,6 @@ namespace BTSPLUS
             w.UInt32(1, ref _dataSerial);
         }
 
-        /// <summary>Builds a <see cref="TProtoTestInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoTestInfo, Builder>
         {
             /// <summary>Largest record sequence number of the channel.</summary>
@@ -285,7 +258,6 @@ namespace BTSPLUS
             w.UInt32(1, ref _logSerial);
         }
 
-        /// <summary>Builds a <see cref="TProtoLogData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoLogData, Builder>
         {
             /// <summary>Sequence number of the last saved protection log.</summary>
@@ -310,7 +282,6 @@ namespace BTSPLUS
             w.UInt32(1, ref _dataSerial);
         }
 
-        /// <summary>Builds a <see cref="TProtoFreeData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoFreeData, Builder>
         {
             /// <summary>Sequence number of the idle-data area.</summary>
@@ -351,7 +322,6 @@ namespace BTSPLUS
             w.Message(5, _freeData);
         }
 
-        /// <summary>Builds a <see cref="TProtoOneDf"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoOneDf, Builder>
         {
             /// <summary>Main data; absent without a record.</summary>
@@ -387,7 +357,6 @@ namespace BTSPLUS
     public sealed class TRespESFileInfo
         : GeneratedMessage<TRespESFileInfo, TRespESFileInfo.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespESFileInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespESFileInfo, Builder>
         {
         }

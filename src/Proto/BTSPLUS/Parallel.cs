@@ -10,13 +10,11 @@ namespace BTSPLUS
         private uint _mainCh;
         private readonly PopsicleList<uint> _parallelCh = new PopsicleList<uint>();
 
-        /// <summary>Main channel ID.</summary>
         public uint MainCh => _mainCh;
 
         /// <summary>Member channel IDs.</summary>
         public IList<uint> ParallelChList => _parallelCh;
 
-        /// <summary>Number of entries in <see cref="ParallelChList"/>.</summary>
         public int ParallelChCount => _parallelCh.Count;
 
         protected override void Fields(FieldWalker w)
@@ -25,10 +23,8 @@ namespace BTSPLUS
             w.UInt32(2, _parallelCh);
         }
 
-        /// <summary>Builds a <see cref="TParallelMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TParallelMap, Builder>
         {
-            /// <summary>Main channel ID.</summary>
             public uint MainCh
             {
                 get { return Peek().MainCh; }
@@ -59,7 +55,6 @@ namespace BTSPLUS
             w.Message(2, ref _parallel);
         }
 
-        /// <summary>Builds a <see cref="TPacketParallel"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketParallel, Builder>
         {
             /// <summary>1 sets the group, 2 removes it.</summary>
@@ -97,16 +92,13 @@ namespace BTSPLUS
             w.Message(2, ref _parallel);
         }
 
-        /// <summary>Builds a <see cref="TRespParallel"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespParallel, Builder>
         {
-            /// <summary>Sets <see cref="TRespParallel.Operation"/>.</summary>
             public Builder SetOperation(uint value)
             {
                 return Set(1, ref Edit()._operation, value);
             }
 
-            /// <summary>Sets <see cref="TRespParallel.Parallel"/>.</summary>
             public Builder SetParallel(TParallelMap value)
             {
                 return Set(2, ref Edit()._parallel, value);

@@ -7,13 +7,11 @@ namespace BTSPLUS
     /// <summary>What a PLC control request does.</summary>
     public enum TPlcCtrlType
     {
-        /// <summary>Send the actual pressure.</summary>
         PLC_TYPE_CTRL_SEND_ACTUAL_PRESSURE = 1,
 
         /// <summary>Send the pressure judgement (results in ByteValues).</summary>
         PLC_TYPE_CTRL_SEND_JUDGMENT_PRESSURE = 2,
 
-        /// <summary>Send the actual temperature.</summary>
         PLC_TYPE_CTRL_SEND_ACTUAL_TEMPERATURE = 3,
 
         /// <summary>Send the put (work finished) state.</summary>
@@ -22,10 +20,8 @@ namespace BTSPLUS
         /// <summary>Open (Process 1) or close (0) the bed.</summary>
         PLC_TYPE_CTRL_OPEN_CLOSE_BED = 5,
 
-        /// <summary>Send the preset pressure.</summary>
         PLC_TYPE_CTRL_SEND_PRESET_PRESSURE = 6,
 
-        /// <summary>Send the preset temperature.</summary>
         PLC_TYPE_CTRL_SEND_PRESET_TEMPERATURE = 7,
 
         /// <summary>Send the preset values (in FloatValues).</summary>
@@ -79,7 +75,6 @@ namespace BTSPLUS
             w.Bytes(5, ref _byteValues);
         }
 
-        /// <summary>Builds a <see cref="TPacketPlcCtrl"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketPlcCtrl, Builder>
         {
             /// <summary>What to do.</summary>
@@ -96,21 +91,18 @@ namespace BTSPLUS
                 set { Set(2, ref Edit()._process, value); }
             }
 
-            /// <summary>Appends to <see cref="TPacketPlcCtrl.LevelList"/>.</summary>
+            /// <summary>Fixture levels it applies to.</summary>
             public Builder AddLevel(uint value)
             {
                 return Add(Edit()._level, value);
             }
 
-            /// <summary>
-            /// Appends the values to <see cref="TPacketPlcCtrl.FloatValuesList"/>.
-            /// </summary>
             public Builder AddRangeFloatValues(IEnumerable<float> values)
             {
                 return AddRange(Edit()._floatValues, values);
             }
 
-            /// <summary>Sets <see cref="TPacketPlcCtrl.ByteValues"/>.</summary>
+            /// <summary>Per-battery results, four bytes (int, little-endian) each.</summary>
             public Builder SetByteValues(ByteString value)
             {
                 return Set(5, ref Edit()._byteValues, value);
@@ -139,7 +131,6 @@ namespace BTSPLUS
             w.Bytes(3, ref _result);
         }
 
-        /// <summary>Builds a <see cref="TProtoPlcResult_N112"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoPlcResult_N112, Builder>
         {
             /// <summary>Fixture level.</summary>
@@ -156,7 +147,7 @@ namespace BTSPLUS
                 set { Set(2, ref Edit()._allNG, value); }
             }
 
-            /// <summary>Sets <see cref="TProtoPlcResult_N112.Result"/>.</summary>
+            /// <summary>Per-battery results.</summary>
             public Builder SetResult(ByteString value)
             {
                 return Set(3, ref Edit()._result, value);
@@ -180,12 +171,8 @@ namespace BTSPLUS
             w.UInt32(2, ref _plcType);
         }
 
-        /// <summary>Builds a <see cref="TPacketPlcFormatResult"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketPlcFormatResult, Builder>
         {
-            /// <summary>
-            /// Sets <see cref="TPacketPlcFormatResult.N112Result"/> to the message being built.
-            /// </summary>
             public Builder SetN112Result(TProtoPlcResult_N112.Builder builder)
             {
                 return Set(1, ref Edit()._n112Result, builder.Build());

@@ -76,7 +76,6 @@ namespace BTSPLUS
         /// <summary>Actual pressure of each bed.</summary>
         public IList<float> RealPressList => _realPress;
 
-        /// <summary>Ambient temperatures.</summary>
         public IList<float> EnvTempList => _envTemp;
 
         /// <summary>Pressure-change flag of each bed.</summary>
@@ -94,10 +93,8 @@ namespace BTSPLUS
         /// <summary>Move-2 flag of each bed.</summary>
         public IList<uint> Move2List => _move2;
 
-        /// <summary>State of each fan.</summary>
         public IList<uint> FanStatusList => _fanStatus;
 
-        /// <summary>Needle-bed events.</summary>
         public IList<uint> NeedleBedEventList => _needleBedEvent;
 
         /// <summary>Auto status flag: Value 1 is on, anything else off.</summary>
@@ -303,7 +300,6 @@ namespace BTSPLUS
             w.Message(58, ref _pushPollReset);
         }
 
-        /// <summary>Builds a <see cref="TProtoMTWFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoMTWFix, Builder>
         {
         }
@@ -322,7 +318,6 @@ namespace BTSPLUS
             w.Message(1, _fix);
         }
 
-        /// <summary>Builds a <see cref="TProtoMTWStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoMTWStatus, Builder>
         {
         }
@@ -487,7 +482,6 @@ namespace BTSPLUS
             w.Message(30, ref _fanStatus);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUStatusItem"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUStatusItem, Builder>
         {
         }
@@ -521,7 +515,6 @@ namespace BTSPLUS
             w.UInt32(4, _locationAddr);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUFix, Builder>
         {
         }
@@ -543,16 +536,13 @@ namespace BTSPLUS
         /// <summary>One entry per position.</summary>
         public IList<TProtoAUStatusItem> StatusList => _status;
 
-        /// <summary>Set pressures.</summary>
         public IList<float> SetPressList => _setPress;
 
-        /// <summary>Actual pressures.</summary>
         public IList<float> RealPressList => _realPress;
 
         /// <summary>Fixture the batteries came from.</summary>
         public IList<uint> FixComeFromList => _fixComeFrom;
 
-        /// <summary>Temperatures.</summary>
         public IList<float> TempList => _temp;
 
         protected override void Fields(FieldWalker w)
@@ -565,7 +555,6 @@ namespace BTSPLUS
             w.Float(6, _temp);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUColdFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUColdFix, Builder>
         {
         }
@@ -580,7 +569,6 @@ namespace BTSPLUS
         /// <summary>Hot fixture levels.</summary>
         public IList<TProtoAUFix> FixList => _fix;
 
-        /// <summary>Cold fixture levels.</summary>
         public IList<TProtoAUColdFix> ColdFixList => _coldFix;
 
         protected override void Fields(FieldWalker w)
@@ -589,7 +577,6 @@ namespace BTSPLUS
             w.Message(2, _coldFix);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUStatus, Builder>
         {
         }
@@ -653,7 +640,6 @@ namespace BTSPLUS
             w.Message(10, ref _onlineDetection);
         }
 
-        /// <summary>Builds a <see cref="TProtoAirWhole"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAirWhole, Builder>
         {
         }
@@ -695,13 +681,10 @@ namespace BTSPLUS
         /// <summary>Control type.</summary>
         public IList<uint> OptionTypeList => _optionType;
 
-        /// <summary>Error codes.</summary>
         public IList<uint> ErrCodeList => _errCode;
 
-        /// <summary>Negative air pressure.</summary>
         public IList<float> NegAirValueList => _negAirValue;
 
-        /// <summary>Ambient temperatures.</summary>
         public IList<float> EnvTempList => _envTemp;
 
         /// <summary>Cylinder fore in flag: Value 1 is on, anything else off.</summary>
@@ -767,7 +750,6 @@ namespace BTSPLUS
             w.Message(20, ref _sprayRequest);
         }
 
-        /// <summary>Builds a <see cref="TProtoAirFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAirFix, Builder>
         {
         }
@@ -791,7 +773,6 @@ namespace BTSPLUS
             w.Message(2, _fix);
         }
 
-        /// <summary>Builds a <see cref="TProtoAirStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAirStatus, Builder>
         {
         }
@@ -835,7 +816,6 @@ namespace BTSPLUS
             w.Message(5, ref _air);
         }
 
-        /// <summary>Builds a <see cref="TPacketPlcStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketPlcStatus, Builder>
         {
         }

@@ -11,10 +11,8 @@ namespace BTSPLUS
         private uint _stepNo;
         private uint _cycleNo;
 
-        /// <summary>Step number.</summary>
         public uint StepNo => _stepNo;
 
-        /// <summary>Cycle number.</summary>
         public uint CycleNo => _cycleNo;
 
         protected override void Fields(FieldWalker w)
@@ -23,17 +21,14 @@ namespace BTSPLUS
             w.UInt32(2, ref _cycleNo);
         }
 
-        /// <summary>Builds a <see cref="TProtoStepReserve"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoStepReserve, Builder>
         {
-            /// <summary>Step number.</summary>
             public uint StepNo
             {
                 get { return Peek().StepNo; }
                 set { Set(1, ref Edit()._stepNo, value); }
             }
 
-            /// <summary>Cycle number.</summary>
             public uint CycleNo
             {
                 get { return Peek().CycleNo; }
@@ -52,7 +47,6 @@ namespace BTSPLUS
         private uint _isPresetTimeReserve;
         private uint _operation;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         /// <summary>Step and cycle of the pause.</summary>
@@ -76,10 +70,8 @@ namespace BTSPLUS
             w.UInt32(5, ref _operation);
         }
 
-        /// <summary>Builds a <see cref="TPacketReserveSet"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketReserveSet, Builder>
         {
-            /// <summary>Channel IDs.</summary>
             public IList<uint> ChNoList => Edit()._chNo;
 
             /// <summary>Step and cycle of the pause.</summary>
@@ -118,7 +110,6 @@ namespace BTSPLUS
     {
         private uint _operation;
 
-        /// <summary>Operation of the request.</summary>
         public uint Operation => _operation;
 
         protected override void Fields(FieldWalker w)
@@ -126,10 +117,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _operation);
         }
 
-        /// <summary>Builds a <see cref="TRespReserveSet"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespReserveSet, Builder>
         {
-            /// <summary>Sets <see cref="TRespReserveSet.Operation"/>.</summary>
             public Builder SetOperation(uint value)
             {
                 return Set(1, ref Edit()._operation, value);
@@ -143,7 +132,6 @@ namespace BTSPLUS
     {
         private uint _chNo;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -151,10 +139,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _chNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketReserveGet"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketReserveGet, Builder>
         {
-            /// <summary>Channel ID.</summary>
             public uint ChNo
             {
                 get { return Peek().ChNo; }
@@ -176,7 +162,6 @@ namespace BTSPLUS
         private uint _isPresetTimeReserve;
         private uint _operation;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         /// <summary>Step and cycle of the pause.</summary>
@@ -194,22 +179,18 @@ namespace BTSPLUS
             w.UInt32(5, ref _operation);
         }
 
-        /// <summary>Builds a <see cref="TRespReserveGet"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespReserveGet, Builder>
         {
-            /// <summary>Sets <see cref="TRespReserveGet.ChNo"/>.</summary>
             public Builder SetChNo(uint value)
             {
                 return Set(1, ref Edit()._chNo, value);
             }
 
-            /// <summary>Sets <see cref="TRespReserveGet.StepReserve"/>.</summary>
             public Builder SetStepReserve(TProtoStepReserve value)
             {
                 return Set(2, ref Edit()._stepReserve, value);
             }
 
-            /// <summary>Sets <see cref="TRespReserveGet.TimeOut"/>.</summary>
             public Builder SetTimeOut(uint value)
             {
                 return Set(3, ref Edit()._timeOut, value);

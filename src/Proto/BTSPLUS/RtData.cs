@@ -39,13 +39,11 @@ namespace BTSPLUS
         /// <summary>Protection code.</summary>
         public uint LogInfo => _logInfo;
 
-        /// <summary>Cycle number.</summary>
         public uint CycleNo => _cycleNo;
 
         /// <summary>Step number, then the sub-step numbers.</summary>
         public IList<uint> StepNoList => _stepNo;
 
-        /// <summary>Step type.</summary>
         public Common.StepType.type StepType => _stepType;
 
         /// <summary>Time in the step, in ms.</summary>
@@ -81,13 +79,11 @@ namespace BTSPLUS
         /// <summary>Total capacity of the test, in mAh.</summary>
         public float TotalCap => _totalCap;
 
-        /// <summary>True if <see cref="TotalCap"/> is present.</summary>
         public bool HasTotalCap => Has(16);
 
         /// <summary>Total energy of the test, in Wh.</summary>
         public float TotalEng => _totalEng;
 
-        /// <summary>True if <see cref="TotalEng"/> is present.</summary>
         public bool HasTotalEng => Has(17);
 
         /// <summary>Step of the reserved pause.</summary>
@@ -143,46 +139,38 @@ namespace BTSPLUS
             w.UInt32(25, ref _isCali);
         }
 
-        /// <summary>Builds a <see cref="TProtoMainRt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoMainRt, Builder>
         {
-            /// <summary>Sets <see cref="TProtoMainRt.ChStatus"/>.</summary>
             public Builder SetChStatus(uint value)
             {
                 return Set(1, ref Edit()._chStatus, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoMainRt.StepNoList"/>.</summary>
             public Builder AddStepNo(uint value)
             {
                 return Add(Edit()._stepNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.StepRunTime"/>.</summary>
             public Builder SetStepRunTime(ulong value)
             {
                 return Set(6, ref Edit()._stepRunTime, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.TotolRunTime"/>.</summary>
             public Builder SetTotolRunTime(ulong value)
             {
                 return Set(8, ref Edit()._totolRunTime, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.Voltage"/>.</summary>
             public Builder SetVoltage(float value)
             {
                 return Set(9, ref Edit()._voltage, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.ReserveType"/>.</summary>
             public Builder SetReserveType(uint value)
             {
                 return Set(20, ref Edit()._reserveType, value);
             }
 
-            /// <summary>Sets <see cref="TProtoMainRt.VoiceLightState"/>.</summary>
             public Builder SetVoiceLightState(uint value)
             {
                 return Set(23, ref Edit()._voiceLightState, value);
@@ -198,10 +186,8 @@ namespace BTSPLUS
         private uint _typeID;
         private float _value;
 
-        /// <summary>Kind of data.</summary>
         public TDataType DataType => _dataType;
 
-        /// <summary>Aux channel ID.</summary>
         public uint AuxChNo => _auxChNo;
 
         /// <summary>Type ID within the kind.</summary>
@@ -218,22 +204,18 @@ namespace BTSPLUS
             w.Float(4, ref _value);
         }
 
-        /// <summary>Builds a <see cref="TProtoAuxRt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAuxRt, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAuxRt.DataType"/>.</summary>
             public Builder SetDataType(TDataType value)
             {
                 return Set(1, ref Edit()._dataType, value);
             }
 
-            /// <summary>Sets <see cref="TProtoAuxRt.AuxChNo"/>.</summary>
             public Builder SetAuxChNo(uint value)
             {
                 return Set(2, ref Edit()._auxChNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoAuxRt.Value"/>.</summary>
             public Builder SetValue(float value)
             {
                 return Set(4, ref Edit()._value, value);
@@ -259,7 +241,6 @@ namespace BTSPLUS
             w.Bytes(2, ref _dbcBuf);
         }
 
-        /// <summary>Builds a <see cref="TProtoDbcRt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoDbcRt, Builder>
         {
         }
@@ -274,22 +255,17 @@ namespace BTSPLUS
         private readonly PopsicleList<TProtoDbcRt> _dbcRt = new PopsicleList<TProtoDbcRt>();
         private readonly PopsicleList<TProtoDbcRt> _smbusRt = new PopsicleList<TProtoDbcRt>();
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         /// <summary>Main reading; absent for an aux-only record.</summary>
         public TProtoMainRt MainRt => _mainRt ?? TProtoMainRt.DefaultInstance;
 
-        /// <summary>True if <see cref="MainRt"/> is present.</summary>
         public bool HasMainRt => Has(2);
 
-        /// <summary>Aux readings.</summary>
         public IList<TProtoAuxRt> AuxRtList => _auxRt;
 
-        /// <summary>DBC frames.</summary>
         public IList<TProtoDbcRt> DbcRtList => _dbcRt;
 
-        /// <summary>SMBus frames.</summary>
         public IList<TProtoDbcRt> SmbusRtList => _smbusRt;
 
         protected override void Fields(FieldWalker w)
@@ -301,22 +277,18 @@ namespace BTSPLUS
             w.Message(5, _smbusRt);
         }
 
-        /// <summary>Builds a <see cref="TProtoRtData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoRtData, Builder>
         {
-            /// <summary>Sets <see cref="TProtoRtData.ChNo"/>.</summary>
             public Builder SetChNo(uint value)
             {
                 return Set(1, ref Edit()._chNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoRtData.MainRt"/>.</summary>
             public Builder SetMainRt(TProtoMainRt value)
             {
                 return Set(2, ref Edit()._mainRt, value);
             }
 
-            /// <summary>Appends to <see cref="TProtoRtData.AuxRtList"/>.</summary>
             public Builder AddAuxRt(TProtoAuxRt value)
             {
                 return Add(Edit()._auxRt, value);
@@ -343,7 +315,6 @@ namespace BTSPLUS
             w.Int32(2, _draughtFan);
         }
 
-        /// <summary>Builds a <see cref="TProtoWholeMachineRt"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoWholeMachineRt, Builder>
         {
         }
@@ -355,10 +326,8 @@ namespace BTSPLUS
         private double _totalDisk;
         private double _usedDisk;
 
-        /// <summary>Size.</summary>
         public double TotalDisk => _totalDisk;
 
-        /// <summary>Used part.</summary>
         public double UsedDisk => _usedDisk;
 
         protected override void Fields(FieldWalker w)
@@ -367,7 +336,6 @@ namespace BTSPLUS
             w.Double(2, ref _usedDisk);
         }
 
-        /// <summary>Builds a <see cref="TProtoDiskInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoDiskInfo, Builder>
         {
         }
@@ -386,13 +354,10 @@ namespace BTSPLUS
         /// <summary>CPU load, in percent.</summary>
         public double CupRate => _cupRate;
 
-        /// <summary>Memory size.</summary>
         public double TotalMemory => _totalMemory;
 
-        /// <summary>Memory used.</summary>
         public double UsedMemory => _usedMemory;
 
-        /// <summary>Its disks.</summary>
         public IList<TProtoDiskInfo> DiskInfoList => _diskInfo;
 
         /// <summary>Backup battery state (ZwjStatus.BatteryStatusType).</summary>
@@ -407,7 +372,6 @@ namespace BTSPLUS
             w.UInt32(5, ref _batteryStatus);
         }
 
-        /// <summary>Builds a <see cref="TProtoZwjSysInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoZwjSysInfo, Builder>
         {
         }
@@ -432,10 +396,8 @@ namespace BTSPLUS
         /// <summary>System state of the main unit.</summary>
         public TProtoZwjSysInfo ZwjSysInfo => _zwjSysInfo ?? TProtoZwjSysInfo.DefaultInstance;
 
-        /// <summary>True if <see cref="WholeMachineRt"/> is present.</summary>
         public bool HasWholeMachineRt => Has(2);
 
-        /// <summary>True if <see cref="ZwjSysInfo"/> is present.</summary>
         public bool HasZwjSysInfo => Has(3);
 
         protected override void Fields(FieldWalker w)
@@ -445,10 +407,8 @@ namespace BTSPLUS
             w.Message(3, ref _zwjSysInfo);
         }
 
-        /// <summary>Builds a <see cref="TPacketRtData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketRtData, Builder>
         {
-            /// <summary>Appends to <see cref="TPacketRtData.RtDataList"/>.</summary>
             public Builder AddRtData(TProtoRtData value)
             {
                 return Add(Edit()._rtData, value);

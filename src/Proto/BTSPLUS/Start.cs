@@ -4,13 +4,11 @@ using Google.ProtocolBuffers.Collections;
 
 namespace BTSPLUS
 {
-    /// <summary>One channel to start.</summary>
     public sealed class TStartChl : GeneratedMessage<TStartChl, TStartChl.Builder>
     {
         private uint _chNo;
         private ByteString _barcode = ByteString.Empty;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         /// <summary>Barcode of the battery (UTF-8 text); absent if none.</summary>
@@ -22,10 +20,8 @@ namespace BTSPLUS
             w.Bytes(2, ref _barcode);
         }
 
-        /// <summary>Builds a <see cref="TStartChl"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TStartChl, Builder>
         {
-            /// <summary>Channel ID.</summary>
             public uint ChNo
             {
                 get { return Peek().ChNo; }
@@ -51,7 +47,6 @@ namespace BTSPLUS
         /// <summary>GUID of the step file (16 bytes).</summary>
         public ByteString StepGuid => _stepGuid;
 
-        /// <summary>The channels.</summary>
         public IList<TStartChl> ChsList => _chs;
 
         /// <summary>In a reply: non-zero if the device already holds the step file.</summary>
@@ -64,7 +59,6 @@ namespace BTSPLUS
             w.UInt32(3, ref _isExist);
         }
 
-        /// <summary>Builds a <see cref="TStartChlStep"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TStartChlStep, Builder>
         {
             /// <summary>GUID of the step file (16 bytes).</summary>
@@ -74,7 +68,6 @@ namespace BTSPLUS
                 set { Set(1, ref Edit()._stepGuid, value); }
             }
 
-            /// <summary>The channels.</summary>
             public IList<TStartChl> ChsList => Edit()._chs;
         }
     }
@@ -93,7 +86,6 @@ namespace BTSPLUS
             w.Message(1, _chAndStep);
         }
 
-        /// <summary>Builds a <see cref="TPacketStartInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStartInfo, Builder>
         {
             /// <summary>One entry per step file.</summary>
@@ -118,10 +110,8 @@ namespace BTSPLUS
             w.Message(1, _chAndStep);
         }
 
-        /// <summary>Builds a <see cref="TRespStartInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStartInfo, Builder>
         {
-            /// <summary>Appends to <see cref="TRespStartInfo.ChAndStepList"/>.</summary>
             public Builder AddChAndStep(TStartChlStep value)
             {
                 return Add(Edit()._chAndStep, value);
@@ -133,7 +123,6 @@ namespace BTSPLUS
     public sealed class TRespRemarkInfo
         : GeneratedMessage<TRespRemarkInfo, TRespRemarkInfo.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespRemarkInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespRemarkInfo, Builder>
         {
         }
@@ -143,23 +132,19 @@ namespace BTSPLUS
     public sealed class TRespStepData
         : GeneratedMessage<TRespStepData, TRespStepData.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespStepData"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStepData, Builder>
         {
         }
     }
 
-    /// <summary>Reply RESP_SET_STEP_DBC.</summary>
     public sealed class TRespSetStepDBC
         : GeneratedMessage<TRespSetStepDBC, TRespSetStepDBC.Builder>, ProtoInterface
     {
-        /// <summary>Builds a <see cref="TRespSetStepDBC"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespSetStepDBC, Builder>
         {
         }
     }
 
-    /// <summary>Reply RESP_START.</summary>
     public sealed class TRespStart
         : GeneratedMessage<TRespStart, TRespStart.Builder>, ProtoInterface
     {
@@ -173,10 +158,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _testId);
         }
 
-        /// <summary>Builds a <see cref="TRespStart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStart, Builder>
         {
-            /// <summary>Sets <see cref="TRespStart.TestId"/>.</summary>
             public Builder SetTestId(uint value)
             {
                 return Set(1, ref Edit()._testId, value);
@@ -184,7 +167,6 @@ namespace BTSPLUS
         }
     }
 
-    /// <summary>Reply RESP_START_CONFIRM.</summary>
     public sealed class TRespStartConfirm
         : GeneratedMessage<TRespStartConfirm, TRespStartConfirm.Builder>, ProtoInterface
     {
@@ -198,10 +180,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _testId);
         }
 
-        /// <summary>Builds a <see cref="TRespStartConfirm"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespStartConfirm, Builder>
         {
-            /// <summary>Sets <see cref="TRespStartConfirm.TestId"/>.</summary>
             public Builder SetTestId(uint value)
             {
                 return Set(1, ref Edit()._testId, value);

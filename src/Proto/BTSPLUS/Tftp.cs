@@ -16,7 +16,6 @@ namespace BTSPLUS
         /// <summary>File path (UTF-8 text).</summary>
         public ByteString FileName => _fileName;
 
-        /// <summary>TFTP port.</summary>
         public uint TftpPort => _tftpPort;
 
         protected override void Fields(FieldWalker w)
@@ -26,7 +25,6 @@ namespace BTSPLUS
             w.UInt32(3, ref _tftpPort);
         }
 
-        /// <summary>Builds a <see cref="TPacketTftpFile"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketTftpFile, Builder>
         {
             /// <summary>Kind of upgrade (FtpUpgradeType.UpgradeType).</summary>
@@ -43,7 +41,6 @@ namespace BTSPLUS
                 set { Set(2, ref Edit()._fileName, value); }
             }
 
-            /// <summary>TFTP port.</summary>
             public uint TftpPort
             {
                 get { return Peek().TftpPort; }
@@ -66,10 +63,8 @@ namespace BTSPLUS
             w.UInt32(1, ref _fileType);
         }
 
-        /// <summary>Builds a <see cref="TRespTftpFile"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespTftpFile, Builder>
         {
-            /// <summary>Sets <see cref="TRespTftpFile.FileType"/>.</summary>
             public Builder SetFileType(uint value)
             {
                 return Set(1, ref Edit()._fileType, value);

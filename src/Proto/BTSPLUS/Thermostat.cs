@@ -22,7 +22,6 @@ namespace BTSPLUS
         /// <summary>Kind of device (an OtherDev.type value; 0 is a chamber).</summary>
         public uint DevType => _devType;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChsList => _chs;
 
         /// <summary>Device IDs (fans and sensors).</summary>
@@ -37,7 +36,6 @@ namespace BTSPLUS
             w.UInt32(5, _devIDs);
         }
 
-        /// <summary>Builds a <see cref="TThermostatMap"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TThermostatMap, Builder>
         {
             /// <summary>Chamber ID (chambers only).</summary>
@@ -61,7 +59,6 @@ namespace BTSPLUS
                 set { Set(3, ref Edit()._devType, value); }
             }
 
-            /// <summary>Channel IDs.</summary>
             public IList<uint> ChsList => Edit()._chs;
 
             /// <summary>Device IDs (fans and sensors).</summary>
@@ -77,13 +74,11 @@ namespace BTSPLUS
         private readonly PopsicleList<uint> _level = new PopsicleList<uint>();
         private readonly PopsicleList<uint> _signal = new PopsicleList<uint>();
 
-        /// <summary>PLC index.</summary>
         public uint Index => _index;
 
         /// <summary>Global index of each signal.</summary>
         public IList<uint> SignalList => _signal;
 
-        /// <summary>Number of entries in <see cref="SignalList"/>.</summary>
         public int SignalCount => _signal.Count;
 
         protected override void Fields(FieldWalker w)
@@ -93,10 +88,8 @@ namespace BTSPLUS
             w.UInt32(3, _signal);
         }
 
-        /// <summary>Builds a <see cref="TExternalDevPlcInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TExternalDevPlcInfo, Builder>
         {
-            /// <summary>PLC index.</summary>
             public uint Index
             {
                 get { return Peek().Index; }
@@ -126,13 +119,10 @@ namespace BTSPLUS
         /// <summary>Virtual aux ID the signals appear under.</summary>
         public uint VirtualAuxId => _virtualAuxId;
 
-        /// <summary>Channel ID.</summary>
         public uint Chl => _chl;
 
-        /// <summary>One entry per PLC.</summary>
         public IList<TExternalDevPlcInfo> PlcInfoList => _plcInfo;
 
-        /// <summary>Number of entries in <see cref="PlcInfoList"/>.</summary>
         public int PlcInfoCount => _plcInfo.Count;
 
         protected override void Fields(FieldWalker w)
@@ -143,7 +133,6 @@ namespace BTSPLUS
             w.Message(4, _plcInfo);
         }
 
-        /// <summary>Builds a <see cref="TExternalDevMapInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TExternalDevMapInfo, Builder>
         {
             /// <summary>Kind of device; 5 is an adapter.</summary>
@@ -160,14 +149,12 @@ namespace BTSPLUS
                 set { Set(2, ref Edit()._virtualAuxId, value); }
             }
 
-            /// <summary>Channel ID.</summary>
             public uint Chl
             {
                 get { return Peek().Chl; }
                 set { Set(3, ref Edit()._chl, value); }
             }
 
-            /// <summary>One entry per PLC.</summary>
             public IList<TExternalDevPlcInfo> PlcInfoList => Edit()._plcInfo;
         }
     }
@@ -205,7 +192,6 @@ namespace BTSPLUS
             w.Message(5, _externalDevMapInfo);
         }
 
-        /// <summary>Builds a <see cref="TPacketThermostat"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketThermostat, Builder>
         {
             /// <summary>
@@ -253,10 +239,8 @@ namespace BTSPLUS
         /// <summary>Kind of device of the request.</summary>
         public uint DevType => _devType;
 
-        /// <summary>True if <see cref="DevType"/> is present.</summary>
         public bool HasDevType => Has(1);
 
-        /// <summary>Operation of the request.</summary>
         public uint Operation => _operation;
 
         /// <summary>Chamber map (DevType 0).</summary>
@@ -273,28 +257,23 @@ namespace BTSPLUS
             w.Message(4, _devs);
         }
 
-        /// <summary>Builds a <see cref="TRespThermostat"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespThermostat, Builder>
         {
-            /// <summary>Sets <see cref="TRespThermostat.DevType"/>.</summary>
             public Builder SetDevType(uint value)
             {
                 return Set(1, ref Edit()._devType, value);
             }
 
-            /// <summary>Sets <see cref="TRespThermostat.Operation"/>.</summary>
             public Builder SetOperation(uint value)
             {
                 return Set(2, ref Edit()._operation, value);
             }
 
-            /// <summary>Sets <see cref="TRespThermostat.Thermostat"/>.</summary>
             public Builder SetThermostat(TThermostatMap value)
             {
                 return Set(3, ref Edit()._thermostat, value);
             }
 
-            /// <summary>Appends to <see cref="TRespThermostat.DevsList"/>.</summary>
             public Builder AddDevs(TThermostatMap value)
             {
                 return Add(Edit()._devs, value);

@@ -23,7 +23,6 @@ namespace BTSPLUS
             w.UInt32(2, ref _testID);
         }
 
-        /// <summary>Builds a <see cref="TPacketGetVersionInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketGetVersionInfo, Builder>
         {
             /// <summary>Channel asked about.</summary>
@@ -54,7 +53,6 @@ namespace BTSPLUS
         private ByteString _factoryTime = ByteString.Empty;
         private uint _language;
 
-        /// <summary>XWJ number.</summary>
         public uint XwjNo => _xwjNo;
 
         /// <summary>Software version (text).</summary>
@@ -86,40 +84,33 @@ namespace BTSPLUS
             w.UInt32(7, ref _language);
         }
 
-        /// <summary>Builds a <see cref="TProtoXwjVerInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoXwjVerInfo, Builder>
         {
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.XwjNo"/>.</summary>
             public Builder SetXwjNo(uint value)
             {
                 return Set(1, ref Edit()._xwjNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.SoftVersion"/>.</summary>
             public Builder SetSoftVersion(ByteString value)
             {
                 return Set(2, ref Edit()._softVersion, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
                 return Set(3, ref Edit()._guidNo, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.GuidTime"/>.</summary>
             public Builder SetGuidTime(ByteString value)
             {
                 return Set(4, ref Edit()._guidTime, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.FactorySN"/>.</summary>
             public Builder SetFactorySN(ByteString value)
             {
                 return Set(5, ref Edit()._factorySN, value);
             }
 
-            /// <summary>Sets <see cref="TProtoXwjVerInfo.FactoryTime"/>.</summary>
             public Builder SetFactoryTime(ByteString value)
             {
                 return Set(6, ref Edit()._factoryTime, value);
@@ -127,7 +118,6 @@ namespace BTSPLUS
         }
     }
 
-    /// <summary>Reply RESP_GET_VERSION_INFO.</summary>
     public sealed class TRespGetVersionInfo
         : GeneratedMessage<TRespGetVersionInfo, TRespGetVersionInfo.Builder>, ProtoInterface
     {
@@ -147,10 +137,8 @@ namespace BTSPLUS
         private TProtoXwjVerInfo _mainXwjInfo;
         private readonly PopsicleList<TProtoXwjVerInfo> _auxXwjInfo = new PopsicleList<TProtoXwjVerInfo>();
 
-        /// <summary>Channel of the request.</summary>
         public uint ChlID => _chlID;
 
-        /// <summary>Test of the request.</summary>
         public uint TestID => _testID;
 
         /// <summary>Server version the test ran with (text).</summary>
@@ -186,10 +174,8 @@ namespace BTSPLUS
         /// <summary>Copy-protection compatibility.</summary>
         public uint CNPCompatib => _cnpCompatib;
 
-        /// <summary>The main XWJ.</summary>
         public TProtoXwjVerInfo MainXwjInfo => _mainXwjInfo ?? TProtoXwjVerInfo.DefaultInstance;
 
-        /// <summary>The aux XWJs.</summary>
         public IList<TProtoXwjVerInfo> AuxXwjInfoList => _auxXwjInfo;
 
         protected override void Fields(FieldWalker w)
@@ -211,76 +197,63 @@ namespace BTSPLUS
             w.Message(15, _auxXwjInfo);
         }
 
-        /// <summary>Builds a <see cref="TRespGetVersionInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TRespGetVersionInfo, Builder>
         {
-            /// <summary>Sets <see cref="TRespGetVersionInfo.ChlID"/>.</summary>
             public Builder SetChlID(uint value)
             {
                 return Set(1, ref Edit()._chlID, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.TestID"/>.</summary>
             public Builder SetTestID(uint value)
             {
                 return Set(2, ref Edit()._testID, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.ServerVer"/>.</summary>
             public Builder SetServerVer(ByteString value)
             {
                 return Set(3, ref Edit()._serverVer, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.CurServerVer"/>.</summary>
             public Builder SetCurServerVer(ByteString value)
             {
                 return Set(4, ref Edit()._curServerVer, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.ZwjVer"/>.</summary>
             public Builder SetZwjVer(ByteString value)
             {
                 return Set(5, ref Edit()._zwjVer, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.ZwjSn"/>.</summary>
             public Builder SetZwjSn(ByteString value)
             {
                 return Set(6, ref Edit()._zwjSn, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.GuidNo"/>.</summary>
             public Builder SetGuidNo(ByteString value)
             {
                 return Set(7, ref Edit()._guidNo, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.GuidTime"/>.</summary>
             public Builder SetGuidTime(ByteString value)
             {
                 return Set(8, ref Edit()._guidTime, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.FactoryTime"/>.</summary>
             public Builder SetFactoryTime(ByteString value)
             {
                 return Set(9, ref Edit()._factoryTime, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.CNPTime"/>.</summary>
             public Builder SetCNPTime(ByteString value)
             {
                 return Set(11, ref Edit()._cnpTime, value);
             }
 
-            /// <summary>Sets <see cref="TRespGetVersionInfo.MainXwjInfo"/>.</summary>
             public Builder SetMainXwjInfo(TProtoXwjVerInfo value)
             {
                 return Set(14, ref Edit()._mainXwjInfo, value);
             }
 
-            /// <summary>Appends to <see cref="TRespGetVersionInfo.AuxXwjInfoList"/>.</summary>
             public Builder AddAuxXwjInfo(TProtoXwjVerInfo value)
             {
                 return Add(Edit()._auxXwjInfo, value);

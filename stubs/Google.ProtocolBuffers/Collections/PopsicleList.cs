@@ -43,17 +43,11 @@ namespace Google.ProtocolBuffers.Collections
             get { return _readOnly; }
         }
 
-        /// <summary>
-        /// Number of elements.
-        /// </summary>
         public int Count
         {
             get { return _items.Count; }
         }
 
-        /// <summary>
-        /// The element at index.
-        /// </summary>
         public T this[int index]
         {
             get { return _items[index]; }
@@ -64,18 +58,12 @@ namespace Google.ProtocolBuffers.Collections
             }
         }
 
-        /// <summary>
-        /// Appends a value.
-        /// </summary>
         public void Add(T item)
         {
             Check();
             _items.Add(NotNull(item));
         }
 
-        /// <summary>
-        /// Inserts a value at index.
-        /// </summary>
         public void Insert(int index, T item)
         {
             Check();
@@ -91,18 +79,12 @@ namespace Google.ProtocolBuffers.Collections
             return _items.Remove(item);
         }
 
-        /// <summary>
-        /// Removes the element at index.
-        /// </summary>
         public void RemoveAt(int index)
         {
             Check();
             _items.RemoveAt(index);
         }
 
-        /// <summary>
-        /// Removes every element.
-        /// </summary>
         public void Clear()
         {
             Check();

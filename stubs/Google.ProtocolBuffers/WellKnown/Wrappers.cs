@@ -11,9 +11,6 @@ namespace google.protobuf
     {
         private float _value;
 
-        /// <summary>
-        /// The wrapped value.
-        /// </summary>
         public float Value => _value;
 
         protected override void Fields(FieldWalker w)
@@ -21,14 +18,8 @@ namespace google.protobuf
             w.Float(1, ref _value);
         }
 
-        /// <summary>
-        /// Builds a <see cref="FloatValue"/>.
-        /// </summary>
         public sealed class Builder : GeneratedBuilder<FloatValue, Builder>
         {
-            /// <summary>
-            /// Sets the wrapped value.
-            /// </summary>
             public Builder SetValue(float value)
             {
                 return Set(1, ref Edit()._value, value);
@@ -43,9 +34,6 @@ namespace google.protobuf
     {
         private uint _value;
 
-        /// <summary>
-        /// The wrapped value.
-        /// </summary>
         public uint Value => _value;
 
         protected override void Fields(FieldWalker w)
@@ -53,14 +41,8 @@ namespace google.protobuf
             w.UInt32(1, ref _value);
         }
 
-        /// <summary>
-        /// Builds a <see cref="UInt32Value"/>.
-        /// </summary>
         public sealed class Builder : GeneratedBuilder<UInt32Value, Builder>
         {
-            /// <summary>
-            /// Sets the wrapped value.
-            /// </summary>
             public Builder SetValue(uint value)
             {
                 return Set(1, ref Edit()._value, value);
