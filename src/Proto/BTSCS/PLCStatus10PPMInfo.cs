@@ -19,13 +19,10 @@ namespace BTSCS
         /// <summary>Status of each hot station.</summary>
         public IList<int> HotStatusList => _hotStatus;
 
-        /// <summary>Number of entries in <see cref="HotStatusList"/>.</summary>
         public int HotStatusCount => _hotStatus.Count;
 
-        /// <summary>The cooling stations.</summary>
         public IList<Types.CoolStation> CoolStatusList => _coolStatus;
 
-        /// <summary>Number of entries in <see cref="CoolStatusList"/>.</summary>
         public int CoolStatusCount => _coolStatus.Count;
 
         protected override void Fields(FieldWalker w)
@@ -35,7 +32,6 @@ namespace BTSCS
             w.Message(3, _coolStatus);
         }
 
-        /// <summary>Nested types.</summary>
         public static class Types
         {
             /// <summary>
@@ -51,22 +47,16 @@ namespace BTSCS
                 private int _pressSet;
                 private int _comeFrom;
 
-                /// <summary>Status of the station.</summary>
                 public int Status => _status;
 
-                /// <summary>Inlet temperature.</summary>
                 public int TempIn => _tempIn;
 
-                /// <summary>Outlet temperature 1.</summary>
                 public int TempOut1 => _tempOut1;
 
-                /// <summary>Outlet temperature 2.</summary>
                 public int TempOut2 => _tempOut2;
 
-                /// <summary>Pressure.</summary>
                 public int Press => _press;
 
-                /// <summary>Pressure setting.</summary>
                 public int PressSet => _pressSet;
 
                 /// <summary>Hot station the battery came from.</summary>
@@ -83,74 +73,14 @@ namespace BTSCS
                     w.Int32(7, ref _comeFrom);
                 }
 
-                /// <summary>Builds a <see cref="CoolStation"/>.</summary>
                 public sealed class Builder : GeneratedBuilder<CoolStation, Builder>
                 {
-                    /// <summary>Sets <see cref="CoolStation.Status"/>.</summary>
-                    public Builder SetStatus(int value)
-                    {
-                        return Set(1, ref Edit()._status, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.TempIn"/>.</summary>
-                    public Builder SetTempIn(int value)
-                    {
-                        return Set(2, ref Edit()._tempIn, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.TempOut1"/>.</summary>
-                    public Builder SetTempOut1(int value)
-                    {
-                        return Set(3, ref Edit()._tempOut1, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.TempOut2"/>.</summary>
-                    public Builder SetTempOut2(int value)
-                    {
-                        return Set(4, ref Edit()._tempOut2, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.Press"/>.</summary>
-                    public Builder SetPress(int value)
-                    {
-                        return Set(5, ref Edit()._press, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.PressSet"/>.</summary>
-                    public Builder SetPressSet(int value)
-                    {
-                        return Set(6, ref Edit()._pressSet, value);
-                    }
-
-                    /// <summary>Sets <see cref="CoolStation.ComeFrom"/>.</summary>
-                    public Builder SetComeFrom(int value)
-                    {
-                        return Set(7, ref Edit()._comeFrom, value);
-                    }
                 }
             }
         }
 
-        /// <summary>Builds a <see cref="PLCStatus10PPMInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PLCStatus10PPMInfo, Builder>
         {
-            /// <summary>Sets <see cref="PLCStatus10PPMInfo.ConnectStatus"/>.</summary>
-            public Builder SetConnectStatus(int value)
-            {
-                return Set(1, ref Edit()._connectStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatus10PPMInfo.HotStatusList"/>.</summary>
-            public Builder AddHotStatus(int value)
-            {
-                return Add(Edit()._hotStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PLCStatus10PPMInfo.CoolStatusList"/>.</summary>
-            public Builder AddCoolStatus(Types.CoolStation value)
-            {
-                return Add(Edit()._coolStatus, value);
-            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Google.ProtocolBuffers;
 using Google.ProtocolBuffers.Collections;
 
@@ -17,73 +16,49 @@ namespace BTSCS
         private readonly PopsicleList<int> _rotateStatus = new PopsicleList<int>();
         private readonly PopsicleList<int> _processStatus = new PopsicleList<int>();
 
-        /// <summary>Status of each position.</summary>
-        public IList<int> StatusList => _status;
-
-        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
         public int StatusCount => _status.Count;
 
-        /// <summary>The entry of <see cref="StatusList"/> at index.</summary>
+        /// <summary>Status of the position at index.</summary>
         public int GetStatus(int index)
         {
             return _status[index];
         }
 
-        /// <summary>Channel position under test at each position.</summary>
-        public IList<int> LocationList => _location;
-
-        /// <summary>Number of entries in <see cref="LocationList"/>.</summary>
         public int LocationCount => _location.Count;
 
-        /// <summary>The entry of <see cref="LocationList"/> at index.</summary>
+        /// <summary>Channel position under test at the position at index.</summary>
         public int GetLocation(int index)
         {
             return _location[index];
         }
 
-        /// <summary>Manual or automatic, per position.</summary>
-        public IList<int> AutoList => _auto;
-
-        /// <summary>Number of entries in <see cref="AutoList"/>.</summary>
         public int AutoCount => _auto.Count;
 
-        /// <summary>The entry of <see cref="AutoList"/> at index.</summary>
+        /// <summary>Manual or automatic, at the position at index.</summary>
         public int GetAuto(int index)
         {
             return _auto[index];
         }
 
-        /// <summary>Tray state of each position.</summary>
-        public IList<int> TrayStatusList => _trayStatus;
-
-        /// <summary>Number of entries in <see cref="TrayStatusList"/>.</summary>
         public int TrayStatusCount => _trayStatus.Count;
 
-        /// <summary>The entry of <see cref="TrayStatusList"/> at index.</summary>
+        /// <summary>Tray state of the position at index.</summary>
         public int GetTrayStatus(int index)
         {
             return _trayStatus[index];
         }
 
-        /// <summary>Roller-line state of each position.</summary>
-        public IList<int> RotateStatusList => _rotateStatus;
-
-        /// <summary>Number of entries in <see cref="RotateStatusList"/>.</summary>
         public int RotateStatusCount => _rotateStatus.Count;
 
-        /// <summary>The entry of <see cref="RotateStatusList"/> at index.</summary>
+        /// <summary>Roller-line state of the position at index.</summary>
         public int GetRotateStatus(int index)
         {
             return _rotateStatus[index];
         }
 
-        /// <summary>Process state of each position.</summary>
-        public IList<int> ProcessStatusList => _processStatus;
-
-        /// <summary>Number of entries in <see cref="ProcessStatusList"/>.</summary>
         public int ProcessStatusCount => _processStatus.Count;
 
-        /// <summary>The entry of <see cref="ProcessStatusList"/> at index.</summary>
+        /// <summary>Process state of the position at index.</summary>
         public int GetProcessStatus(int index)
         {
             return _processStatus[index];
@@ -99,44 +74,8 @@ namespace BTSCS
             w.Int32(6, _processStatus);
         }
 
-        /// <summary>Builds a <see cref="PlcStatusJNInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatusJNInfo, Builder>
         {
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.StatusList"/>.</summary>
-            public Builder AddStatus(int value)
-            {
-                return Add(Edit()._status, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.LocationList"/>.</summary>
-            public Builder AddLocation(int value)
-            {
-                return Add(Edit()._location, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.AutoList"/>.</summary>
-            public Builder AddAuto(int value)
-            {
-                return Add(Edit()._auto, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.TrayStatusList"/>.</summary>
-            public Builder AddTrayStatus(int value)
-            {
-                return Add(Edit()._trayStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.RotateStatusList"/>.</summary>
-            public Builder AddRotateStatus(int value)
-            {
-                return Add(Edit()._rotateStatus, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="PlcStatusJNInfo.ProcessStatusList"/>.</summary>
-            public Builder AddProcessStatus(int value)
-            {
-                return Add(Edit()._processStatus, value);
-            }
         }
     }
 }

@@ -14,22 +14,13 @@ namespace BTSCS
         /// <summary>Status values of the level.</summary>
         public IList<int> StatusList => _status;
 
-        /// <summary>Number of entries in <see cref="StatusList"/>.</summary>
-        public int StatusCount => _status.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, _status);
         }
 
-        /// <summary>Builds a <see cref="PlcStatusMTWInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<PlcStatusMTWInfo, Builder>
         {
-            /// <summary>Appends an entry to <see cref="PlcStatusMTWInfo.StatusList"/>.</summary>
-            public Builder AddStatus(int value)
-            {
-                return Add(Edit()._status, value);
-            }
         }
     }
 }

@@ -15,7 +15,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         protected override void Fields(FieldWalker w)
@@ -24,7 +23,6 @@ namespace BTSCS
             w.Int32(2, ref _devID);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetDevInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetDevInfo, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -34,7 +32,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -57,29 +54,13 @@ namespace BTSCS
         /// <summary>The device's remark, UTF-8.</summary>
         public ByteString Remark => _remark;
 
-        /// <summary>IDs of the water devices.</summary>
         public IList<int> WaterDevIDList => _waterDevID;
 
-        /// <summary>Number of entries in <see cref="WaterDevIDList"/>.</summary>
-        public int WaterDevIDCount => _waterDevID.Count;
-
-        /// <summary>IDs of the pressure devices.</summary>
         public IList<int> PressureDevIDList => _pressureDevID;
 
-        /// <summary>Number of entries in <see cref="PressureDevIDList"/>.</summary>
-        public int PressureDevIDCount => _pressureDevID.Count;
-
-        /// <summary>IDs of the height gauges.</summary>
         public IList<int> HeightGuageDevIDList => _heightGuageDevID;
 
-        /// <summary>Number of entries in <see cref="HeightGuageDevIDList"/>.</summary>
-        public int HeightGuageDevIDCount => _heightGuageDevID.Count;
-
-        /// <summary>IDs of the temperature devices.</summary>
         public IList<int> TempDevIDList => _tempDevID;
-
-        /// <summary>Number of entries in <see cref="TempDevIDList"/>.</summary>
-        public int TempDevIDCount => _tempDevID.Count;
 
         protected override void Fields(FieldWalker w)
         {
@@ -90,37 +71,11 @@ namespace BTSCS
             w.Int32(5, _tempDevID);
         }
 
-        /// <summary>Builds a <see cref="ProtocGetDevInfoResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocGetDevInfoResp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocGetDevInfoResp.Remark"/>.</summary>
             public Builder SetRemark(ByteString value)
             {
                 return Set(1, ref Edit()._remark, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.WaterDevIDList"/>.</summary>
-            public Builder AddWaterDevID(int value)
-            {
-                return Add(Edit()._waterDevID, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.PressureDevIDList"/>.</summary>
-            public Builder AddPressureDevID(int value)
-            {
-                return Add(Edit()._pressureDevID, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.HeightGuageDevIDList"/>.</summary>
-            public Builder AddHeightGuageDevID(int value)
-            {
-                return Add(Edit()._heightGuageDevID, value);
-            }
-
-            /// <summary>Appends an entry to <see cref="ProtocGetDevInfoResp.TempDevIDList"/>.</summary>
-            public Builder AddTempDevID(int value)
-            {
-                return Add(Edit()._tempDevID, value);
             }
         }
     }

@@ -10,7 +10,6 @@ namespace BTSCS
         private int _chlID;
         private ByteString _guid = ByteString.Empty;
 
-        /// <summary>Channel ID.</summary>
         public int ChlID => _chlID;
 
         /// <summary>GUID of the reset command (16 bytes).</summary>
@@ -22,20 +21,8 @@ namespace BTSCS
             w.Bytes(2, ref _guid);
         }
 
-        /// <summary>Builds a <see cref="ProtocModify83Resp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocModify83Resp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocModify83Resp.ChlID"/>.</summary>
-            public Builder SetChlID(int value)
-            {
-                return Set(1, ref Edit()._chlID, value);
-            }
-
-            /// <summary>Sets <see cref="ProtocModify83Resp.Guid"/>.</summary>
-            public Builder SetGuid(ByteString value)
-            {
-                return Set(2, ref Edit()._guid, value);
-            }
         }
     }
 }

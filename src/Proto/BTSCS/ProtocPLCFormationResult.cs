@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Google.ProtocolBuffers;
 using Google.ProtocolBuffers.Collections;
 
@@ -22,7 +21,6 @@ namespace BTSCS
         /// <summary>Device type (a DevType.type value).</summary>
         public int DevType => _devType;
 
-        /// <summary>Device ID.</summary>
         public int DevID => _devID;
 
         /// <summary>PLC kind (PlcDeviceType.type), which selects the layout.</summary>
@@ -33,12 +31,6 @@ namespace BTSCS
 
         /// <summary>All-NG flag, or the flag or control type that the PLC kind puts here.</summary>
         public int AllNg => _allNg;
-
-        /// <summary>Result words.</summary>
-        public IList<int> FormationResultList => _formationResult;
-
-        /// <summary>Number of entries in <see cref="FormationResultList"/>.</summary>
-        public int FormationResultCount => _formationResult.Count;
 
         /// <summary>One result per byte, for the PLC kinds that take bytes.</summary>
         public ByteString FormationResultEx => _formationResultEx;
@@ -54,7 +46,6 @@ namespace BTSCS
             w.Bytes(7, ref _formationResultEx);
         }
 
-        /// <summary>Builds a <see cref="ProtocPLCFormationResult"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocPLCFormationResult, Builder>
         {
             /// <summary>Device type (a DevType.type value).</summary>
@@ -64,7 +55,6 @@ namespace BTSCS
                 set { Set(1, ref Edit()._devType, value); }
             }
 
-            /// <summary>Device ID.</summary>
             public int DevID
             {
                 get { return Peek().DevID; }
@@ -92,7 +82,6 @@ namespace BTSCS
                 set { Set(5, ref Edit()._allNg, value); }
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocPLCFormationResult.FormationResultList"/>.</summary>
             public Builder AddFormationResult(int value)
             {
                 return Add(Edit()._formationResult, value);
@@ -112,7 +101,6 @@ namespace BTSCS
     /// </summary>
     public sealed class ProtocPLCFormationResultResp : GeneratedMessage<ProtocPLCFormationResultResp, ProtocPLCFormationResultResp.Builder>
     {
-        /// <summary>Builds a <see cref="ProtocPLCFormationResultResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocPLCFormationResultResp, Builder>
         {
             // The message has no fields to set.

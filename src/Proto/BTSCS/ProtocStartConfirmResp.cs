@@ -18,25 +18,19 @@ namespace BTSCS
         /// <summary>The confirmed channels.</summary>
         public IList<ConfirmChl> ChlsList => _chls;
 
-        /// <summary>Number of entries in <see cref="ChlsList"/>.</summary>
-        public int ChlsCount => _chls.Count;
-
         protected override void Fields(FieldWalker w)
         {
             w.Bytes(1, ref _guid);
             w.Message(2, _chls);
         }
 
-        /// <summary>Builds a <see cref="ProtocStartConfirmResp"/>.</summary>
         public sealed class Builder : GeneratedBuilder<ProtocStartConfirmResp, Builder>
         {
-            /// <summary>Sets <see cref="ProtocStartConfirmResp.Guid"/>.</summary>
             public Builder SetGuid(ByteString value)
             {
                 return Set(1, ref Edit()._guid, value);
             }
 
-            /// <summary>Appends an entry to <see cref="ProtocStartConfirmResp.ChlsList"/>.</summary>
             public Builder AddChls(ConfirmChl value)
             {
                 return Add(Edit()._chls, value);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Google.ProtocolBuffers;
 using Google.ProtocolBuffers.Collections;
-using NetworkBase;
 
 // Plus requests that the queued commands send; each reply is named in its summary.
 namespace BTSPLUS
@@ -39,11 +38,7 @@ namespace BTSPLUS
         /// <summary>Number of the block, from 1.</summary>
         public uint BlockIndex => _blockIndex;
 
-        /// <summary>Number of blocks.</summary>
         public uint BlockCount => _blockCount;
-
-        /// <summary>This block.</summary>
-        public ByteString Data => _data;
 
         protected override void Fields(FieldWalker w)
         {
@@ -57,7 +52,6 @@ namespace BTSPLUS
             w.UInt32(8, ref _chlType);
         }
 
-        /// <summary>Builds a <see cref="TPacketPutFile"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketPutFile, Builder>
         {
             public uint FileType { get { return Peek()._fileType; } set { Set(1, ref Edit()._fileType, value); } }
@@ -87,7 +81,6 @@ namespace BTSPLUS
         /// <summary>The test's GUID.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -96,7 +89,6 @@ namespace BTSPLUS
             w.UInt32(2, _chNo);
         }
 
-        /// <summary>Builds a <see cref="TPacketStart"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStart, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -125,7 +117,6 @@ namespace BTSPLUS
             w.UInt32(2, ref _testId);
         }
 
-        /// <summary>Builds a <see cref="TPacketStartConfirm"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStartConfirm, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -146,7 +137,6 @@ namespace BTSPLUS
         /// <summary>GUID of the new steps.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>Channel ID.</summary>
         public uint ChNo => _chNo;
 
         protected override void Fields(FieldWalker w)
@@ -156,7 +146,6 @@ namespace BTSPLUS
             w.UInt32(3, ref _startStepID);
         }
 
-        /// <summary>Builds a <see cref="TPacketStepReset"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketStepReset, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -182,12 +171,6 @@ namespace BTSPLUS
         /// <summary>The move's GUID.</summary>
         public ByteString Guid => _guid;
 
-        /// <summary>Channel the test leaves.</summary>
-        public uint FromChNo => _fromChNo;
-
-        /// <summary>Channel the test goes to.</summary>
-        public uint ToChNo => _toChNo;
-
         protected override void Fields(FieldWalker w)
         {
             w.Bytes(1, ref _guid);
@@ -198,7 +181,6 @@ namespace BTSPLUS
             w.Bool(6, ref _isMoveAux);
         }
 
-        /// <summary>Builds a <see cref="TPacketMove"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketMove, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -233,9 +215,6 @@ namespace BTSPLUS
         /// <summary>Channel that goes on.</summary>
         public uint ChNo => _chNo;
 
-        /// <summary>Test ID of the history.</summary>
-        public uint HisTestID => _hisTestID;
-
         protected override void Fields(FieldWalker w)
         {
             w.Bytes(1, ref _guid);
@@ -249,7 +228,6 @@ namespace BTSPLUS
             w.Message(9, ref _lastDf);
         }
 
-        /// <summary>Builds a <see cref="TPacketESFileInfo"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketESFileInfo, Builder>
         {
             public ByteString Guid { get { return Peek()._guid; } set { Set(1, ref Edit()._guid, value); } }
@@ -278,11 +256,7 @@ namespace BTSPLUS
         private string _svrIP = string.Empty;
         private uint _stopType;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
-
-        /// <summary>0 to send the frames, otherwise a Network.CmdSendDBC.StopType.</summary>
-        public uint StopType => _stopType;
 
         protected override void Fields(FieldWalker w)
         {
@@ -293,7 +267,6 @@ namespace BTSPLUS
             w.UInt32(5, ref _stopType);
         }
 
-        /// <summary>Builds a <see cref="TPacketSetDbc"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketSetDbc, Builder>
         {
             public IList<uint> ChNoList => Edit()._chNo;
@@ -316,11 +289,7 @@ namespace BTSPLUS
         private readonly PopsicleList<uint> _chNo = new PopsicleList<uint>();
         private uint _itemCount;
 
-        /// <summary>Channel IDs.</summary>
         public IList<uint> ChNoList => _chNo;
-
-        /// <summary>Number of IDs searched.</summary>
-        public uint ItemCount => _itemCount;
 
         protected override void Fields(FieldWalker w)
         {
@@ -328,7 +297,6 @@ namespace BTSPLUS
             w.UInt32(2, ref _itemCount);
         }
 
-        /// <summary>Builds a <see cref="TPacketBmsSearch"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketBmsSearch, Builder>
         {
             public IList<uint> ChNoList => Edit()._chNo;

@@ -76,7 +76,6 @@ namespace BTSPLUS
         /// <summary>Actual pressure of each bed.</summary>
         public IList<float> RealPressList => _realPress;
 
-        /// <summary>Ambient temperatures.</summary>
         public IList<float> EnvTempList => _envTemp;
 
         /// <summary>Pressure-change flag of each bed.</summary>
@@ -94,10 +93,8 @@ namespace BTSPLUS
         /// <summary>Move-2 flag of each bed.</summary>
         public IList<uint> Move2List => _move2;
 
-        /// <summary>State of each fan.</summary>
         public IList<uint> FanStatusList => _fanStatus;
 
-        /// <summary>Needle-bed events.</summary>
         public IList<uint> NeedleBedEventList => _needleBedEvent;
 
         /// <summary>Auto status flag: Value 1 is on, anything else off.</summary>
@@ -303,356 +300,8 @@ namespace BTSPLUS
             w.Message(58, ref _pushPollReset);
         }
 
-        /// <summary>Builds a <see cref="TProtoMTWFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoMTWFix, Builder>
         {
-            /// <summary>Sets <see cref="TProtoMTWFix.FixLevel"/>.</summary>
-            public Builder SetFixLevel(uint value)
-            {
-                return Set(1, ref Edit()._fixLevel, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.SetPressList"/>.</summary>
-            public Builder AddSetPress(float value)
-            {
-                return Add(Edit()._setPress, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.RealPressList"/>.</summary>
-            public Builder AddRealPress(float value)
-            {
-                return Add(Edit()._realPress, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.EnvTempList"/>.</summary>
-            public Builder AddEnvTemp(float value)
-            {
-                return Add(Edit()._envTemp, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.PressChangeList"/>.</summary>
-            public Builder AddPressChange(uint value)
-            {
-                return Add(Edit()._pressChange, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.WorkFinishList"/>.</summary>
-            public Builder AddWorkFinish(uint value)
-            {
-                return Add(Edit()._workFinish, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.HeartList"/>.</summary>
-            public Builder AddHeart(uint value)
-            {
-                return Add(Edit()._heart, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.RunStatusList"/>.</summary>
-            public Builder AddRunStatus(uint value)
-            {
-                return Add(Edit()._runStatus, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.Move2List"/>.</summary>
-            public Builder AddMove2(uint value)
-            {
-                return Add(Edit()._move2, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.FanStatusList"/>.</summary>
-            public Builder AddFanStatus(uint value)
-            {
-                return Add(Edit()._fanStatus, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoMTWFix.NeedleBedEventList"/>.</summary>
-            public Builder AddNeedleBedEvent(uint value)
-            {
-                return Add(Edit()._needleBedEvent, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.AutoStatus"/>.</summary>
-            public Builder SetAutoStatus(UInt32Value value)
-            {
-                return Set(12, ref Edit()._autoStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FixShield"/>.</summary>
-            public Builder SetFixShield(UInt32Value value)
-            {
-                return Set(13, ref Edit()._fixShield, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SmokeAlarm"/>.</summary>
-            public Builder SetSmokeAlarm(UInt32Value value)
-            {
-                return Set(14, ref Edit()._smokeAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FixStatus"/>.</summary>
-            public Builder SetFixStatus(UInt32Value value)
-            {
-                return Set(15, ref Edit()._fixStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.Material"/>.</summary>
-            public Builder SetMaterial(UInt32Value value)
-            {
-                return Set(16, ref Edit()._material, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FixTempRange"/>.</summary>
-            public Builder SetFixTempRange(UInt32Value value)
-            {
-                return Set(17, ref Edit()._fixTempRange, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.Request"/>.</summary>
-            public Builder SetRequest(UInt32Value value)
-            {
-                return Set(18, ref Edit()._request, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.CaliTrigger"/>.</summary>
-            public Builder SetCaliTrigger(UInt32Value value)
-            {
-                return Set(19, ref Edit()._caliTrigger, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.CaliFinish"/>.</summary>
-            public Builder SetCaliFinish(UInt32Value value)
-            {
-                return Set(20, ref Edit()._caliFinish, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.PressErrStop"/>.</summary>
-            public Builder SetPressErrStop(UInt32Value value)
-            {
-                return Set(21, ref Edit()._pressErrStop, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.Forecast"/>.</summary>
-            public Builder SetForecast(UInt32Value value)
-            {
-                return Set(22, ref Edit()._forecast, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SpotCheckStart"/>.</summary>
-            public Builder SetSpotCheckStart(UInt32Value value)
-            {
-                return Set(23, ref Edit()._spotCheckStart, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SpotCheckResult"/>.</summary>
-            public Builder SetSpotCheckResult(UInt32Value value)
-            {
-                return Set(24, ref Edit()._spotCheckResult, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SpotCheckDoing"/>.</summary>
-            public Builder SetSpotCheckDoing(UInt32Value value)
-            {
-                return Set(25, ref Edit()._spotCheckDoing, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.TempHeartStop"/>.</summary>
-            public Builder SetTempHeartStop(UInt32Value value)
-            {
-                return Set(26, ref Edit()._tempHeartStop, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FixPolarity"/>.</summary>
-            public Builder SetFixPolarity(UInt32Value value)
-            {
-                return Set(27, ref Edit()._fixPolarity, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FixAbnormalAlarm"/>.</summary>
-            public Builder SetFixAbnormalAlarm(UInt32Value value)
-            {
-                return Set(28, ref Edit()._fixAbnormalAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.ParticleSmokeAlarm"/>.</summary>
-            public Builder SetParticleSmokeAlarm(UInt32Value value)
-            {
-                return Set(29, ref Edit()._particleSmokeAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.COSmokeAlarm"/>.</summary>
-            public Builder SetCOSmokeAlarm(UInt32Value value)
-            {
-                return Set(30, ref Edit()._coSmokeAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.AllowFeed"/>.</summary>
-            public Builder SetAllowFeed(UInt32Value value)
-            {
-                return Set(31, ref Edit()._allowFeed, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.VolCurCheck"/>.</summary>
-            public Builder SetVolCurCheck(UInt32Value value)
-            {
-                return Set(32, ref Edit()._volCurCheck, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.Fire1230"/>.</summary>
-            public Builder SetFire1230(UInt32Value value)
-            {
-                return Set(33, ref Edit()._fire1230, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FireSprayStart"/>.</summary>
-            public Builder SetFireSprayStart(UInt32Value value)
-            {
-                return Set(34, ref Edit()._fireSprayStart, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SysAirPressStatus"/>.</summary>
-            public Builder SetSysAirPressStatus(UInt32Value value)
-            {
-                return Set(35, ref Edit()._sysAirPressStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SmokeExhaustFanStatus"/>.</summary>
-            public Builder SetSmokeExhaustFanStatus(UInt32Value value)
-            {
-                return Set(36, ref Edit()._smokeExhaustFanStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.LightActivatStatus"/>.</summary>
-            public Builder SetLightActivatStatus(UInt32Value value)
-            {
-                return Set(37, ref Edit()._lightActivatStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.UrgentPoweroff"/>.</summary>
-            public Builder SetUrgentPoweroff(UInt32Value value)
-            {
-                return Set(38, ref Edit()._urgentPoweroff, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.NeedleBedStatus"/>.</summary>
-            public Builder SetNeedleBedStatus(UInt32Value value)
-            {
-                return Set(39, ref Edit()._needleBedStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.TrayStatus"/>.</summary>
-            public Builder SetTrayStatus(UInt32Value value)
-            {
-                return Set(40, ref Edit()._trayStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FireSpary"/>.</summary>
-            public Builder SetFireSpary(UInt32Value value)
-            {
-                return Set(41, ref Edit()._fireSpary, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FireSparyFault"/>.</summary>
-            public Builder SetFireSparyFault(UInt32Value value)
-            {
-                return Set(42, ref Edit()._fireSparyFault, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.ComStatus"/>.</summary>
-            public Builder SetComStatus(UInt32Value value)
-            {
-                return Set(43, ref Edit()._comStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.NeedleBedClose"/>.</summary>
-            public Builder SetNeedleBedClose(UInt32Value value)
-            {
-                return Set(44, ref Edit()._needleBedClose, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FireLevel"/>.</summary>
-            public Builder SetFireLevel(UInt32Value value)
-            {
-                return Set(45, ref Edit()._fireLevel, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.VolSuddenly"/>.</summary>
-            public Builder SetVolSuddenly(UInt32Value value)
-            {
-                return Set(46, ref Edit()._volSuddenly, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SingleCellTempAlarm"/>.</summary>
-            public Builder SetSingleCellTempAlarm(UInt32Value value)
-            {
-                return Set(47, ref Edit()._singleCellTempAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.MultiCellTempAlarm"/>.</summary>
-            public Builder SetMultiCellTempAlarm(UInt32Value value)
-            {
-                return Set(48, ref Edit()._multiCellTempAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.SingleCellEarlyTempAlarm"/>.</summary>
-            public Builder SetSingleCellEarlyTempAlarm(UInt32Value value)
-            {
-                return Set(49, ref Edit()._singleCellEarlyTempAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.FixAbnorStop"/>.</summary>
-            public Builder SetFixAbnorStop(UInt32Value value)
-            {
-                return Set(50, ref Edit()._fixAbnorStop, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.Move1"/>.</summary>
-            public Builder SetMove1(UInt32Value value)
-            {
-                return Set(51, ref Edit()._move1, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.TurnCap"/>.</summary>
-            public Builder SetTurnCap(UInt32Value value)
-            {
-                return Set(52, ref Edit()._turnCap, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.GlobalVolUp"/>.</summary>
-            public Builder SetGlobalVolUp(UInt32Value value)
-            {
-                return Set(53, ref Edit()._globalVolUp, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.AccessDoor"/>.</summary>
-            public Builder SetAccessDoor(UInt32Value value)
-            {
-                return Set(54, ref Edit()._accessDoor, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.TempChangeOK"/>.</summary>
-            public Builder SetTempChangeOK(UInt32Value value)
-            {
-                return Set(55, ref Edit()._tempChangeOK, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.PressChangeOK"/>.</summary>
-            public Builder SetPressChangeOK(UInt32Value value)
-            {
-                return Set(56, ref Edit()._pressChangeOK, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.PushPollInPlace"/>.</summary>
-            public Builder SetPushPollInPlace(UInt32Value value)
-            {
-                return Set(57, ref Edit()._pushPollInPlace, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoMTWFix.PushPollReset"/>.</summary>
-            public Builder SetPushPollReset(UInt32Value value)
-            {
-                return Set(58, ref Edit()._pushPollReset, value);
-            }
         }
     }
 
@@ -669,14 +318,8 @@ namespace BTSPLUS
             w.Message(1, _fix);
         }
 
-        /// <summary>Builds a <see cref="TProtoMTWStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoMTWStatus, Builder>
         {
-            /// <summary>Appends to <see cref="TProtoMTWStatus.FixList"/>.</summary>
-            public Builder AddFix(TProtoMTWFix value)
-            {
-                return Add(Edit()._fix, value);
-            }
         }
     }
 
@@ -839,188 +482,8 @@ namespace BTSPLUS
             w.Message(30, ref _fanStatus);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUStatusItem"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUStatusItem, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAUStatusItem.RunStatus"/>.</summary>
-            public Builder SetRunStatus(UInt32Value value)
-            {
-                return Set(1, ref Edit()._runStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.Request"/>.</summary>
-            public Builder SetRequest(UInt32Value value)
-            {
-                return Set(2, ref Edit()._request, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.WorkFinish"/>.</summary>
-            public Builder SetWorkFinish(UInt32Value value)
-            {
-                return Set(3, ref Edit()._workFinish, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.ReqStop"/>.</summary>
-            public Builder SetReqStop(UInt32Value value)
-            {
-                return Set(4, ref Edit()._reqStop, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.Move2"/>.</summary>
-            public Builder SetMove2(UInt32Value value)
-            {
-                return Set(5, ref Edit()._move2, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.SmokeAlarm1"/>.</summary>
-            public Builder SetSmokeAlarm1(UInt32Value value)
-            {
-                return Set(6, ref Edit()._smokeAlarm1, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.Material"/>.</summary>
-            public Builder SetMaterial(UInt32Value value)
-            {
-                return Set(7, ref Edit()._material, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixTempRange"/>.</summary>
-            public Builder SetFixTempRange(UInt32Value value)
-            {
-                return Set(8, ref Edit()._fixTempRange, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.PressAlarm"/>.</summary>
-            public Builder SetPressAlarm(UInt32Value value)
-            {
-                return Set(9, ref Edit()._pressAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.AllNG"/>.</summary>
-            public Builder SetAllNG(UInt32Value value)
-            {
-                return Set(10, ref Edit()._allNG, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.PressChange"/>.</summary>
-            public Builder SetPressChange(UInt32Value value)
-            {
-                return Set(11, ref Edit()._pressChange, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.AutoStatus"/>.</summary>
-            public Builder SetAutoStatus(UInt32Value value)
-            {
-                return Set(12, ref Edit()._autoStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.PowerCali"/>.</summary>
-            public Builder SetPowerCali(UInt32Value value)
-            {
-                return Set(13, ref Edit()._powerCali, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.TestingAddr"/>.</summary>
-            public Builder SetTestingAddr(UInt32Value value)
-            {
-                return Set(14, ref Edit()._testingAddr, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.BarCodeBind"/>.</summary>
-            public Builder SetBarCodeBind(UInt32Value value)
-            {
-                return Set(15, ref Edit()._barCodeBind, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixShield"/>.</summary>
-            public Builder SetFixShield(UInt32Value value)
-            {
-                return Set(16, ref Edit()._fixShield, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.SmokeAlarmOpp"/>.</summary>
-            public Builder SetSmokeAlarmOpp(UInt32Value value)
-            {
-                return Set(17, ref Edit()._smokeAlarmOpp, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixStatus"/>.</summary>
-            public Builder SetFixStatus(UInt32Value value)
-            {
-                return Set(18, ref Edit()._fixStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixTempRangeOpp"/>.</summary>
-            public Builder SetFixTempRangeOpp(UInt32Value value)
-            {
-                return Set(19, ref Edit()._fixTempRangeOpp, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.Heart"/>.</summary>
-            public Builder SetHeart(UInt32Value value)
-            {
-                return Set(20, ref Edit()._heart, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.Form5Verr"/>.</summary>
-            public Builder SetForm5Verr(UInt32Value value)
-            {
-                return Set(21, ref Edit()._form5Verr, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FireAlarm"/>.</summary>
-            public Builder SetFireAlarm(UInt32Value value)
-            {
-                return Set(22, ref Edit()._fireAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixDoorClose"/>.</summary>
-            public Builder SetFixDoorClose(UInt32Value value)
-            {
-                return Set(23, ref Edit()._fixDoorClose, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixOpen"/>.</summary>
-            public Builder SetFixOpen(UInt32Value value)
-            {
-                return Set(24, ref Edit()._fixOpen, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.WholeError"/>.</summary>
-            public Builder SetWholeError(UInt32Value value)
-            {
-                return Set(25, ref Edit()._wholeError, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.SmokeAlarm2"/>.</summary>
-            public Builder SetSmokeAlarm2(UInt32Value value)
-            {
-                return Set(26, ref Edit()._smokeAlarm2, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.MESFireAlarm"/>.</summary>
-            public Builder SetMESFireAlarm(UInt32Value value)
-            {
-                return Set(27, ref Edit()._mesFireAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FixReqSpray"/>.</summary>
-            public Builder SetFixReqSpray(UInt32Value value)
-            {
-                return Set(28, ref Edit()._fixReqSpray, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.TurnCap"/>.</summary>
-            public Builder SetTurnCap(UInt32Value value)
-            {
-                return Set(29, ref Edit()._turnCap, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAUStatusItem.FanStatus"/>.</summary>
-            public Builder SetFanStatus(UInt32Value value)
-            {
-                return Set(30, ref Edit()._fanStatus, value);
-            }
         }
     }
 
@@ -1052,32 +515,8 @@ namespace BTSPLUS
             w.UInt32(4, _locationAddr);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUFix, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAUFix.FixLevel"/>.</summary>
-            public Builder SetFixLevel(uint value)
-            {
-                return Set(1, ref Edit()._fixLevel, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUFix.StatusList"/>.</summary>
-            public Builder AddStatus(TProtoAUStatusItem value)
-            {
-                return Add(Edit()._status, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUFix.BarCodeList"/>.</summary>
-            public Builder AddBarCode(ByteString value)
-            {
-                return Add(Edit()._barCode, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUFix.LocationAddrList"/>.</summary>
-            public Builder AddLocationAddr(uint value)
-            {
-                return Add(Edit()._locationAddr, value);
-            }
         }
     }
 
@@ -1097,16 +536,13 @@ namespace BTSPLUS
         /// <summary>One entry per position.</summary>
         public IList<TProtoAUStatusItem> StatusList => _status;
 
-        /// <summary>Set pressures.</summary>
         public IList<float> SetPressList => _setPress;
 
-        /// <summary>Actual pressures.</summary>
         public IList<float> RealPressList => _realPress;
 
         /// <summary>Fixture the batteries came from.</summary>
         public IList<uint> FixComeFromList => _fixComeFrom;
 
-        /// <summary>Temperatures.</summary>
         public IList<float> TempList => _temp;
 
         protected override void Fields(FieldWalker w)
@@ -1119,44 +555,8 @@ namespace BTSPLUS
             w.Float(6, _temp);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUColdFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUColdFix, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAUColdFix.FixLevel"/>.</summary>
-            public Builder SetFixLevel(uint value)
-            {
-                return Set(1, ref Edit()._fixLevel, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUColdFix.StatusList"/>.</summary>
-            public Builder AddStatus(TProtoAUStatusItem value)
-            {
-                return Add(Edit()._status, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUColdFix.SetPressList"/>.</summary>
-            public Builder AddSetPress(float value)
-            {
-                return Add(Edit()._setPress, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUColdFix.RealPressList"/>.</summary>
-            public Builder AddRealPress(float value)
-            {
-                return Add(Edit()._realPress, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUColdFix.FixComeFromList"/>.</summary>
-            public Builder AddFixComeFrom(uint value)
-            {
-                return Add(Edit()._fixComeFrom, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUColdFix.TempList"/>.</summary>
-            public Builder AddTemp(float value)
-            {
-                return Add(Edit()._temp, value);
-            }
         }
     }
 
@@ -1169,7 +569,6 @@ namespace BTSPLUS
         /// <summary>Hot fixture levels.</summary>
         public IList<TProtoAUFix> FixList => _fix;
 
-        /// <summary>Cold fixture levels.</summary>
         public IList<TProtoAUColdFix> ColdFixList => _coldFix;
 
         protected override void Fields(FieldWalker w)
@@ -1178,20 +577,8 @@ namespace BTSPLUS
             w.Message(2, _coldFix);
         }
 
-        /// <summary>Builds a <see cref="TProtoAUStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAUStatus, Builder>
         {
-            /// <summary>Appends to <see cref="TProtoAUStatus.FixList"/>.</summary>
-            public Builder AddFix(TProtoAUFix value)
-            {
-                return Add(Edit()._fix, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAUStatus.ColdFixList"/>.</summary>
-            public Builder AddColdFix(TProtoAUColdFix value)
-            {
-                return Add(Edit()._coldFix, value);
-            }
         }
     }
 
@@ -1253,68 +640,8 @@ namespace BTSPLUS
             w.Message(10, ref _onlineDetection);
         }
 
-        /// <summary>Builds a <see cref="TProtoAirWhole"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAirWhole, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAirWhole.NearFireAlarm"/>.</summary>
-            public Builder SetNearFireAlarm(UInt32Value value)
-            {
-                return Set(1, ref Edit()._nearFireAlarm, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.FixAbnormal"/>.</summary>
-            public Builder SetFixAbnormal(UInt32Value value)
-            {
-                return Set(2, ref Edit()._fixAbnormal, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.WholeDoorStatus"/>.</summary>
-            public Builder SetWholeDoorStatus(UInt32Value value)
-            {
-                return Set(3, ref Edit()._wholeDoorStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.WholeHeart"/>.</summary>
-            public Builder SetWholeHeart(UInt32Value value)
-            {
-                return Set(4, ref Edit()._wholeHeart, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.WholeAutoState"/>.</summary>
-            public Builder SetWholeAutoState(UInt32Value value)
-            {
-                return Set(5, ref Edit()._wholeAutoState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.WholeProtect"/>.</summary>
-            public Builder SetWholeProtect(UInt32Value value)
-            {
-                return Set(6, ref Edit()._wholeProtect, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.SystemRun"/>.</summary>
-            public Builder SetSystemRun(UInt32Value value)
-            {
-                return Set(7, ref Edit()._systemRun, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.Mode"/>.</summary>
-            public Builder SetMode(UInt32Value value)
-            {
-                return Set(8, ref Edit()._mode, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.AlarmReset"/>.</summary>
-            public Builder SetAlarmReset(UInt32Value value)
-            {
-                return Set(9, ref Edit()._alarmReset, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirWhole.OnlineDetection"/>.</summary>
-            public Builder SetOnlineDetection(UInt32Value value)
-            {
-                return Set(10, ref Edit()._onlineDetection, value);
-            }
         }
     }
 
@@ -1354,13 +681,10 @@ namespace BTSPLUS
         /// <summary>Control type.</summary>
         public IList<uint> OptionTypeList => _optionType;
 
-        /// <summary>Error codes.</summary>
         public IList<uint> ErrCodeList => _errCode;
 
-        /// <summary>Negative air pressure.</summary>
         public IList<float> NegAirValueList => _negAirValue;
 
-        /// <summary>Ambient temperatures.</summary>
         public IList<float> EnvTempList => _envTemp;
 
         /// <summary>Cylinder fore in flag: Value 1 is on, anything else off.</summary>
@@ -1426,128 +750,8 @@ namespace BTSPLUS
             w.Message(20, ref _sprayRequest);
         }
 
-        /// <summary>Builds a <see cref="TProtoAirFix"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAirFix, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAirFix.FixLevel"/>.</summary>
-            public Builder SetFixLevel(uint value)
-            {
-                return Set(1, ref Edit()._fixLevel, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirFix.InTrayList"/>.</summary>
-            public Builder AddInTray(uint value)
-            {
-                return Add(Edit()._inTray, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirFix.HasTrayList"/>.</summary>
-            public Builder AddHasTray(uint value)
-            {
-                return Add(Edit()._hasTray, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirFix.OptionTypeList"/>.</summary>
-            public Builder AddOptionType(uint value)
-            {
-                return Add(Edit()._optionType, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirFix.ErrCodeList"/>.</summary>
-            public Builder AddErrCode(uint value)
-            {
-                return Add(Edit()._errCode, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirFix.NegAirValueList"/>.</summary>
-            public Builder AddNegAirValue(float value)
-            {
-                return Add(Edit()._negAirValue, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirFix.EnvTempList"/>.</summary>
-            public Builder AddEnvTemp(float value)
-            {
-                return Add(Edit()._envTemp, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.CylinderForeIn"/>.</summary>
-            public Builder SetCylinderForeIn(UInt32Value value)
-            {
-                return Set(8, ref Edit()._cylinderForeIn, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.CylinderBackIn"/>.</summary>
-            public Builder SetCylinderBackIn(UInt32Value value)
-            {
-                return Set(9, ref Edit()._cylinderBackIn, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.SmokeParticls"/>.</summary>
-            public Builder SetSmokeParticls(UInt32Value value)
-            {
-                return Set(10, ref Edit()._smokeParticls, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.SmokeScope"/>.</summary>
-            public Builder SetSmokeScope(UInt32Value value)
-            {
-                return Set(11, ref Edit()._smokeScope, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.DoorState"/>.</summary>
-            public Builder SetDoorState(UInt32Value value)
-            {
-                return Set(12, ref Edit()._doorState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.CylinderPowerState"/>.</summary>
-            public Builder SetCylinderPowerState(UInt32Value value)
-            {
-                return Set(13, ref Edit()._cylinderPowerState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.WzyAirState"/>.</summary>
-            public Builder SetWzyAirState(UInt32Value value)
-            {
-                return Set(14, ref Edit()._wzyAirState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.LowAirState"/>.</summary>
-            public Builder SetLowAirState(UInt32Value value)
-            {
-                return Set(15, ref Edit()._lowAirState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.HighAirState"/>.</summary>
-            public Builder SetHighAirState(UInt32Value value)
-            {
-                return Set(16, ref Edit()._highAirState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.IsTrayTop"/>.</summary>
-            public Builder SetIsTrayTop(UInt32Value value)
-            {
-                return Set(17, ref Edit()._isTrayTop, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.AutoState"/>.</summary>
-            public Builder SetAutoState(UInt32Value value)
-            {
-                return Set(18, ref Edit()._autoState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.LightState"/>.</summary>
-            public Builder SetLightState(UInt32Value value)
-            {
-                return Set(19, ref Edit()._lightState, value);
-            }
-
-            /// <summary>Sets <see cref="TProtoAirFix.SprayRequest"/>.</summary>
-            public Builder SetSprayRequest(UInt32Value value)
-            {
-                return Set(20, ref Edit()._sprayRequest, value);
-            }
         }
     }
 
@@ -1569,20 +773,8 @@ namespace BTSPLUS
             w.Message(2, _fix);
         }
 
-        /// <summary>Builds a <see cref="TProtoAirStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TProtoAirStatus, Builder>
         {
-            /// <summary>Sets <see cref="TProtoAirStatus.Whole"/>.</summary>
-            public Builder SetWhole(TProtoAirWhole value)
-            {
-                return Set(1, ref Edit()._whole, value);
-            }
-
-            /// <summary>Appends to <see cref="TProtoAirStatus.FixList"/>.</summary>
-            public Builder AddFix(TProtoAirFix value)
-            {
-                return Add(Edit()._fix, value);
-            }
         }
     }
 
@@ -1624,38 +816,8 @@ namespace BTSPLUS
             w.Message(5, ref _air);
         }
 
-        /// <summary>Builds a <see cref="TPacketPlcStatus"/>.</summary>
         public sealed class Builder : GeneratedBuilder<TPacketPlcStatus, Builder>
         {
-            /// <summary>Sets <see cref="TPacketPlcStatus.PlcType"/>.</summary>
-            public Builder SetPlcType(uint value)
-            {
-                return Set(1, ref Edit()._plcType, value);
-            }
-
-            /// <summary>Sets <see cref="TPacketPlcStatus.CommStatus"/>.</summary>
-            public Builder SetCommStatus(uint value)
-            {
-                return Set(2, ref Edit()._commStatus, value);
-            }
-
-            /// <summary>Sets <see cref="TPacketPlcStatus.MTW"/>.</summary>
-            public Builder SetMTW(TProtoMTWStatus value)
-            {
-                return Set(3, ref Edit()._mtw, value);
-            }
-
-            /// <summary>Sets <see cref="TPacketPlcStatus.AU"/>.</summary>
-            public Builder SetAU(TProtoAUStatus value)
-            {
-                return Set(4, ref Edit()._au, value);
-            }
-
-            /// <summary>Sets <see cref="TPacketPlcStatus.Air"/>.</summary>
-            public Builder SetAir(TProtoAirStatus value)
-            {
-                return Set(5, ref Edit()._air, value);
-            }
         }
     }
 }
