@@ -6,7 +6,6 @@ using Common;
 using Common.Cail;
 using Common.Cail.Calculate;
 using Common.NewCali;
-using Google.ProtocolBuffers;
 using Network;
 using NetworkBase;
 using Xunit;
@@ -87,34 +86,18 @@ namespace Network.Tests
         private List<CaliXWJPacket> HeardXwj(Action act)
         {
             List<CaliXWJPacket> heard = new List<CaliXWJPacket>();
-            Action<NetworkBase.Packet, IMessage> hear = (packet, message) =>
+            foreach (ProtocCali cali in _f.Heard((ushort)ProtoType.ProtocCali, 0, act).Select(h => h.Item2).OfType<ProtocCali>())
             {
                 CaliPacketZWJMsgTransmitResp frame = new CaliPacketZWJMsgTransmitResp();
-                if (message is ProtocCali cali && frame.Decode(cali.CaliValue.ToByteArray()) >= 0
-                    && frame.CmdIDEx2 == (ushort)CailEnum.CaliPacketZWJType.zwjtpMsgTransmit)
+                if (frame.Decode(cali.CaliValue.ToByteArray()) >= 0 && frame.CmdIDEx2 == (ushort)CailEnum.CaliPacketZWJType.zwjtpMsgTransmit)
                 {
                     byte[] buf = frame.GetXwjMsgBuffer();
                     CaliXWJPacket xwj = CaliPacketFactory.CreateXWJPrtclMsg((CailEnum.CaliXWJPacketType)buf[2], buf[0], buf[1]);
                     xwj.Decode(buf);
-                    lock (heard)
-                    {
-                        heard.Add(xwj);
-                    }
+                    heard.Add(xwj);
                 }
-            };
-            _f.Server.Requested += hear;
-            try
-            {
-                act();
             }
-            finally
-            {
-                _f.Server.Requested -= hear;
-            }
-            lock (heard)
-            {
-                return heard.ToList();
-            }
+            return heard;
         }
 
         [Fact]
@@ -613,12 +596,13 @@ namespace Network.Tests
             C.SendCaliXWJGetBaseInfo(Classic, ClassicID, 1, messages[0]);
             C.SendCaliXWJCheckDevStatus(Classic, ClassicID, 1, messages[1]);
             C.SendCaliXWJGetMeterValue(Classic, ClassicID, 1, messages[2]);
-            // A head left unanswered would hold the next one back for at least 1.6 s.
-            Assert.True(StandInFixture.Wait(() => replies.All(r => r.ReplyState == CaliCmdReplyMsg.ReplyStates.Success), 1));
+            Assert.True(StandInFixture.Wait(() => replies.All(r => r.ReplyState == CaliCmdReplyMsg.ReplyStates.Success)));
             foreach (CailMessage m in messages)
             {
-                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.CaliOk && ReferenceEquals(e.Msg1, m), 1));
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.CaliOk && ReferenceEquals(e.Msg1, m)));
             }
+            // Each went out once: a head left unanswered would have been sent again.
+            Assert.Equal(7, _f.Heard((ushort)ProtoType.ProtocCali, Classic, ClassicID).Count);
             Assert.Equal(2, replies[3].XwjID);
         }
 

@@ -96,7 +96,6 @@ namespace Network.Tests
             Channel shortMap = Chl(Plus, 3, 2, 8), a = Chl(Plus, 3, 2, 6), b = Chl(Plus, 3, 2, 7);
             Step step = CcStep();
             step.ListDbc.Add(new DBC { BusType = DBC.Type.CAN, BusIndex = 1 });
-            int from = _f.Server.Heard().Count;
             try
             {
                 // The step uses one CAN bus; the first channel maps an RS485 bus only.
@@ -113,7 +112,7 @@ namespace Network.Tests
                     Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.successSendStart && "bus".Equals(e.Parent)
                         && ((List<Channel>)e.Msg2).Select(c => c.ChlID).SequenceEqual(new[] { chl.ChlID })));
                 }
-                Assert.Equal(2, Heard(from, "req 518 ", "27/3").Count);
+                Assert.Equal(2, _f.Heard(518, Plus, 3).Count);
             }
             finally
             {
@@ -314,11 +313,11 @@ namespace Network.Tests
         public void ChannelControlGoesToTheChannelAtOnce()
         {
             Channel chl = Chl(Classic, 1, 1, 8);
-            int from = _f.Server.Heard().Count;
+            _f.Mark();
 
             _f.Client.SendChlCtrl(chl, 1);
 
-            Assert.True(StandInFixture.Wait(() => Heard(from, "req 220 ", "24/1").Contains("req 220 ProtocSendChlCtrl dev 24/1 unit 1 chl ChlID 8")));
+            Assert.True(StandInFixture.Wait(() => _f.Heard().Contains("req 220 ProtocSendChlCtrl dev 24/1 unit 1 chl ChlID 8")));
         }
 
         [Fact]
@@ -385,7 +384,6 @@ namespace Network.Tests
         public void AnUnansweredHeadIsSentOnceMoreThenDroppedBeforeItsDeviceGoesOn()
         {
             Channel start = Chl(Classic, 1, 2, 6), behind = Chl(Classic, 1, 2, 7), other = Chl(Series83, 2, 1, 3);
-            int from = _f.Server.Heard().Count;
             // The classic 82 start opens with its barcodes (request 214).
             _f.Server.SetUnanswered(214, true);
             try
@@ -397,12 +395,12 @@ namespace Network.Tests
 
                 // Another device's queue goes on while this one waits.
                 Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ResetStepResult && "other".Equals(e.Parent)));
-                Assert.Empty(Heard(from, "req 171 ", "24/1"));
+                Assert.Empty(_f.Heard(171, Classic, 1));
 
                 NetEvent timeOut = WaitEvent(NetEvent.type.StartTestTimeOut, start);
                 Assert.Equal("late", timeOut.Msg4);
                 Assert.Equal(new[] { start }, (List<Channel>)timeOut.Msg2);
-                Assert.Equal(2, Heard(from, "req 214 ", "24/1").Count);
+                Assert.Equal(2, _f.Heard(214, Classic, 1).Count);
             }
             finally
             {
@@ -410,7 +408,7 @@ namespace Network.Tests
             }
             // The next command of the device goes out once the head is dropped.
             Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ResetStepResult && "behind".Equals(e.Parent)));
-            List<string> heard = _f.Server.Heard().Skip(from).ToList();
+            List<string> heard = _f.Heard();
             Assert.True(heard.FindIndex(l => l.StartsWith("req 171 ") && l.Contains(" dev 24/1 ")) > heard.FindLastIndex(l => l.StartsWith("req 214 ") && l.Contains(" dev 24/1 ")));
         }
 
@@ -418,17 +416,16 @@ namespace Network.Tests
         public void AReplyToAnotherCommandLeavesTheHeadInItsStage()
         {
             Channel moveFrom = Chl(Classic, 1, 2, 8), moveTo = Chl(Classic, 1, 2, 2);
-            int from = _f.Server.Heard().Count;
             // The move's stage after its stop: the copy of the source's map (request 176).
             _f.Server.SetUnanswered(176, true);
             try
             {
                 _f.Mark();
                 _f.Client.SendMoveChl(moveFrom, moveTo, false);
-                Assert.True(StandInFixture.Wait(() => Heard(from, "req 176 ", "24/1").Count == 1));
+                Assert.True(StandInFixture.Wait(() => _f.Heard(176, Classic, 1).Count == 1));
                 // A stop reply while a move is queued is matched against the move's stop stage.
                 _f.Client.SendStopAll(Classic, 1, false);
-                Assert.True(StandInFixture.Wait(() => Heard(from, "req 10 ", "24/1").Count == 2));
+                Assert.True(StandInFixture.Wait(() => _f.Heard(10, Classic, 1).Count == 2));
             }
             finally
             {
@@ -436,8 +433,8 @@ namespace Network.Tests
             }
             Assert.NotNull(WaitEvent(NetEvent.type.MoveSuccess, moveTo));
             // The map is read again only after the copy was answered (on its resend).
-            Assert.Equal(2, Heard(from, "req 176 ", "24/1").Count);
-            List<string> heard = _f.Server.Heard().Skip(from).ToList();
+            Assert.Equal(2, _f.Heard(176, Classic, 1).Count);
+            List<string> heard = _f.Heard();
             Assert.True(heard.FindIndex(l => l.StartsWith("req 98 ") && l.Contains(" dev 24/1 ")) > heard.FindLastIndex(l => l.StartsWith("req 176 ")));
         }
 
@@ -445,7 +442,6 @@ namespace Network.Tests
         public void AFailedStageDropsTheRestOfItsCommandAndTheQueueGoesOn()
         {
             Channel start = Chl(Series83, 2, 1, 4), behind = Chl(Series83, 2, 1, 5);
-            int from = _f.Server.Heard().Count;
             // Both commands send their steps (request 171).
             _f.Server.SetFailing(171, true);
             try
@@ -462,8 +458,8 @@ namespace Network.Tests
             {
                 _f.Server.SetFailing(171, false);
             }
-            Assert.Empty(Heard(from, "req 235 ", "25/2"));
-            Assert.Empty(Heard(from, "req 183 ", "25/2"));
+            Assert.Empty(_f.Heard(235, Series83, 2));
+            Assert.Empty(_f.Heard(183, Series83, 2));
         }
 
         private void ResetStepReportsTheResult(Channel chl)
@@ -587,15 +583,6 @@ namespace Network.Tests
             Running(chls);
             _f.Client.SendStop(chls.ToList(), false);
             Assert.True(StandInFixture.Wait(() => chls.All(c => c.WorkTypee == WorkType.type.Stop)));
-        }
-
-        /// <summary>
-        /// The requests heard since the index from that start with the prefix and name the
-        /// device ("type/id").
-        /// </summary>
-        private List<string> Heard(int from, string prefix, string dev)
-        {
-            return _f.Server.Heard().Skip(from).Where(l => l.StartsWith(prefix) && l.Contains(" dev " + dev + " ")).ToList();
         }
 
         /// <summary>

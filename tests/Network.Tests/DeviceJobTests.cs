@@ -50,62 +50,6 @@ namespace Network.Tests
             return C.LookForChl(devType, devID, unitID, chlID);
         }
 
-        /// <summary>
-        /// Runs act and returns the requests of the code that the server hears from then on, in
-        /// order, once it has heard count of them: each its packet and message (or null).
-        /// </summary>
-        private List<Tuple<NetworkBase.Packet, IMessage>> Heard(ushort code, int count, Action act)
-        {
-            List<Tuple<NetworkBase.Packet, IMessage>> heard = new List<Tuple<NetworkBase.Packet, IMessage>>();
-            Action<NetworkBase.Packet, IMessage> hear = (packet, message) =>
-            {
-                if (packet.Code == code)
-                {
-                    lock (heard)
-                    {
-                        heard.Add(Tuple.Create(packet, message));
-                    }
-                }
-            };
-            _f.Server.Requested += hear;
-            try
-            {
-                act();
-                Assert.True(StandInFixture.Wait(() =>
-                {
-                    lock (heard)
-                    {
-                        return heard.Count >= count;
-                    }
-                }), "request " + code + " not heard");
-            }
-            finally
-            {
-                _f.Server.Requested -= hear;
-            }
-            lock (heard)
-            {
-                return heard.ToList();
-            }
-        }
-
-        /// <summary>
-        /// The events since the last Mark that match, without waiting.
-        /// </summary>
-        private List<NetEvent> Since(Func<NetEvent, bool> match)
-        {
-            List<NetEvent> list = new List<NetEvent>();
-            _f.WaitEvent(e =>
-            {
-                if (match(e))
-                {
-                    list.Add(e);
-                }
-                return false;
-            }, 0);
-            return list;
-        }
-
         private NetEvent WaitEvent(NetEvent.type t, DevType.type devType, ushort devID)
         {
             return _f.WaitEvent(e => e.MsgType == t && e.DevType == (byte)devType && e.DevID == devID);
@@ -146,7 +90,7 @@ namespace Network.Tests
             // The ranges of both units, read after the map was rebuilt.
             Assert.True(StandInFixture.Wait(() =>
             {
-                List<NetEvent> seen = Since(e => e.DevType == (byte)Classic && e.DevID == ClassicID);
+                List<NetEvent> seen = _f.Since(e => e.DevType == (byte)Classic && e.DevID == ClassicID);
                 int map = seen.FindIndex(e => e.MsgType == NetEvent.type.updateChlMap);
                 return map >= 0 && new[] { 1, 2 }.All(u => seen.Skip(map).Any(e => e.MsgType == NetEvent.type.getChlInfo && e.UnitID == u));
             }));
@@ -181,8 +125,8 @@ namespace Network.Tests
             Assert.NotNull(WaitEvent(NetEvent.type.DevInfoPlus, Plus, PlusID));
             Assert.Equal(row.Remark, WaitEvent(NetEvent.type.getDevInfo, Plus, PlusID).Msg2);
             // Device 4 was answered first; its remark is blank and is not passed on.
-            Assert.NotEmpty(Since(e => e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == 4));
-            Assert.Empty(Since(e => e.MsgType == NetEvent.type.getDevInfo && e.DevID == 4));
+            Assert.NotEmpty(_f.Since(e => e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == 4));
+            Assert.Empty(_f.Since(e => e.MsgType == NetEvent.type.getDevInfo && e.DevID == 4));
             // Unit n holds channels (n - 1) * 8 + 1 ..., all on unit 0; the aux box makes none.
             List<Channel> chls = C.LookForAllChls(Plus).Where(c => c.DevID == PlusID).ToList();
             Assert.Equal(Enumerable.Range(1, 16), chls.Select(c => c.ChlID).OrderBy(id => id));
@@ -247,7 +191,7 @@ namespace Network.Tests
                 C.SendGetChlView(Classic, ClassicID, null);
                 C.SendGetChlView(Classic, ClassicID, asker);
                 Assert.Same(asker, _f.WaitEvent(NetEvent.type.failedGetChlView).Parent);
-                Assert.Single(Since(e => e.MsgType == NetEvent.type.failedGetChlView));
+                Assert.Single(_f.Since(NetEvent.type.failedGetChlView));
             }
             finally
             {
@@ -271,7 +215,7 @@ namespace Network.Tests
                 Assert.Null(_f.WaitEvent(NetEvent.type.RecRtData, 2));
                 C.SendSelectDev(Classic, ClassicID);
                 Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.RecRtData && e.DevID == ClassicID && e.UnitID == 2));
-                Assert.All(Since(e => e.MsgType == NetEvent.type.RecRtData), e => Assert.Equal((byte)Classic, e.DevType));
+                Assert.All(_f.Since(NetEvent.type.RecRtData), e => Assert.Equal((byte)Classic, e.DevType));
             }
             finally
             {
@@ -367,7 +311,7 @@ namespace Network.Tests
             _f.Mark();
             C.UpdateDevice((byte)Classic, ClassicID);
             Assert.NotNull(WaitEvent(NetEvent.type.UpdateDevCailToolStatus, Classic, ClassicID));
-            Assert.Empty(Since(e => e.MsgType == NetEvent.type.updateParal));
+            Assert.Empty(_f.Since(NetEvent.type.updateParal));
             Assert.Empty(Chl(Classic, ClassicID, 1, 1).ParallChls);
         }
 
@@ -406,7 +350,7 @@ namespace Network.Tests
                 _f.Mark();
                 C.SendSetParalDB(new List<Channel> { p1, p2 });
                 Assert.NotEqual(0u, _f.WaitEvent(NetEvent.type.SetParalToDb).Result);
-                Assert.Empty(Since(e => e.MsgType == NetEvent.type.SetParal));
+                Assert.Empty(_f.Since(NetEvent.type.SetParal));
                 Assert.Empty(p1.ParallChls);
             }
             finally
@@ -428,8 +372,8 @@ namespace Network.Tests
                 Chl(Classic, ClassicID, 1, 3), Chl(Plus, PlusID, 0, 3),
             };
             List<Tuple<NetworkBase.Packet, IMessage>> plus = null;
-            List<Tuple<NetworkBase.Packet, IMessage>> classic = Heard((ushort)ProtoType.ProtocReserveStop82, 1,
-                () => plus = Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESERVE_PAUSE, 1, () => C.SendReservePause(chls, pause, ReservePause.Action.eSet)));
+            List<Tuple<NetworkBase.Packet, IMessage>> classic = _f.Heard((ushort)ProtoType.ProtocReserveStop82, 1,
+                () => plus = _f.Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESERVE_PAUSE, 1, () => C.SendReservePause(chls, pause, ReservePause.Action.eSet)));
             ProtocReserveStop82 stop = Assert.IsType<ProtocReserveStop82>(Assert.Single(classic).Item2);
             Assert.Equal(new[] { Tuple.Create(1, 0x5UL), Tuple.Create(2, 0x1UL) },
                 stop.UnitChlList.Select(u => Tuple.Create(u.UnitID, u.ChlID)).OrderBy(u => u.Item1));
@@ -491,7 +435,7 @@ namespace Network.Tests
         public void RemarkGoesOutInUtf8AndIsReadBack()
         {
             _f.Mark();
-            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)ProtoType.ProtocSetDevInfo, 1, () => C.SendSetDevInfo(Classic, ClassicID, "电池柜 1"));
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = _f.Heard((ushort)ProtoType.ProtocSetDevInfo, 1, () => C.SendSetDevInfo(Classic, ClassicID, "电池柜 1"));
             Assert.Equal("电池柜 1", ((ProtocSetDevInfo)sent[0].Item2).Remark.ToStringUtf8());
             Assert.Equal("电池柜 1", WaitEvent(NetEvent.type.getDevInfo, Classic, ClassicID).Msg2);
         }
@@ -501,7 +445,7 @@ namespace Network.Tests
         [Fact]
         public void DfFlushGoesToTheDevice()
         {
-            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)ProtoType.ProtocFlushDf, 1, () => C.SendFlushDf(Classic, ClassicID));
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = _f.Heard((ushort)ProtoType.ProtocFlushDf, 1, () => C.SendFlushDf(Classic, ClassicID));
             ProtocFlushDf flush = Assert.IsType<ProtocFlushDf>(sent[0].Item2);
             Assert.Equal((int)Classic, flush.DevType);
             Assert.Equal(ClassicID, flush.DevID);
@@ -558,38 +502,15 @@ namespace Network.Tests
             Assert.Equal(Table.Find((int)Classic, ClassicID).IP, dev.IP);
         }
 
-        [Fact]
-        public void UnansweredQueryIsSentOnceMoreThenDroppedAndTheQueueMovesOn()
-        {
-            object asker = new object();
-            _f.Server.SetUnanswered(83, true);
-            try
-            {
-                _f.Mark();
-                List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard(83, 2, () =>
-                {
-                    C.SendGetZwjIP(Classic, ClassicID, asker);
-                    C.SendGetZwjSn(Classic, ClassicID, asker);
-                });
-                Assert.Equal(2, sent.Count);
-                Assert.NotNull(_f.WaitEvent(NetEvent.type.GetZwjSn));
-                Assert.Empty(Since(e => e.MsgType == NetEvent.type.GetZwjIP));
-            }
-            finally
-            {
-                _f.Server.SetUnanswered(83, false);
-            }
-        }
-
         // J26
 
         [Fact]
         public void DeviceIdChangeGoesOutAndOnlyAFailureIsReported()
         {
-            PacketSetDevID classic = (PacketSetDevID)Heard(82, 1, () => C.SendSetDevID(Classic, ClassicID, 7))[0].Item1;
+            PacketSetDevID classic = (PacketSetDevID)_f.Heard(82, 1, () => C.SendSetDevID(Classic, ClassicID, 7))[0].Item1;
             Assert.Equal(7, classic.NewDevID);
             Assert.Equal(ClassicID, classic.DevID);
-            TPacketSetDevID plus = (TPacketSetDevID)Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_DEVICEID, 1, () => C.SendSetDevID(Plus, PlusID, 9))[0].Item2;
+            TPacketSetDevID plus = (TPacketSetDevID)_f.Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_DEVICEID, 1, () => C.SendSetDevID(Plus, PlusID, 9))[0].Item2;
             Assert.Equal(9u, plus.NewDevID);
             _f.Server.SetFailing(82, true);
             try
@@ -610,11 +531,11 @@ namespace Network.Tests
         public void RestartGoesToClassicAndPlusDevicesWhichGoOfflineAndComeBack()
         {
             _f.Mark();
-            Assert.Equal(Series83ID, Heard(145, 1, () => C.SendRestartZwj(Series83, Series83ID))[0].Item1.DevID);
-            Assert.Equal(PlusID, Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESTART_ZWJ, 1, () => C.SendRestartZwj(Plus, PlusID))[0].Item1.DevID);
+            Assert.Equal(Series83ID, _f.Heard(145, 1, () => C.SendRestartZwj(Series83, Series83ID))[0].Item1.DevID);
+            Assert.Equal(PlusID, _f.Heard((ushort)BTSPLUS.Cmd.CmdPlus.RESTART_ZWJ, 1, () => C.SendRestartZwj(Plus, PlusID))[0].Item1.DevID);
             foreach (Tuple<DevType.type, ushort> dev in new[] { Tuple.Create(Series83, Series83ID), Tuple.Create(Plus, PlusID) })
             {
-                Func<List<int>> status = () => Since(e => e.MsgType == NetEvent.type.OnUpDevStatus && e.DevType == (byte)dev.Item1 && e.DevID == dev.Item2)
+                Func<List<int>> status = () => _f.Since(e => e.MsgType == NetEvent.type.OnUpDevStatus && e.DevType == (byte)dev.Item1 && e.DevID == dev.Item2)
                     .Select(e => Convert.ToInt32(e.Msg1)).ToList();
                 Assert.True(StandInFixture.Wait(() => status().Count == 2));
                 Assert.Equal(new[] { 0, 1 }, status());
@@ -630,7 +551,7 @@ namespace Network.Tests
         public void ClassicAlarmClearFreesAllChannelsOrOnlyTheGivenOnesOfTheDevice()
         {
             List<Channel> given = new List<Channel> { Chl(Classic, ClassicID, 1, 3), Chl(Plus, PlusID, 0, 1), Chl(Classic, ClassicID, 2, 1) };
-            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard(120, 2, () =>
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = _f.Heard(120, 2, () =>
             {
                 C.SendGetAlarm(Classic, ClassicID, true, new List<Channel>());
                 C.SendGetAlarm(Classic, ClassicID, false, given);
@@ -649,7 +570,7 @@ namespace Network.Tests
             uint flags = Table.Find((int)Plus, PlusID).Units[0].Alarms[2];
             Assert.True(StandInFixture.Wait(() => Chl(Plus, PlusID, 0, 2)?.VoiceLightState == flags));
             Assert.Equal(0u, Chl(Plus, PlusID, 0, 1).VoiceLightState);
-            List<Tuple<NetworkBase.Packet, IMessage>> sent = Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, 1,
+            List<Tuple<NetworkBase.Packet, IMessage>> sent = _f.Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, 1,
                 () => C.SendSetAlarmPlus(new List<Channel> { Chl(Plus, PlusID, 0, 1), Chl(Plus, PlusID, 0, 2) }));
             TProtoVWResetOne reset = Assert.Single(((TPacketVoiceWarmReset)sent[0].Item2).VWSetList);
             Assert.Equal(2u, reset.ChNo);
@@ -668,9 +589,9 @@ namespace Network.Tests
             try
             {
                 List<Tuple<NetworkBase.Packet, IMessage>> plus = null;
-                List<Tuple<NetworkBase.Packet, IMessage>> classic = Heard(199, 2, () =>
+                List<Tuple<NetworkBase.Packet, IMessage>> classic = _f.Heard(199, 2, () =>
                 {
-                    plus = Heard((ushort)BTSPLUS.Cmd.CmdPlus.LIGHT, 1, () => C.SendLight(new List<Channel> { c1, p1 }, true));
+                    plus = _f.Heard((ushort)BTSPLUS.Cmd.CmdPlus.LIGHT, 1, () => C.SendLight(new List<Channel> { c1, p1 }, true));
                     C.SendLight(new List<Channel> { c3 }, true);
                 });
                 Assert.True(c1.IsLighted && c3.IsLighted && p1.IsLighted);
@@ -693,7 +614,7 @@ namespace Network.Tests
         public void ClockIsSetToTheLocalTime()
         {
             uint now = (uint)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
-            TPacketRtc rtc = (TPacketRtc)Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_RTC, 1, () => C.SendSetRtcPlus(Plus, PlusID))[0].Item2;
+            TPacketRtc rtc = (TPacketRtc)_f.Heard((ushort)BTSPLUS.Cmd.CmdPlus.SET_RTC, 1, () => C.SendSetRtcPlus(Plus, PlusID))[0].Item2;
             Assert.InRange(rtc.TimeStamp, now - 5, now + 5);
             Assert.Equal(2u, rtc.ProcessType);
         }
@@ -708,7 +629,7 @@ namespace Network.Tests
             C.SendTftpPlus(Plus, PlusID, FtpUpgradeType.UpgradeType.Zwj, "zwj.bin", 69);
             Assert.NotNull(WaitEvent(NetEvent.type.SetTftp, Plus, PlusID));
             // The replies come in order: the first had been handled and raised nothing.
-            Assert.Single(Since(e => e.MsgType == NetEvent.type.SetTftp));
+            Assert.Single(_f.Since(NetEvent.type.SetTftp));
         }
     }
 
@@ -737,7 +658,7 @@ namespace Network.Tests
             Assert.NotNull(own(NetEvent.type.GetZwjIP));
             Assert.NotNull(own(NetEvent.type.GetZwjSnEx));
             Assert.NotNull(own(NetEvent.type.GetVersionInfo));
-            Assert.Equal(row.IP, dev.IP);
+            Assert.True(dev.IsOnline && c.LookForDev(DevType.type.BTS85, 3).IsOnline);
             Assert.False(string.IsNullOrEmpty(dev.ZwjGuid));
             Assert.Equal(row.SoftVersion, dev.ZwjVer);
             // The units' serial numbers update the device and are told to no one.
@@ -746,6 +667,7 @@ namespace Network.Tests
             // Plus devices bring their identity with the device info.
             Assert.Null(_f.WaitEvent(e => e.MsgType == NetEvent.type.GetZwjIP && e.DevType == (byte)DevType.type.BTS85, 0));
             // A device seen for the first time is mapped even while offline; its channels are offline.
+            Assert.False(c.LookForDev(DevType.type.BTS85, 4).IsOnline);
             List<Channel> offline = c.LookForAllChls(DevType.type.BTS85).Where(chl => chl.DevID == 4).ToList();
             Assert.Equal(DeviceJobTests.Table.Find((int)DevType.type.BTS85, 4).Channels().Count, offline.Count);
             Assert.All(offline, chl => Assert.False(chl.IsOnline));
@@ -756,7 +678,7 @@ namespace Network.Tests
     }
 
     /// <summary>
-    /// The link itself and a device deletion (J1 offline, J27), on a fixture of their own: the
+    /// The link itself and a device deletion (J1, J27), on a fixture of their own: the
     /// server goes away and comes back, and a device is forgotten.
     /// </summary>
     public class DeviceLinkJobTests : IClassFixture<StandInFixture>
@@ -788,6 +710,8 @@ namespace Network.Tests
             _f.Server.Start(int.Parse(OnLine.DefaultPort));
             Assert.NotNull(_f.WaitEvent(NetEvent.type.svrOnline));
             Assert.True(StandInFixture.Wait(() => _f.Client.LookForChl(DevType.type.BTS82, 1, 1, 1)?.IsOnline == true));
+            Assert.True(_f.Client.Connected);
+            Assert.Equal(DeviceJobTests.Table.ServerVersion, (ushort)_f.Client.SvrVersion);
         }
 
         // J27

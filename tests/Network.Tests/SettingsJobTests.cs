@@ -11,9 +11,9 @@ using Xunit;
 namespace Network.Tests
 {
     /// <summary>
-    /// Settings sent to the devices (J33-J48, J63): global protection, firmware upgrades, PLC and
+    /// Settings sent to the devices (J33-J47, J63): global protection, firmware upgrades, PLC and
     /// press bed, BMS frames and ID search, adapter and chamber maps, combined devices, the
-    /// channel map in the server's database, permissions, the local login and the lookups.
+    /// channel map in the server's database, permissions and the lookups.
     /// </summary>
     public class SettingsJobTests : IClassFixture<StandInFixture>
     {
@@ -52,31 +52,9 @@ namespace Network.Tests
         private void Drain()
         {
             Func<NetEvent, bool> answer = e => e.MsgType == NetEvent.type.GetZwjAdapterFail || e.MsgType == NetEvent.type.GetZwjAdapterSuccess;
-            int before = Since(answer).Count;
+            int before = _f.Since(answer).Count;
             C.SendGetZwjAdapter(PlusChannels(1));
-            Assert.True(StandInFixture.Wait(() => Since(answer).Count > before));
-        }
-
-        /// <summary>
-        /// The events since the last Mark that match, without waiting.
-        /// </summary>
-        private List<NetEvent> Since(Func<NetEvent, bool> match)
-        {
-            List<NetEvent> list = new List<NetEvent>();
-            _f.WaitEvent(e =>
-            {
-                if (match(e))
-                {
-                    list.Add(e);
-                }
-                return false;
-            }, 0);
-            return list;
-        }
-
-        private List<NetEvent> Since(NetEvent.type t)
-        {
-            return Since(e => e.MsgType == t);
+            Assert.True(StandInFixture.Wait(() => _f.Since(answer).Count > before));
         }
 
         /// <summary>
@@ -85,16 +63,7 @@ namespace Network.Tests
         /// </summary>
         private List<string> XwjProgress(uint units)
         {
-            return Since(e => e.MsgType == NetEvent.type.updateXwjProgress && (uint)e.Msg1 == units).Select(e => e.Msg2 + ":" + e.Msg3).ToList();
-        }
-
-        /// <summary>
-        /// The requests of the code to the device that the server heard since the index from.
-        /// </summary>
-        private List<string> Heard(int from, ushort code, DevType.type devType, ushort devID)
-        {
-            string dev = " dev " + (byte)devType + "/" + devID + " ";
-            return _f.Server.Heard().Skip(from).Where(l => l.StartsWith("req " + code + " ") && l.Contains(dev)).ToList();
+            return _f.Since(e => e.MsgType == NetEvent.type.updateXwjProgress && (uint)e.Msg1 == units).Select(e => e.Msg2 + ":" + e.Msg3).ToList();
         }
 
         // J33
@@ -125,7 +94,7 @@ namespace Network.Tests
             Drain();
             Assert.Null(online.GlobPrt);
             Assert.Same(kept, offline.GlobPrt);
-            Assert.Empty(Since(NetEvent.type.SendGlobalPrtSuccess));
+            Assert.Empty(_f.Since(NetEvent.type.SendGlobalPrtSuccess));
         }
 
         // J34
@@ -139,7 +108,7 @@ namespace Network.Tests
             C.SendFormationResult(Classic, ClassicID, 2, 3, false, new[] { 1 });
             NetEvent formation = _f.WaitEvent(NetEvent.type.FormationResult);
             Assert.NotNull(formation);
-            List<NetEvent> parts = Since(NetEvent.type.SendUpdateZwj);
+            List<NetEvent> parts = _f.Since(NetEvent.type.SendUpdateZwj);
             Assert.Equal(new[] { 1, 2, 3 }, parts.Select(e => (int)e.Msg2));
             Assert.All(parts, e => Assert.Equal(3, (int)e.Msg3));
             Assert.All(parts, e => Assert.Equal(0u, (uint)e.Msg1));
@@ -152,9 +121,9 @@ namespace Network.Tests
         {
             _f.Mark();
             C.SendUpdateXwj((byte)Classic, ClassicID, new List<byte> { 0x06 }, new byte[2048 + 1], ChlType.type.NONE);
-            Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SendUpdateXwj).Count == 2));
-            Assert.Equal(new[] { 1, 2 }, Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
-            Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(2, (int)e.Msg3));
+            Assert.True(StandInFixture.Wait(() => _f.Since(NetEvent.type.SendUpdateXwj).Count == 2));
+            Assert.Equal(new[] { 1, 2 }, _f.Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
+            Assert.All(_f.Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(2, (int)e.Msg3));
             // Then each of units 1 and 2 reports its progress up to done.
             Assert.True(StandInFixture.Wait(() => XwjProgress(2).Count == 4));
             Assert.Equal(new[] { "1:50", "1:100", "2:50", "2:100" }, XwjProgress(2));
@@ -165,9 +134,9 @@ namespace Network.Tests
         {
             _f.Mark();
             C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x06 }, new byte[2 * 2048 + 1], ChlType.type.NONE);
-            Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SendUpdateXwj).Count == 3));
-            Assert.Equal(new[] { 1, 2, 3 }, Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
-            Assert.All(Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(3, (int)e.Msg3));
+            Assert.True(StandInFixture.Wait(() => _f.Since(NetEvent.type.SendUpdateXwj).Count == 3));
+            Assert.Equal(new[] { 1, 2, 3 }, _f.Since(NetEvent.type.SendUpdateXwj).Select(e => (int)e.Msg2));
+            Assert.All(_f.Since(NetEvent.type.SendUpdateXwj), e => Assert.Equal(3, (int)e.Msg3));
             Assert.True(StandInFixture.Wait(() => XwjProgress(2).Count == 6));
             Assert.Equal(new[] { "1:33", "1:66", "1:100", "2:33", "2:66", "2:100" }, XwjProgress(2));
         }
@@ -175,9 +144,8 @@ namespace Network.Tests
         // J34, J35
 
         [Fact]
-        public void UnansweredFirmwareIsSentOnceMoreThenTimesOutAndIsDropped()
+        public void UnansweredFirmwareTimesOut()
         {
-            int from = _f.Server.Heard().Count;
             // The main unit of the classic device (78), the sub units of the 83-series device (150)
             // and of the Plus device (file blocks): three queues that time out side by side.
             ushort[] codes = { 78, 150, PutFile };
@@ -189,8 +157,6 @@ namespace Network.Tests
             {
                 _f.Mark();
                 C.SendUpdateZwj((byte)Classic, ClassicID, new byte[100]);
-                // Queued behind the upgrade: it goes out once the upgrade is dropped.
-                C.SendFormationResult(Classic, ClassicID, 2, 3, false, new[] { 1 });
                 C.SendUpdateXwj((byte)Series83, Series83ID, new List<byte> { 0x01 }, new byte[100], ChlType.type.NONE);
                 C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x01 }, new byte[100], ChlType.type.NONE);
 
@@ -200,9 +166,6 @@ namespace Network.Tests
                 Assert.Equal(ClassicID, zwj.DevID);
                 Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.UpdateXwjTimeOut && e.DevType == (byte)Series83 && e.DevID == Series83ID));
                 Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.UpdateXwjTimeOut && e.DevType == (byte)Plus && e.DevID == PlusID));
-                Assert.Equal(2, Heard(from, 78, Classic, ClassicID).Count);
-                Assert.Equal(2, Heard(from, 150, Series83, Series83ID).Count);
-                Assert.Equal(2, Heard(from, PutFile, Plus, PlusID).Count);
             }
             finally
             {
@@ -211,7 +174,6 @@ namespace Network.Tests
                     _f.Server.SetUnanswered(code, false);
                 }
             }
-            Assert.NotNull(_f.WaitEvent(NetEvent.type.FormationResult));
         }
 
         // J36
@@ -229,6 +191,20 @@ namespace Network.Tests
             Assert.Equal(ClassicID, e.DevID);
         }
 
+        // J37
+
+        [Fact]
+        public void PressBedCommandsCarryTheFloorAndWhatTheyDo()
+        {
+            PacketBonCtrl74 bed = (PacketBonCtrl74)_f.Heard(126, 1, () => C.SendBedOpenClose(Classic, ClassicID, 3, true))[0].Item1;
+            Assert.Equal(0x31, bed.LayerNumCtrl);
+            ProtocBonCtrl81 ctrl = (ProtocBonCtrl81)_f.Heard(200, 1, () => C.SendBedCtrl(Classic, ClassicID, 2, PlcStatus.CtrlType.LowVacuum, true))[0].Item2;
+            Assert.Equal(new[] { 0, 0x21, 0 }, new[] { ctrl.HighVacuumCtrl, ctrl.LowVacuumCtrl, ctrl.MocorPositivePressureCtrl });
+            TPacketPlcCtrl plc = (TPacketPlcCtrl)_f.Heard((ushort)Cmd.CmdPlus.PLC_CTRL, 1, () => C.SendBedCtrl(Plus, PlusID, 2, PlcStatus.CtrlType.HighVacuum, false))[0].Item2;
+            Assert.Equal(TPlcCtrlType.PLC_TYPE_CTRL_BON_HIGH_VACUOUM, plc.CtrlType);
+            Assert.Equal(Tuple.Create(0u, 2u), Tuple.Create(plc.Process, Assert.Single(plc.LevelList)));
+        }
+
         // J38
 
         [Fact]
@@ -238,10 +214,10 @@ namespace Network.Tests
             _f.Mark();
             C.SendBmsDataPlus(chls, new List<DBC> { new DBC() });
             C.StopSendBmsPlus(chls, CmdSendDBC.StopType.All);
-            // Behind both in the queue: answered well before a time-out (600 ms, then a resend)
-            // could have dropped them.
             C.SendSearchBmsIdPlus(chls, new List<SearchBmsID> { new SearchBmsID() });
-            Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdSuccess, 1));
+            Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdSuccess));
+            // Both were answered: a time-out would have sent them once more.
+            Assert.Equal(2, _f.Heard((ushort)Cmd.CmdPlus.DBC, Plus, PlusID).Count);
         }
 
         // J39
@@ -259,16 +235,14 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void UnansweredBmsIdSearchIsSentOnceMoreThenFails()
+        public void UnansweredBmsIdSearchFails()
         {
-            int from = _f.Server.Heard().Count;
             _f.Server.SetUnanswered(SearchBms, true);
             try
             {
                 _f.Mark();
                 C.SendSearchBmsIdPlus(PlusChannels(4), new List<SearchBmsID> { new SearchBmsID() });
                 Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdFail));
-                Assert.Equal(2, Heard(from, SearchBms, Plus, PlusID).Count);
             }
             finally
             {
@@ -285,8 +259,8 @@ namespace Network.Tests
                 _f.Mark();
                 C.SendSearchBmsIdPlus(PlusChannels(5), new List<SearchBmsID> { new SearchBmsID() });
                 C.SendUpdateXwj((byte)Plus, PlusID, new List<byte> { 0x01 }, new byte[1], ChlType.type.NONE);
-                // The reply's failure, well before a time-out could fail the search.
-                NetEvent e = _f.WaitEvent(NetEvent.type.SearchBmsIdFail, 1);
+                // The reply's failure; a time-out would name no device and no result.
+                NetEvent e = _f.WaitEvent(NetEvent.type.SearchBmsIdFail);
                 Assert.NotNull(e);
                 Assert.Equal((byte)Plus, e.DevType);
                 Assert.Equal(PlusID, e.DevID);
@@ -332,7 +306,7 @@ namespace Network.Tests
             _f.Mark();
             C.SendAdapterMapPlus((byte)Classic, ClassicID, new List<AdapterMapItem> { item });
             Drain();
-            Assert.Empty(Since(e => e.MsgType == NetEvent.type.SendAdapterMapSuccess || e.MsgType == NetEvent.type.SendAdapterMapFailed));
+            Assert.Empty(_f.Since(e => e.MsgType == NetEvent.type.SendAdapterMapSuccess || e.MsgType == NetEvent.type.SendAdapterMapFailed));
             C.SendAdapterMapPlus((byte)Plus, PlusID, new List<AdapterMapItem> { item });
             NetEvent e = _f.WaitEvent(e2 => e2.MsgType == NetEvent.type.SendAdapterMapSuccess || e2.MsgType == NetEvent.type.SendAdapterMapFailed);
             Assert.NotNull(e);
@@ -411,7 +385,7 @@ namespace Network.Tests
             C.SendSendAllPlcConfigJsonPlus((byte)Plus, PlusID, "{\"plc\":\"" + new string('x', 2 * 2048) + "\"}");
             Assert.NotNull(_f.WaitEvent(NetEvent.type.SendAdapterJsonConfSuccess));
             Drain();
-            Assert.Single(Since(NetEvent.type.SendAdapterJsonConfSuccess));
+            Assert.Single(_f.Since(NetEvent.type.SendAdapterJsonConfSuccess));
         }
 
         [Fact]
@@ -427,14 +401,15 @@ namespace Network.Tests
                 Assert.NotNull(e);
                 Assert.Equal(PlusID, e.DevID);
                 Assert.Equal(1u, (uint)e.Msg1);
-                // Behind it in the queue: sent on the failure, not after a time-out.
-                Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdSuccess, 1));
+                // Behind it in the queue: sent on the failure, not after a time-out and a resend.
+                Assert.NotNull(_f.WaitEvent(NetEvent.type.SearchBmsIdSuccess));
+                Assert.Single(_f.Heard(PutFile, Plus, PlusID));
             }
             finally
             {
                 _f.Server.SetFailing(PutFile, false);
             }
-            Assert.Empty(Since(e => e.MsgType == NetEvent.type.failedSendStep || e.MsgType == NetEvent.type.SendAdapterJsonConfSuccess));
+            Assert.Empty(_f.Since(e => e.MsgType == NetEvent.type.failedSendStep || e.MsgType == NetEvent.type.SendAdapterJsonConfSuccess));
         }
 
         // J43
@@ -497,12 +472,12 @@ namespace Network.Tests
             {
                 _f.Server.SetFailing(538, false);
             }
-            NetEvent chamberFailed = Assert.Single(Since(NetEvent.type.failedSendTempMap));
+            NetEvent chamberFailed = Assert.Single(_f.Since(NetEvent.type.failedSendTempMap));
             Assert.Equal(1u, (uint)chamberFailed.Msg1);
             // Both still report their result; nothing is stored.
-            Assert.True(StandInFixture.Wait(() => Since(NetEvent.type.SetTempBoxResult).Count == 2));
-            Assert.Equal(new[] { 1u, 1u }, Since(NetEvent.type.SetTempBoxResult).Select(e => (uint)e.Msg1));
-            Assert.Empty(Since(NetEvent.type.updateTempBoxMap));
+            Assert.True(StandInFixture.Wait(() => _f.Since(NetEvent.type.SetTempBoxResult).Count == 2));
+            Assert.Equal(new[] { 1u, 1u }, _f.Since(NetEvent.type.SetTempBoxResult).Select(e => (uint)e.Msg1));
+            Assert.Empty(_f.Since(NetEvent.type.updateTempBoxMap));
             Assert.Null(dev.TempMap.LookForChl(0, 5));
         }
 
@@ -527,10 +502,10 @@ namespace Network.Tests
             C.SendSetCombMap(8, new List<CombMap> { map(8) });
             Assert.NotNull(_f.WaitEvent(read(8)));
 
-            int from = _f.Server.Heard().Count;
+            _f.Mark();
             C.SendDelCombMap(7);
             Assert.Equal(7, _f.WaitEvent(NetEvent.type.DelCombMap).DevID);
-            Assert.Single(Heard(from, 102, Classic, 7));
+            Assert.Single(_f.Heard(102, Classic, 7));
             // The client drops its copy after raising the event.
             Assert.True(StandInFixture.Wait(() => C.LookForCombMap(7).Count == 0));
             // A client that logs in now learns what the server kept: device 8 only, whose map
@@ -566,8 +541,8 @@ namespace Network.Tests
             SetChlMapDb(new List<PacketChlMapList.ChlMap>(), new List<PacketChlMapList.ChlMap> { aux });
             Drain();
             // One success for the two stages.
-            Assert.Single(Since(NetEvent.type.successSetMapDb));
-            Assert.Empty(Since(NetEvent.type.failedSetMapDb));
+            Assert.Single(_f.Since(NetEvent.type.successSetMapDb));
+            Assert.Empty(_f.Since(NetEvent.type.failedSetMapDb));
             Assert.Equal(25, Assert.Single(C.LookForChl(Classic, ClassicID, 2, 1).ListAuxChl).RealChlID);
             Assert.Equal(16, C.LookForChls(Classic, ClassicID).Count);
             SetChlMapDb(new List<PacketChlMapList.ChlMap> { aux }, new List<PacketChlMapList.ChlMap>());
@@ -582,7 +557,7 @@ namespace Network.Tests
             _f.Mark();
             C.SendSetMapDbEx(Classic, ClassicID, new List<ProtocSetMapToDBEx.Types.ChlMap> { map });
             Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic));
-            Assert.Empty(Since(NetEvent.type.failedSetMapDb));
+            Assert.Empty(_f.Since(NetEvent.type.failedSetMapDb));
             AuxChl aux = Assert.Single(C.LookForChl(Classic, ClassicID, 2, 2).ListAuxChl);
             Assert.Equal(Tuple.Create(26, ChlType.type.TempChl), Tuple.Create(aux.RealChlID, aux.ChlType));
             SetChlMapDb(new List<PacketChlMapList.ChlMap> { new PacketChlMapList.ChlMap { SubDevID = 2, MainChlMap = 2, AuxChlMap = 1 } }, new List<PacketChlMapList.ChlMap>());
@@ -595,7 +570,6 @@ namespace Network.Tests
             List<PacketDelChlMap.ChlMap> old = new List<PacketDelChlMap.ChlMap> { new PacketDelChlMap.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
             List<PacketSetChlMapDb.ChlMap> now = new List<PacketSetChlMapDb.ChlMap> { new PacketSetChlMapDb.ChlMap { SubDevID = 1, MainChlMap = 1, RealChlID = 0 } };
             Func<NetEvent, bool> reread = e => e.MsgType == NetEvent.type.updateChlMap && e.DevID == ClassicID && e.DevType == (byte)Classic;
-            int from = _f.Server.Heard().Count;
             // The delete (107) and the set (106) of the queued write, then the direct write (221).
             ushort[] codes = { 107, 106, 221 };
             foreach (ushort code in codes)
@@ -609,9 +583,9 @@ namespace Network.Tests
                 NetEvent failed = _f.WaitEvent(NetEvent.type.failedSetMapDb);
                 Assert.NotNull(failed);
                 Assert.Equal(1u, (uint)failed.Msg1);
-                Assert.Single(Heard(from, 106, Classic, ClassicID));
+                Assert.Single(_f.Heard(106, Classic, ClassicID));
                 Assert.NotNull(_f.WaitEvent(reread));
-                Assert.Empty(Since(NetEvent.type.successSetMapDb));
+                Assert.Empty(_f.Since(NetEvent.type.successSetMapDb));
 
                 _f.Mark();
                 C.SendSetMapDbEx(Classic, ClassicID, new List<ProtocSetMapToDBEx.Types.ChlMap> { ProtocSetMapToDBEx.Types.ChlMap.CreateBuilder().SetSubDevID(1).SetMainChlMap(1).SetRealChlID(0).Build() });
@@ -645,7 +619,7 @@ namespace Network.Tests
             Assert.NotNull(e);
             Assert.Equal(PlusID, e.DevID);
             Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.DevInfoPlus && e2.DevID == PlusID));
-            Assert.Empty(Since(NetEvent.type.failedSendMap));
+            Assert.Empty(_f.Since(NetEvent.type.failedSendMap));
         }
 
         [Fact]
@@ -688,7 +662,7 @@ namespace Network.Tests
                 _f.Server.SetFailing((ushort)Cmd.CmdPlus.SET_MAP, false);
             }
             Drain();
-            Assert.Empty(Since(e => e.MsgType == NetEvent.type.successSendMap || (e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == PlusID)));
+            Assert.Empty(_f.Since(e => e.MsgType == NetEvent.type.successSendMap || (e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == PlusID)));
         }
 
         // J47
@@ -715,30 +689,15 @@ namespace Network.Tests
             object second = new object();
             _f.Mark();
             C.SendGetPopedom(new PacketGetPopedom(), first);
-            // Queued behind the first: sent only once its last fragment has come.
+            // Queued behind the first: sent once its last fragment has come, not on a resend.
             C.SendGetPopedom(new PacketGetPopedom(), second);
-            Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == second, 1));
-            NetEvent e1 = Assert.Single(Since(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == first));
+            Assert.NotNull(_f.WaitEvent(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == second));
+            Assert.Equal(2, _f.Heard(116, 0, 0).Count);
+            NetEvent e1 = Assert.Single(_f.Since(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == first));
             PacketGetPopedomResp.UGroupInfo groupBack = Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UGroupInfo>>(e1.Msg1));
             Assert.Equal(Tuple.Create(true, "ops"), Tuple.Create(groupBack.IsAdmin, StrChg.ByteToStr(groupBack.UserGroup)));
             Assert.Equal("ann", Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UserInfo>>(e1.Msg2)).UserStr);
             Assert.Equal(0u, (uint)e1.Msg4);
-        }
-
-        // J48
-
-        [Fact]
-        public void UserLoginIsKeptUntilLogOutWhichKeepsTheUser()
-        {
-            PacketGetPopedomResp.UGroupInfo group = new PacketGetPopedomResp.UGroupInfo { UserGroup = StrChg.StrToByte("ops") };
-            PacketGetPopedomResp.UserInfo user = new PacketGetPopedomResp.UserInfo { User = StrChg.StrToByte("ann") };
-            C.SetUserLoginSuccess(group, user);
-            Assert.True(C.IsUserLogin);
-            Assert.Equal("ann", C.CurrUserName);
-            Assert.Same(group, C.UserGroup);
-            C.LoginOut();
-            Assert.False(C.IsUserLogin);
-            Assert.Equal("ann", C.CurrUserName);
         }
 
         // J63

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Common;
+using Google.ProtocolBuffers;
 using Network;
 using StandInServer;
+using Xunit;
 
 namespace Network.Tests
 {
@@ -24,6 +26,7 @@ namespace Network.Tests
 
         private readonly List<NetEvent> _events = new List<NetEvent>();
         private int _mark;
+        private int _heardMark;
         private DateTime _lastDiscovery = DateTime.Now;
 
         public StandInFixture()
@@ -61,13 +64,86 @@ namespace Network.Tests
         }
 
         /// <summary>
-        /// Forgets the events so far; the next WaitEvent looks only at later ones.
+        /// Forgets the events and requests so far; WaitEvent, Since and Heard look only at later ones.
         /// </summary>
         public void Mark()
         {
             lock (_events)
             {
                 _mark = _events.Count;
+            }
+            _heardMark = Server.Heard().Count;
+        }
+
+        /// <summary>
+        /// The events since the last Mark that match, without waiting.
+        /// </summary>
+        public List<NetEvent> Since(Func<NetEvent, bool> match)
+        {
+            lock (_events)
+            {
+                return _events.Skip(_mark).Where(match).ToList();
+            }
+        }
+
+        public List<NetEvent> Since(NetEvent.type t)
+        {
+            return Since(e => e.MsgType == t);
+        }
+
+        /// <summary>
+        /// The requests the server heard since the last Mark, as it printed them.
+        /// </summary>
+        public List<string> Heard()
+        {
+            return Server.Heard().Skip(_heardMark).ToList();
+        }
+
+        /// <summary>
+        /// The requests of the code to the device that the server heard since the last Mark.
+        /// </summary>
+        public List<string> Heard(ushort code, DevType.type devType, ushort devID)
+        {
+            string dev = " dev " + (byte)devType + "/" + devID + " ";
+            return Heard().Where(l => l.StartsWith("req " + code + " ") && l.Contains(dev)).ToList();
+        }
+
+        /// <summary>
+        /// Runs act and returns the requests of the code that the server hears from then on, in
+        /// order, once it has heard count of them: each its packet and message (or null).
+        /// </summary>
+        public List<Tuple<NetworkBase.Packet, IMessage>> Heard(ushort code, int count, Action act)
+        {
+            List<Tuple<NetworkBase.Packet, IMessage>> heard = new List<Tuple<NetworkBase.Packet, IMessage>>();
+            Action<NetworkBase.Packet, IMessage> hear = (packet, message) =>
+            {
+                if (packet.Code == code)
+                {
+                    lock (heard)
+                    {
+                        heard.Add(Tuple.Create(packet, message));
+                    }
+                }
+            };
+            Server.Requested += hear;
+            try
+            {
+                act();
+                Assert.True(Wait(() =>
+                {
+                    lock (heard)
+                    {
+                        return heard.Count >= count;
+                    }
+                }), "request " + code + " not heard");
+            }
+            finally
+            {
+                Server.Requested -= hear;
+            }
+            lock (heard)
+            {
+                return heard.ToList();
             }
         }
 
