@@ -11,9 +11,9 @@ using Xunit;
 namespace Network.Tests
 {
     /// <summary>
-    /// Settings sent to the devices (J33-J47, J63): global protection, firmware upgrades, PLC and
+    /// Settings sent to the devices (J33-J48, J63): global protection, firmware upgrades, PLC and
     /// press bed, BMS frames and ID search, adapter and chamber maps, combined devices, the
-    /// channel map in the server's database, permissions and the lookups.
+    /// channel map in the server's database, permissions, the local login and the lookups.
     /// </summary>
     public class SettingsJobTests : IClassFixture<StandInFixture>
     {
@@ -665,7 +665,7 @@ namespace Network.Tests
             Assert.Empty(_f.Since(e => e.MsgType == NetEvent.type.successSendMap || (e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == PlusID)));
         }
 
-        // J47
+        // J47, J48
 
         [Fact]
         public void PermissionsAreWrittenAndReadBackForEachAskerInTurn()
@@ -696,8 +696,16 @@ namespace Network.Tests
             NetEvent e1 = Assert.Single(_f.Since(e2 => e2.MsgType == NetEvent.type.getPopedom && e2.Msg3 == first));
             PacketGetPopedomResp.UGroupInfo groupBack = Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UGroupInfo>>(e1.Msg1));
             Assert.Equal(Tuple.Create(true, "ops"), Tuple.Create(groupBack.IsAdmin, StrChg.ByteToStr(groupBack.UserGroup)));
-            Assert.Equal("ann", Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UserInfo>>(e1.Msg2)).UserStr);
+            PacketGetPopedomResp.UserInfo userBack = Assert.Single(Assert.IsType<List<PacketGetPopedomResp.UserInfo>>(e1.Msg2));
+            Assert.Equal("ann", userBack.UserStr);
             Assert.Equal(0u, (uint)e1.Msg4);
+
+            // J48: the user read back logs in; logging out keeps the user.
+            C.SetUserLoginSuccess(groupBack, userBack);
+            Assert.True(C.IsUserLogin && C.CurrUserName == "ann");
+            C.LoginOut();
+            Assert.False(C.IsUserLogin);
+            Assert.Equal("ann", C.CurrUserName);
         }
 
         // J63

@@ -66,6 +66,9 @@ namespace BTSPLUS
         /// <summary>Value of the control (on/off, a result, ...).</summary>
         public uint Process => _process;
 
+        /// <summary>Fixture levels it applies to.</summary>
+        public IList<uint> LevelList => _level;
+
         protected override void Fields(FieldWalker w)
         {
             w.Enum(1, ref _ctrlType);
@@ -91,7 +94,6 @@ namespace BTSPLUS
                 set { Set(2, ref Edit()._process, value); }
             }
 
-            /// <summary>Fixture levels it applies to.</summary>
             public Builder AddLevel(uint value)
             {
                 return Add(Edit()._level, value);
