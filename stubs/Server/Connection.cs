@@ -255,7 +255,7 @@ namespace StandInServer
             {
                 selected = _selected.ToList();
             }
-            double seconds = (DateTime.Now - _start).TotalSeconds;
+            double seconds = Seconds;
             SendAll(selected.Select(s => _table.Find(s.Item1, s.Item2)).Where(d => d != null && d.Online).SelectMany(d => RealTime.Packets(d, seconds)));
         }
 
