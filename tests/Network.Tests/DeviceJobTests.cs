@@ -481,7 +481,9 @@ namespace Network.Tests
             Assert.Equal(2, Convert.ToInt32(answer(NetEvent.type.GetXwjVer, Classic).Msg3));
             // The unit's version is stored once its asker has been told.
             Assert.True(StandInFixture.Wait(() => dev.AddXwjInfo(2).Ver == row.Units[1].SoftVersion));
-            Assert.Equal(row.Units.Count, ((List<ProXwjInfo>)_f.WaitEvent(NetEvent.type.GetXwjVerEx).Msg1).Count);
+            List<ProXwjInfo> vers = (List<ProXwjInfo>)_f.WaitEvent(NetEvent.type.GetXwjVerEx).Msg1;
+            Assert.Equal(row.Units.Select(u => u.No), vers.Select(v => v.XwjID));
+            Assert.Equal(row.Units.Select(u => u.SoftVersion), vers.Select(v => v.Version.ToStringUtf8()));
             Assert.Equal(Table.Find((int)Plus, PlusID).SoftVersion,
                 Text(((NdaDefine.NdaVersionInfo)answer(NetEvent.type.GetVersionInfo, Plus).Msg1).btZwjVer));
         }

@@ -10,6 +10,11 @@ namespace BTSCS
         private int _xwjID;
         private ByteString _version = ByteString.Empty;
 
+        public int XwjID => _xwjID;
+
+        /// <summary>Version text as the XWJ reports it.</summary>
+        public ByteString Version => _version;
+
         protected override void Fields(FieldWalker w)
         {
             w.Int32(1, ref _xwjID);
@@ -23,7 +28,6 @@ namespace BTSCS
                 return Set(1, ref Edit()._xwjID, value);
             }
 
-            /// <summary>Version text as the XWJ reports it.</summary>
             public Builder SetVersion(ByteString value)
             {
                 return Set(2, ref Edit()._version, value);

@@ -82,6 +82,8 @@ namespace BTSCS
         private int _reserveStopBufLen;
         private ByteString _reserveStopBuf = ByteString.Empty;
 
+        public int UnitID => _unitID;
+
         public int ChannelID => _channelID;
 
         /// <summary>The last operation on the reserved pause (ReservePause.Action).</summary>

@@ -170,6 +170,12 @@ namespace BTSPLUS
         /// <summary>Time-out; absent if none.</summary>
         public uint TimeOut => _timeOut;
 
+        /// <summary>1 if the pause comes at the preset time.</summary>
+        public uint IsPresetTimeReserve => _isPresetTimeReserve;
+
+        /// <summary>Last operation: 1 set, 2 cancelled.</summary>
+        public uint Operation => _operation;
+
         protected override void Fields(FieldWalker w)
         {
             w.UInt32(1, ref _chNo);
