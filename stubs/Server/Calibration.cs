@@ -182,7 +182,8 @@ namespace StandInServer
 
         /// <summary>
         /// Occupies or releases the channels of an occupy frame; the occupancy and the check of
-        /// work (a box works while it has occupied channels) report them.
+        /// work (a box works while it has occupied channels) report every group it has held, a
+        /// freed one with 0.
         /// </summary>
         private static void Occupy(Fixture f, CaliBasePacketResp frame)
         {
@@ -201,7 +202,7 @@ namespace StandInServer
                 : null;
             if (report != null)
             {
-                report.AddRange(f.Occupied.Where(group => group.Value != 0));
+                report.AddRange(f.Occupied);
             }
         }
 

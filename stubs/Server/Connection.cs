@@ -141,7 +141,7 @@ namespace StandInServer
             {
                 return;
             }
-            else if (_server.IsFailing(code))
+            else if (_server.IsFailing(code) || Replies.Refused(this, req))
             {
                 Send(Replies.Failure(req));
             }

@@ -13,8 +13,8 @@ namespace StandInServer
     {
         /// <summary>
         /// The writes the stand-in keeps (remark, parallel groups, reserved pauses, combined maps,
-        /// channel and aux maps, permissions) and the reads that answer with what they kept or
-        /// with what the table holds (the link-adapter configuration).
+        /// channel and aux maps, chamber and sensor maps, permissions) and the reads that answer
+        /// with what they kept or with what the table holds (the link-adapter configuration).
         /// </summary>
         private static readonly Dictionary<ushort, Filler> Kept = new Dictionary<ushort, Filler>
         {
@@ -35,6 +35,7 @@ namespace StandInServer
             { 107, (c, req, r) => WriteMap(c, req, r, ((PacketChlMapList)req.Packet).ListChlMap, false) },
             { 221, (c, req, r) => WriteMap(c, req, r, ((ProtocSetMapToDBEx)req.Message).ChlMapInfoList.Select(Row).ToList(), true) },
             { (ushort)Cmd.CmdPlus.SET_MAP, SetAuxMap },
+            { (ushort)Cmd.CmdPlus.SEND_TEMP_MAP, SensorMap },
             { 115, SetPopedom },
             { 116, Popedom },
             { (ushort)Cmd.CmdPlus.GET_ADAPTER_CONFIG, AdapterConfig },
@@ -300,6 +301,84 @@ namespace StandInServer
             {
                 return d.AuxMap ?? TableAuxMap(d);
             }
+        }
+
+        /// <summary>
+        /// A chamber map (kind 0) replaces, or unmaps, the channels of its chamber and floor; a
+        /// sensor map sets or unmaps each of its sensors on each of its channels. The reply
+        /// carries the chamber map sent, or all the maps of the sensor kind as they are now.
+        /// </summary>
+        private static IEnumerable<NetworkBase.Packet> SensorMap(Connection c, Request req, NetworkBase.Packet reply)
+        {
+            TPacketThermostat p = (TPacketThermostat)req.Message;
+            bool set = p.Operation == 1;
+            TRespThermostat.Builder b = TRespThermostat.CreateBuilder().SetDevType(p.DevType).SetOperation(p.Operation);
+            DeviceEntry d = Dev(c, req);
+            lock (d)
+            {
+                if (p.DevType == 0)
+                {
+                    TThermostatMap chamber = p.Thermostat;
+                    d.SensorMaps.RemoveAll(row => row.Kind == 0 && row.Thermostat == chamber.ThermostatID && row.Floor == chamber.FloorID);
+                    if (set)
+                    {
+                        d.SensorMaps.AddRange(chamber.ChsList.Select(chl => (0u, chamber.ThermostatID, chamber.FloorID, chl)));
+                    }
+                    b.SetThermostat(chamber);
+                }
+                else
+                {
+                    List<(uint, uint, uint, uint)> rows = p.DevsList
+                        .SelectMany(map => map.DevIDsList.SelectMany(id => map.ChsList.Select(chl => (p.DevType, 0u, id, chl)))).ToList();
+                    d.SensorMaps.RemoveAll(row => rows.Contains(row));
+                    if (set)
+                    {
+                        d.SensorMaps.AddRange(rows);
+                    }
+                    SensorMapsOf(d).Where(map => map.DevType == p.DevType).ToList().ForEach(map => b.AddDevs(map));
+                }
+            }
+            return Proto(reply, b.Build());
+        }
+
+        /// <summary>
+        /// The kept maps as the client reads them: a chamber map per chamber and floor, a water
+        /// probe's per probe, any other sensor's per channel.
+        /// </summary>
+        private static List<TThermostatMap> SensorMapsOf(DeviceEntry d)
+        {
+            Func<uint, bool> byChannel = kind => kind != 0 && kind != (uint)OtherDev.type.WaterProbe;
+            List<TThermostatMap> maps = new List<TThermostatMap>();
+            lock (d)
+            {
+                foreach (IGrouping<(uint Kind, uint Thermostat, uint Floor), uint> group in d.SensorMaps.Where(row => !byChannel(row.Kind))
+                    .GroupBy(row => (row.Kind, row.Thermostat, row.Floor), row => row.Chl))
+                {
+                    TThermostatMap.Builder map = TThermostatMap.CreateBuilder();
+                    map.DevType = group.Key.Kind;
+                    if (group.Key.Kind == 0)
+                    {
+                        map.ThermostatID = group.Key.Thermostat;
+                        map.FloorID = group.Key.Floor;
+                    }
+                    else
+                    {
+                        map.DevIDsList.Add(group.Key.Floor);
+                    }
+                    group.ToList().ForEach(map.ChsList.Add);
+                    maps.Add(map.Build());
+                }
+                foreach (IGrouping<(uint Kind, uint Chl), uint> group in d.SensorMaps.Where(row => byChannel(row.Kind))
+                    .GroupBy(row => (row.Kind, row.Chl), row => row.Floor))
+                {
+                    TThermostatMap.Builder map = TThermostatMap.CreateBuilder();
+                    map.DevType = group.Key.Kind;
+                    group.ToList().ForEach(map.DevIDsList.Add);
+                    map.ChsList.Add(group.Key.Chl);
+                    maps.Add(map.Build());
+                }
+            }
+            return maps;
         }
 
         private static IEnumerable<NetworkBase.Packet> SetPopedom(Connection c, Request req, NetworkBase.Packet reply)

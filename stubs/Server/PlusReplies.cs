@@ -95,6 +95,7 @@ namespace StandInServer
             }
             AuxMapOf(d).ForEach(map => info.AddAuxChlMap(map));
             GroupsPlus(d).ForEach(group => info.AddParallel(group));
+            SensorMapsOf(d).ForEach(map => info.AddThermostat(map));
             return info.Build();
         }
 

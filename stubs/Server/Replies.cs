@@ -123,11 +123,32 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// The request's device; an unknown device answers as one with no units.
+        /// The requests that name no device of the table: the server's own (heartbeat, device
+        /// lists, combined devices by their combined ID, permissions, deselect) and calibration,
+        /// which answers a device it lacks in its own frame.
+        /// </summary>
+        private static readonly HashSet<ushort> NotOfTable = new HashSet<ushort>
+        {
+            18, 94, 100, 101, 102, 103, 115, 116, 208, (ushort)ProtoType.ProtocCali,
+            (ushort)Cmd.CmdPlus.HEART_BEAT, (ushort)Cmd.CmdPlus.GET_DEV_LIST, (ushort)Cmd.CmdPlus.CALI,
+        };
+
+        /// <summary>
+        /// True when the request's device cannot answer it: the table lacks the device, or the
+        /// device is offline and the request changes its channels.
+        /// </summary>
+        public static bool Refused(Connection c, Request req)
+        {
+            DeviceEntry d = c.Table.Find(req.DevType, req.DevID);
+            return d == null ? !NotOfTable.Contains(req.Code) : !d.Online && WorkState.Changing.Contains(req.Code);
+        }
+
+        /// <summary>
+        /// The request's device; one the table lacks was refused before (<see cref="Refused"/>).
         /// </summary>
         private static DeviceEntry Dev(Connection c, Request req)
         {
-            return c.Table.Find(req.DevType, req.DevID) ?? new DeviceEntry { Type = (byte)req.DevType, ID = (ushort)req.DevID };
+            return c.Table.Find(req.DevType, req.DevID);
         }
 
         /// <summary>

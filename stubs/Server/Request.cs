@@ -48,14 +48,18 @@ namespace StandInServer
             get { return (Message != null ? Message.GetType() : Packet.GetType()).Name; }
         }
 
+        /// <summary>
+        /// The device the request is for: a Plus packet's header names it (the DevType of a
+        /// sensor map is the sensor's kind), a classic protobuf message carries it itself.
+        /// </summary>
         public int DevType
         {
-            get { return Number("DevType"); }
+            get { return Kind == RequestKind.Plus ? Packet.DevType : Number("DevType"); }
         }
 
         public int DevID
         {
-            get { return Number("DevID"); }
+            get { return Kind == RequestKind.Plus ? Packet.DevID : Number("DevID"); }
         }
 
         public int UnitID

@@ -39,9 +39,10 @@ namespace StandInServer
     /// jump moves the working ones to its step, a clear makes them idle; a move gives the
     /// target the source's test and leaves the source idle; the continue of a move, upgrade
     /// move, step reset or history (classic 179), a Plus step reset and a Plus history set
-    /// their channel working. The real-time data reports them; a channel no request touched is
-    /// idle. The alarms start as the table's units list them and change as the clears (classic
-    /// 120, Plus SET_ALARM) write them.
+    /// their channel working, a history continue that asks to stay stopped stops it. The
+    /// real-time data reports them; a channel no request touched is idle. The alarms start as
+    /// the table's units list them and change as the clears (classic 120, Plus SET_ALARM)
+    /// write them.
     /// </summary>
     internal static class WorkState
     {
@@ -56,6 +57,17 @@ namespace StandInServer
         private const ushort SpecialContinue = 179;
         private const ushort Start80 = 189;
         private const ushort Jump83 = 236;
+
+        /// <summary>
+        /// The requests that change the channels' tests or alarms; an offline device refuses them.
+        /// </summary>
+        public static readonly HashSet<ushort> Changing = new HashSet<ushort>
+        {
+            Start70, Start80, (ushort)ProtoType.ProtocStart83, (ushort)Cmd.CmdPlus.START, Stop, (ushort)Cmd.CmdPlus.STOP,
+            Continue, (ushort)Cmd.CmdPlus.CTNUE, Jump, Jump83, (ushort)Cmd.CmdPlus.JUMP, ResetChlStatus, (ushort)Cmd.CmdPlus.CLEAR,
+            Move, (ushort)Cmd.CmdPlus.MOVE, SpecialContinue, (ushort)Cmd.CmdPlus.RESET_STEP, (ushort)Cmd.CmdPlus.TF_CTNUE,
+            SetAlarm, (ushort)Cmd.CmdPlus.SET_ALARM,
+        };
 
         public static ChannelRun Of(DeviceEntry d, ChannelEntry chl)
         {
@@ -128,7 +140,8 @@ namespace StandInServer
                         d, c => c.PlusChlID == plusMove.ToChNo);
                     break;
                 case SpecialContinue:
-                    Set(d, Masked(d, req.UnitID, req.Mask("ChannelID")), null, WorkType.type.WorkingRecord, null);
+                    bool stays = req.Number("ContinueType") == (int)PacketSpecialContinue.Type.RecoverStopStatus;
+                    Set(d, Masked(d, req.UnitID, req.Mask("ChannelID")), null, stays ? WorkType.type.Stop : WorkType.type.WorkingRecord, null);
                     break;
                 case (ushort)Cmd.CmdPlus.RESET_STEP:
                 case (ushort)Cmd.CmdPlus.TF_CTNUE:

@@ -103,7 +103,7 @@ namespace Network.Tests
         [Fact]
         public void J49_OccupiedChannelsAreReportedByTheOccupancyAndTheWorkCheckInBothStacks()
         {
-            // Channels 0 and 2 (group 0, box 1) are occupied; the new stack then releases 2.
+            // Channels 0 and 2 (group 0, box 1) are occupied; the new stack then releases 2, then 0.
             CailMessage occupy = Old(m => C.CailZWJOccupy(Classic, ClassicID, 1, new Dictionary<int, byte> { { 0, 0x05 } }, m));
             Assert.Equal(CailEnum.CaliPacketZWJType.zwjtpOccupyCfg, occupy.zwjPackType);
             CailMessage work = new CailMessage();
@@ -123,6 +123,12 @@ namespace Network.Tests
             CaliCmdReplyMsg newWork = New(r => C.CailZwjCheckWork(Classic, ClassicID, r));
             Assert.Equal(CaliEnum.CaliZwjPacketTypes.QueryCaliState, newWork.ZwjPacketType);
             Assert.True(C.LookForCaliXwjBox(Classic, ClassicID, 1).IsWorking);
+            // Releasing the group's last channel clears its flags.
+            New(r => C.CailZwjOccupy(Classic, ClassicID, 0, new Dictionary<int, byte> { { 0, 0x01 } }, r));
+            New(r => C.CailZwjQueryOccupy(Classic, ClassicID, r));
+            Assert.False(C.LookForCaliChl(Classic, ClassicID, 0).IsOccupy);
+            New(r => C.CailZwjCheckWork(Classic, ClassicID, r));
+            Assert.False(C.LookForCaliXwjBox(Classic, ClassicID, 1).IsWorking);
         }
 
         [Fact]

@@ -369,15 +369,17 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void HistoryContinueOn83SeriesReportsTheHistoryAndTheChannel()
+        public void HistoryContinueOn83SeriesReportsTheHistoryAndLeavesTheChannelStopped()
         {
-            HistoryContinueReports(Chl(Series83, 2, 1, 8), Chl(Series83, 2, 1, 1));
+            // Neither resume nor recover is asked: the channel stays stopped.
+            HistoryContinueReports(Chl(Series83, 2, 1, 8), Chl(Series83, 2, 1, 1), WorkType.type.Stop);
         }
 
         [Fact]
         public void HistoryContinueOnPlusReportsTheHistoryAndTheChannel()
         {
-            HistoryContinueReports(Chl(Plus, 3, 2, 4), Chl(Plus, 3, 2, 5));
+            // The Plus continue ends with a resume, which runs the channel.
+            HistoryContinueReports(Chl(Plus, 3, 2, 4), Chl(Plus, 3, 2, 5), WorkType.type.WorkingRecord);
         }
 
         [Fact]
@@ -462,6 +464,21 @@ namespace Network.Tests
             Assert.Empty(_f.Heard(183, Series83, 2));
         }
 
+        [Fact]
+        public void RequestsForADeviceTheServerLacksOrForTheChannelsOfAnOfflineOneFail()
+        {
+            Channel offline = Chl(Plus, 4, 0, 1);
+            _f.Mark();
+
+            _f.Client.SendRestartZwj(Classic, 99);
+            _f.Client.SendStartStep(new List<Channel> { offline }, CcStep(), "offline");
+
+            // The start fails; the restart before it on the link took no device offline and back.
+            Assert.Equal(1, Convert.ToInt32(WaitEvent(NetEvent.type.failedSendStart, offline).Msg1));
+            Assert.Empty(_f.Since(e => e.DevType == (byte)Classic && e.DevID == 99));
+            Assert.Null(_f.Client.LookForDev(Classic, 99));
+        }
+
         private void ResetStepReportsTheResult(Channel chl)
         {
             Step step = CcStep();
@@ -508,7 +525,7 @@ namespace Network.Tests
             Assert.True(StandInFixture.Wait(() => Now(moveTo)?.WorkTypee == WorkType.type.WorkingRecord));
         }
 
-        private void HistoryContinueReports(Channel chl, Channel hisChl)
+        private void HistoryContinueReports(Channel chl, Channel hisChl, WorkType.type after)
         {
             _f.Mark();
 
@@ -521,7 +538,7 @@ namespace Network.Tests
             Assert.Equal(4711u, done.HisTestID);
             Assert.Equal(hisChl.ChlID, done.MoveFromChlID);
             Assert.Equal(chl.ChlID, done.ChlID);
-            Assert.True(StandInFixture.Wait(() => Now(chl)?.WorkTypee == WorkType.type.WorkingRecord));
+            Assert.True(StandInFixture.Wait(() => Now(chl)?.WorkTypee == after));
         }
 
         /// <summary>

@@ -436,18 +436,29 @@ namespace Network.Tests
         }
 
         [Fact]
-        public void WaterProbeMapIsKeptPerProbeAndChannel()
+        public void WaterProbeAndChamberMapsAreKeptAndComeBackWithTheDeviceInfo()
         {
             Device dev = C.LookForDev(Plus, PlusID);
-            // Probe 5 on channels 1 and 2, probe 6 on channel 3.
+            // Probe 5 on channels 1 and 2, probe 6 on channel 3; chamber 2, floor 1 on channel 4.
             List<TempBoxMapItem> items = new[] { Tuple.Create(5, 1), Tuple.Create(5, 2), Tuple.Create(6, 3) }.Select(p => new TempBoxMapItem
             {
                 DevType = Plus, DevID = PlusID, FloorID = p.Item1, ChlID = p.Item2, OtherDevType = OtherDev.type.WaterProbe,
             }).ToList();
+            TempBoxMapItem chamber = new TempBoxMapItem { DevType = Plus, DevID = PlusID, ChlID = 4, ThermostatID = 2, FloorID = 1, OtherDevType = OtherDev.type.TempBox };
+            string[] probes = { "5-1", "5-2", "6-3" };
             _f.Mark();
             C.SendTempMapPlus((byte)Plus, PlusID, items, TempBoxMap.Action.SetMap, OtherDev.type.WaterProbe);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.SetTempBoxResult));
-            Assert.Equal(new[] { "5-1", "5-2", "6-3" }, dev.DicOtherDevMap[OtherDev.type.WaterProbe].Select(t => t.FloorID + "-" + t.ChlID).OrderBy(k => k));
+            Assert.Equal(probes, dev.DicOtherDevMap[OtherDev.type.WaterProbe].Select(t => t.FloorID + "-" + t.ChlID).OrderBy(k => k));
+            C.SendTempMapPlus((byte)Plus, PlusID, new List<TempBoxMapItem> { chamber }, TempBoxMap.Action.SetMap, OtherDev.type.TempBox);
+            Assert.True(StandInFixture.Wait(() => _f.Since(NetEvent.type.SetTempBoxResult).Count == 2));
+
+            // The device info rebuilds both maps from what the device keeps.
+            _f.Mark();
+            C.SendGetPlusDevInfo(Plus, PlusID);
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.DevInfoPlus && e.DevID == PlusID));
+            Assert.Equal(probes, dev.DicOtherDevMap[OtherDev.type.WaterProbe].Select(t => t.FloorID + "-" + t.ChlID).OrderBy(k => k));
+            Assert.Equal(2, dev.TempMap.LookForChl(0, 4).ThermostatID);
         }
 
         [Fact]

@@ -434,6 +434,11 @@ namespace BTSPLUS
                 return Add(Edit()._parallel, value);
             }
 
+            public Builder AddThermostat(TThermostatMap value)
+            {
+                return Add(Edit()._thermostat, value);
+            }
+
             public Builder AddExtAdapter(TProtoExtAdapter value)
             {
                 return Add(Edit()._extAdapter, value);
