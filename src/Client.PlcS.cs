@@ -167,16 +167,11 @@ namespace Network
                 {
                     int ssa = GetAUStatus(ss);
 
-                    // Add places the value at index Count, so it lands on nLevelBatteryIndex only
-                    // when levels arrive in ascending order with no gaps.
-                    if (dev.PlcM2AUStatus.ListHotStatus.Count <= nLevelBatteryIndex)
+                    while (dev.PlcM2AUStatus.ListHotStatus.Count <= nLevelBatteryIndex)
                     {
-                        dev.PlcM2AUStatus.ListHotStatus.Add(ssa);
+                        dev.PlcM2AUStatus.ListHotStatus.Add(0);
                     }
-                    else
-                    {
-                        dev.PlcM2AUStatus.ListHotStatus[nLevelBatteryIndex] = ssa;
-                    }
+                    dev.PlcM2AUStatus.ListHotStatus[nLevelBatteryIndex] = ssa;
 
                     nLevelBatteryIndex++;
 
@@ -213,7 +208,7 @@ namespace Network
                 {
                     while (dev.PlcM2AUStatus.listBatteryLoc.Count <= nLevelBatteryIndex)
                     {
-                        dev.PlcM2AUStatus.listBatteryLoc.Add((int)ssa);
+                        dev.PlcM2AUStatus.listBatteryLoc.Add(0);
                     }
                     dev.PlcM2AUStatus.listBatteryLoc[nLevelBatteryIndex] = (int)ssa;
                     nLevelBatteryIndex++;
@@ -275,6 +270,10 @@ namespace Network
                     int nTemp = 0;
                     foreach (var ss in item.TempList)
                     {
+                        while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
+                        {
+                            dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
+                        }
                         if (dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp.Count <= nTemp)
                         {
                             // Temperatures are kept in tenths, truncated the same way as the

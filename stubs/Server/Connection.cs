@@ -114,6 +114,14 @@ namespace StandInServer
             _tcp.Dispose();
         }
 
+        /// <summary>
+        /// Ends the link; Run then ends.
+        /// </summary>
+        internal void Close()
+        {
+            _tcp.Dispose();
+        }
+
         private void Handle(bool isEx, ushort code, byte[] frame)
         {
             if (!isEx && code == 0)
@@ -262,7 +270,7 @@ namespace StandInServer
         /// <summary>
         /// Writes packets the client did not ask for just now; a client that has gone gets none.
         /// </summary>
-        private void SendAll(IEnumerable<NetworkBase.Packet> packets)
+        internal void SendAll(IEnumerable<NetworkBase.Packet> packets)
         {
             try
             {

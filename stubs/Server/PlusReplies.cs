@@ -96,6 +96,12 @@ namespace StandInServer
             AuxMapOf(d).ForEach(map => info.AddAuxChlMap(map));
             GroupsPlus(d).ForEach(group => info.AddParallel(group));
             SensorMapsOf(d).ForEach(map => info.AddThermostat(map));
+            foreach (KeyValuePair<uint, List<uint>> kind in d.ExternalDevices)
+            {
+                TProtoExternalDev.Builder ext = TProtoExternalDev.CreateBuilder().SetDevType(kind.Key);
+                kind.Value.ForEach(id => ext.AddDevIDs(id));
+                info.AddExternalDev(ext.Build());
+            }
             return info.Build();
         }
 

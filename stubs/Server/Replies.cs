@@ -54,8 +54,7 @@ namespace StandInServer
             // The special continue (of a step reset, move or history) answers with the channels.
             { 179, (c, req, r) => Fill(r, "Channel", req.Mask("ChannelID")) },
             // Classic protobuf requests.
-            { (ushort)ProtoType.ProtocGetDevInfo,
-                (c, req, r) => Proto(r, ProtocGetDevInfoResp.CreateBuilder().SetRemark(Utf8(Dev(c, req).Remark)).Build()) },
+            { (ushort)ProtoType.ProtocGetDevInfo, DevInfo },
             { (ushort)ProtoType.ProtocCali, Calibration.Answer },
             { 208, Deselect },
             { (ushort)PacketProtoSend.type.XwjVerEx, XwjVerEx },
@@ -302,6 +301,21 @@ namespace StandInServer
                 }));
             }
             return rows;
+        }
+
+        /// <summary>
+        /// The device's remark and the IDs of its external devices of each kind.
+        /// </summary>
+        private static IEnumerable<NetworkBase.Packet> DevInfo(Connection c, Request req, NetworkBase.Packet reply)
+        {
+            DeviceEntry d = Dev(c, req);
+            ProtocGetDevInfoResp.Builder b = ProtocGetDevInfoResp.CreateBuilder().SetRemark(Utf8(d.Remark));
+            Func<int, ProtocGetDevInfoResp.Builder>[] byKind = { b.AddWaterDevID, b.AddPressureDevID, b.AddHeightGuageDevID, b.AddTempDevID };
+            foreach (KeyValuePair<uint, List<uint>> kind in d.ExternalDevices)
+            {
+                kind.Value.ForEach(id => byKind[kind.Key - 1]((int)id));
+            }
+            return Proto(reply, b.Build());
         }
 
         private static IEnumerable<NetworkBase.Packet> SubDevList(Connection c, Request req, NetworkBase.Packet reply)

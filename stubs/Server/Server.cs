@@ -13,7 +13,7 @@ namespace StandInServer
     {
         private readonly string _logArchive;
         private readonly DeviceTable _table;
-        private readonly List<TcpClient> _clients = new List<TcpClient>();
+        private readonly List<Connection> _clients = new List<Connection>();
         private readonly List<string> _heard = new List<string>();
         private readonly HashSet<ushort> _unanswered = new HashSet<ushort>();
         private readonly HashSet<ushort> _failing = new HashSet<ushort>();
@@ -53,12 +53,12 @@ namespace StandInServer
             {
                 while (true)
                 {
-                    TcpClient tcp = _listener.AcceptTcpClient();
+                    Connection client = new Connection(_listener.AcceptTcpClient(), _logArchive, _table, this);
                     lock (_clients)
                     {
-                        _clients.Add(tcp);
+                        _clients.Add(client);
                     }
-                    new Thread(new Connection(tcp, _logArchive, _table, this).Run) { IsBackground = true }.Start();
+                    new Thread(client.Run) { IsBackground = true }.Start();
                 }
             }
             catch (SocketException)
@@ -75,6 +75,17 @@ namespace StandInServer
             lock (_heard)
             {
                 return new List<string>(_heard);
+            }
+        }
+
+        /// <summary>
+        /// Sends the packet to every connected client as a push of the server's own.
+        /// </summary>
+        public void Push(NetworkBase.Packet packet)
+        {
+            lock (_clients)
+            {
+                _clients.ForEach(client => client.SendAll(new[] { packet }));
             }
         }
 
@@ -151,10 +162,7 @@ namespace StandInServer
             _listener.Stop();
             lock (_clients)
             {
-                foreach (TcpClient tcp in _clients)
-                {
-                    tcp.Dispose();
-                }
+                _clients.ForEach(client => client.Close());
             }
         }
     }

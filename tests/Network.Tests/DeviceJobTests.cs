@@ -14,10 +14,11 @@ using Xunit;
 namespace Network.Tests
 {
     /// <summary>
-    /// Devices and their data (J2, J4-J8, J20-J26, J28-J32): heartbeat and server health, the
-    /// device maps, the channel view, selection and real-time data, parallel groups, reserved
-    /// pauses, device info, versions, serial numbers, IP, ID, restart, alarms, lights, clock and
-    /// TFTP. Requests that raise nothing are checked as the stand-in server hears them.
+    /// Devices and their data (J2, J4-J8, J20-J26, J28-J32, J67, J68): heartbeat and server
+    /// health, the device maps, the channel view, selection and real-time data, parallel groups,
+    /// reserved pauses, device info, versions, serial numbers, IP, ID, restart, alarms, lights,
+    /// clock, TFTP and the server's pushes. Requests that raise nothing are checked as the
+    /// stand-in server hears them.
     /// </summary>
     public class DeviceJobTests : IClassFixture<StandInFixture>
     {
@@ -400,7 +401,7 @@ namespace Network.Tests
         [Fact]
         public void ReservedPauseQueryAnswersItsAskerWithThePauseSetUntilItIsCancelled()
         {
-            ReservePause pause = new ReservePause { TimeOut = 30, HaveTimeOut = true };
+            ReservePause pause = new ReservePause { TimeOut = 30, HaveTimeOut = true, PreTime = true };
             pause.ListReserveStepOrCycle.Add(new ReservePause.ReservePauseStepOrCycle { StepID = 4, CycleID = 2 });
             List<byte> buf = new List<byte>();
             pause.Encode(buf);
@@ -414,12 +415,13 @@ namespace Network.Tests
             NetEvent classic = _f.WaitEvent(NetEvent.type.getReservePause);
             Assert.Same(asker, classic.Msg2);
             ProtocGetReserveStop82Resp classicPause = (ProtocGetReserveStop82Resp)classic.Msg3;
-            Assert.Equal(2, classicPause.ChannelID);
+            Assert.Equal(Tuple.Create(1, 2), Tuple.Create(classicPause.UnitID, classicPause.ChannelID));
             Assert.Equal((int)ReservePause.Action.eSet, classicPause.ReserveStopOpType);
             Assert.Equal(buf, classicPause.ReserveStopBuf.ToByteArray());
             TRespReserveGet plusPause = (TRespReserveGet)_f.WaitEvent(NetEvent.type.getReservePausePlus).Msg3;
             Assert.Equal(2u, plusPause.ChNo);
             Assert.Equal(new[] { 4u, 2u, 30u }, new[] { plusPause.StepReserve.StepNo, plusPause.StepReserve.CycleNo, plusPause.TimeOut });
+            Assert.Equal(Tuple.Create(1u, 1u), Tuple.Create(plusPause.IsPresetTimeReserve, plusPause.Operation));
             // A cancel leaves nothing to report.
             C.SendReservePause(chls, pause, ReservePause.Action.eCancel);
             _f.Mark();
@@ -438,6 +440,20 @@ namespace Network.Tests
             List<Tuple<NetworkBase.Packet, IMessage>> sent = _f.Heard((ushort)ProtoType.ProtocSetDevInfo, 1, () => C.SendSetDevInfo(Classic, ClassicID, "电池柜 1"));
             Assert.Equal("电池柜 1", ((ProtocSetDevInfo)sent[0].Item2).Remark.ToStringUtf8());
             Assert.Equal("电池柜 1", WaitEvent(NetEvent.type.getDevInfo, Classic, ClassicID).Msg2);
+        }
+
+        [Fact]
+        public void ExternalDevicesOfThe83AndPlusDeviceInfoAreKeptByKind()
+        {
+            foreach (Tuple<DevType.type, ushort> dev in new[] { Tuple.Create(Series83, Series83ID), Tuple.Create(Plus, PlusID) })
+            {
+                Dictionary<uint, List<uint>> table = Table.Find((int)dev.Item1, dev.Item2).ExternalDevices;
+                Assert.True(table.Count >= 2);
+                Device d = C.LookForDev(dev.Item1, dev.Item2);
+                Assert.Equal(Enumerable.Range(1, 4).Select(kind => table.TryGetValue((uint)kind, out List<uint> ids)
+                    ? ids.Select(id => (int)id).ToList()
+                    : new List<int>()), new[] { d.ListWater, d.ListPressure, d.ListHeightGuage, d.ListTempMode });
+            }
         }
 
         // J23
@@ -632,6 +648,140 @@ namespace Network.Tests
             Assert.NotNull(WaitEvent(NetEvent.type.SetTftp, Plus, PlusID));
             // The replies come in order: the first had been handled and raised nothing.
             Assert.Single(_f.Since(NetEvent.type.SetTftp));
+        }
+
+        // Pushes from the server
+
+        [Fact]
+        public void PressBedAndPlcStatusPushesFillTheDeviceAndRaiseRecPlcData()
+        {
+            Device classic = C.LookForDev(Classic, ClassicID);
+            _f.Mark();
+            ProtocBonStatus81 bed = ProtocBonStatus81.CreateBuilder().SetBonType((int)Device.PlcType.M2AU).SetBonStatus(5).SetNegativePressure1(-30).Build();
+            _f.Server.Push(new PacketProtoResp(32965, bed)
+            {
+                DevType = (byte)Classic,
+                DevID = ClassicID,
+            });
+            Assert.NotNull(WaitEvent(NetEvent.type.RecPlcData, Classic, ClassicID));
+            Assert.Equal(Tuple.Create(Device.PlcType.M2AU, 5UL, (short)-30),
+                Tuple.Create(classic.PlcTypee, classic.PlcStatusN2.Status, classic.PlcStatusN2.Press[0]));
+            _f.Mark();
+            ProtocPLCStatus plc = ProtocPLCStatus.CreateBuilder().SetPLCDeviceType((int)Device.PlcType.CLY).AddPLCStatus(7).AddPLCStatus(9).Build();
+            _f.Server.Push(new PacketProtoResp(32970, plc)
+            {
+                DevType = (byte)Classic,
+                DevID = ClassicID,
+            });
+            Assert.NotNull(WaitEvent(NetEvent.type.RecPlcData, Classic, ClassicID));
+            Assert.Equal(Device.PlcType.CLY, classic.PlcTypee);
+            Assert.Equal(new ushort[] { 7, 9 }, classic.PlcStatuss.PlcStatuss.Take(2));
+            // An AU bed whose first report is of hot level 3 and of cold level 2, which carries
+            // only temperatures: each goes to its level's slot.
+            TProtoAUStatusItem running = TProtoAUStatusItem.CreateBuilder().SetRunStatus(google.protobuf.UInt32Value.CreateBuilder().SetValue(1).Build()).Build();
+            TProtoAUFix hot = TProtoAUFix.CreateBuilder().SetFixLevel(3).AddStatus(running).AddBarCode(ByteString.CopyFromUtf8("B3")).AddLocationAddr(33).Build();
+            TProtoAUColdFix cold = TProtoAUColdFix.CreateBuilder().SetFixLevel(2).AddTemp(25.5f).Build();
+            TProtoAUStatus bedAU = TProtoAUStatus.CreateBuilder().AddFix(hot).AddColdFix(cold).Build();
+            _f.Mark();
+            _f.Server.Push(new PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.RESP_PLC_STATUS, TPacketPlcStatus.CreateBuilder().SetPlcType(3).SetCommStatus(1).SetAU(bedAU).Build())
+            {
+                DevType = (byte)Plus,
+                DevID = PlusID,
+            });
+            Assert.NotNull(WaitEvent(NetEvent.type.RecPlcData, Plus, PlusID));
+            Device.PlcM2AU au = C.LookForDev(Plus, PlusID).PlcM2AUStatus;
+            Assert.Equal(Device.PlcBase.ConnectType.Connected, au.ConnectStatus);
+            Assert.Equal(new[] { 0, 0, 1 << (int)Device.PlcM2AU.type.runStaus }, au.ListHotStatus);
+            Assert.Equal(new[] { "B3" }, au.ListBarcode[2]);
+            Assert.Equal(new[] { 0, 0, 33 }, au.listBatteryLoc);
+            Assert.Equal(new[] { 255 }, au.ListCoolStatus[1].ListTemp);
+        }
+
+        [Fact]
+        public void WholeMachinePushRefreshesTheZwjStatusAndReportsOnlyAFanThatNewlyFails()
+        {
+            Func<PacketProtoResp> whole = () => new PacketProtoResp(32996, ProtocZwjTotalRT.CreateBuilder().AddPanStatus(1).AddPanStatus(2)
+                .AddDisk(ProtocZwjTotalRT.Types.Disk.CreateBuilder().SetTotal(512).SetUsed(128).Build()).Build())
+            {
+                DevType = (byte)Classic,
+                DevID = ClassicID,
+            };
+            _f.Mark();
+            _f.Server.Push(whole());
+            Assert.NotNull(WaitEvent(NetEvent.type.PanException, Classic, ClassicID));
+            Assert.NotNull(_f.Since(NetEvent.type.RefreshZwjStatus).SingleOrDefault());
+            ZwjStatus.DiskInfo disk = Assert.Single(C.LookForDev(Classic, ClassicID).ZwjStatuss.ListDiskInfo);
+            Assert.Equal(Tuple.Create(512.0, 128.0), Tuple.Create(disk.Total, disk.Used));
+            // The frames are handled in order: once the second has refreshed the status, the
+            // first has raised all it would.
+            _f.Mark();
+            _f.Server.Push(whole());
+            _f.Server.Push(whole());
+            Assert.True(StandInFixture.Wait(() => _f.Since(NetEvent.type.RefreshZwjStatus).Count == 2));
+            Assert.Empty(_f.Since(NetEvent.type.PanException));
+        }
+
+        [Fact]
+        public void DiskAlarmPushGivesTheAlarmSizeThenTheFreeSize()
+        {
+            _f.Mark();
+            _f.Server.Push(new PacketDiskAlarm { CurrSpace = 900, AlarmSpace = 1024 });
+            NetEvent e = _f.WaitEvent(NetEvent.type.DiskAlarm);
+            Assert.Equal(Tuple.Create(1024u, 900u), Tuple.Create((uint)e.Msg1, (uint)e.Msg2));
+        }
+
+        // J67
+
+        [Fact]
+        public void OtherDeviceControlFailureIsReportedAsTheFailureOfItsKind()
+        {
+            Tuple<OtherDev.type, NetEvent.type>[] kinds =
+            {
+                Tuple.Create(OtherDev.type.TempBox, NetEvent.type.failedTempBoxCtrl),
+                Tuple.Create(OtherDev.type.WaterProbe, NetEvent.type.failedWaterCtrl),
+                Tuple.Create(OtherDev.type.PressuerTempbox, NetEvent.type.failedPressureCtrl),
+            };
+            _f.Mark();
+            // A success raises nothing.
+            _f.Server.Push(new PacketSendOtherDevCtrlResp
+            {
+                DevType = (byte)Classic,
+                DevID = ClassicID,
+                OtherDevType = (byte)OtherDev.type.TempBox,
+                OtherDevID = 9,
+            });
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                _f.Server.Push(new PacketSendOtherDevCtrlResp
+                {
+                    DevType = (byte)Classic,
+                    DevID = ClassicID,
+                    Result = 2,
+                    OtherDevType = (byte)kinds[i].Item1,
+                    OtherDevID = (ushort)(i + 1),
+                });
+            }
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                NetEvent e = WaitEvent(kinds[i].Item2, Classic, ClassicID);
+                Assert.Equal(Tuple.Create(2, i + 1), Tuple.Create(Convert.ToInt32(e.Msg1), Convert.ToInt32(e.Msg2)));
+            }
+            Assert.Single(_f.Since(NetEvent.type.failedTempBoxCtrl));
+        }
+
+        // J68
+
+        [Fact]
+        public void LastDfTimeGivesTheChannelAndItsTimeOrNoneForNoDate()
+        {
+            DateTime last = new DateTime(2026, 12, 14, 8, 30, 15);
+            _f.Mark();
+            _f.Server.Push(new PacketGetLastRecDfTimeResp { DevType = (byte)Classic, DevID = ClassicID, UnitID = 1, ChlID = 3, LastTime = NdaDefine.ToSystemTime(last.ToString("yyyy-MM-dd HH:mm:ss")) });
+            NetEvent e = WaitEvent(NetEvent.type.GetLastDfTime, Classic, ClassicID);
+            Assert.Equal(Tuple.Create(3, last), Tuple.Create(Convert.ToInt32(e.Msg2), (DateTime)e.Msg3));
+            _f.Mark();
+            _f.Server.Push(new PacketGetLastRecDfTimeResp { DevType = (byte)Classic, DevID = ClassicID, ChlID = 4 });
+            Assert.Equal(DateTime.MinValue, WaitEvent(NetEvent.type.GetLastDfTime, Classic, ClassicID).Msg3);
         }
     }
 

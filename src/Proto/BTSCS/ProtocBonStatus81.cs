@@ -84,6 +84,20 @@ namespace BTSCS
 
         public sealed class Builder : GeneratedBuilder<ProtocBonStatus81, Builder>
         {
+            public Builder SetBonType(int value)
+            {
+                return Set(1, ref Edit()._bonType, value);
+            }
+
+            public Builder SetBonStatus(uint value)
+            {
+                return Set(2, ref Edit()._bonStatus, value);
+            }
+
+            public Builder SetNegativePressure1(int value)
+            {
+                return Set(7, ref Edit()._negativePressure1, value);
+            }
         }
     }
 }

@@ -77,6 +77,26 @@ namespace BTSCS
             {
                 return Set(1, ref Edit()._remark, value);
             }
+
+            public Builder AddWaterDevID(int value)
+            {
+                return Add(Edit()._waterDevID, value);
+            }
+
+            public Builder AddPressureDevID(int value)
+            {
+                return Add(Edit()._pressureDevID, value);
+            }
+
+            public Builder AddHeightGuageDevID(int value)
+            {
+                return Add(Edit()._heightGuageDevID, value);
+            }
+
+            public Builder AddTempDevID(int value)
+            {
+                return Add(Edit()._tempDevID, value);
+            }
         }
     }
 }

@@ -106,6 +106,11 @@ namespace BTSCS
 
         public sealed class Builder : GeneratedBuilder<ProtocGetReserveStop82Resp, Builder>
         {
+            public Builder SetUnitID(int value)
+            {
+                return Set(1, ref Edit()._unitID, value);
+            }
+
             public Builder SetChannelID(int value)
             {
                 return Set(2, ref Edit()._channelID, value);

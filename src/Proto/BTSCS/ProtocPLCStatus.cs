@@ -217,6 +217,15 @@ namespace BTSCS
 
         public sealed class Builder : GeneratedBuilder<ProtocPLCStatus, Builder>
         {
+            public Builder SetPLCDeviceType(int value)
+            {
+                return Set(1, ref Edit()._plcDeviceType, value);
+            }
+
+            public Builder AddPLCStatus(int value)
+            {
+                return Add(Edit()._plcStatus, value);
+            }
         }
     }
 }

@@ -95,6 +95,15 @@ namespace BTSCS
 
                 public sealed class Builder : GeneratedBuilder<Disk, Builder>
                 {
+                    public Builder SetTotal(double value)
+                    {
+                        return Set(1, ref Edit()._total, value);
+                    }
+
+                    public Builder SetUsed(double value)
+                    {
+                        return Set(2, ref Edit()._used, value);
+                    }
                 }
             }
 
@@ -144,6 +153,15 @@ namespace BTSCS
 
         public sealed class Builder : GeneratedBuilder<ProtocZwjTotalRT, Builder>
         {
+            public Builder AddPanStatus(int value)
+            {
+                return Add(Edit()._panStatus, value);
+            }
+
+            public Builder AddDisk(Types.Disk value)
+            {
+                return Add(Edit()._disk, value);
+            }
         }
     }
 }

@@ -272,6 +272,15 @@ namespace BTSPLUS
 
         public sealed class Builder : GeneratedBuilder<TProtoExternalDev, Builder>
         {
+            public Builder SetDevType(uint value)
+            {
+                return Set(1, ref Edit()._devType, value);
+            }
+
+            public Builder AddDevIDs(uint value)
+            {
+                return Add(Edit()._devIDs, value);
+            }
         }
     }
 
@@ -437,6 +446,11 @@ namespace BTSPLUS
             public Builder AddThermostat(TThermostatMap value)
             {
                 return Add(Edit()._thermostat, value);
+            }
+
+            public Builder AddExternalDev(TProtoExternalDev value)
+            {
+                return Add(Edit()._externalDev, value);
             }
 
             public Builder AddExtAdapter(TProtoExtAdapter value)

@@ -484,6 +484,10 @@ namespace BTSPLUS
 
         public sealed class Builder : GeneratedBuilder<TProtoAUStatusItem, Builder>
         {
+            public Builder SetRunStatus(UInt32Value value)
+            {
+                return Set(1, ref Edit()._runStatus, value);
+            }
         }
     }
 
@@ -517,6 +521,25 @@ namespace BTSPLUS
 
         public sealed class Builder : GeneratedBuilder<TProtoAUFix, Builder>
         {
+            public Builder SetFixLevel(uint value)
+            {
+                return Set(1, ref Edit()._fixLevel, value);
+            }
+
+            public Builder AddStatus(TProtoAUStatusItem value)
+            {
+                return Add(Edit()._status, value);
+            }
+
+            public Builder AddBarCode(ByteString value)
+            {
+                return Add(Edit()._barCode, value);
+            }
+
+            public Builder AddLocationAddr(uint value)
+            {
+                return Add(Edit()._locationAddr, value);
+            }
         }
     }
 
@@ -557,6 +580,15 @@ namespace BTSPLUS
 
         public sealed class Builder : GeneratedBuilder<TProtoAUColdFix, Builder>
         {
+            public Builder SetFixLevel(uint value)
+            {
+                return Set(1, ref Edit()._fixLevel, value);
+            }
+
+            public Builder AddTemp(float value)
+            {
+                return Add(Edit()._temp, value);
+            }
         }
     }
 
@@ -579,6 +611,15 @@ namespace BTSPLUS
 
         public sealed class Builder : GeneratedBuilder<TProtoAUStatus, Builder>
         {
+            public Builder AddFix(TProtoAUFix value)
+            {
+                return Add(Edit()._fix, value);
+            }
+
+            public Builder AddColdFix(TProtoAUColdFix value)
+            {
+                return Add(Edit()._coldFix, value);
+            }
         }
     }
 
@@ -818,6 +859,20 @@ namespace BTSPLUS
 
         public sealed class Builder : GeneratedBuilder<TPacketPlcStatus, Builder>
         {
+            public Builder SetPlcType(uint value)
+            {
+                return Set(1, ref Edit()._plcType, value);
+            }
+
+            public Builder SetCommStatus(uint value)
+            {
+                return Set(2, ref Edit()._commStatus, value);
+            }
+
+            public Builder SetAU(TProtoAUStatus value)
+            {
+                return Set(4, ref Edit()._au, value);
+            }
         }
     }
 }

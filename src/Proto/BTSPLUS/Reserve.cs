@@ -201,6 +201,16 @@ namespace BTSPLUS
             {
                 return Set(3, ref Edit()._timeOut, value);
             }
+
+            public Builder SetIsPresetTimeReserve(uint value)
+            {
+                return Set(4, ref Edit()._isPresetTimeReserve, value);
+            }
+
+            public Builder SetOperation(uint value)
+            {
+                return Set(5, ref Edit()._operation, value);
+            }
         }
     }
 }
