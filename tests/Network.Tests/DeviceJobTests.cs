@@ -709,7 +709,7 @@ namespace Network.Tests
             _f.Mark();
             _f.Server.Push(whole());
             Assert.NotNull(WaitEvent(NetEvent.type.PanException, Classic, ClassicID));
-            Assert.NotNull(_f.Since(NetEvent.type.RefreshZwjStatus).SingleOrDefault());
+            Assert.Single(_f.Since(NetEvent.type.RefreshZwjStatus));
             ZwjStatus.DiskInfo disk = Assert.Single(C.LookForDev(Classic, ClassicID).ZwjStatuss.ListDiskInfo);
             Assert.Equal(Tuple.Create(512.0, 128.0), Tuple.Create(disk.Total, disk.Used));
             // The frames are handled in order: once the second has refreshed the status, the
