@@ -328,7 +328,9 @@ namespace Network
             }
             this.LogHit(string.Format("{0}-{1}发送删除并联回应,result:{2},chl：{3}", (DevType.type)resp.DevType, resp.DevID, (PacketResp.Result)resp.Result, logTmp));
             this.SendMsgToParent(null, resp, NetEvent.type.updateParal);
-            this.SendMsgToParent(null, resp, NetEvent.type.DelParalToDb, (uint)resp.Result, (int)resp.ListParalChl[0].UnitID, (int)resp.ListParalChl[0].ChlID);
+            // A failure reply may list no channel.
+            UnitChl first = resp.ListParalChl.FirstOrDefault() ?? new UnitChl();
+            this.SendMsgToParent(null, resp, NetEvent.type.DelParalToDb, (uint)resp.Result, (int)first.UnitID, (int)first.ChlID);
         }
         #endregion
 

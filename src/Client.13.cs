@@ -388,20 +388,19 @@ namespace Network
                     {
                         dev.PlcM2AUStatus_Plus.ListHotStatus[i].BatterySerialNumber = proto.PLCStatusM2AU.HotBarcodeIndexList[i];
                     }
-                    // This copies only for stations whose index is below the list length. Each
-                    // such station gets the same leading entries, indexed by j alone, and OtherZwj
-                    // caps how many are taken.
+                    // Each station has OtherZwj entries in the list, station after station, so
+                    // station i starts at entry i * OtherZwj.
                     if (proto.PLCStatusM2AU.OtherZwjHotStatusList.Count > i)
                     {
                         for (int j = 0; j < proto.PLCStatusM2AU.OtherZwjHotStatusCount; j++)
                         {                       
-                            if(j< proto.PLCStatusM2AU.OtherZwj)
+                            if(j< proto.PLCStatusM2AU.OtherZwj && i * proto.PLCStatusM2AU.OtherZwj + j < proto.PLCStatusM2AU.OtherZwjHotStatusCount)
                             {
                                 if (dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus.Count <= j)
                                 {
                                     dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus.Add(0);
                                 }
-                                dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus[j] = proto.PLCStatusM2AU.OtherZwjHotStatusList[j];
+                                dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus[j] = proto.PLCStatusM2AU.OtherZwjHotStatusList[i * proto.PLCStatusM2AU.OtherZwj + j];
                             }                           
                         }
                     }

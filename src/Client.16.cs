@@ -493,8 +493,7 @@ namespace Network
                             barcodeDefine.DevType = packet.DevType;
                             barcodeDefine.DevID = packet.DevID;
                             barcodeDefine.UnitID = allChannel[i].UnitID;
-                            // Only the low byte of the channel ID is stored, so 300 becomes 44.
-                            barcodeDefine.ChlID = (int)(byte)allChannel[i].ChlID;
+                            barcodeDefine.ChlID = (int)allChannel[i].ChlID;
                             barcodeDefine.Barcode = allChannel[i].Barcode;
 
                             allBarcode.Add(barcodeDefine);

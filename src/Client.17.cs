@@ -440,9 +440,9 @@ namespace Network
             if (!ResultSuccess(rsp.ResultEx))
             {
                 LogErr(string.Format("{0}-{1}重置工步回应:{2}", (DevType.type)rsp.DevType, rsp.DevID, rsp.ResultStr));
-                // On failure, the channel ID comes from the matched CmdResetStep85. A successful
-                // reply raises no event here.
-                SendEventResetStep(GetResetParent(cmd), rsp.DevType, rsp.DevID, rsp.UnitID, (int)((CmdResetStep85)cmd).ChlID, rsp.ResultEx, null, null);
+                // On failure, the channel ID comes from the matched CmdResetStep85, 0 when none
+                // was queued. A successful reply raises no event here.
+                SendEventResetStep(GetResetParent(cmd), rsp.DevType, rsp.DevID, rsp.UnitID, cmd == null ? 0 : (int)((CmdResetStep85)cmd).ChlID, rsp.ResultEx, null, null);
                
                 return;
             }

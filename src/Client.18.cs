@@ -375,7 +375,8 @@ namespace Network
                 // the list holds the remaining seconds.
                 double speed = (listFreeDisk[i].Item1 - listFreeDisk[listFreeDisk.Count - 10 + i].Item1) / (listFreeDisk[listFreeDisk.Count - 10 + i].Item2 - listFreeDisk[i].Item2).TotalSeconds;
                 // A negative rate means space grew between the two samples, so that pair gives no
-                // remaining time and is left out of the average.
+                // remaining time and is left out of the average. With no pair left there is no
+                // estimate.
                 if (speed < 0)
                 {
                     continue;
@@ -383,7 +384,7 @@ namespace Network
                 double dtime = dTotal / speed;
                 listSpeed.Add(dtime);
             }
-            return listSpeed.Average();
+            return listSpeed.Count > 0 ? listSpeed.Average() : 0;
         }
         #endregion
 

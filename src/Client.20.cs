@@ -167,20 +167,20 @@ namespace Network
             }
             else
             {
-                // A failed search returns before SendNextCmd, so the queue for this device does
-                // not advance here.
+                // A failed search leaves the queue too, so the device's next command goes out.
                 SendMsgToParent(null, pkResp, NetEvent.type.SearchBmsIdFail);
+                SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, (CmdToSvr.CmdType)28, pkResp.ResultEx);
                 return;
             }
 
             //解析
             PacketSearchBmsIdResp packRecSearchBmsId = new PacketSearchBmsIdResp((Common.DevType.type)pkResp.DevType, pkResp.DevID, pkResp.UnitID);
-            // A decode failure also returns without SendNextCmd.
             if (!packRecSearchBmsId.DecodeProbuf(respProto))
             {
                 LogFile.LogErr("解包probuf失败!");
 
                 SendMsgToParent(null, pkResp, NetEvent.type.SearchBmsIdFail);
+                SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, (CmdToSvr.CmdType)28, pkResp.ResultEx);
                 return;
             }
 

@@ -389,11 +389,13 @@ namespace Network
                     {
                         LogErr("拷贝迁移通道后获取新的通道失败");
                         SendMsgToParent(cmd, pack, NetEvent.type.failedMove, pack.Result, 0, 0);
+                        SendNextCmd((DevType.type)pack.DevType, pack.DevID, CmdToSvr.CmdType.GETMAP, (uint)PacketResp.Result.Failed);
                     }
                 }
                 else
                 {
                     SendMsgToParent(cmd, pack, NetEvent.type.failedMove, pack.Result, 0, 0);
+                    SendNextCmd((DevType.type)pack.DevType, pack.DevID, CmdToSvr.CmdType.GETMAP, pack.Result);
                 }
             }
             // Live channel data is requested only for online devices.

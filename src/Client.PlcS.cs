@@ -416,8 +416,9 @@ namespace Network
                     dev.Plc3PT.ListStatus[nLevelIndex].EvnTemp8 = GetArrData<float>(item.EnvTempList.ToList(), 7, 10);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                LogFile.LogErr(string.Format("SetPlcStatus3PT80() Exception:{0}", e.ToString()));
             }
         }
 

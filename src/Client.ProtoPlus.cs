@@ -113,7 +113,7 @@ namespace Network
             // reply carries ProcessType 1.
             builder.ProcessType = UInt32Value.CreateBuilder().SetValue((uint)(bSend ? 2 : 1)).Build();
             packet.Proto = builder.Build();
-            LogDebug(string.Format("设备发送全局保护", dev.ToString()));
+            LogDebug(string.Format("设备{0}发送全局保护", dev.ToString()));
             SendPlusCmd(packet);
         }
 
@@ -235,6 +235,11 @@ namespace Network
                 if (resp.RespGlobalPrt.HasStepSwitchCountTimeWhenRecvXwjData)
                 {
                     prt.IsRevDataAddTime = byte.Parse(resp.RespGlobalPrt.StepSwitchCountTimeWhenRecvXwjData.Value.ToString()) == 1 ? true : false;
+                }
+
+                if (resp.RespGlobalPrt.HasCCDelaySampling)
+                {
+                    prt.IsCCDelaySampling = resp.RespGlobalPrt.CCDelaySampling.Value == 1;
                 }
 
                 dev.GlobPrt = prt;

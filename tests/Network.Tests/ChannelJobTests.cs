@@ -164,6 +164,11 @@ namespace Network.Tests
                 string msg = string.Empty;
                 Assert.False(_f.Client.CheckBusIndexMap(chls, step, true, ref msg));
                 Assert.Equal(Resource.StepExistDbcAux, msg);
+                // So too in a step that uses no bus of its own.
+                Step auxOnly = CcStep();
+                auxOnly.ListDbc.Add(aux);
+                msg = string.Empty;
+                Assert.False(_f.Client.CheckBusIndexMap(chls, auxOnly, true, ref msg));
 
                 // The aux map puts the aux DBC on bus 3, the channel's own bus.
                 TestDb.Exec("INSERT INTO aux_can_index_map VALUES (@p0, @p1, @p2, @p3, 'SAMPLING', 0, 0), (@p0, @p1, @p2, @p3, 'BUS', 0, 3)",
@@ -330,6 +335,13 @@ namespace Network.Tests
         public void ResetStepOn83SeriesReportsTheResultForTheChannel()
         {
             ResetStepReportsTheResult(Chl(Series83, 2, 1, 4));
+            // A step that cannot be encoded is reported and not sent.
+            Step bad = CcStep();
+            bad.StartStepID = 9;
+            _f.Mark();
+            _f.Client.SendResetStep(Chl(Series83, 2, 1, 4), bad, "bad");
+            Assert.NotNull(WaitEvent(NetEvent.type.EncodeStepFailed, Chl(Series83, 2, 1, 4)));
+            Assert.Empty(_f.Heard(183, Series83, 2));
         }
 
         [Fact]
@@ -438,6 +450,31 @@ namespace Network.Tests
             Assert.Equal(2, _f.Heard(176, Classic, 1).Count);
             List<string> heard = _f.Heard();
             Assert.True(heard.FindIndex(l => l.StartsWith("req 98 ") && l.Contains(" dev 24/1 ")) > heard.FindLastIndex(l => l.StartsWith("req 176 ")));
+        }
+
+        [Fact]
+        public void AMoveWhoseMapIsNotReadAgainFailsOnceAndTheQueueGoesOn()
+        {
+            Channel moveFrom = Chl(Classic, 1, 2, 3), moveTo = Chl(Classic, 1, 2, 4), behind = Chl(Classic, 1, 2, 2);
+            Running(moveFrom);
+            _f.Server.SetFailing(98, true);
+            try
+            {
+                _f.Mark();
+                _f.Client.SendMoveChl(moveFrom, moveTo, false);
+                _f.Client.SendResetStep(behind, CcStep(), "behind");
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ResetStepResult && "behind".Equals(e.Parent)));
+                Assert.Single(_f.Since(NetEvent.type.failedMove));
+                Assert.Single(_f.Heard(98, Classic, 1));
+            }
+            finally
+            {
+                _f.Server.SetFailing(98, false);
+                // The failed read left the device without channels.
+                _f.Mark();
+                _f.Client.UpdateDevice((byte)Classic, 1);
+                Assert.NotNull(_f.WaitEvent(NetEvent.type.updateChlMap));
+            }
         }
 
         [Fact]

@@ -78,6 +78,22 @@ namespace Network.Tests
             Assert.True(C.SvrEnable);
         }
 
+        [Fact]
+        public void HeartbeatAfterASmallReleaseOfDiskSpaceStillUpdatesTheServerHealth()
+        {
+            // A release of 100M or more starts the samples again; then ten falling samples, a
+            // release under 100M that keeps them, and ten more, all above the first ten.
+            List<int> free = new List<int> { 1000000000 };
+            free.AddRange(Enumerable.Range(0, 10).Select(i => 1000 - i));
+            free.AddRange(Enumerable.Range(0, 11).Select(i => 1090 - i));
+            _f.Mark();
+            foreach (int f in free)
+            {
+                _f.Server.Push(new PacketPlusResp((ushort)Cmd.CmdPlus.RESP_HEART_BEAT, TRespClientHeart.CreateBuilder().SetNdcRootFreeDisk(f).Build()));
+            }
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.ClientHeartBeatResp && ((TRespClientHeart)e.Msg1).NdcRootFreeDisk == 1080));
+        }
+
         // J4
 
         [Fact]
@@ -302,6 +318,11 @@ namespace Network.Tests
             c1 = Chl(Classic, ClassicID, 1, 1);
             c2 = Chl(Classic, ClassicID, 1, 2);
             Assert.Equal(new[] { c2, Chl(Classic, ClassicID, 1, 3) }, c1.ParallChls);
+            // A failed delete whose reply lists no channel is reported and keeps the group.
+            _f.Mark();
+            _f.Server.Push(new PacketDelParalResp { DevType = (byte)Classic, DevID = ClassicID, Result = 1 });
+            Assert.Equal(1u, (uint)_f.WaitEvent(NetEvent.type.DelParalToDb).Msg1);
+            Assert.Equal(2, c1.ParallChls.Count);
             _f.Mark();
             C.SendDelParalDB(c1);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.DelParalToDb));
@@ -676,6 +697,17 @@ namespace Network.Tests
             Assert.NotNull(WaitEvent(NetEvent.type.RecPlcData, Classic, ClassicID));
             Assert.Equal(Device.PlcType.CLY, classic.PlcTypee);
             Assert.Equal(new ushort[] { 7, 9 }, classic.PlcStatuss.PlcStatuss.Take(2));
+            // M2AU: each hot station takes its own entries of what the other ZWJs report.
+            PLCStatusM2AUInfo m2au = PLCStatusM2AUInfo.CreateBuilder().AddHotStatus(1).AddHotStatus(1).SetOtherZwj(2)
+                .AddOtherZwjHotStatus(5).AddOtherZwjHotStatus(6).AddOtherZwjHotStatus(7).AddOtherZwjHotStatus(8).Build();
+            _f.Mark();
+            _f.Server.Push(new PacketProtoResp(32970, ProtocPLCStatus.CreateBuilder().SetPLCDeviceType((int)Device.PlcType.M2AU).SetPLCStatusM2AU(m2au).Build())
+            {
+                DevType = (byte)Classic,
+                DevID = ClassicID,
+            });
+            Assert.NotNull(WaitEvent(NetEvent.type.RecPlcData, Classic, ClassicID));
+            Assert.Equal(new[] { "5,6", "7,8" }, classic.PlcM2AUStatus_Plus.ListHotStatus.Select(h => string.Join(",", h.listStatus)));
             // An AU bed whose first report is of hot level 3 and of cold level 2, which carries
             // only temperatures: each goes to its level's slot.
             TProtoAUStatusItem running = TProtoAUStatusItem.CreateBuilder().SetRunStatus(google.protobuf.UInt32Value.CreateBuilder().SetValue(1).Build()).Build();

@@ -72,13 +72,14 @@ namespace Network.Tests
         public void SimulatedGlobalProtectionComesBackIntoThePlusDevice()
         {
             Device dev = C.LookForDev(Plus, PlusID);
-            SysGlobalPrt prt = new SysGlobalPrt { FireTempH = "80", FixErrVoltL = "2000", ZeroRecord = 5 };
+            SysGlobalPrt prt = new SysGlobalPrt { FireTempH = "80", FixErrVoltL = "2000", ZeroRecord = 5, IsCCDelaySampling = true };
             _f.Mark();
             C.SendGlobalPrtByDev(prt, dev, false);
             Assert.NotNull(_f.WaitEvent(NetEvent.type.SendGlobalPrtSuccess));
             Assert.Equal("80", dev.GlobPrt.FireTempH);
             Assert.Equal("2000", dev.GlobPrt.FixErrVoltL);
             Assert.Equal(5, dev.GlobPrt.ZeroRecord);
+            Assert.True(dev.GlobPrt.IsCCDelaySampling);
         }
 
         [Fact]
@@ -189,6 +190,9 @@ namespace Network.Tests
             Assert.Equal(4, Convert.ToInt32(e.Msg2));
             Assert.Equal(2, Convert.ToInt32(e.Msg3));
             Assert.Equal(ClassicID, e.DevID);
+            // On a Plus device the other PLC types go out as an N112 result, four bytes a result.
+            TPacketPlcFormatResult n112 = (TPacketPlcFormatResult)_f.Heard(0x229, 1, () => C.SendFormationResult(Plus, PlusID, 4, 5, true, new[] { 1, 0, 1 }))[0].Item2;
+            Assert.Equal(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0 }, n112.N112Result.Result.ToByteArray());
         }
 
         // J37
@@ -270,8 +274,10 @@ namespace Network.Tests
             {
                 _f.Server.SetFailing(SearchBms, false);
             }
-            // The upgrade queued behind goes out once the search has left the queue.
+            // The upgrade queued behind goes out once the search has left the queue, which the
+            // failure does at once: the search is not sent again.
             Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.SendUpdateXwj && e.DevID == PlusID));
+            Assert.Single(_f.Heard(SearchBms, Plus, PlusID));
         }
 
         // J40

@@ -141,6 +141,20 @@ namespace BTSCS
 
         public sealed class Builder : GeneratedBuilder<PLCStatusM2AUInfo, Builder>
         {
+            public Builder AddHotStatus(int value)
+            {
+                return Add(Edit()._hotStatus, value);
+            }
+
+            public Builder SetOtherZwj(int value)
+            {
+                return Set(9, ref Edit()._otherZwj, value);
+            }
+
+            public Builder AddOtherZwjHotStatus(int value)
+            {
+                return Add(Edit()._otherZwjHotStatus, value);
+            }
         }
     }
 }

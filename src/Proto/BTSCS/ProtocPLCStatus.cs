@@ -226,6 +226,11 @@ namespace BTSCS
             {
                 return Add(Edit()._plcStatus, value);
             }
+
+            public Builder SetPLCStatusM2AU(PLCStatusM2AUInfo value)
+            {
+                return Set(32, ref Edit()._plcStatusM2AU, value);
+            }
         }
     }
 }

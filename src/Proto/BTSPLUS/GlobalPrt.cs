@@ -220,6 +220,8 @@ namespace BTSPLUS
         /// <summary>1 if CC sampling is delayed.</summary>
         public UInt32Value CCDelaySampling => _ccDelaySampling ?? UInt32Value.DefaultInstance;
 
+        public bool HasCCDelaySampling => Has(14);
+
         /// <summary>2 to apply the protection, 1 to only check it.</summary>
         public UInt32Value ProcessType => _processType ?? UInt32Value.DefaultInstance;
 

@@ -126,6 +126,9 @@ namespace BTSPLUS
         /// <summary>1 if every battery of the level failed.</summary>
         public uint AllNG => _allNG;
 
+        /// <summary>The results, four bytes each.</summary>
+        public ByteString Result => _result;
+
         protected override void Fields(FieldWalker w)
         {
             w.UInt32(1, ref _levelNo);
@@ -163,6 +166,8 @@ namespace BTSPLUS
     {
         private TProtoPlcResult_N112 _n112Result;
         private uint _plcType;
+
+        public TProtoPlcResult_N112 N112Result => _n112Result ?? TProtoPlcResult_N112.DefaultInstance;
 
         /// <summary>Layout of the result (a TPlcResultType value).</summary>
         public uint PlcType => _plcType;
