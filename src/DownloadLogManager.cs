@@ -363,7 +363,7 @@ namespace Network
                         }
 
                         //文件时间是否在导出日志范围
-                        if (fileDate.Date < this.StartDate || fileDate.Date > this.EndDate)
+                        if (fileDate.Date < this.StartDate.Date || fileDate.Date > this.EndDate)
                         {
                             continue;
                         }
@@ -379,7 +379,7 @@ namespace Network
                 // This is the same file the server log was written to, so both end up in one
                 // archive. -mx=1 trades compression ratio for speed.
                 string cmdArguments = "a " + "\"" + this.StrFilePath + "\"" + " " + "\"" + exportPath + "\"" + " -mx=1";
-                System.Diagnostics.Process p = new System.Diagnostics.Process();
+                using System.Diagnostics.Process p = new System.Diagnostics.Process();
                 p.StartInfo.FileName = cmdPath;
                 p.StartInfo.Arguments = cmdArguments;
                 p.StartInfo.UseShellExecute = false;
@@ -389,9 +389,13 @@ namespace Network
                 //启动进程，并等待执行结束
                 p.Start();
                 // The wait has no timeout, so this thread blocks until the compression tool exits.
-                // The tool's exit code is not checked, so a failed compression is still reported
-                // as Finish.
+                // A nonzero exit code (the archive could not be written in full) goes to the catch
+                // below as WriteFileError.
                 p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    throw new Exception($"压缩客户端日志失败，7za退出码:{p.ExitCode}");
+                }
 
                 // An exception anywhere above skips this delete, so the temp folder may remain
                 // until the next export clears it.

@@ -283,7 +283,7 @@ namespace Network
                 {
                     return true;
                 }
-                FileStream fs = new FileStream(_strFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                using FileStream fs = new FileStream(_strFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 fs.Seek(_currFilePos, SeekOrigin.Begin);
                 fs.Write(_listCurrDataBuf.ToArray(), 0, lenBuf);
                 fs.Flush();

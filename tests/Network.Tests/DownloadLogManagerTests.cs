@@ -29,7 +29,7 @@ namespace Network.Tests
             }
         }
 
-        private static DownloadLogManager.DownloadLogEventArg Export(string archivePath, Func<DownloadLogManager.DownloadLogEventArg, bool> last)
+        private static DownloadLogManager.DownloadLogEventArg Export(string archivePath, Func<DownloadLogManager.DownloadLogEventArg, bool> last, bool enableDate = false)
         {
             DownloadLogManager manager = new DownloadLogManager();
             DownloadLogManager.DownloadLogEventArg seen = null;
@@ -42,7 +42,8 @@ namespace Network.Tests
                     done.Set();
                 }
             };
-            manager.StartDownload(false, DateTime.Today, DateTime.Today, archivePath);
+            // Now, not Today: a start date with a time of day still takes in that whole day.
+            manager.StartDownload(enableDate, DateTime.Now, DateTime.Now, archivePath);
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
             // The manager may clear IsRunning just after its last event.
             Assert.True(SpinWait.SpinUntil(() => !manager.IsRunning, 5000));
@@ -62,11 +63,55 @@ namespace Network.Tests
             try
             {
                 string archive = Path.Combine(folder, "export.7z");
-                DownloadLogManager.DownloadLogEventArg end = Export(archive, e => e.Step == DownloadLogManager.DownloadStep.Finish || e.State > DownloadLogManager.DownloadState.Finish);
+                Func<DownloadLogManager.DownloadLogEventArg, bool> over = e => e.Step == DownloadLogManager.DownloadStep.Finish || e.State > DownloadLogManager.DownloadState.Finish;
+                string clientLog = Path.Combine("ClientLog", DateTime.Now.ToString("yyyyMMdd") + ".log");
+                DownloadLogManager.DownloadLogEventArg end = Export(archive, over);
                 Assert.Equal(DownloadLogManager.DownloadStep.Finish, end.Step);
                 string listing = Run7za("l \"" + archive + "\"", folder);
                 Assert.Contains("server_20261201.log", listing);
-                Assert.Contains(Path.Combine("ClientLog", DateTime.Now.ToString("yyyyMMdd") + ".log"), listing);
+                Assert.Contains(clientLog, listing);
+
+                // With the date filter on, today's client log is still packed.
+                archive = Path.Combine(folder, "dated.7z");
+                Assert.Equal(DownloadLogManager.DownloadStep.Finish, Export(archive, over, true).Step);
+                Assert.Contains(clientLog, Run7za("l \"" + archive + "\"", folder));
+
+                // Two downloads on one client: the second file is the server's file again, and its
+                // CRC checks.
+                using (DownloadSvrLogClient client = new DownloadSvrLogClient("127.0.0.1", null, 272))
+                {
+                    ManualResetEventSlim online = new ManualResetEventSlim();
+                    AutoResetEvent ended = new AutoResetEvent(false);
+                    bool crcOk = false;
+                    client.OnLineMsg += e =>
+                    {
+                        if (e.MsgType == NetEvent.type.svrOnline)
+                        {
+                            online.Set();
+                        }
+                        else if (e.MsgType == NetEvent.type.msg3)
+                        {
+                            crcOk = (bool)e.Msg2;
+                            ended.Set();
+                        }
+                    };
+                    Assert.True(online.Wait(TimeSpan.FromSeconds(10)));
+                    string copy = Path.Combine(folder, "copy.7z");
+                    for (int i = 0; i < 2; i++)
+                    {
+                        client.SendGetSvrLogData(false, DateTime.Today, DateTime.Today, copy);
+                        Assert.True(ended.WaitOne(TimeSpan.FromSeconds(10)));
+                        Assert.True(crcOk);
+                        Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "svr.7z")), File.ReadAllBytes(copy));
+                    }
+                }
+
+                // A server file that is no 7z archive: 7za cannot add the client's logs, and the
+                // export ends in a write error, not in Finish.
+                File.WriteAllText(Path.Combine(folder, "svr.7z"), "server line\n");
+                end = Export(Path.Combine(folder, "plain.7z"), over);
+                Assert.Equal(DownloadLogManager.DownloadStep.CompressClientLog, end.Step);
+                Assert.Equal(DownloadLogManager.DownloadState.WriteFileError, end.State);
             }
             finally
             {
