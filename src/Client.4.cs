@@ -588,15 +588,15 @@ namespace Network
                         {
                             case Common.NewCali.CaliEnum.StepADTypes.VoltIn:
                             case Common.NewCali.CaliEnum.StepADTypes.VoltOut:
+                                box.SetChlVoltSeg(chl, reply.RangeIndex, respPack.CaliSegment);
+                                break;
                             case Common.NewCali.CaliEnum.StepADTypes.CurrChgIn:
                             case Common.NewCali.CaliEnum.StepADTypes.CurrDisChgIn:
-                                box.SetChlCurrSeg(chl, reply.RangeIndex, respPack.CaliSegment);
-                                break;
                             case Common.NewCali.CaliEnum.StepADTypes.CurrChgOut:
                             case Common.NewCali.CaliEnum.StepADTypes.CurrDisChgOut:
                             case Common.NewCali.CaliEnum.StepADTypes.CurrChgInCaliSource:
                             case Common.NewCali.CaliEnum.StepADTypes.CurrDisChgInCaliSource:
-                                box.SetChlVoltSeg(chl, reply.RangeIndex, respPack.CaliSegment);
+                                box.SetChlCurrSeg(chl, reply.RangeIndex, respPack.CaliSegment);
                                 break;
                             case Common.NewCali.CaliEnum.StepADTypes.ResOut:
                             case Common.NewCali.CaliEnum.StepADTypes.TempResIn:

@@ -421,10 +421,11 @@ namespace Network
                     LogErr("HandleQueryOccupyDevAck zwjResp null");
                     return;
                 }
-                // On a non-zero result the occupancy flags are left unchanged.
+                // On a non-zero result the occupancy flags are left unchanged and the reply fails.
                 if (respZwj.Result != 0)
                 {
                     LogErr(string.Format("{0}", "查询被占用下位机回应 失败：" + respZwj.Result));
+                    respMain.cailResult = false;
                     return;
                 }
                 foreach (var item in respZwj.SubDevChlID)
@@ -561,9 +562,9 @@ namespace Network
             }
             catch (Exception e1)
             {
-                // Exceptions from an individual reply handler are logged here. cailResult keeps
-                // whatever value it had when the exception was thrown.
+                // Exceptions from an individual reply handler are logged here, and the reply fails.
                 LogErr("HandleXWJProtocol Exception" + e1.ToString());
+                respMain.cailResult = false;
             }
         }
         /// <summary>

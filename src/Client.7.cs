@@ -212,9 +212,7 @@ namespace Network
             CaliXWJGetChgCurrBaseInfoResp resp = new CaliXWJGetChgCurrBaseInfoResp();
             resp.Decode(respZwj.GetXwjMsgBuffer());
 
-            // This charge current reply accepts 3 as well as 0, while the discharge current reply
-            // above accepts only 0.
-            respMain.cailResult = (resp.Result == 0 || resp.Result == 3);
+            respMain.cailResult = (resp.Result == 0);
             if (!respMain.cailResult)
                 return;
 

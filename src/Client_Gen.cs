@@ -320,9 +320,9 @@ namespace Network
             // Every result except 0xFE and 0xFF counts as success, so other nonzero codes still
             // store readings.
             respMain.cailResult = (resp.Result != 0xFE && resp.Result != 0xFF);
-            if (respMain.cailResult!=false)
+            CailMessage cailMessage = GetCailMessage(respMain);
+            if (respMain.cailResult!=false && cailMessage != null)
             {
-                CailMessage cailMessage = GetCailMessage(respMain);
                 // The same RealValue is stored as both voltage and current, converted with each
                 // unit; the caller picks whichever matches the measurement.
                 cailMessage.VolValue = SystemUnit.ToBaseValue(resp.RealValue, Unit.UnitIndex.伏特);
@@ -516,9 +516,9 @@ namespace Network
             resp.Decode(respZwj.GetXwjMsgBuffer());
 
             respMain.cailResult = (resp.Result == 0);
-            if (respMain.cailResult != false)
+            CailMessage cailMessage = GetCailMessage(respMain);
+            if (respMain.cailResult != false && cailMessage != null)
             {
-                CailMessage cailMessage = GetCailMessage(respMain);
                 cailMessage.VolValue = SystemUnit.ToBaseValue(resp.VolValue, Unit.UnitIndex.伏特);
                 cailMessage.TempValue = resp.TempValue;
             }
@@ -544,9 +544,9 @@ namespace Network
             resp.Decode(respZwj.GetXwjMsgBuffer());
 
             respMain.cailResult = (resp.Result == 0);
-            if (respMain.cailResult != false)
+            CailMessage cailMessage = GetCailMessage(respMain);
+            if (respMain.cailResult != false && cailMessage != null)
             {
-                CailMessage cailMessage = GetCailMessage(respMain);
                 cailMessage.VolValue = SystemUnit.ToBaseValue(resp.VolValue, Unit.UnitIndex.伏特);
                 cailMessage.CurrValue = SystemUnit.ToBaseValue(resp.CurrValue, Unit.UnitIndex.安培);
             }
@@ -560,8 +560,7 @@ namespace Network
             // either way so callers can tell them apart.
             respMain.cailResult = (resp.Result == 0 || resp.Result == 6);
 
-            // Unlike the neighbouring reading handlers, a missing message is tolerated here and
-            // the readings are simply not stored.
+            // A missing message is tolerated: the readings are simply not stored.
             CailMessage cailMessage = GetCailMessage(respMain);
             if (cailMessage != null) cailMessage.Result = resp.Result;
             if (respMain.cailResult&& cailMessage != null)

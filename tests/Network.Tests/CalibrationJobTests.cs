@@ -6,6 +6,7 @@ using Common;
 using Common.Cail;
 using Common.Cail.Calculate;
 using Common.NewCali;
+using Google.ProtocolBuffers;
 using Network;
 using NetworkBase;
 using Xunit;
@@ -100,6 +101,23 @@ namespace Network.Tests
             return heard;
         }
 
+        /// <summary>
+        /// Pushes a box's reply to a classic calibration request of the session, as the fixture
+        /// passes it on.
+        /// </summary>
+        private void PushReply(CaliXWJPacket xwj, uint session)
+        {
+            CaliPacketZWJMsgTransmitResp frame = new CaliPacketZWJMsgTransmitResp { SessionID = session };
+            frame.SetXWJMsg(xwj);
+            List<byte> bytes = new List<byte>();
+            frame.Encode(bytes);
+            _f.Server.Push(new PacketProtoResp(32999, ProtocCaliResp.CreateBuilder().SetCaliValue(ByteString.CopyFrom(bytes.ToArray())).Build())
+            {
+                DevType = (byte)Classic,
+                DevID = ClassicID,
+            });
+        }
+
         [Fact]
         public void J49_OccupiedChannelsAreReportedByTheOccupancyAndTheWorkCheckInBothStacks()
         {
@@ -116,6 +134,12 @@ namespace Network.Tests
             Assert.True(C.GetCailBox(Classic, ClassicID, 0).haveDevWork);
             Old(m => C.CailZWJCheckOccupy(Classic, ClassicID, m));
             Assert.Equal(new[] { true, false, true }, Enumerable.Range(0, 3).Select(i => C.GetCailChannel(Classic, ClassicID, i).IsOccupy));
+            // The fixture of a device the table lacks fails the query: no success, the request times out.
+            CailMessage failed = new CailMessage();
+            _f.Mark();
+            C.CailZWJCheckOccupy(Classic, 99, failed);
+            Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.CaliInfoRemove && ReferenceEquals(e.Msg1, failed)));
+            Assert.Null(_f.WaitEvent(e => e.MsgType == NetEvent.type.CaliOk && ReferenceEquals(e.Msg1, failed), 0));
 
             New(r => C.CailZwjOccupy(Classic, ClassicID, 0, new Dictionary<int, byte> { { 0, 0x04 } }, r));
             New(r => C.CailZwjQueryOccupy(Classic, ClassicID, r));
@@ -220,6 +244,16 @@ namespace Network.Tests
             New(r => C.SendCaliXwjGetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.TempResIn, 2, r));
             Assert.Same(fourth, xwj.GetChlCVKBVal(3, 2, 3));
             Assert.NotSame(fifthNew, xwj.GetChlCVKBVal(3, 2, 4));
+            // A voltage step's count goes to the voltage tables, a current step's to the current ones.
+            CaliXwjKB ccFourth = new CaliXwjKB();
+            xwj.SetChlCCKBVal(3, 2, 3, ccFourth);
+            New(r => C.SendCaliXwjSetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.VoltIn, 3, 0, 2, r));
+            New(r => C.SendCaliXwjGetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.VoltIn, 2, r));
+            Assert.NotSame(fourth, xwj.GetChlCVKBVal(3, 2, 3));
+            Assert.Same(ccFourth, xwj.GetChlCCKBVal(3, 2, 3));
+            New(r => C.SendCaliXwjSetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.CurrChgOut, 3, 2, 0, r));
+            New(r => C.SendCaliXwjGetCaliSegment(Classic, ClassicID, Tool, 3, CaliEnum.StepADTypes.CurrChgOut, 2, r));
+            Assert.NotSame(ccFourth, xwj.GetChlCCKBVal(3, 2, 3));
 
             xwj.XwjType = CaliEnum.XwjTypes.Local_Xwj;
             CaliXwjKB kb = new CaliXwjKB();
@@ -610,6 +644,34 @@ namespace Network.Tests
             // Each went out once: a head left unanswered would have been sent again.
             Assert.Equal(7, _f.Heard((ushort)ProtoType.ProtocCali, Classic, ClassicID).Count);
             Assert.Equal(2, replies[3].XwjID);
+        }
+
+        [Fact]
+        public void OldStackFailsAReplyItCannotHandleAndForwardsLateReadings()
+        {
+            // The fixture stops answering: the replies are the ones pushed here.
+            _f.Server.SetUnanswered((ushort)ProtoType.ProtocCali, true);
+            try
+            {
+                // A box answers a pending request with a type the client does not handle: no
+                // success, the request times out.
+                CailMessage pending = new CailMessage();
+                _f.Mark();
+                C.SendCaliXWJGetMeterValue(Classic, ClassicID, 1, pending);
+                PushReply(new CaliXWJGetMeterValueResp { XwjCmdID = (byte)CailEnum.CaliXWJPacketType.SetDevPsnResp }, pending.SessionID);
+                Assert.NotNull(_f.WaitEvent(e => e.MsgType == NetEvent.type.CaliInfoRemove && ReferenceEquals(e.Msg1, pending)));
+                Assert.Null(_f.WaitEvent(e => e.MsgType == NetEvent.type.CaliOk && ReferenceEquals(e.Msg1, pending), 0));
+                // Readings that come when no request waits for them are forwarded with no message.
+                _f.Mark();
+                PushReply(new CaliXWJGetMeterValueResp(), 0);
+                PushReply(new CaliXWJGetVoltCurrResp(), 0);
+                PushReply(new CaliXWJGetAucChannelValueResp(), 0);
+                Assert.True(StandInFixture.Wait(() => _f.Since(e => e.MsgType == NetEvent.type.CaliOk && e.Msg1 == null).Count == 3));
+            }
+            finally
+            {
+                _f.Server.SetUnanswered((ushort)ProtoType.ProtocCali, false);
+            }
         }
 
         [Fact]
