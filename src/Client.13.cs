@@ -394,13 +394,14 @@ namespace Network
                     {
                         for (int j = 0; j < proto.PLCStatusM2AU.OtherZwjHotStatusCount; j++)
                         {                       
-                            if(j< proto.PLCStatusM2AU.OtherZwj && i * proto.PLCStatusM2AU.OtherZwj + j < proto.PLCStatusM2AU.OtherZwjHotStatusCount)
+                            int nEntry = i * proto.PLCStatusM2AU.OtherZwj + j;
+                            if(j< proto.PLCStatusM2AU.OtherZwj && nEntry < proto.PLCStatusM2AU.OtherZwjHotStatusCount)
                             {
                                 if (dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus.Count <= j)
                                 {
                                     dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus.Add(0);
                                 }
-                                dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus[j] = proto.PLCStatusM2AU.OtherZwjHotStatusList[i * proto.PLCStatusM2AU.OtherZwj + j];
+                                dev.PlcM2AUStatus_Plus.ListHotStatus[i].listStatus[j] = proto.PLCStatusM2AU.OtherZwjHotStatusList[nEntry];
                             }                           
                         }
                     }
