@@ -320,7 +320,7 @@ namespace Network
                         OnRespGetDevList(listRecBuf);
                         break;
                     case 32866:
-                        OnReapGetChlMap(listRecBuf);
+                        OnRespGetChlMap(listRecBuf);
                         break;
                     case 32770:
                         OnRespGetSubDevID(listRecBuf);

@@ -226,7 +226,7 @@ namespace Network
         /// Rebuilds the whole channel map of one device from the server's mapping table, keeping
         /// barcodes, locks and the last readings across the rebuild.
         /// </summary>
-        private void OnReapGetChlMap(List<byte> data)
+        private void OnRespGetChlMap(List<byte> data)
         {
             PacketGetMap612Resp pack = new PacketGetMap612Resp();
             if (pack.Decode(data.ToArray()) < 0)
