@@ -213,7 +213,7 @@ namespace Network
                     OnRespLightPlus(listRecBuf);
                     break;
                 case (ushort)BTSPLUS.Cmd.CmdPlus.RESP_TF_CTNUE:
-                    OnPlusRespHisConginue(listRecBuf);
+                    OnPlusRespHisContinue(listRecBuf);
                     break;
                 case (ushort)BTSPLUS.Cmd.CmdPlus.RESP_SEND_TEMP_MAP:
                     OnRespSendTempMapPlus(listRecBuf);

@@ -172,7 +172,7 @@ namespace Network
             #endregion
         }
 
-        private void OnPlusRespHisConginue(List<byte> data)
+        private void OnPlusRespHisContinue(List<byte> data)
         {
             BTSPLUS.PacketPlusResp packet = new BTSPLUS.PacketPlusResp(0, null);
             packet.ParseProto += BTSPLUS.TRespESFileInfo.ParseFrom;
