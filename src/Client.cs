@@ -46,7 +46,7 @@ namespace Network
                 funcs.Add((byte)f);
             }
             dev.ListZwjFunc = funcs;
-            uint _devUid = dev.DevUid;
+            uint devUid = dev.DevUid;
             Dictionary<uint, uint> dicXwjChlType = new Dictionary<uint, uint>();
             Dictionary<uint, BTSPLUS.TProtoXwjInfo83> dicXwjInfo = new Dictionary<uint, BTSPLUS.TProtoXwjInfo83>();
             bool bAllXwjIsCailTool = false;
@@ -81,13 +81,13 @@ namespace Network
                 dicXwjInfo[e.XwjNo] = e;
             }
 
-            _dicCailTool[_devUid] = bAllXwjIsCailTool;
+            _dicCailTool[devUid] = bAllXwjIsCailTool;
             SendMsgToParent(null, resp, NetEvent.type.UpdateDevCailToolStatus);
 
             Dictionary<uint, Tuple<string, string, string, string>> dicTempBarcode = Common.BarcodeFile.LoadTempBarcode(SvrIP, (byte)dev.DevType, dev.DevID);
             Dictionary<uint, Common.ChlLock> dicChlLock = Common.ChlLock.LoadLockedDic(SvrIP, (byte)dev.DevType, dev.DevID);
             Dictionary<uint, Common.Channel> dicChannels = new Dictionary<uint, Common.Channel>();
-            Dictionary<int, Common.ChlBase> dicChannlRealIDs = new Dictionary<int, Common.ChlBase>();
+            Dictionary<int, Common.ChlBase> dicChlRealIDs = new Dictionary<int, Common.ChlBase>();
             int nChlIndex = 0;
             var listUsedChl = new List<Common.Channel>();
             foreach (var map in info.ChlMapList)
@@ -153,7 +153,7 @@ namespace Network
                     }
                     uint unitChlKey = Common.ValueValidate.MakeUnitChl(chl.UnitID, chl.ChlID);
                     dicChannels[unitChlKey] = chl;
-                    dicChannlRealIDs[chl.RealChlID] = chl;
+                    dicChlRealIDs[chl.RealChlID] = chl;
                     // The registered channel lists are replaced only after this loop. So the
                     // runtime values copied here come from whatever LookForChl finds before the
                     // new map takes effect.
@@ -254,12 +254,12 @@ namespace Network
                 }
                 _listChl.AddRange(listUsedChl);
             }
-            _dicChls.Remove(_devUid);
-            _dicChls[_devUid] = dicChannels;
-            _dicChlInDev.Remove(_devUid);
-            _dicChlInDev[_devUid] = listUsedChl;
-            _dicChlReal.Remove(_devUid);
-            _dicChlReal[_devUid] = dicChannlRealIDs;
+            _dicChls.Remove(devUid);
+            _dicChls[devUid] = dicChannels;
+            _dicChlInDev.Remove(devUid);
+            _dicChlInDev[devUid] = listUsedChl;
+            _dicChlReal.Remove(devUid);
+            _dicChlReal[devUid] = dicChlRealIDs;
 
             //处理并联通道组
             var listParalInfo = info.ParalInfoList.GroupBy(t => (t.ParalID << 16) | t.UnitID).Select(t => t.AsEnumerable()).ToList();
