@@ -309,7 +309,7 @@ namespace Network
             var allGroupOtherDev = info.TempBoxList.GroupBy((t) =>
             {
                 return t.OtherDevType;
-            }).Select(t => t).ToList();
+            }).ToList();
             foreach (var otherDev in allGroupOtherDev)
             {
                 if (otherDev.Key == 0)
@@ -340,7 +340,7 @@ namespace Network
                     tempMap.ChlID = (int)map.ChlID;
                     tempMap.ThermostatID = (int)map.TempBoxID;
                     tempMap.FloorID = (int)map.FloorID;
-                    tempMap.OtherDevType = (Common.OtherDev.type)(int)otherDev.Key;
+                    tempMap.OtherDevType = (Common.OtherDev.type)otherDev.Key;
                     dev.DicOtherDevMap[(Common.OtherDev.type)otherDev.Key].Add(tempMap);
                 }
             }
