@@ -263,17 +263,17 @@ namespace Network
                     chl.Index = index++;
                     // Barcode and lock files are keyed by unit in the high 16 bits and channel in
                     // the low 16 bits.
-                    var solt = ValueValidate.MakeUint32((ushort)chl.UnitID, (ushort)chl.ChlID);
-                    if (dicBarcode.ContainsKey(solt))
+                    var chlKey = ValueValidate.MakeUint32((ushort)chl.UnitID, (ushort)chl.ChlID);
+                    if (dicBarcode.ContainsKey(chlKey))
                     {
-                        chl.Barcode = dicBarcode[solt].Item1;
-                        chl.StartRemark = dicBarcode[solt].Item2;
-                        chl.BdmsBarcode = dicBarcode[solt].Item3;
-                        chl.BatteryMass = dicBarcode[solt].Item4;
+                        chl.Barcode = dicBarcode[chlKey].Item1;
+                        chl.StartRemark = dicBarcode[chlKey].Item2;
+                        chl.BdmsBarcode = dicBarcode[chlKey].Item3;
+                        chl.BatteryMass = dicBarcode[chlKey].Item4;
                     }
-                    if (dicLock.ContainsKey(solt))
+                    if (dicLock.ContainsKey(chlKey))
                     {
-                        chl.LockInfo = dicLock[solt];
+                        chl.LockInfo = dicLock[chlKey];
                     }
                     // This lookup must run before ClearDevMap below, which discards the old
                     // channels. Otherwise the readings and ranges carried over here would be lost.
@@ -551,10 +551,10 @@ namespace Network
             // EndFlag 2 marks the last frame. Only then is the joined buffer decoded as a whole.
             if (pack.EndFlag == 2)
             {
-                List<PacketGetAuxChlInfoResp.AuxChlInfo> lsit = pack.DecodeAuxChl(_dicAuxBuf[key].ToArray());
-                for (int i = 0; i < lsit.Count; i++)
+                List<PacketGetAuxChlInfoResp.AuxChlInfo> listAuxChl = pack.DecodeAuxChl(_dicAuxBuf[key].ToArray());
+                for (int i = 0; i < listAuxChl.Count; i++)
                 {
-                    SetAuxChlRange(lsit[i]);
+                    SetAuxChlRange(listAuxChl[i]);
                 }
             }
 
