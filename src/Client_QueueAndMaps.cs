@@ -412,7 +412,6 @@ namespace Network
         private void ClearDevMap(byte btDevType, ushort sDevID)
         {
             var uid = ValueValidate.MakeDevUid(btDevType, sDevID);
-            string strTitle = btDevType.ToString() + "-" + sDevID.ToString();
             _dicChls.Remove(uid);
             _dicChls.Add(uid, new Dictionary<uint, Channel>());
             _dicChlInDev.Remove(uid);
