@@ -13,26 +13,26 @@ namespace Network
         /// </summary>
         protected override void ResendCmd()
         {
-            bool bDisconnet = false;
+            bool bDisconnect = false;
             try
             {
-                List<List<CmdToSvr>> listDelUid = null;
+                List<List<CmdToSvr>> listDelQueue = null;
                 // Only the head of each device's queue is checked. Later commands for that device
                 // wait until the head is answered, resent or dropped, so one stalled command holds
                 // up all the others queued behind it.
-                foreach (KeyValuePair<uint, List<CmdToSvr>> var in _dicSendCmdList)
+                foreach (KeyValuePair<uint, List<CmdToSvr>> item in _dicSendCmdList)
                 {
-                    if (var.Value.Count > 0)
+                    if (item.Value.Count > 0)
                     {
-                        CmdToSvr cmd = var.Value[0];
+                        CmdToSvr cmd = item.Value[0];
                         if (null == cmd)
                         {
                             // A null head can never be answered, so it is dropped like a timed-out
                             // command and the next one is sent.
-                            LogErr(string.Format("{0}首条命令为null", var.Key));
-                            if (null == listDelUid)
-                                listDelUid = new List<List<CmdToSvr>>();
-                            listDelUid.Add(var.Value);
+                            LogErr(string.Format("{0}首条命令为null", item.Key));
+                            if (null == listDelQueue)
+                                listDelQueue = new List<List<CmdToSvr>>();
+                            listDelQueue.Add(item.Value);
                             continue;
                         }
                         // A head past IsTimeOut(600) is resent once under AllowResend(1). When
@@ -43,19 +43,19 @@ namespace Network
                             if (cmd.AllowResend(1))
                             {
                                 cmd.ResendCmd();
-                                LogErr(cmd.AllowResendLog(var.Key));
+                                LogErr(cmd.AllowResendLog(item.Key));
                             }
                             else
                             {
-                                LogErr(cmd.TimeOutLog(var.Key));
+                                LogErr(cmd.TimeOutLog(item.Key));
                                 //登录超时
                                 if (cmd.CurrCmdType == CmdToSvr.CmdType.CMD_LOGIN)
                                 {
                                     LogErr(string.Format("登录包未收到回应，网络断开重连"));
                                     Disconnect();
-                                    bDisconnet = true;
+                                    bDisconnect = true;
                                     // Returning here still runs the finally block. Because
-                                    // bDisconnet is set, it clears every device queue, and pending
+                                    // bDisconnect is set, it clears every device queue, and pending
                                     // commands of other devices get no timeout event.
                                     return;
                                 }
@@ -140,31 +140,31 @@ namespace Network
                                 // loop. This keeps queue changes and the next send out of the
                                 // dictionary enumeration, which throws if the dictionary is
                                 // changed while it runs.
-                                if (null == listDelUid)
-                                    listDelUid = new List<List<CmdToSvr>>();
-                                listDelUid.Add(var.Value);
+                                if (null == listDelQueue)
+                                    listDelQueue = new List<List<CmdToSvr>>();
+                                listDelQueue.Add(item.Value);
                             }
                         }
                     }
                 }
 
-                if (null != listDelUid)
+                if (null != listDelQueue)
                 {
-                    for (int indexUid = 0; indexUid < listDelUid.Count; indexUid++)
+                    for (int indexQueue = 0; indexQueue < listDelQueue.Count; indexQueue++)
                     {
-                        if (listDelUid[indexUid].Count > 0)
+                        if (listDelQueue[indexQueue].Count > 0)
                         {
                             //校准命令移除
-                            CaliRemoveInfo(listDelUid[indexUid][0]);
+                            CaliRemoveInfo(listDelQueue[indexQueue][0]);
                             //移除命令
-                            listDelUid[indexUid].RemoveAt(0);
+                            listDelQueue[indexQueue].RemoveAt(0);
                         }
                         // An emptied queue stays in the dictionary as an empty list, and the Count
                         // check at the top of the loop skips it.
-                        if (listDelUid[indexUid].Count > 0)
+                        if (listDelQueue[indexQueue].Count > 0)
                         {
                             //发送下一条命令
-                            listDelUid[indexUid][0].SendCmd();
+                            listDelQueue[indexQueue][0].SendCmd();
                         }
                     }
                 }
@@ -179,9 +179,9 @@ namespace Network
                 // calibration commands is logged and does not leave ResendCmd.
                 try
                 {
-                    if (bDisconnet)
+                    if (bDisconnect)
                         _dicSendCmdList.Clear();
-                    ResendCaliCmd(bDisconnet);
+                    ResendCaliCmd(bDisconnect);
                 }
                 catch (Exception ex)
                 {
