@@ -241,7 +241,7 @@ namespace Network
         #region 心跳包
         private void SendCmdHeartBeatPlus()
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(529, BTSPLUS.TPacketClientHeart.DefaultInstance);
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.HEART_BEAT, BTSPLUS.TPacketClientHeart.DefaultInstance);
             BTSPLUS.TPacketClientHeart.Builder heart = ((BTSPLUS.TPacketClientHeart)packet.Proto).ToBuilder();
             // The counter increments on every heartbeat so the server can tell consecutive
             // heartbeats apart.
@@ -395,7 +395,7 @@ namespace Network
         /// </summary>
         public void SendTftpPlus(Common.DevType.type devType, ushort sDevID, Common.FtpUpgradeType.UpgradeType tftpUpgradeType, string strFileName, int nPort)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(530, BTSPLUS.TPacketTftpFile.DefaultInstance);
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SEND_TFTP, BTSPLUS.TPacketTftpFile.DefaultInstance);
             BTSPLUS.TPacketTftpFile.Builder proto = ((BTSPLUS.TPacketTftpFile)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
             packet.DevID = sDevID;
@@ -419,7 +419,7 @@ namespace Network
             BTSPLUS.TRespTftpFile proto = (BTSPLUS.TRespTftpFile)packet.Proto;
             LogDebug(string.Format("发送TFTP指令回应，{0}-{1}，result:{2},type:{3}", (Common.DevType.type)packet.DevType, packet.DevID, packet.ResultEx, proto.FileType));
             // Only file types 1 and 2 are passed to the parent. Other types are only logged.
-            if (proto.FileType == 1 || proto.FileType == 2)
+            if (proto.FileType == (uint)Common.FtpUpgradeType.UpgradeType.Zwj || proto.FileType == (uint)Common.FtpUpgradeType.UpgradeType.Xwj)
             {
                 base.SendMsgToParent(null, packet, NetEvent.type.SetTftp, null, null, null, null, null);
             }
@@ -432,7 +432,7 @@ namespace Network
         /// </summary>
         private void OnSetParalDBPlus(List<Common.Channel> listChl, bool bSet)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(531, BTSPLUS.TPacketParallel.DefaultInstance);
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SET_PARALDB, BTSPLUS.TPacketParallel.DefaultInstance);
             BTSPLUS.TPacketParallel.Builder proto = ((BTSPLUS.TPacketParallel)packet.Proto).ToBuilder();
             // The packet goes to the first channel's device, and that channel becomes the main
             // channel. The rest of the list becomes parallel members, so the list order matters
@@ -558,7 +558,7 @@ namespace Network
         /// <param name="action">设置或取消预约暂停</param>
         private void SendReservePausePlus(List<Common.Channel> listChl, Common.ReservePause reservePause, Common.ReservePause.Action action)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(532, BTSPLUS.TPacketReserveSet.DefaultInstance);
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.RESERVE_PAUSE, BTSPLUS.TPacketReserveSet.DefaultInstance);
             BTSPLUS.TPacketReserveSet.Builder proto = ((BTSPLUS.TPacketReserveSet)packet.Proto).ToBuilder();
             // All channels are assumed to share the first channel's device. Only the first
             // step/cycle entry is sent.
@@ -632,7 +632,7 @@ namespace Network
         /// </summary>
         private void SendGetReservePausePlus(Common.Channel chl)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(533, BTSPLUS.TPacketReserveGet.DefaultInstance);
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.GET_RESERVE_PAUSE, BTSPLUS.TPacketReserveGet.DefaultInstance);
             BTSPLUS.TPacketReserveGet.Builder proto = ((BTSPLUS.TPacketReserveGet)packet.Proto).ToBuilder();
             packet.DevType = (byte)chl.DevType;
             packet.DevID = chl.DevID;
