@@ -701,7 +701,7 @@ namespace Network
             if (_isLogined)
             {
                 //新版心跳包改变
-                if ((int)SvrVersion >= 2048 && AllowPlusHeartBeat)
+                if (SvrVersion >= Common.Version.ServerVersion.PlusHeartBeat && AllowPlusHeartBeat)
                 {
                     SendCmdHeartBeatPlus();
                 }
