@@ -284,13 +284,13 @@ namespace Network
             unitChl.ChlID = (byte)chl.ChlID;
             cmd.ListParalChl.Add(unitChl);
 
-            foreach (var sunChl in chl.ParallChls)
+            foreach (var subChl in chl.ParallChls)
             {
                 unitChl = new UnitChl();
-                unitChl.UnitID = sunChl.UnitID;
-                unitChl.ChlID = (byte)sunChl.ChlID;
+                unitChl.UnitID = subChl.UnitID;
+                unitChl.ChlID = (byte)subChl.ChlID;
                 cmd.ListParalChl.Add(unitChl);
-                logTmp += (string.Format("{0}-{1} ", sunChl.UnitID, sunChl.ChlID));
+                logTmp += (string.Format("{0}-{1} ", subChl.UnitID, subChl.ChlID));
             }
 
             this.LogHit(string.Format("{0}-{1}发送删除并联：{2}", chl.DevType, cmd.DevID, logTmp));
@@ -315,9 +315,9 @@ namespace Network
                 Channel chlMain = this.LookForChl((DevType.type)resp.DevType, resp.DevID, unitChl.UnitID, unitChl.ChlID);
                 if (chlMain != null)
                 {
-                    foreach (var sunChl in chlMain.ParallChls)
+                    foreach (var subChl in chlMain.ParallChls)
                     {
-                        sunChl.ParallMainChl = null;
+                        subChl.ParallMainChl = null;
                     }
                     chlMain.ParallChls.Clear();
                     chlMain.ParallMainChl = null;

@@ -496,17 +496,17 @@ namespace Network
             if (ResultSuccess(packet.ResultEx))
             {
                 string chlID = string.Empty;
-                Common.Channel mianChl = LookForChl((Common.DevType.type)packet.DevType, packet.DevID, 0, (int)proto.Parallel.MainCh);
-                if (mianChl != null)
+                Common.Channel mainChl = LookForChl((Common.DevType.type)packet.DevType, packet.DevID, 0, (int)proto.Parallel.MainCh);
+                if (mainChl != null)
                 {
                     // Existing links on the main channel are cleared before the reply is applied,
                     // so a removal leaves no members. A set rebuilds the links only from the
                     // channels the reply lists.
-                    foreach (Common.Channel chl in mianChl.ParallChls)
+                    foreach (Common.Channel chl in mainChl.ParallChls)
                     {
                         chl.ParallMainChl = null;
                     }
-                    mianChl.ParallChls.Clear();
+                    mainChl.ParallChls.Clear();
                     chlID += proto.Parallel.MainCh.ToString();
                     foreach (uint no in proto.Parallel.ParallelChList)
                     {
@@ -516,8 +516,8 @@ namespace Network
                         // not linked.
                         if (parallChl != null && proto.Operation == 1)                    //设置并联
                         {
-                            parallChl.ParallMainChl = mianChl;
-                            mianChl.ParallChls.Add(parallChl);
+                            parallChl.ParallMainChl = mainChl;
+                            mainChl.ParallChls.Add(parallChl);
                         }
                     }
                 }

@@ -36,10 +36,10 @@ namespace Network
             // The pending command is only inspected, not consumed; the queue advances through
             // SendNextCmd at the end, which runs even when the command type does not match, so a
             // stray reply still moves the queue on.
-            CmdToSvr cmdSetPop = GetLastCmd((Common.DevType.type)resp.DevType, resp.DevID);
-            if (cmdSetPop != null && cmdSetPop.CurrCmdType == CmdToSvr.CmdType.GetPopedom)
+            CmdToSvr cmdLast = GetLastCmd((Common.DevType.type)resp.DevType, resp.DevID);
+            if (cmdLast != null && cmdLast.CurrCmdType == CmdToSvr.CmdType.GetPopedom)
             {
-                CmdGetPopedom cmdGetPop = cmdSetPop as CmdGetPopedom;
+                CmdGetPopedom cmdGetPop = cmdLast as CmdGetPopedom;
                 if (null != cmdGetPop)
                 {
                     cmdGetPop.RespEndFlag = resp.EndFlag;
@@ -612,12 +612,12 @@ namespace Network
                 return;
             }
 
-            ProtocXwjVerExResp chiledResp = (ProtocXwjVerExResp)resp.Proto;
+            ProtocXwjVerExResp proto = (ProtocXwjVerExResp)resp.Proto;
             // A failed result produces no UI message.
             if (ResultSuccess((int)resp.Result))
             {
                 List<ProXwjInfo> listVer = new List<ProXwjInfo> ();
-                listVer.AddRange(chiledResp.XwjVerList);
+                listVer.AddRange(proto.XwjVerList);
                 SendMsgToParent(null, resp, NetEvent.type.GetXwjVerEx, listVer, 0, 0);
             }
         }
