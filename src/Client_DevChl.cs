@@ -451,14 +451,14 @@ namespace Network
         {
             // If type grouping fails it returns an empty list, and this method then returns an
             // empty list too.
-            List<List<Common.Channel>> temp = SplitByDevType(listChl);
+            List<List<Common.Channel>> listSplitByType = SplitByDevType(listChl);
             List<List<Common.Channel>> listSplitByDev = new List<List<Common.Channel>>();
             try
             {
                 // Channels are grouped by DevID inside each device type, so equal DevIDs of
                 // different types stay in separate groups. Group order follows first appearance in
                 // listChl.
-                foreach (var table1 in temp)
+                foreach (var table1 in listSplitByType)
                 {
                     var listType = from table in table1
                                    group table by table.DevID into newtable
