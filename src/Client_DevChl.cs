@@ -26,14 +26,14 @@ namespace Network
                 if (devType == DevType.type.All)
                 {
                     //查找所有在线设备
-                    foreach (Channel chl in ListAllChl.OfType<Common.Device>().Where(table => table.IsOnline).ToList())
-                        listOnlineDev.Add((Common.Device)chl);
+                    foreach (Common.Device dev in ListAllChl.OfType<Common.Device>().Where(table => table.IsOnline).ToList())
+                        listOnlineDev.Add(dev);
                 }
                 else
                 {
                     //查找某类设备
-                    foreach (Channel chl in ListAllChl.OfType<Common.Device>().Where(table => table.IsOnline && table.DevType.Equals(devType)).ToList())
-                        listOnlineDev.Add((Common.Device)chl);
+                    foreach (Common.Device dev in ListAllChl.OfType<Common.Device>().Where(table => table.IsOnline && table.DevType.Equals(devType)).ToList())
+                        listOnlineDev.Add(dev);
                 }
             }
             catch (InvalidOperationException) { }
