@@ -174,9 +174,9 @@ namespace Network
             //只有881161设备才可以并联
             if (DevType.IsPlus(listChl[0].DevType))
             {
-                // Plus devices take the OnSetParalDBPlus path. true means set, and the delete path
+                // Plus devices take the SendSetParalDBPlus path. true means set, and the delete path
                 // passes false.
-                OnSetParalDBPlus(listChl, true);
+                SendSetParalDBPlus(listChl, true);
                 return;
             }
 
@@ -268,7 +268,7 @@ namespace Network
             if (DevType.IsPlus(chl.DevType))
             {
                 var tmp = new List<Channel>() { chl };
-                OnSetParalDBPlus(tmp, false);
+                SendSetParalDBPlus(tmp, false);
                 return;
             }
 

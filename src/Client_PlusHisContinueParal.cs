@@ -430,7 +430,7 @@ namespace Network
         /// <summary>
         /// 设置并联协议包
         /// </summary>
-        private void OnSetParalDBPlus(List<Common.Channel> listChl, bool bSet)
+        private void SendSetParalDBPlus(List<Common.Channel> listChl, bool bSet)
         {
             BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SET_PARALDB, BTSPLUS.TPacketParallel.DefaultInstance);
             BTSPLUS.TPacketParallel.Builder proto = ((BTSPLUS.TPacketParallel)packet.Proto).ToBuilder();
