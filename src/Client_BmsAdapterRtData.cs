@@ -15,7 +15,7 @@ namespace Network
         /// </summary>
         public void SendSetRtcPlus(Common.DevType.type devType, ushort sDevID)
         {
-            PacketPlus pkSend = new PacketPlus((ushort)547, TPacketRtc.DefaultInstance);
+            PacketPlus pkSend = new PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SET_RTC, TPacketRtc.DefaultInstance);
             TPacketRtc.Builder tpr = ((TPacketRtc)pkSend.Proto).ToBuilder();
             pkSend.DevType = (byte)devType;
             pkSend.DevID = sDevID;
@@ -121,7 +121,7 @@ namespace Network
 
             // Releases the next queued command whether or not the result was success. Without this
             // call, the queue for this device would stall.
-            SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, (CmdToSvr.CmdType)27, pkResp.ResultEx);
+            SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, CmdToSvr.CmdType.SetDbcPlus, pkResp.ResultEx);
         }
         #endregion
 
@@ -169,7 +169,7 @@ namespace Network
             {
                 // A failed search leaves the queue too, so the device's next command goes out.
                 SendMsgToParent(null, pkResp, NetEvent.type.SearchBmsIdFail);
-                SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, (CmdToSvr.CmdType)28, pkResp.ResultEx);
+                SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, CmdToSvr.CmdType.SEARCH_BMSID, pkResp.ResultEx);
                 return;
             }
 
@@ -180,14 +180,14 @@ namespace Network
                 LogFile.LogErr("解包probuf失败!");
 
                 SendMsgToParent(null, pkResp, NetEvent.type.SearchBmsIdFail);
-                SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, (CmdToSvr.CmdType)28, pkResp.ResultEx);
+                SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, CmdToSvr.CmdType.SEARCH_BMSID, pkResp.ResultEx);
                 return;
             }
 
             SendMsgToParent(null, pkResp, NetEvent.type.SearchBmsIdSuccess, packRecSearchBmsId);
 
             //本命令执行完毕,继续下一条命令
-            SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, (CmdToSvr.CmdType)28, pkResp.ResultEx);
+            SendNextCmd((Common.DevType.type)pkResp.DevType, pkResp.DevID, CmdToSvr.CmdType.SEARCH_BMSID, pkResp.ResultEx);
         }
         #endregion
 
@@ -204,7 +204,7 @@ namespace Network
                 return;
             }
 
-            PacketPlus pkSend = new PacketPlus((ushort)554, TPacketGetAdapterConfig.DefaultInstance);
+            PacketPlus pkSend = new PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.GET_ADAPTER_CONFIG, TPacketGetAdapterConfig.DefaultInstance);
             TPacketGetAdapterConfig.Builder tpr = ((TPacketGetAdapterConfig)pkSend.Proto).ToBuilder();
             // The destination device comes from the first channel only. All channels are assumed
             // to be on one device.
@@ -294,7 +294,7 @@ namespace Network
                 return;
             }
 
-            PacketPlus pkSend = new PacketPlus((ushort)538, TPacketThermostat.DefaultInstance);
+            PacketPlus pkSend = new PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SEND_TEMP_MAP, TPacketThermostat.DefaultInstance);
             TPacketThermostat.Builder tpr = ((TPacketThermostat)pkSend.Proto).ToBuilder();
             pkSend.DevType = btDevType;
             pkSend.DevID = sDevID;

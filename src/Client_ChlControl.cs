@@ -171,7 +171,7 @@ namespace Network {
                 if (DevType.IsPlus(groups[0].DevType)) {
                     SendPlusJump(groups, listSubStep);
                     continue;
-                }else if ((int)groups[0].DevType >= 25)
+                }else if (groups[0].DevType >= DevType.type.BTS83)
                 {
                     SendJump83(groups, listSubStep[0]);
                     continue;
@@ -355,7 +355,7 @@ namespace Network {
             if (bSendAll) {
                 // The device argument is not used on this branch and may be null; only online
                 // devices are sent to.
-                List<Device> devs = LookForAllDev((DevType.type)0);
+                List<Device> devs = LookForAllDev(DevType.type.All);
                 foreach (Device dev in devs) {
                     if (!dev.IsOnline)  continue;
                     SendGlobalPrtByDev(prt, dev, true);
@@ -372,7 +372,7 @@ namespace Network {
         public void SendGlobalPrtByDev(SysGlobalPrt prt, Device dev, bool bSend) {
             // These checks run before the online check and reject the whole set. One unsupported
             // field blocks every other field, and an offline device still logs the error.
-            if (prt.IsRevDataAddTime && (int)dev.DevType < 26) {
+            if (prt.IsRevDataAddTime && dev.DevType < DevType.type.BTS8000_C) {
                 LogErr(string.Format("设备{0}不支持发送全局保护参数\"工步切换时未收到下位机数据不开始工步时间累计\"",
                     dev.ToString()));
                 return;
@@ -398,7 +398,7 @@ namespace Network {
             }
 
             // Offline devices, and non-Plus devices below type 24, get nothing and no log line.
-            if (dev.IsOnline && (int)dev.DevType >= 24) {
+            if (dev.IsOnline && dev.DevType >= DevType.type.BTS82) {
                 // 打包	
                 PacketProto packet = new PacketProto((ushort)215, ProtocSetGrobalProtect82.DefaultInstance);
                 ProtocSetGrobalProtect82.Builder builder = ((ProtocSetGrobalProtect82)packet.Proto).ToBuilder();
@@ -443,14 +443,14 @@ namespace Network {
         public void SendResetStep(Channel chl, Step step, object parent = null,
             bool bIsBusIndexMap = false, bool bRestDbcMap = true) {
             LogHit(string.Format("通道{0}重置工步", chl.ToString()));
-            if ((int)chl.DevType == 22) {
+            if (chl.DevType == DevType.type.BTS5000) {
                 SendResetStep80(chl, step, parent);
-            } else if ((int)chl.DevType == 23) {
+            } else if (chl.DevType == DevType.type.BTS7000) {
 
                 SendResetStep81(chl, step, parent);
-            } else if ((int)chl.DevType == 24) {
+            } else if (chl.DevType == DevType.type.BTS82) {
                 SendResetStep82(chl, step, parent, bIsBusIndexMap, bRestDbcMap);
-            } else if ((int)chl.DevType == 25 || (int)chl.DevType == 26) {
+            } else if (chl.DevType == DevType.type.BTS83 || chl.DevType == DevType.type.BTS8000_C) {
                 SendResetStep83(chl, step, parent, bIsBusIndexMap, bRestDbcMap);
             } else if (DevType.IsPlus(chl.DevType)) {
                 SendResetStep85(chl, step, parent, bIsBusIndexMap, bRestDbcMap);
@@ -530,13 +530,13 @@ namespace Network {
         // 发送工步BTS82
         void SendResetStep82(Channel chl, Step step, object parent = null,
             bool bIsBusIndexMap = false, bool bRestDbcMap = true) {
-            PreResetStep((DevType.type)24, chl, step, parent, bIsBusIndexMap, bRestDbcMap);
+            PreResetStep(DevType.type.BTS82, chl, step, parent, bIsBusIndexMap, bRestDbcMap);
         }
 
         // 发送工步BTS83
         void SendResetStep83(Channel chl, Step step, object parent = null, bool bIsBusIndexMap = false, bool bRestDbcMap = true) {
             // Type 26 channels also arrive here, so they are prepared as type 25.
-            PreResetStep((DevType.type)25, chl, step, parent, bIsBusIndexMap, bRestDbcMap);
+            PreResetStep(DevType.type.BTS83, chl, step, parent, bIsBusIndexMap, bRestDbcMap);
         }
     }
 }

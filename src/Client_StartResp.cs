@@ -446,7 +446,7 @@ namespace Network
             // For 4S normal device types whose raw code is 24 or more, this runs only after a
             // successful result and before either success event is raised. Other device types skip
             // it.
-            if (Common.DevType.Is4SNormal((Common.DevType.type)pkt.DevType) && pkt.DevType >= 24)
+            if (Common.DevType.Is4SNormal((Common.DevType.type)pkt.DevType) && pkt.DevType >= (byte)Common.DevType.type.BTS82)
             {
                 InitListChlVirtualAux(GetStartChl(cmdToSvr), true);
             }
