@@ -49,7 +49,7 @@ namespace Network
                     TProtoMainRt rt = r.MainRt;
                     // Called before WorkType and PrtCode are overwritten below, so any comparison
                     // it makes against the stored channel state still sees the previous reading.
-                    if (CheckChlPrtected(chl, (uint)rt.ChStatus, rt.LogInfo))
+                    if (CheckChlProtected(chl, (uint)rt.ChStatus, rt.LogInfo))
                     {
                         listErrPrt.Add(chl);
                     }

@@ -25,14 +25,14 @@ namespace Network
             // command for all units, with the per-unit start channels carried inside it.
             if (devType < DevType.type.WBC9)
             {
-                List<List<BarcodeDefine>> lt2 = new List<List<BarcodeDefine>>();
+                List<List<BarcodeDefine>> listBarcodeByUnit = new List<List<BarcodeDefine>>();
                 // Barcodes are grouped by UnitID in order of first appearance, so barcodes for
                 // units 2, 1, 2 give two groups: unit 2, then unit 1.
                 foreach (var newtable in from table in listBarcode group table by table.UnitID into newtable select newtable)
                 {
-                    lt2.Add(newtable.ToList());
+                    listBarcodeByUnit.Add(newtable.ToList());
                 }
-                foreach (List<BarcodeDefine> listBarcodeItem in lt2)
+                foreach (List<BarcodeDefine> listBarcodeItem in listBarcodeByUnit)
                 {
                     List<Channel> listChl = new List<Channel>();                            //待启动的通道
                     foreach (BarcodeDefine barcode in listBarcodeItem)
@@ -469,9 +469,9 @@ namespace Network
             // Passing a stepList switches from one shared step program to a step program per
             // channel.
             bool bNeedSplitStep = stepList != null;
-            List<List<Channel>> lt2 = SplitByUnit(listChl);
+            List<List<Channel>> listByUnit = SplitByUnit(listChl);
             // This error goes through LogFile directly rather than through the client's LogErr.
-            if (lt2.Count<=0)
+            if (listByUnit.Count<=0)
             {
                 LogFile.LogErr("启动的通道个数为0");
                 return;
@@ -481,7 +481,7 @@ namespace Network
             cmd.XmlInfo = xmlInfo;
             cmd.AllowStartConfirm82 = AllowStartConfirm82;
             cmd.sysConfig = sysConfig;
-            foreach (var listChlItem in lt2)
+            foreach (var listChlItem in listByUnit)
             {
                 // One entry is added per unit, holding that unit's start channel. The UInt64 value
                 // is narrowed to uint, so only its low 32 bits are kept.
@@ -536,7 +536,7 @@ namespace Network
                 // buffers and the first five map entries are copied into the same-index steps of
                 // every later matched channel.
                 Step lastStep = null;           //如果有启动时重新计算的引用量就引用上一通道的
-                foreach (List<Channel> lst in lt2)
+                foreach (List<Channel> lst in listByUnit)
                 {
                     foreach (Channel chl in lst)
                     {

@@ -228,10 +228,10 @@ namespace Network
                 it.Limit.Is10000Accuracy = Is10000;
             }
 
-            PacketSendStep80.StartChl Chl = new PacketSendStep80.StartChl();
-            Chl.btUnitID = chl.UnitID;
-            Chl.nChlID = (UInt32)GetModifyChl(cmd82.ListChl);
-            cmd82.ListStartChl.Add(Chl);
+            PacketSendStep80.StartChl startChl = new PacketSendStep80.StartChl();
+            startChl.btUnitID = chl.UnitID;
+            startChl.nChlID = (UInt32)GetModifyChl(cmd82.ListChl);
+            cmd82.ListStartChl.Add(startChl);
 
             //设置数据内容
             if (!cmd82.SetStep(step, device))
@@ -303,10 +303,10 @@ namespace Network
                 it.Limit.Is10000Accuracy = Is10000;
             }
 
-            PacketSendStep80.StartChl Chl = new PacketSendStep80.StartChl();
-            Chl.btUnitID = chl.UnitID;
-            Chl.nChlID = (UInt32)GetModifyChl(cmd83.ListChl);
-            cmd83.ListStartChl.Add(Chl);
+            PacketSendStep80.StartChl startChl = new PacketSendStep80.StartChl();
+            startChl.btUnitID = chl.UnitID;
+            startChl.nChlID = (UInt32)GetModifyChl(cmd83.ListChl);
+            cmd83.ListStartChl.Add(startChl);
 
             //设置数据内容
             if (!cmd83.SetStep(step, device))
@@ -451,10 +451,10 @@ namespace Network
                         // resp.Channel is a 64-bit mask in which bit i stands for channel i + 1.
                         // For example, 0x5 selects channels 1 and 3, and each selected channel
                         // gets its own stored-record update.
-                        UInt64 chl = 1;
+                        UInt64 ullChlBit = 1;
                         for (int i = 0; i < 64; i++)
                         {
-                            if ((resp.Channel & (chl << i)) != 0)
+                            if ((resp.Channel & (ullChlBit << i)) != 0)
                             {
                                 MySql.UpdateXmlInfo(xmlInfo, strExAdapterFullName, adapterXmlFileName, SvrIP, resp.DevType, resp.DevID, resp.UnitID, i + 1);
                             }
@@ -498,19 +498,19 @@ namespace Network
                 }
                 else if (cmd != null && cmd is CmdHisContinue83)
                 {
-                    CmdHisContinue83 hisShow = (CmdHisContinue83)cmd;
-                    SendEventHisConginue(hisShow);
-                    StepStartXmlInfo xmlInfo = hisShow.XmlInfo;
+                    CmdHisContinue83 cmdHisContinue = (CmdHisContinue83)cmd;
+                    SendEventHisConginue(cmdHisContinue);
+                    StepStartXmlInfo xmlInfo = cmdHisContinue.XmlInfo;
                     if (xmlInfo != null)
                     {
                         // A history continue updates the same channel it ran on, so the reply's
                         // device and unit address the record.
-                        uint testid = MySql.GetCurrTestID(SvrIP, resp.DevType, (int)resp.DevID, (int)resp.UnitID, hisShow.Chl.ChlID);
+                        uint testid = MySql.GetCurrTestID(SvrIP, resp.DevType, (int)resp.DevID, (int)resp.UnitID, cmdHisContinue.Chl.ChlID);
                         string strExAdapterFullName = xmlInfo.AdapterXmlInfo;
                         string adapterXmlFileName = xmlInfo.AdapterMapXmlInfo;
                         xmlInfo.ListChlTestID = new List<Tuple<uint, uint, int, uint>>();
-                        xmlInfo.ListChlTestID.Add(new Tuple<uint, uint, int, uint>(hisShow.Chl.DevUid,resp.UnitID, hisShow.Chl.ChlID, testid));
-                        string strTableName = MySql.GetXmlInfoTableNameFromSql(SvrIP, resp.DevType, resp.DevID, resp.UnitID, hisShow.Chl.ChlID, 0, 0);
+                        xmlInfo.ListChlTestID.Add(new Tuple<uint, uint, int, uint>(cmdHisContinue.Chl.DevUid,resp.UnitID, cmdHisContinue.Chl.ChlID, testid));
+                        string strTableName = MySql.GetXmlInfoTableNameFromSql(SvrIP, resp.DevType, resp.DevID, resp.UnitID, cmdHisContinue.Chl.ChlID, 0, 0);
                         MySql.UpdateXmlInfo(xmlInfo, strExAdapterFullName, adapterXmlFileName, SvrIP, resp.DevType, resp.DevID, resp.UnitID, strTableName, 0);
                     }
                 }
@@ -522,10 +522,10 @@ namespace Network
                 {
                     List<Channel> lstChl = new List<Channel>();
 
-                    UInt64 chl = 1;
+                    UInt64 ullChlBit = 1;
                     for (int i = 0; i < 64; i++)
                     {
-                        if ((resp.Channel & (chl << i)) != 0)
+                        if ((resp.Channel & (ullChlBit << i)) != 0)
                         {
                             Channel chlOne = LookForChl((DevType.type)resp.DevType, resp.DevID, resp.UnitID, i + 1);
                             if (chlOne != null)

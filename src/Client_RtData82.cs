@@ -31,7 +31,7 @@ namespace Network
             // One timestamp is taken per packet, so every channel in it gets the same curve time.
             DateTime reTime = DateTime.Now;
             
-            List<Channel> listChangeProtcted = new List<Channel>();
+            List<Channel> listChangeProtected = new List<Channel>();
             List<Channel> listChl = new List<Channel>();
             List<AuxChl> listAuxChl = new List<AuxChl>();
 
@@ -52,9 +52,9 @@ namespace Network
 
                     // This is checked before the fields below are overwritten, because the
                     // comparison needs the previous work type and protection code.
-                    if (CheckChlPrtected(chl, item.WorkType, item.PrtCode))
+                    if (CheckChlProtected(chl, item.WorkType, item.PrtCode))
                     {
-                        listChangeProtcted.Add(chl);
+                        listChangeProtected.Add(chl);
                     }
 
                     chl.Cycle = item.Cycle;
@@ -125,8 +125,8 @@ namespace Network
             // least one channel changed protection state, and always after RecRtData.
             SendMsgToParent(null, packet, NetEvent.type.RecRtData, listChl, listAuxChl);
 
-            if (listChangeProtcted.Count > 0)
-                SendMsgToParent(null, packet, NetEvent.type.PrtChanged, listChangeProtcted);
+            if (listChangeProtected.Count > 0)
+                SendMsgToParent(null, packet, NetEvent.type.PrtChanged, listChangeProtected);
         }
         private void OnRespRtData82(List<byte> data)
         {
@@ -148,7 +148,7 @@ namespace Network
 
             ProtocSendRTData82Resp protoc = (ProtocSendRTData82Resp)packet.Proto;
 
-            List<Channel> listChangeProtcted = new List<Channel>();
+            List<Channel> listChangeProtected = new List<Channel>();
             List<Channel> listChl = new List<Channel>();
             List<AuxChl> listAuxChl = new List<AuxChl>();
 
@@ -173,9 +173,9 @@ namespace Network
                         // the incoming work type and protection code with the values still held
                         // from the previous packet. Moved after the assignments, the PrtCode
                         // comparison would always see equal codes.
-                        if (CheckChlPrtected(chl, item.WorkType, item.PrtCode))
+                        if (CheckChlProtected(chl, item.WorkType, item.PrtCode))
                         {
-                            listChangeProtcted.Add(chl);
+                            listChangeProtected.Add(chl);
                         }
 
                         // This must run before RtTestID is reassigned further down. A new test ID
@@ -285,9 +285,9 @@ namespace Network
                         if (chl == null)
                             continue;
 
-                        if (CheckChlPrtected(chl, item.WorkType, item.PrtCode))
+                        if (CheckChlProtected(chl, item.WorkType, item.PrtCode))
                         {
-                            listChangeProtcted.Add(chl);
+                            listChangeProtected.Add(chl);
                         }
 
                         // Same as above: test-ID data is reset before RtTestID is updated.
@@ -416,11 +416,11 @@ namespace Network
                 SendMsgToParent(null, packet, NetEvent.type.RecRtData, listChl, listAuxChl);
             }
 
-            if (listChangeProtcted.Count > 0)
+            if (listChangeProtected.Count > 0)
             {
                 using (new FuncTime("OnRespRtData82 Send PrtChanged"))
                 {
-                    SendMsgToParent(null, packet, NetEvent.type.PrtChanged, listChangeProtcted);
+                    SendMsgToParent(null, packet, NetEvent.type.PrtChanged, listChangeProtected);
                 }
             }
 
@@ -431,7 +431,7 @@ namespace Network
         /// types, or its stored protection code differs. Any other incoming work type gives false,
         /// whatever the code.
         /// </summary>
-        private bool CheckChlPrtected(Channel chl, uint nWorkType, uint nPrtCode)
+        private bool CheckChlProtected(Channel chl, uint nWorkType, uint nPrtCode)
         {
             if (nPrtCode == 0)
             {
