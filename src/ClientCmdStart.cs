@@ -20,7 +20,7 @@ namespace Network
             // Channels that are missing, busy or locked are logged and skipped, and the remaining
             // channels are still started. Nothing is sent only when no channel of a unit (before
             // WBC9) or of the whole device (WBC9 and later) passes the checks.
-            LogHit($"整柜启动");
+            LogHit("整柜启动");
             // Generations before WBC9 get one start command per unit. WBC9 and later get a single
             // command for all units, with the per-unit start channels carried inside it.
             if (devType < DevType.type.WBC9)

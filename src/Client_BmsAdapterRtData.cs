@@ -49,7 +49,6 @@ namespace Network
                 return;
             }
 
-            TRespRtc trr = (TRespRtc)pkResp.Proto;
             // The result is only logged. An RTC failure does not reach the parent.
             LogDebug(string.Format("{0}-{1}设置RTC回应:{2}", (Common.DevType.type)pkResp.DevType, pkResp.DevID, pkResp.Result));
         }
@@ -111,8 +110,6 @@ namespace Network
                 LogErr(string.Format("获取发送DBC回应解包失败"));
                 return;
             }
-
-            TRespSetDbc pdr = (TRespSetDbc)pkResp.Proto;
 
             if (ResultSuccess((int)pkResp.Result))
             {

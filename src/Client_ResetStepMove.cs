@@ -102,13 +102,12 @@ namespace Network
 
                 //2.获取总线对应的映射
               
-                string svrIP = SvrIP;
                 List<Channel> listChl = new List<Channel>();
                 listChl.Add(chl);
                 // This returns rows for this one channel only. Every row that passes the checks
                 // sends its own reset command. With no rows, or with every row skipped, nothing is
                 // sent and the parent gets no event.
-                List<BusIndexMap> list = MySql.GetListBusIndexMap(svrIP, listChl);
+                List<BusIndexMap> list = MySql.GetListBusIndexMap(SvrIP, listChl);
                 //3.根据工步中的总线序号集合，重新映射，
 
                 foreach (BusIndexMap map in list)
@@ -155,7 +154,6 @@ namespace Network
                 // GetUseEndAuxID returns 7, AdapterRtDf is built with 8.
                 UInt32 end = step.GetUseEndAuxID() + 1;
                 AdapterMapItem item = MySql.GetAdapterMap(SvrIP, chl);
-                AdapterRtDf map = new AdapterRtDf();
                 if (item != null && item.HasValue())
                 {
                     if (step.StepGlobalPrt == null)

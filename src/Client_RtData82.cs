@@ -35,9 +35,7 @@ namespace Network
             List<Channel> listChl = new List<Channel>();
             List<AuxChl> listAuxChl = new List<AuxChl>();
 
-            ushort sDevType = packet.DevType;
-
-            DevType.type devType = (DevType.type)sDevType;
+            DevType.type devType = (DevType.type)packet.DevType;
 
             foreach (var item in packet.ListRtData)
             {
@@ -152,9 +150,7 @@ namespace Network
             List<Channel> listChl = new List<Channel>();
             List<AuxChl> listAuxChl = new List<AuxChl>();
 
-            ushort sDevType = (ushort)packet.DevType;
-
-            DevType.type devType = (DevType.type)sDevType;
+            DevType.type devType = (DevType.type)packet.DevType;
 
             using (new FuncTime("OnRespRtData82 Set"))
             {

@@ -110,7 +110,7 @@ namespace Network
                 chl.UnitID = (byte)cc.UnitID;
                 // The byte cast keeps only the low 8 bits of the channel ID, so 300 would become
                 // 44.
-                chl.ChlID = (int)((byte)cc.ChlID);
+                chl.ChlID = (byte)cc.ChlID;
                 //DevID在具体业务处设置，因为回来的回应包里是没有devid的
                 listChl.Add(chl);
             }
