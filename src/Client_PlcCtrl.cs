@@ -213,7 +213,7 @@ namespace Network
         private void SendBedCtrl80(Common.DevType.type devType, ushort sDevID, byte btFloorID, 
             bool bOpen, BTSPLUS.TPlcCtrlType plcCtrlType)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(0x227,
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.PLC_CTRL,
                 BTSPLUS.TPacketPlcCtrl.DefaultInstance);
             BTSPLUS.TPacketPlcCtrl.Builder b = ((BTSPLUS.TPacketPlcCtrl)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
@@ -232,7 +232,7 @@ namespace Network
         private void SendBedCtrl80(Common.DevType.type devType, ushort sDevID,
             byte btFloorID, int nData, BTSPLUS.TPlcCtrlType plcCtrlType, List<float> listValue)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(0x227,
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.PLC_CTRL,
                 BTSPLUS.TPacketPlcCtrl.DefaultInstance);
             BTSPLUS.TPacketPlcCtrl.Builder b = ((BTSPLUS.TPacketPlcCtrl)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
@@ -248,7 +248,7 @@ namespace Network
         private void SendBedCtrl80(Common.DevType.type devType, ushort sDevID,
             byte btFloorID, bool bAllNg, BTSPLUS.TPlcCtrlType plcCtrlType, int[] nResult)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(0x227,
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.PLC_CTRL,
                 BTSPLUS.TPacketPlcCtrl.DefaultInstance);
             BTSPLUS.TPacketPlcCtrl.Builder b = ((BTSPLUS.TPacketPlcCtrl)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
@@ -272,7 +272,7 @@ namespace Network
         private void SendBedCtrl80(Common.DevType.type devType, ushort sDevID, 
             byte btFloorID, int nData, BTSPLUS.TPlcCtrlType plcCtrlType)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(0x227,
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.PLC_CTRL,
                 BTSPLUS.TPacketPlcCtrl.DefaultInstance);
             BTSPLUS.TPacketPlcCtrl.Builder b = ((BTSPLUS.TPacketPlcCtrl)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
@@ -291,7 +291,7 @@ namespace Network
         private void SendResult80(Common.DevType.type devType, ushort sDevID, byte btFloorID,
             bool bAllNG, int[] nResults, BTSPLUS.TPlcResultType plcResultType)
         {
-            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus(0x229,
+            BTSPLUS.PacketPlus packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.PLC_RESULT,
                 BTSPLUS.TPacketPlcFormatResult.DefaultInstance);
             BTSPLUS.TPacketPlcFormatResult.Builder b = ((BTSPLUS.TPacketPlcFormatResult)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;

@@ -31,7 +31,7 @@ namespace Network
 
         private void SendSetDevIDPlus(DevType.type devType, UInt16 sDevID, UInt16 sNewDevID)
         {
-            var packet = new BTSPLUS.PacketPlus(534, BTSPLUS.TPacketSetDevID.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SET_DEVICEID, BTSPLUS.TPacketSetDevID.DefaultInstance);
             BTSPLUS.TPacketSetDevID.Builder proto = ((BTSPLUS.TPacketSetDevID)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
             packet.DevID = sDevID;
@@ -67,7 +67,7 @@ namespace Network
 
         private void SendRestartZwjPlus(DevType.type devType, UInt16 sDevID)
         {
-            var packet = new BTSPLUS.PacketPlus(535, BTSPLUS.TPacketRestart.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.RESTART_ZWJ, BTSPLUS.TPacketRestart.DefaultInstance);
             BTSPLUS.TPacketRestart.Builder proto = ((BTSPLUS.TPacketRestart)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
             packet.DevID = sDevID;
@@ -97,7 +97,7 @@ namespace Network
         }
         private void SendLightPlus(List<Channel> listChl, bool bLight)
         {
-            var packet = new BTSPLUS.PacketPlus(536, BTSPLUS.TPacketLighten.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.LIGHT, BTSPLUS.TPacketLighten.DefaultInstance);
             BTSPLUS.TPacketLighten.Builder proto = ((BTSPLUS.TPacketLighten)packet.Proto).ToBuilder();
             // The packet is addressed to the first channel's device, so every channel in the list
             // must belong to that device. An empty list throws here.
@@ -162,7 +162,7 @@ namespace Network
         public void SendTempMapPlus(byte btDevType, UInt16 sDevID,
             List<TempBoxMapItem> listMap, TempBoxMap.Action action, OtherDev.type otherDevType)
         {
-            var packet = new BTSPLUS.PacketPlus(538, BTSPLUS.TPacketThermostat.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SEND_TEMP_MAP, BTSPLUS.TPacketThermostat.DefaultInstance);
             BTSPLUS.TPacketThermostat.Builder proto = ((BTSPLUS.TPacketThermostat)packet.Proto).ToBuilder();
             packet.DevType = btDevType;
             packet.DevID = sDevID;
@@ -423,7 +423,7 @@ namespace Network
         }
         private void SendDelOfflineDevPlus(DevType.type devType, UInt16 sDevID)
         {
-            var packet = new BTSPLUS.PacketPlus(542, BTSPLUS.TPacketDeleteOfflineDev.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.DELOFFLINEDEV, BTSPLUS.TPacketDeleteOfflineDev.DefaultInstance);
             BTSPLUS.TPacketDeleteOfflineDev.Builder proto = ((BTSPLUS.TPacketDeleteOfflineDev)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
             packet.DevID = sDevID;
@@ -453,7 +453,7 @@ namespace Network
         }
         private void SendSelectDevPlus(DevType.type devType, UInt16 sDevID)
         {
-            var packet = new BTSPLUS.PacketPlus(543, BTSPLUS.TPacketSelectDev.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SELECTDEV, BTSPLUS.TPacketSelectDev.DefaultInstance);
             BTSPLUS.TPacketSelectDev.Builder proto = ((BTSPLUS.TPacketSelectDev)packet.Proto).ToBuilder();
             packet.DevType = (byte)devType;
             packet.DevID = sDevID;
@@ -486,7 +486,7 @@ namespace Network
                 return;
             }
 
-            var packet = new BTSPLUS.PacketPlus(546, BTSPLUS.TPacketVoiceWarmReset.DefaultInstance);
+            var packet = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.SET_ALARM, BTSPLUS.TPacketVoiceWarmReset.DefaultInstance);
             BTSPLUS.TPacketVoiceWarmReset.Builder proto = ((BTSPLUS.TPacketVoiceWarmReset)packet.Proto).ToBuilder();
             // Like the indicator command, every remaining channel must share the first channel's
             // device.

@@ -336,7 +336,7 @@ namespace Network
                 // Adapter config success is raised only for FileType 4 and only when BlockIndex
                 // equals BlockCount. For example, block 5 of 5 raises it and block 4 of 5 does
                 // not.
-                if (t.FileType == 4u &&
+                if (t.FileType == (uint)TPacketPutFile.Kind.AdapterConfig &&
                     t.BlockCount == t.BlockIndex)
                 {
                     SendMsgToParent(cmd, rsp, NetEvent.type.SendAdapterJsonConfSuccess, rsp.ResultEx,
