@@ -163,15 +163,15 @@ namespace Network
                 // FixLevel - 1. For example, FixLevel 3 with two entries writes slots 2 and 3.
                 int nLevelBatteryIndex = (int)item.FixLevel - 1;
                 int nLevelSlot = nLevelBatteryIndex;
-                foreach (var ss in item.StatusList)
+                foreach (var status in item.StatusList)
                 {
-                    int ssa = GetAUStatus(ss);
+                    int nStatus = GetAUStatus(status);
 
                     while (dev.PlcM2AUStatus.ListHotStatus.Count <= nLevelBatteryIndex)
                     {
                         dev.PlcM2AUStatus.ListHotStatus.Add(0);
                     }
-                    dev.PlcM2AUStatus.ListHotStatus[nLevelBatteryIndex] = ssa;
+                    dev.PlcM2AUStatus.ListHotStatus[nLevelBatteryIndex] = nStatus;
 
                     nLevelBatteryIndex++;
 
@@ -204,13 +204,13 @@ namespace Network
 
 
                 nLevelBatteryIndex = nLevelSlot;
-                foreach (var ssa in item.LocationAddrList)
+                foreach (var addr in item.LocationAddrList)
                 {
                     while (dev.PlcM2AUStatus.listBatteryLoc.Count <= nLevelBatteryIndex)
                     {
                         dev.PlcM2AUStatus.listBatteryLoc.Add(0);
                     }
-                    dev.PlcM2AUStatus.listBatteryLoc[nLevelBatteryIndex] = (int)ssa;
+                    dev.PlcM2AUStatus.listBatteryLoc[nLevelBatteryIndex] = (int)addr;
                     nLevelBatteryIndex++;
                 }
             }
@@ -220,17 +220,17 @@ namespace Network
 
                 int nLevelColdIndex = (int)item.FixLevel - 1;
                 int nColdSlot = nLevelColdIndex;
-                foreach (var ss in item.StatusList)
+                foreach (var status in item.StatusList)
                 {
                     while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
-                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Status = GetAUStatus(ss);
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Status = GetAUStatus(status);
                     nLevelColdIndex++;
                 }
                 nLevelColdIndex = nColdSlot;
-                foreach (var ss in item.SetPressList)
+                foreach (var pressSet in item.SetPressList)
                 {
                     while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
@@ -238,37 +238,37 @@ namespace Network
                     }
                     // Stored in tenths with the fraction dropped: 1.25 becomes 12, and -1.25
                     // becomes -12 because the cast truncates toward zero.
-                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].PressSet = (int)(ss * 10);
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].PressSet = (int)(pressSet * 10);
                     nLevelColdIndex++;
                 }
 
                 nLevelColdIndex = nColdSlot;
-                foreach (var ss in item.RealPressList)
+                foreach (var realPress in item.RealPressList)
                 {
                     while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
                     // Same tenths scaling as the set pressure.
-                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Press = (int)(ss * 10);
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].Press = (int)(realPress * 10);
                     nLevelColdIndex++;
                 }
 
                 nLevelColdIndex = nColdSlot;
-                foreach (var ss in item.FixComeFromList)
+                foreach (var comeFrom in item.FixComeFromList)
                 {
                     while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                     {
                         dev.PlcM2AUStatus.ListCoolStatus.Add(new Device.PlcM2AUCool());
                     }
-                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ComeFrom = (int)ss;
+                    dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ComeFrom = (int)comeFrom;
                     nLevelColdIndex++;
                 }
 
                 {
                     nLevelColdIndex = nColdSlot;
                     int nTemp = 0;
-                    foreach (var ss in item.TempList)
+                    foreach (var temp in item.TempList)
                     {
                         while (dev.PlcM2AUStatus.ListCoolStatus.Count <= nLevelColdIndex)
                         {
@@ -278,11 +278,11 @@ namespace Network
                         {
                             // Temperatures are kept in tenths, truncated the same way as the
                             // pressures.
-                            dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp.Add((int)(ss * 10));
+                            dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp.Add((int)(temp * 10));
                         }
                         else
                         {
-                            dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp[nTemp] = (int)(ss * 10);
+                            dev.PlcM2AUStatus.ListCoolStatus[nLevelColdIndex].ListTemp[nTemp] = (int)(temp * 10);
                         }
 
                         nTemp++;
@@ -298,39 +298,39 @@ namespace Network
         /// other value leaves its bit clear. Example: RunStatus 1 and Heart 1 with everything else
         /// 0 give (1 &lt;&lt; runStaus) | (1 &lt;&lt; heart).
         /// </summary>
-        private int GetAUStatus(TProtoAUStatusItem fixststus)
+        private int GetAUStatus(TProtoAUStatusItem fixStatus)
         {
             int nHot = 0;
-            GetAuStatus(fixststus.RunStatus.Value, Device.PlcM2AU.type.runStaus, ref nHot);
-            GetAuStatus(fixststus.Request.Value, Device.PlcM2AU.type.request, ref nHot);
-            GetAuStatus(fixststus.WorkFinish.Value, Device.PlcM2AU.type.finsh, ref nHot);
-            GetAuStatus(fixststus.ReqStop.Value, Device.PlcM2AU.type.reqStop, ref nHot);
-            GetAuStatus(fixststus.Move2.Value, Device.PlcM2AU.type.move2, ref nHot);
-            GetAuStatus(fixststus.SmokeAlarm1.Value, Device.PlcM2AU.type.smokeAlarm1, ref nHot);
-            GetAuStatus(fixststus.Material.Value, Device.PlcM2AU.type.material, ref nHot);
-            GetAuStatus(fixststus.FixTempRange.Value, Device.PlcM2AU.type.fixTempRange, ref nHot);
-            GetAuStatus(fixststus.PressAlarm.Value, Device.PlcM2AU.type.pressAlarm, ref nHot);
-            GetAuStatus(fixststus.AllNG.Value, Device.PlcM2AU.type.allNG, ref nHot);
-            GetAuStatus(fixststus.PressChange.Value, Device.PlcM2AU.type.pressChange, ref nHot);
-            GetAuStatus(fixststus.AutoStatus.Value, Device.PlcM2AU.type.autoStatus, ref nHot);
-            GetAuStatus(fixststus.PowerCali.Value, Device.PlcM2AU.type.powerCali, ref nHot);
-            GetAuStatus(fixststus.TestingAddr.Value, Device.PlcM2AU.type.testingAddr, ref nHot);
-            GetAuStatus(fixststus.BarCodeBind.Value, Device.PlcM2AU.type.barCodeBind, ref nHot);
-            GetAuStatus(fixststus.FixShield.Value, Device.PlcM2AU.type.fixShield, ref nHot);
-            GetAuStatus(fixststus.SmokeAlarmOpp.Value, Device.PlcM2AU.type.smokeAlarmOpp, ref nHot);
-            GetAuStatus(fixststus.FixStatus.Value, Device.PlcM2AU.type.fixStatus, ref nHot);
-            GetAuStatus(fixststus.FixTempRangeOpp.Value, Device.PlcM2AU.type.fixTempRangeOpp, ref nHot);
-            GetAuStatus(fixststus.Heart.Value, Device.PlcM2AU.type.heart, ref nHot);
-            GetAuStatus(fixststus.Form5Verr.Value, Device.PlcM2AU.type.form5Verr, ref nHot);
-            GetAuStatus(fixststus.FireAlarm.Value, Device.PlcM2AU.type.fireAlarm, ref nHot);
-            GetAuStatus(fixststus.FixDoorClose.Value, Device.PlcM2AU.type.fixDoorClose, ref nHot);
-            GetAuStatus(fixststus.FixOpen.Value, Device.PlcM2AU.type.fixOpen, ref nHot);
-            GetAuStatus(fixststus.WholeError.Value, Device.PlcM2AU.type.wholeError, ref nHot);
-            GetAuStatus(fixststus.SmokeAlarm2.Value, Device.PlcM2AU.type.smokeAlarm2, ref nHot);
-            GetAuStatus(fixststus.MESFireAlarm.Value, Device.PlcM2AU.type.mesFireAlarm, ref nHot);
-            GetAuStatus(fixststus.FixReqSpray.Value, Device.PlcM2AU.type.fixReqSpray, ref nHot);
-            GetAuStatus(fixststus.TurnCap.Value, Device.PlcM2AU.type.turnCap, ref nHot);
-            GetAuStatus(fixststus.FanStatus.Value, Device.PlcM2AU.type.fanStatus, ref nHot);
+            SetStatusBit(fixStatus.RunStatus.Value, Device.PlcM2AU.type.runStaus, ref nHot);
+            SetStatusBit(fixStatus.Request.Value, Device.PlcM2AU.type.request, ref nHot);
+            SetStatusBit(fixStatus.WorkFinish.Value, Device.PlcM2AU.type.finsh, ref nHot);
+            SetStatusBit(fixStatus.ReqStop.Value, Device.PlcM2AU.type.reqStop, ref nHot);
+            SetStatusBit(fixStatus.Move2.Value, Device.PlcM2AU.type.move2, ref nHot);
+            SetStatusBit(fixStatus.SmokeAlarm1.Value, Device.PlcM2AU.type.smokeAlarm1, ref nHot);
+            SetStatusBit(fixStatus.Material.Value, Device.PlcM2AU.type.material, ref nHot);
+            SetStatusBit(fixStatus.FixTempRange.Value, Device.PlcM2AU.type.fixTempRange, ref nHot);
+            SetStatusBit(fixStatus.PressAlarm.Value, Device.PlcM2AU.type.pressAlarm, ref nHot);
+            SetStatusBit(fixStatus.AllNG.Value, Device.PlcM2AU.type.allNG, ref nHot);
+            SetStatusBit(fixStatus.PressChange.Value, Device.PlcM2AU.type.pressChange, ref nHot);
+            SetStatusBit(fixStatus.AutoStatus.Value, Device.PlcM2AU.type.autoStatus, ref nHot);
+            SetStatusBit(fixStatus.PowerCali.Value, Device.PlcM2AU.type.powerCali, ref nHot);
+            SetStatusBit(fixStatus.TestingAddr.Value, Device.PlcM2AU.type.testingAddr, ref nHot);
+            SetStatusBit(fixStatus.BarCodeBind.Value, Device.PlcM2AU.type.barCodeBind, ref nHot);
+            SetStatusBit(fixStatus.FixShield.Value, Device.PlcM2AU.type.fixShield, ref nHot);
+            SetStatusBit(fixStatus.SmokeAlarmOpp.Value, Device.PlcM2AU.type.smokeAlarmOpp, ref nHot);
+            SetStatusBit(fixStatus.FixStatus.Value, Device.PlcM2AU.type.fixStatus, ref nHot);
+            SetStatusBit(fixStatus.FixTempRangeOpp.Value, Device.PlcM2AU.type.fixTempRangeOpp, ref nHot);
+            SetStatusBit(fixStatus.Heart.Value, Device.PlcM2AU.type.heart, ref nHot);
+            SetStatusBit(fixStatus.Form5Verr.Value, Device.PlcM2AU.type.form5Verr, ref nHot);
+            SetStatusBit(fixStatus.FireAlarm.Value, Device.PlcM2AU.type.fireAlarm, ref nHot);
+            SetStatusBit(fixStatus.FixDoorClose.Value, Device.PlcM2AU.type.fixDoorClose, ref nHot);
+            SetStatusBit(fixStatus.FixOpen.Value, Device.PlcM2AU.type.fixOpen, ref nHot);
+            SetStatusBit(fixStatus.WholeError.Value, Device.PlcM2AU.type.wholeError, ref nHot);
+            SetStatusBit(fixStatus.SmokeAlarm2.Value, Device.PlcM2AU.type.smokeAlarm2, ref nHot);
+            SetStatusBit(fixStatus.MESFireAlarm.Value, Device.PlcM2AU.type.mesFireAlarm, ref nHot);
+            SetStatusBit(fixStatus.FixReqSpray.Value, Device.PlcM2AU.type.fixReqSpray, ref nHot);
+            SetStatusBit(fixStatus.TurnCap.Value, Device.PlcM2AU.type.turnCap, ref nHot);
+            SetStatusBit(fixStatus.FanStatus.Value, Device.PlcM2AU.type.fanStatus, ref nHot);
             return nHot;
         }
 
@@ -348,21 +348,21 @@ namespace Network
                 int nData = 0;
                 // The general flags and the whole-line flags are both read from proto.Air.Whole
                 // but packed into separate ints.
-                GetAuStatus(proto.Air.Whole.NearFireAlarm.Value, Device.PlcLY3PT.GeneralStatusType.NearFireAlarm, ref nData);
-                GetAuStatus(proto.Air.Whole.FixAbnormal.Value, Device.PlcLY3PT.GeneralStatusType.FixAbnormal, ref nData);
-                GetAuStatus(proto.Air.Whole.WholeDoorStatus.Value, Device.PlcLY3PT.GeneralStatusType.WholeDoorStatus, ref nData);
-                GetAuStatus(proto.Air.Whole.WholeHeart.Value, Device.PlcLY3PT.GeneralStatusType.WholeHeart, ref nData);
-                GetAuStatus(proto.Air.Whole.WholeAutoState.Value, Device.PlcLY3PT.GeneralStatusType.WholeAutoState, ref nData);
+                SetStatusBit(proto.Air.Whole.NearFireAlarm.Value, Device.PlcLY3PT.GeneralStatusType.NearFireAlarm, ref nData);
+                SetStatusBit(proto.Air.Whole.FixAbnormal.Value, Device.PlcLY3PT.GeneralStatusType.FixAbnormal, ref nData);
+                SetStatusBit(proto.Air.Whole.WholeDoorStatus.Value, Device.PlcLY3PT.GeneralStatusType.WholeDoorStatus, ref nData);
+                SetStatusBit(proto.Air.Whole.WholeHeart.Value, Device.PlcLY3PT.GeneralStatusType.WholeHeart, ref nData);
+                SetStatusBit(proto.Air.Whole.WholeAutoState.Value, Device.PlcLY3PT.GeneralStatusType.WholeAutoState, ref nData);
                 dev.Plc3PT.GeneralStatus = nData;
 
                 // nData is reused for each group. Without this reset, flags from the previous
                 // group would carry into the next one.
                 nData = 0;
-                GetAuStatus(proto.Air.Whole.WholeProtect.Value, Device.PlcLY3PT.WholeStatusType.WholeReset, ref nData);
-                GetAuStatus(proto.Air.Whole.SystemRun.Value, Device.PlcLY3PT.WholeStatusType.SystemRun, ref nData);
-                GetAuStatus(proto.Air.Whole.Mode.Value, Device.PlcLY3PT.WholeStatusType.Mode, ref nData);
-                GetAuStatus(proto.Air.Whole.AlarmReset.Value, Device.PlcLY3PT.WholeStatusType.AlarmReset, ref nData);
-                GetAuStatus(proto.Air.Whole.OnlineDetection.Value, Device.PlcLY3PT.WholeStatusType.OnlineDetection, ref nData);
+                SetStatusBit(proto.Air.Whole.WholeProtect.Value, Device.PlcLY3PT.WholeStatusType.WholeReset, ref nData);
+                SetStatusBit(proto.Air.Whole.SystemRun.Value, Device.PlcLY3PT.WholeStatusType.SystemRun, ref nData);
+                SetStatusBit(proto.Air.Whole.Mode.Value, Device.PlcLY3PT.WholeStatusType.Mode, ref nData);
+                SetStatusBit(proto.Air.Whole.AlarmReset.Value, Device.PlcLY3PT.WholeStatusType.AlarmReset, ref nData);
+                SetStatusBit(proto.Air.Whole.OnlineDetection.Value, Device.PlcLY3PT.WholeStatusType.OnlineDetection, ref nData);
                 dev.Plc3PT.WholeStatus = nData;
                 foreach (var item in proto.Air.FixList)
                 {
@@ -372,27 +372,27 @@ namespace Network
                     nData = 0;
                     // Tray slots 1 and 2 come first and slots 3 and 4 further down. The bit
                     // position comes from the enum value, not from the order of these calls.
-                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 0, 1), Device.PlcLY3PTItem.type.InTrayCnt1, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 1, 1), Device.PlcLY3PTItem.type.InTrayCnt2, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 0, 1), Device.PlcLY3PTItem.type.HasTray1, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 1, 1), Device.PlcLY3PTItem.type.HasTray2, ref nData);
-                    GetAuStatus((int)item.CylinderForeIn.Value, Device.PlcLY3PTItem.type.ForeInCylinder, ref nData);
-                    GetAuStatus((int)item.CylinderBackIn.Value, Device.PlcLY3PTItem.type.BackInCylinder, ref nData);
-                    GetAuStatus((int)item.SmokeParticls.Value, Device.PlcLY3PTItem.type.SmokeParticls, ref nData);
-                    GetAuStatus((int)item.SmokeScope.Value, Device.PlcLY3PTItem.type.SmokeScope, ref nData);
-                    GetAuStatus((int)item.DoorState.Value, Device.PlcLY3PTItem.type.TrayDoorState, ref nData);
-                    GetAuStatus((int)item.CylinderPowerState.Value, Device.PlcLY3PTItem.type.CylinderPressure, ref nData);
-                    GetAuStatus((int)item.WzyAirState.Value, Device.PlcLY3PTItem.type.WzyAirState, ref nData);
-                    GetAuStatus((int)item.LowAirState.Value, Device.PlcLY3PTItem.type.LowAirState, ref nData);
-                    GetAuStatus((int)item.HighAirState.Value, Device.PlcLY3PTItem.type.HighAirState, ref nData);
-                    GetAuStatus((int)item.IsTrayTop.Value, Device.PlcLY3PTItem.type.IsTrayTop, ref nData);
-                    GetAuStatus((int)item.AutoState.Value, Device.PlcLY3PTItem.type.AutoState, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 2, 1), Device.PlcLY3PTItem.type.InTrayCnt3, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.InTrayList.ToList(), 3, 1), Device.PlcLY3PTItem.type.InTrayCnt4, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 2, 1), Device.PlcLY3PTItem.type.HasTray3, ref nData);
-                    GetAuStatus(GetArrData<uint>(item.HasTrayList.ToList(), 3, 1), Device.PlcLY3PTItem.type.HasTray4, ref nData);
-                    GetAuStatus((int)item.LightState.Value, Device.PlcLY3PTItem.type.LightState, ref nData);
-                    GetAuStatus((int)item.SprayRequest.Value, Device.PlcLY3PTItem.type.SprayRequest, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.InTrayList.ToList(), 0, 1), Device.PlcLY3PTItem.type.InTrayCnt1, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.InTrayList.ToList(), 1, 1), Device.PlcLY3PTItem.type.InTrayCnt2, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.HasTrayList.ToList(), 0, 1), Device.PlcLY3PTItem.type.HasTray1, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.HasTrayList.ToList(), 1, 1), Device.PlcLY3PTItem.type.HasTray2, ref nData);
+                    SetStatusBit((int)item.CylinderForeIn.Value, Device.PlcLY3PTItem.type.ForeInCylinder, ref nData);
+                    SetStatusBit((int)item.CylinderBackIn.Value, Device.PlcLY3PTItem.type.BackInCylinder, ref nData);
+                    SetStatusBit((int)item.SmokeParticls.Value, Device.PlcLY3PTItem.type.SmokeParticls, ref nData);
+                    SetStatusBit((int)item.SmokeScope.Value, Device.PlcLY3PTItem.type.SmokeScope, ref nData);
+                    SetStatusBit((int)item.DoorState.Value, Device.PlcLY3PTItem.type.TrayDoorState, ref nData);
+                    SetStatusBit((int)item.CylinderPowerState.Value, Device.PlcLY3PTItem.type.CylinderPressure, ref nData);
+                    SetStatusBit((int)item.WzyAirState.Value, Device.PlcLY3PTItem.type.WzyAirState, ref nData);
+                    SetStatusBit((int)item.LowAirState.Value, Device.PlcLY3PTItem.type.LowAirState, ref nData);
+                    SetStatusBit((int)item.HighAirState.Value, Device.PlcLY3PTItem.type.HighAirState, ref nData);
+                    SetStatusBit((int)item.IsTrayTop.Value, Device.PlcLY3PTItem.type.IsTrayTop, ref nData);
+                    SetStatusBit((int)item.AutoState.Value, Device.PlcLY3PTItem.type.AutoState, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.InTrayList.ToList(), 2, 1), Device.PlcLY3PTItem.type.InTrayCnt3, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.InTrayList.ToList(), 3, 1), Device.PlcLY3PTItem.type.InTrayCnt4, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.HasTrayList.ToList(), 2, 1), Device.PlcLY3PTItem.type.HasTray3, ref nData);
+                    SetStatusBit(GetArrData<uint>(item.HasTrayList.ToList(), 3, 1), Device.PlcLY3PTItem.type.HasTray4, ref nData);
+                    SetStatusBit((int)item.LightState.Value, Device.PlcLY3PTItem.type.LightState, ref nData);
+                    SetStatusBit((int)item.SprayRequest.Value, Device.PlcLY3PTItem.type.SprayRequest, ref nData);
                     // Same ordering rule as ListHotStatus: the new item lands at index Count,
                     // which matches nLevelIndex only when levels arrive in ascending order with no
                     // gaps.
@@ -426,7 +426,7 @@ namespace Network
         /// This int overload takes the values produced by GetArrData and the cast fields. Like the
         /// uint overloads, it sets bit (int)t only when the value is exactly 1.
         /// </summary>
-        private void GetAuStatus(int uStatus, Device.PlcLY3PTItem.type t, ref int nData)
+        private void SetStatusBit(int uStatus, Device.PlcLY3PTItem.type t, ref int nData)
         {
             if (uStatus == 1)
             {
@@ -434,7 +434,7 @@ namespace Network
             }
         }
 
-        private void GetAuStatus(uint uStatus, Device.PlcLY3PT.WholeStatusType t, ref int nData)
+        private void SetStatusBit(uint uStatus, Device.PlcLY3PT.WholeStatusType t, ref int nData)
         {
             if (uStatus == 1)
             {
@@ -442,7 +442,7 @@ namespace Network
             }
         }
 
-        private void GetAuStatus(uint uStatus, Device.PlcLY3PT.GeneralStatusType t, ref int nData)
+        private void SetStatusBit(uint uStatus, Device.PlcLY3PT.GeneralStatusType t, ref int nData)
         {
             if (uStatus == 1)
             {
@@ -450,7 +450,7 @@ namespace Network
             }
         }
 
-        private void GetAuStatus(uint uStatus, Device.PlcM2AU.type t, ref int nData)
+        private void SetStatusBit(uint uStatus, Device.PlcM2AU.type t, ref int nData)
         {
             if (uStatus == 1)
             {
