@@ -24,18 +24,18 @@ namespace Network
         /// </summary>
         private void OnBonStatus81(List<Byte> data)
         {
-            BTSCS.PacketProtoResp _packet0x81 = new BTSCS.PacketProtoResp(0, null);
+            BTSCS.PacketProtoResp packet = new BTSCS.PacketProtoResp(0, null);
             // The parser must be attached before Decode, which uses it to build Proto. Otherwise
             // the cast below has nothing to cast.
-            _packet0x81.ParseProto += BTSCS.ProtocBonStatus81.ParseFrom;
-            if (_packet0x81.Decode(data.ToArray()) < 0)
+            packet.ParseProto += BTSCS.ProtocBonStatus81.ParseFrom;
+            if (packet.Decode(data.ToArray()) < 0)
             {
                 LogErr(String.Format("压床数据解包失败"));
                 return;
             }
-            BTSCS.ProtocBonStatus81 proto = (BTSCS.ProtocBonStatus81)_packet0x81.Proto;
+            BTSCS.ProtocBonStatus81 proto = (BTSCS.ProtocBonStatus81)packet.Proto;
             //加载数据
-            Device device = LookForDev((DevType.type)_packet0x81.DevType, _packet0x81.DevID);
+            Device device = LookForDev((DevType.type)packet.DevType, packet.DevID);
             if (device != null)
             {
                 // Nonzero types are cast straight to PlcType, so the wire numbering must match the
@@ -67,7 +67,7 @@ namespace Network
 
 
             //外抛给上层
-            SendMsgToParent((CmdToSvr)null, _packet0x81, NetEvent.type.RecPlcData);
+            SendMsgToParent(null, packet, NetEvent.type.RecPlcData);
         }
         /// <summary>
         /// Handles the 0x80 PLC status packet. Test2112 returns before decoding, so those clients
@@ -80,21 +80,21 @@ namespace Network
             {
                 return;
             }
-            BTSCS.PacketProtoResp _packet0x80 = new BTSCS.PacketProtoResp(0, null);
-            _packet0x80.ParseProto += BTSCS.ProtocPLCStatus.ParseFrom;
+            BTSCS.PacketProtoResp packet = new BTSCS.PacketProtoResp(0, null);
+            packet.ParseProto += BTSCS.ProtocPLCStatus.ParseFrom;
             // A negative result means the frame could not be decoded. The packet is dropped and
             // never passed upward.
-            if (_packet0x80.Decode(data.ToArray()) < 0)
+            if (packet.Decode(data.ToArray()) < 0)
             {
                 LogErr(String.Format("PLC数据解包失败"));
                 return;
             }
-            BTSCS.ProtocPLCStatus proto = (BTSCS.ProtocPLCStatus)_packet0x80.Proto;
+            BTSCS.ProtocPLCStatus proto = (BTSCS.ProtocPLCStatus)packet.Proto;
 
 
             //加载数据
 
-            Device device = LookForDev((DevType.type)_packet0x80.DevType, _packet0x80.DevID);
+            Device device = LookForDev((DevType.type)packet.DevType, packet.DevID);
             if (device!=null)
             {
                 device.PlcTypee = (Device.PlcType)proto.PLCDeviceType;
@@ -130,7 +130,7 @@ namespace Network
             }
 
             //外抛给上层
-            SendMsgToParent((CmdToSvr)null, _packet0x80, NetEvent.type.RecPlcData);
+            SendMsgToParent(null, packet, NetEvent.type.RecPlcData);
         }
 
         /// <summary>
@@ -615,10 +615,10 @@ namespace Network
                     // The two entries' bytes are joined, entry 0 first, and ToUInt64 reads the
                     // first eight bytes. BitConverter uses machine byte order, so on little-endian
                     // hosts entry 0 supplies the low-order bytes.
-                    var BitArry0 = BitConverter.GetBytes(proto.PLCStatus432List[0]);
-                    var BitArry1 = BitConverter.GetBytes(proto.PLCStatus432List[1]);            
-                    listTemp.AddRange(BitArry0);
-                    listTemp.AddRange(BitArry1);                
+                    var bytes0 = BitConverter.GetBytes(proto.PLCStatus432List[0]);
+                    var bytes1 = BitConverter.GetBytes(proto.PLCStatus432List[1]);            
+                    listTemp.AddRange(bytes0);
+                    listTemp.AddRange(bytes1);                
                     dev.PlcStatus_shortingM.Status = BitConverter.ToUInt64(listTemp.ToArray(), 0);
                 }
                 dev.PlcStatus_shortingM.ConnectStatus = (Device.PlcBase.ConnectType)proto.ConnectStatus;
