@@ -14,29 +14,29 @@ namespace Network
         private void OnPlusRespGetDevInfo(List<byte> data)
         {
             {
-                PacketPlusResp proto = new PacketPlusResp((ushort)PacketPlus.CommandPlus.RespGetDeviceInfo);
-                proto.ParseProto += TRespGetDeviceInfo.ParseFrom;
+                PacketPlusResp packet = new PacketPlusResp((ushort)PacketPlus.CommandPlus.RespGetDeviceInfo);
+                packet.ParseProto += TRespGetDeviceInfo.ParseFrom;
 
                 // A negative result from Decode means the packet could not be unpacked.
-                if (proto.Decode(data.ToArray()) < 0)
+                if (packet.Decode(data.ToArray()) < 0)
                 {
                     LogErr(string.Format("获取设备信息解包失败"));
                     return;
                 }
                 // A result reported by the device as failed is logged with its type and ID, and
                 // nothing else changes.
-                if (!ResultSuccess(proto.ResultEx))
+                if (!ResultSuccess(packet.ResultEx))
                 {
                     LogErr(string.Format("{0}-{1}获取设备信息回应:{2}",
-                        (DevType.type)proto.DevType, proto.DevID,
-                        proto.ResultStr));
+                        (DevType.type)packet.DevType, packet.DevID,
+                        packet.ResultStr));
                     return;
                 }
-                List<byte> rData = this.OnSubResp(proto);
+                List<byte> rData = this.OnSubResp(packet);
                 TRespGetDeviceInfo resp = null;
                 // Any sub-flag other than GetDeviceInfo ends processing here, leaving the device
                 // untouched.
-                if (proto.SubFlagg == PacketPlus.SubFlag.GetDeviceInfo)
+                if (packet.SubFlagg == PacketPlus.SubFlag.GetDeviceInfo)
                 {
                     resp = TRespGetDeviceInfo.ParseFrom(rData.ToArray());
                 }
@@ -45,10 +45,10 @@ namespace Network
                     return;
                 }
 
-                Device dev = LookForDev((DevType.type)proto.DevType, proto.DevID);
+                Device dev = LookForDev((DevType.type)packet.DevType, packet.DevID);
                 if (null == dev)
                 {
-                    LogErr(string.Format("设备{0}-{1}不存在", (DevType.type)proto.DevType, proto.DevID));
+                    LogErr(string.Format("设备{0}-{1}不存在", (DevType.type)packet.DevType, packet.DevID));
                     return;
                 }
                 LogDebug(string.Format("获取设备信息回应"));
@@ -57,7 +57,7 @@ namespace Network
                 // the path below.
                 if (DevType.Is4SNormal(dev.DevType))
                 {
-                    OnRespGetDevInfo83(proto, dev, resp);
+                    OnRespGetDevInfo83(packet, dev, resp);
                     SetAdapterInfo(dev, resp);
                     return;
                 }
@@ -81,7 +81,7 @@ namespace Network
                     funcBuf.Add((byte)((resp.DeviceInfo.ZwjFuncList[i] >> 24) & 0xff));
                 }
                 dev.ListZwjFunc = funcBuf;
-                uint devUid = ValueValidate.MakeDevUid(proto.DevType, (int)proto.DevID);
+                uint devUid = ValueValidate.MakeDevUid(packet.DevType, (int)packet.DevID);
                 bool isSupCailTool = false;
 
                 foreach (TProtoXwjInfo xwj in resp.DeviceInfo.XwjInfoList)
@@ -107,10 +107,10 @@ namespace Network
                 // Calibration-tool support is true if any unit is of type XwjCl. It is overwritten
                 // on every reply for this device.
                 _dicCailTool[devUid] = isSupCailTool;
-                this.SendMsgToParent(null, proto, NetEvent.type.UpdateDevCailToolStatus, 0, 0, 0, null, null);
+                this.SendMsgToParent(null, packet, NetEvent.type.UpdateDevCailToolStatus, 0, 0, 0, null, null);
 
-                Dictionary<uint, Tuple<string, string, string, string>> dicBarcode = BarcodeFile.LoadTempBarcode(SvrIP, proto.DevType, proto.DevID);
-                Dictionary<uint, ChlLock> dicLockedChl = ChlLock.LoadLockedDic(SvrIP, proto.DevType, proto.DevID);
+                Dictionary<uint, Tuple<string, string, string, string>> dicBarcode = BarcodeFile.LoadTempBarcode(SvrIP, packet.DevType, packet.DevID);
+                Dictionary<uint, ChlLock> dicLockedChl = ChlLock.LoadLockedDic(SvrIP, packet.DevType, packet.DevID);
 
                 Dictionary<uint, Channel> newChls = new Dictionary<uint, Channel>();
                 Dictionary<int, ChlBase> dicChlsReal = new Dictionary<int, ChlBase>();
@@ -140,8 +140,8 @@ namespace Network
                             Channel chl = new Channel();
                             chl.Dev = dev;
                             chl.SvrIP = SvrIP;
-                            chl.DevType = (DevType.type)proto.DevType;
-                            chl.DevID = proto.DevID;
+                            chl.DevType = (DevType.type)packet.DevType;
+                            chl.DevID = packet.DevID;
                             chl.UnitID = 0;
                             chl.ChlID = chlIndex + 1;
                             chl.RealChlID = chlIndex;
@@ -226,8 +226,8 @@ namespace Network
                         for (int i = 0; i < mapInfo.AuxChlCount; i++)
                         {
                             AuxChl auxChl = new AuxChl();
-                            auxChl.DevType = (DevType.type)proto.DevType;
-                            auxChl.DevID = proto.DevID;
+                            auxChl.DevType = (DevType.type)packet.DevType;
+                            auxChl.DevID = packet.DevID;
                             auxChl.UnitID = 0;
                             auxChl.ChlID = (int)mapInfo.MainChlID;
                             auxChl.AuxID = (int)mapInfo.AuxChlList[i].AuxChlID;
@@ -240,10 +240,10 @@ namespace Network
                             newChls[chlUid].ListAuxChl.Add(auxChl);
                             // Duplicate keys overwrite the dictionary entry, while ListAuxChl
                             // keeps every aux channel.
-                            string oldKey = string.Format("{0}-{1}-{2}", auxChl.AuxID, auxChl.ChlType, auxChl.TypeID);
+                            string auxKey = string.Format("{0}-{1}-{2}", auxChl.AuxID, auxChl.ChlType, auxChl.TypeID);
 
 
-                            newChls[chlUid].DicAuxChlPlus[oldKey] = auxChl;
+                            newChls[chlUid].DicAuxChlPlus[auxKey] = auxChl;
                             // A temperature aux marks the main channel with the same RealChlID as
                             // mapped.
                             if (auxChl.ChlType == ChlType.type.TempChl)
@@ -262,7 +262,7 @@ namespace Network
                             }
                             // Same carry-over as for main channels. The match uses the full aux
                             // identity: AuxID, ChlType and TypeID.
-                            AuxChl oldAuxChl = LookForAuxChl((DevType.type)proto.DevType, proto.DevID, auxChl.UnitID, auxChl.ChlID, auxChl.AuxID, auxChl.ChlType, auxChl.TypeID);
+                            AuxChl oldAuxChl = LookForAuxChl((DevType.type)packet.DevType, packet.DevID, auxChl.UnitID, auxChl.ChlID, auxChl.AuxID, auxChl.ChlType, auxChl.TypeID);
                             if (null != oldAuxChl)
                             {
                                 auxChl.CycleID = oldAuxChl.CycleID;
@@ -326,7 +326,7 @@ namespace Network
                 // rebuilt channels. Channel IDs that are not found are skipped.
                 foreach (var parallel in resp.DeviceInfo.ParallelList)
                 {
-                    Channel mainCh = LookForChl((DevType.type)proto.DevType, proto.DevID, 0, (int)parallel.MainCh);
+                    Channel mainCh = LookForChl((DevType.type)packet.DevType, packet.DevID, 0, (int)parallel.MainCh);
                     if (mainCh != null)
                     {
                         foreach (Channel chl in mainCh.ParallChls)
@@ -336,7 +336,7 @@ namespace Network
                         mainCh.ParallChls.Clear();
                         for (int i = 0; i < parallel.ParallelChCount; i++)
                         {
-                            Channel chl = LookForChl((DevType.type)proto.DevType, proto.DevID, 0, (int)parallel.ParallelChList[i]);
+                            Channel chl = LookForChl((DevType.type)packet.DevType, packet.DevID, 0, (int)parallel.ParallelChList[i]);
                             if (chl != null)
                             {
                                 chl.ParallMainChl = mainCh;
@@ -356,8 +356,8 @@ namespace Network
                         foreach (uint ch in thermostat.ChsList)
                         {
                             TempBoxMapItem item = new TempBoxMapItem();
-                            item.DevType = (DevType.type)proto.DevType;
-                            item.DevID = (int)proto.DevID;
+                            item.DevType = (DevType.type)packet.DevType;
+                            item.DevID = (int)packet.DevID;
                             item.ChlID = (int)ch;
                             item.ThermostatID = (int)thermostat.ThermostatID;
                             item.FloorID = (int)thermostat.FloorID;
@@ -374,8 +374,8 @@ namespace Network
                         foreach (uint ch in thermostat.ChsList)
                         {
                             TempBoxMapItem item = new TempBoxMapItem();
-                            item.DevType = (DevType.type)proto.DevType;
-                            item.DevID = (int)proto.DevID;
+                            item.DevType = (DevType.type)packet.DevType;
+                            item.DevID = (int)packet.DevID;
                             item.ChlID = (int)ch;
                             // For fans, FloorID holds the first entry of DevIDsList rather than a
                             // floor.
@@ -395,8 +395,8 @@ namespace Network
                         foreach (var devID in thermostat.DevIDsList)
                         {
                             TempBoxMapItem item = new TempBoxMapItem();
-                            item.DevType = (DevType.type)proto.DevType;
-                            item.DevID = (int)proto.DevID;
+                            item.DevType = (DevType.type)packet.DevType;
+                            item.DevID = (int)packet.DevID;
                             item.ChlID = (int)thermostat.ChsList[0];
                             item.FloorID = (int)devID;
                             item.OtherDevType = (OtherDev.type)thermostat.DevType;
@@ -443,14 +443,14 @@ namespace Network
                     }
                 }
 
-                this.SendMsgToParent(null, proto, NetEvent.type.updateChlMap, null, null, null, null, null);
+                this.SendMsgToParent(null, packet, NetEvent.type.updateChlMap, null, null, null, null, null);
 
                 CmdToSvr cmd;
 
-                cmd = GetLastCmd((DevType.type)proto.DevType, proto.DevID);
+                cmd = GetLastCmd((DevType.type)packet.DevType, packet.DevID);
                 if (null != cmd && cmd is CmdMovePlus)
                 {
-                    if (ResultSuccess(proto.ResultEx))
+                    if (ResultSuccess(packet.ResultEx))
                     {
                         CmdMovePlus cmdMove = cmd as CmdMovePlus;
                         // The move target is looked up again because the channel objects were just
@@ -459,17 +459,17 @@ namespace Network
                         if (null != newChl)
                         {
                             cmdMove.MoveToChl = newChl;
-                            cmd = SendNextCmd((DevType.type)proto.DevType, proto.DevID, CmdToSvr.CmdType.CopyMove, proto.ResultEx);
+                            cmd = SendNextCmd((DevType.type)packet.DevType, packet.DevID, CmdToSvr.CmdType.CopyMove, packet.ResultEx);
                         }
                         else
                         {
                             LogErr("拷贝迁移通道后获取新的通道失败");
-                            SendMsgToParent(cmd, proto, NetEvent.type.failedMove);
+                            SendMsgToParent(cmd, packet, NetEvent.type.failedMove);
                         }
                     }
                     else
                     {
-                        SendMsgToParent(cmd, proto, NetEvent.type.failedMove);
+                        SendMsgToParent(cmd, packet, NetEvent.type.failedMove);
                     }
                 }
 
@@ -477,11 +477,11 @@ namespace Network
                 string str = StrChg.Utf8ToUnicode(resp.Remark);
                 if (!string.IsNullOrWhiteSpace(str))
                 {
-                    SendMsgToParent(cmd, proto, NetEvent.type.getDevInfo, proto.Result, str, 0);
+                    SendMsgToParent(cmd, packet, NetEvent.type.getDevInfo, packet.Result, str, 0);
                 }
-                this.SendMsgToParent(cmd, proto, NetEvent.type.DevInfoPlus);
+                this.SendMsgToParent(cmd, packet, NetEvent.type.DevInfoPlus);
                 SetAdapterInfo(dev, resp);
-                LogDebug(string.Format("{0}通道创建完成", proto.DevID));
+                LogDebug(string.Format("{0}通道创建完成", packet.DevID));
             }
         }
         /// <summary>
@@ -641,19 +641,19 @@ namespace Network
                 {
                     if (proto.DeviceInfo83.HasExtAdapter)
                     {
-                        List<byte> extAdatpers = proto.DeviceInfo83.ExtAdapter.ToByteArray().ToList();
+                        List<byte> extAdapters = proto.DeviceInfo83.ExtAdapter.ToByteArray().ToList();
                         int index = 0;
                         // The first byte must be 0. The buffer needs at least 22 bytes: 1 leading
                         // byte, 1 adapter type, 4 IP bytes and 16 GUID bytes. GetRange below
                         // relies on this length.
-                        if (EncodeDecodeBase.DecodeByte(extAdatpers, ref index) == 0 && extAdatpers.Count >= 22)
+                        if (EncodeDecodeBase.DecodeByte(extAdapters, ref index) == 0 && extAdapters.Count >= 22)
                         {
-                            dev.AdapterType = (DevType.AdapterTypes)(int)EncodeDecodeBase.DecodeByte(extAdatpers, ref index);
+                            dev.AdapterType = (DevType.AdapterTypes)(int)EncodeDecodeBase.DecodeByte(extAdapters, ref index);
                             if (dev.AdapterType != DevType.AdapterTypes.Null)
                             {
-                                dev.AdapterZwjIp = AdapterConvert.BytesToIp(extAdatpers.GetRange(index, 4));
+                                dev.AdapterZwjIp = AdapterConvert.BytesToIp(extAdapters.GetRange(index, 4));
                                 index += 4;
-                                List<byte> guid = extAdatpers.GetRange(index, 16);
+                                List<byte> guid = extAdapters.GetRange(index, 16);
                                 if (guid.FindIndex(p => p != 0) != -1)
                                 {
                                     dev.AdapterGuid = guid;
