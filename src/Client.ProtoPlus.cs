@@ -234,7 +234,7 @@ namespace Network
 
                 if (resp.RespGlobalPrt.HasStepSwitchCountTimeWhenRecvXwjData)
                 {
-                    prt.IsRevDataAddTime = byte.Parse(resp.RespGlobalPrt.StepSwitchCountTimeWhenRecvXwjData.Value.ToString()) == 1 ? true : false;
+                    prt.IsRevDataAddTime = byte.Parse(resp.RespGlobalPrt.StepSwitchCountTimeWhenRecvXwjData.Value.ToString()) == 1;
                 }
 
                 if (resp.RespGlobalPrt.HasCCDelaySampling)
@@ -439,17 +439,17 @@ namespace Network
                     {
                         SendMsgToParent(cmd, packet, NetEvent.type.specialContinue, packet.ResultEx, (ulong)((CmdUpgradeMovePlus)cmd).MoveToChl.ChlID, ((CmdUpgradeMovePlus)cmd).ChlIndex, GetStartStep(cmd), GetStepStartXmlInfo(cmd));
                         chlID = ((CmdUpgradeMovePlus)cmd).MoveToChl.ChlID;
-                        CmdUpgradeMovePlus hisContinue = (CmdUpgradeMovePlus)cmd;
-                        StepStartXmlInfo stepXmlInfo = hisContinue.XmlInfo;
+                        CmdUpgradeMovePlus upgradeMove = (CmdUpgradeMovePlus)cmd;
+                        StepStartXmlInfo stepXmlInfo = upgradeMove.XmlInfo;
                         if (stepXmlInfo != null)
                         {
-                            uint testID = Common.MySql.GetCurrTestID(SvrIP, (byte)hisContinue.MoveToChl.DevType, (int)hisContinue.MoveToChl.DevID, (int)hisContinue.MoveToChl.UnitID, hisContinue.MoveToChl.ChlID);
+                            uint testID = Common.MySql.GetCurrTestID(SvrIP, (byte)upgradeMove.MoveToChl.DevType, (int)upgradeMove.MoveToChl.DevID, (int)upgradeMove.MoveToChl.UnitID, upgradeMove.MoveToChl.ChlID);
                             string adapterConfigXmlInfo = stepXmlInfo.AdapterXmlInfo;
                             string adapterMapInfo = stepXmlInfo.AdapterMapXmlInfo;
                             stepXmlInfo.ListChlTestID = new List<Tuple<uint, uint, int, uint>>();
-                            stepXmlInfo.ListChlTestID.Add(new Tuple<uint, uint, int, uint>(hisContinue.MoveToChl.DevUid, (uint)hisContinue.MoveToChl.UnitID, hisContinue.MoveToChl.ChlID, testID));
-                            string tbName = Common.MySql.GetXmlInfoTableNameFromSql(SvrIP, (byte)hisContinue.MoveFromChl.DevType, hisContinue.MoveFromChl.DevID, hisContinue.MoveFromChl.UnitID, hisContinue.MoveFromChl.ChlID, 0, 0);
-                            Common.MySql.UpdateXmlInfo(stepXmlInfo, adapterConfigXmlInfo, adapterMapInfo, SvrIP, (byte)hisContinue.MoveToChl.DevType, hisContinue.MoveToChl.DevID, hisContinue.MoveToChl.UnitID,tbName, 0);
+                            stepXmlInfo.ListChlTestID.Add(new Tuple<uint, uint, int, uint>(upgradeMove.MoveToChl.DevUid, (uint)upgradeMove.MoveToChl.UnitID, upgradeMove.MoveToChl.ChlID, testID));
+                            string tbName = Common.MySql.GetXmlInfoTableNameFromSql(SvrIP, (byte)upgradeMove.MoveFromChl.DevType, upgradeMove.MoveFromChl.DevID, upgradeMove.MoveFromChl.UnitID, upgradeMove.MoveFromChl.ChlID, 0, 0);
+                            Common.MySql.UpdateXmlInfo(stepXmlInfo, adapterConfigXmlInfo, adapterMapInfo, SvrIP, (byte)upgradeMove.MoveToChl.DevType, upgradeMove.MoveToChl.DevID, upgradeMove.MoveToChl.UnitID,tbName, 0);
                         }
                     }
 
