@@ -383,7 +383,7 @@ namespace Network
                 SendMsgToParent(null, packet, NetEvent.type.SetTempBoxResult, packet.ResultEx, proto);
             }
         }
-        private void OnRespAlnormalDevStatus(List<Byte> data)
+        private void OnRespAbnormalDevStatus(List<Byte> data)
         {
             BTSPLUS.PacketPlusResp packet = new BTSPLUS.PacketPlusResp();
             packet.ParseProto += BTSPLUS.TRespAbnormalDevStatus.ParseFrom;

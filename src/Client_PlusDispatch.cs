@@ -222,7 +222,7 @@ namespace Network
                     OnRespGetDevListPlus(listRecBuf);
                     break;
                 case (ushort)BTSPLUS.Cmd.CmdPlus.RESP_ALNORMAL_DEV_INFO:
-                    OnRespAlnormalDevStatus(listRecBuf);
+                    OnRespAbnormalDevStatus(listRecBuf);
                     break;
                 case (ushort)BTSPLUS.Cmd.CmdPlus.RESP_UPDATEDEVSTATUS:
                     OnRespUpdateDevStatusPlus(listRecBuf);

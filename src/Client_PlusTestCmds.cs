@@ -405,23 +405,23 @@ namespace Network
         private void SendResetStep85Child(Channel chl, Step step, object parent)
         {
             //重置步命令        
-            Guid Guid = Guid.NewGuid();
+            Guid guid = Guid.NewGuid();
             StepStartXmlInfo startXml = null;
             if (step.XmlInfo != null)
             {
                 startXml = step.XmlInfo;
             }
-            CmdResetStep85 packet = new CmdResetStep85(this, (byte)chl.DevType, chl.DevID);
-            packet.Parent = parent;
-            packet.XmlInfo = startXml;   
-            packet.ChlID = (uint)chl.ChlID;
-            packet.Guid = Guid.ToByteArray();
-            packet.Step = step;
-            packet.sysConfig = sysConfig;      
+            CmdResetStep85 cmd = new CmdResetStep85(this, (byte)chl.DevType, chl.DevID);
+            cmd.Parent = parent;
+            cmd.XmlInfo = startXml;   
+            cmd.ChlID = (uint)chl.ChlID;
+            cmd.Guid = guid.ToByteArray();
+            cmd.Step = step;
+            cmd.sysConfig = sysConfig;      
             // SetCmds is called only after every field above is assigned.
-            packet.SetCmds();
-            SaveCmd(chl.DevType, chl.DevID, packet);
-            LogHit(string.Format("发送重置命令，{0}, 重置工步号:{1},GUID:{2}", chl.ToString(), step.StartStepID, StrChg.BufToStr16(packet.Guid, false)));
+            cmd.SetCmds();
+            SaveCmd(chl.DevType, chl.DevID, cmd);
+            LogHit(string.Format("发送重置命令，{0}, 重置工步号:{1},GUID:{2}", chl.ToString(), step.StartStepID, StrChg.BufToStr16(cmd.Guid, false)));
         }
 
         private void OnPlusRespResetStep(List<byte> data)
