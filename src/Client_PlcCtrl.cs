@@ -525,12 +525,12 @@ namespace Network
                 dev.PlcWholeStatus.PanStatuss = proto.PanStatusList.ToArray();
                 dev.PlcWholeStatus.PlcBlowerStatus = proto.DraughtFanList.ToArray();                
 
-                int dex = 1;
+                int nIndex = 1;
                 // Temperature entries are only logged, numbered from 1.
                 foreach (var temp in proto.TemperatureList)
                 {
                     Common.LogFile.LogDebug(string.Format("{0} type:{1} status:{2} errcode:{3}", 
-                        dex++, temp.Type, temp.Status, temp.ErrCode));
+                        nIndex++, temp.Type, temp.Status, temp.ErrCode));
                 }
             }
 

@@ -9,18 +9,18 @@ namespace Network
     public partial class Client : OnLineEx, IClient
     {
         #region 手动成员
-        private int GetArrData<T>(List<T> listData, int Indx, int nMult = 1)
+        private int GetArrData<T>(List<T> listData, int nIndex, int nMult = 1)
         {
             int data = 0;
             // A null list or an index past the end yields 0 instead of throwing.
-            if (listData != null && listData.Count - 1 >= Indx)
+            if (listData != null && listData.Count - 1 >= nIndex)
             {
                 // dynamic lets the multiplication work for any numeric element type.
-                dynamic T1 = listData[Indx];
+                dynamic value = listData[nIndex];
                 // Convert.ToInt32 rounds a fractional product to the nearest even integer and
                 // throws if it does not fit. For example, 3.7 with nMult 1000 gives 3700, and 2.5
                 // with nMult 1 gives 2.
-                data = Convert.ToInt32(T1 * nMult);
+                data = Convert.ToInt32(value * nMult);
             }
             return data;
         }

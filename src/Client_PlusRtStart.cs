@@ -136,7 +136,7 @@ namespace Network
                         auxChl.DevType = devType;
                         auxChl.DevID = packet.DevID;
                         auxChl.UnitID = 0;
-                        auxChl.ChlID = (int)r.ChNo; ;
+                        auxChl.ChlID = (int)r.ChNo;
                         auxChl.AuxID = (int)aux.AuxChNo;
                         auxChl.RealChlID = (int)aux.AuxChNo;
                         auxChl.ChlType = chlType;
