@@ -7,7 +7,6 @@ using Common.Cail;
 using NetworkBase;
 using static Common.Unit;
 using CaliChannel = Common.Cail.CaliChannel;
-using Packet = NetworkBase.Packet;
 using Common.NewCali;
 using BTSCS;
 using BTSPLUS;
@@ -508,7 +507,7 @@ namespace Network
         {
             // The calibration message is taken from the last command saved for the device, and
             // null is returned when that command is not a CmdSendCailMsg.
-            return (GetLastCmd((DevType.type)(respMain as Packet).DevType, (respMain as Packet).DevID)
+            return (GetLastCmd((DevType.type)respMain.DevType, respMain.DevID)
                 as CmdSendCailMsg)?.cailMessage;
         }
 
@@ -529,7 +528,7 @@ namespace Network
         /// <returns></returns>
         Common.Cail.CailMessage GetCailMessage(BTSPLUS.PacketPlusResp respMain)
         {
-            return (GetLastCmd((DevType.type)(int)(respMain as Packet).DevType, (respMain as Packet).DevID)
+            return (GetLastCmd((DevType.type)respMain.DevType, respMain.DevID)
                 as CmdSendCailMsg)?.cailMessage;
         }
 
@@ -580,7 +579,7 @@ namespace Network
                 return;
 
             SendMsgToParent_Fastest(NetEvent.type.CaliInfoRemove,
-                (cmdSnd.Cmd as Packet).DevType, (cmdSnd.Cmd as Packet).DevID,
+                cmdSnd.Cmd.DevType, cmdSnd.Cmd.DevID,
                 0, cmdSnd.cailMessage, null, null);
         }
 
@@ -617,8 +616,8 @@ namespace Network
                     TPacketCali.Builder pBuilder = ((TPacketCali)cmdSend.CmdPlus.Proto).ToBuilder();
                     pBuilder.Buf = ByteString.CopyFrom(listBuf.ToArray());
                     cmdSend.CmdPlus.Proto = pBuilder.Build();
-                    (cmdSend.CmdPlus as Packet).DevType = (Byte)devType;
-                    (cmdSend.CmdPlus as Packet).DevID = sDevID;
+                    cmdSend.CmdPlus.DevType = (Byte)devType;
+                    cmdSend.CmdPlus.DevID = sDevID;
                 }
                 else
                 {

@@ -7,7 +7,6 @@ using Common;
 using Common.NewCali;
 using Google.ProtocolBuffers;
 using NetworkBase;
-using Packet = NetworkBase.Packet;
 
 namespace Network
 {
@@ -229,7 +228,7 @@ namespace Network
                     cmd.rangeIndex = iRangeIndex;
                     // The range is also stored on the reply record, because the answer is
                     // interpreted per range.
-                    caliCmdReply.RangeIndex = (int)iRangeIndex;
+                    caliCmdReply.RangeIndex = iRangeIndex;
                     SendCaliXwjPacket(devType, sDevID, boxID, cmd, caliCmdReply);
                 }
             }
@@ -247,7 +246,7 @@ namespace Network
                 if (cmd != null)
                 {
                     cmd.rangeIndex = iRangeIndex;
-                    caliCmdReply.RangeIndex = (int)iRangeIndex;
+                    caliCmdReply.RangeIndex = iRangeIndex;
                     SendCaliXwjPacket(devType, sDevID, boxID, cmd, caliCmdReply);
                 }
             }
@@ -642,7 +641,7 @@ namespace Network
                     // The step type, range and segment are kept on the reply record so the
                     // returned K/B can be stored against the right segment.
                     caliCmdReply.StepADType = stCaliType;
-                    caliCmdReply.RangeIndex = (int)rangeIndex;
+                    caliCmdReply.RangeIndex = rangeIndex;
                     caliCmdReply.SegIndex = CaliSegmentIndex;
                     SendCaliXwjPacket(devType, sDevID, boxID, cmd, caliCmdReply);
                 }

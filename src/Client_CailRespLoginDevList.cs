@@ -147,13 +147,13 @@ namespace Network
                         case StepADType.CV_L:
                         case StepADType.DCV_H:
                         case StepADType.DCV_L:
-                            BoxKBCalc.SetChlVoltSeg(box, channel, message.nRangeIndex, (int)resp.CaliSegment);
+                            BoxKBCalc.SetChlVoltSeg(box, channel, message.nRangeIndex, resp.CaliSegment);
                             break;
                         case StepADType.CC_H:
                         case StepADType.CC_L:
                         case StepADType.DCC_H:
                         case StepADType.DCC_L:
-                            BoxKBCalc.SetChlCurrSeg(box, channel, message.nRangeIndex, (int)resp.CaliSegment);
+                            BoxKBCalc.SetChlCurrSeg(box, channel, message.nRangeIndex, resp.CaliSegment);
                             break;
                         // TC and TD types are written into the voltage segment table, the same as
                         // CV and DCV.
@@ -161,7 +161,7 @@ namespace Network
                         case StepADType.TC_L:
                         case StepADType.TD_H:
                         case StepADType.TD_L:
-                            BoxKBCalc.SetChlVoltSeg(box, channel, message.nRangeIndex, (int)resp.CaliSegment);
+                            BoxKBCalc.SetChlVoltSeg(box, channel, message.nRangeIndex, resp.CaliSegment);
                             break;
 
                         default:
@@ -371,9 +371,7 @@ namespace Network
             _isLogined = false;
             CmdLogin send = new CmdLogin(this);
             send.Cmd.ClientType = 3;
-            // The enum goes through int to ushort, so values above 65535 would be cut to their low
-            // 16 bits.
-            send.Cmd.Version = (ushort)(int)Version;
+            send.Cmd.Version = (ushort)Version;
             LogHit("Client 发送登录命令");
             SaveCmd(type.UnDef, 0, send);
         }
@@ -637,7 +635,7 @@ namespace Network
             if (Version != ClientVersion.Com1)
                 LogHit($"更新设备状态,设备类型:{(type)btDevType},设备号{sDevID},是否在线{deviceDemo.IsOnline}");
             //获取当前设备的操作ID
-            uint uiDevUid = ValueValidate.MakeDevUid((byte)deviceDemo.DevType, (int)deviceDemo.DevID);
+            uint uiDevUid = ValueValidate.MakeDevUid((byte)deviceDemo.DevType, deviceDemo.DevID);
             //保存设备
             _dicDev[uiDevUid] = deviceDemo;
             //主线程更新，设备列表

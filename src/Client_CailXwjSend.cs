@@ -31,8 +31,8 @@ namespace Network
                 msg.rangeIndex = iRangeIndex;
                 // The range index is recorded on cailMessage before sending, so it travels with
                 // this request.
-                cailMessage.nRangeIndex = (int)iRangeIndex;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                cailMessage.nRangeIndex = iRangeIndex;
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -68,7 +68,7 @@ namespace Network
 
                 xwjSetChgCurrMaxMinLimit.setOrNot = setOrNot;
                 xwjSetChgCurrMaxMinLimit.rangeIndex = iRangeIndex;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -97,7 +97,7 @@ namespace Network
                 }
                 xwjSetDisChgCurrMaxMinLimit.setOrNot = setOrNot;
                 xwjSetDisChgCurrMaxMinLimit.rangeIndex = iRangeIndex;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Network
                 // a raw byte.
                 cailMessage.stepADType = type;
                 cailMessage.nRangeIndex = iRangeIndex;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -160,7 +160,7 @@ namespace Network
                     msg.LowPoint = (uint)kbTemp.lDALowPoint;
                 }
 
-                msg.CaliPlace1 = (byte)segIndex;
+                msg.CaliPlace1 = segIndex;
                 // Always 2, which matches the single HighPoint/LowPoint pair set above.
                 msg.CaliPoints = 2;
                 msg.CaliType = (byte)type;
@@ -210,7 +210,7 @@ namespace Network
                 // and a shorter one leaves the rest zero, e.g. "abc" fills 3 bytes and leaves 5
                 // zero bytes. A null strCaliPersion throws in GetBytes before anything is sent.
                 Array.Copy(temp, msg.CaliPersion, copyNum);
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket,cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -239,7 +239,7 @@ namespace Network
                 // flagged as chosen by the caller.
                 msg.SelectRangeByUser = 1;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -255,7 +255,7 @@ namespace Network
                 msg.SetValue = SetValue;
                 msg.SelectRangeByUser = 1;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -272,7 +272,7 @@ namespace Network
                 msg.SetValue = SetValue;
                 msg.SelectRangeByUser = 1;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -288,7 +288,7 @@ namespace Network
                 msg.SetValue = SetValue;
                 msg.SelectRangeByUser = 1;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -302,7 +302,7 @@ namespace Network
             {
                 // sampleType is passed through unchanged as a raw byte.
                 msg.SampleType = sampleType;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
 
 
@@ -321,7 +321,7 @@ namespace Network
                 msg.CurRangeType = CurRangeType;
                 msg.VolRangeType = VolRangeType;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -335,7 +335,7 @@ namespace Network
             {
                 // sampleType is passed through unchanged, as in SendCaliXWJGetSampleInfo.
                 msg.SampleType = sampleType;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -355,7 +355,7 @@ namespace Network
                 msg.CurRangeType = CurRangeIndex;
                 msg.VolRangeType = VolRangeIndex;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -374,9 +374,9 @@ namespace Network
                 // Type, range and segment are copied onto cailMessage so the request context stays
                 // with the message that is sent.
                 cailMessage.stepADType = stCaliType;
-                cailMessage.nRangeIndex = (int)rangeIndex;
-                cailMessage.nSegIndex = (int)CaliSegmentIndex;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                cailMessage.nRangeIndex = rangeIndex;
+                cailMessage.nSegIndex = CaliSegmentIndex;
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
 
         }
@@ -387,7 +387,7 @@ namespace Network
         {
             // Shutting a channel needs no payload; only box and channel identify the target.
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_SET_CHNL_SHUT, boxID - 1, chlID - 1);
-            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
         }
         /// <summary>
         /// SendCaliXWJGetAucChannelValue,获取辅助通道的值
@@ -396,7 +396,7 @@ namespace Network
         {
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_GET_AUX_CHNL_VALUE, boxID - 1, chlID - 1);
 
-            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
         }
         /// <summary>
         /// SendCaliXWJGetTemperatureValue，获取温度查表值
@@ -406,7 +406,7 @@ namespace Network
             // This request addresses the whole box, so no channel index is given.
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_GET_AUX_TPRTURE_RESIST, boxID - 1);
 
-            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
         }
         /// <summary>
         /// SendCaliXWJSetTresistorTable
@@ -426,7 +426,7 @@ namespace Network
                 msg.MinTemprature = MinTemprature;
                 msg.TempratuACKace = TempratuACKace;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -450,14 +450,14 @@ namespace Network
                 msg.Data4 = Data[4];
                 msg.Data5 = Data[5];
                 msg.Data6 = Data[6];
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
 
         /// <summary>
         /// SendCaliXWJCheckOperaResult
         /// </summary>
-        public void SendCaliXWJCheckOperaResult(DevType.type devType, ushort sDevID, int boxID, int chlID, CailMessage cailMessage, byte checktype = (byte)0)
+        public void SendCaliXWJCheckOperaResult(DevType.type devType, ushort sDevID, int boxID, int chlID, CailMessage cailMessage, byte checktype = 0)
         {
             // checktype defaults to 0 when the caller does not pass it.
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_CHECK_OPERA_RESULT, boxID - 1, chlID - 1);
@@ -465,7 +465,7 @@ namespace Network
             if (null != msg)
             {
                 msg.CheckType = checktype;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -475,7 +475,7 @@ namespace Network
         {
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_BEGIN_CALI, boxID - 1, chlID - 1);
 
-            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
         }
 
         /// <summary>
@@ -485,7 +485,7 @@ namespace Network
         {
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_END_CALI, boxID - 1, chlID - 1);
 
-            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
         }
 
         /// <summary>
@@ -496,7 +496,7 @@ namespace Network
             // This command addresses the whole box, with no channel and no payload.
             CaliXWJPacket xwjPacket = CaliPacketFactory.CreateXWJPrtclMsg(CailEnum.CaliXWJPacketType.PRTCL_CALI_SET_INIT_EEPROM, boxID - 1);
 
-            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket,cailMessage);
+            this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
         }
 
         /// <summary>
@@ -510,7 +510,7 @@ namespace Network
             {
                 // The enum is sent as its byte value.
                 msg.TempType = (byte)auxTempType;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -526,7 +526,7 @@ namespace Network
                 msg.VolRangeNum = VolRangeNum;
                 msg.CurRangeNum = CurRangeNum;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         /// <summary>
@@ -578,7 +578,7 @@ namespace Network
                         msg.XWJSampleType = box.MeterSampleType;
                     }
                 }
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
 
         }
@@ -612,7 +612,7 @@ namespace Network
                     msg.LogicStart = btLogicStart;
                     msg.ToolDesignChlNum = ToolDesignChlNum;
                 }
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
 
@@ -636,7 +636,7 @@ namespace Network
                 // funcSet is stored by reference, not copied.
                 msg.funcSet = funcSet;
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
 
@@ -687,7 +687,7 @@ namespace Network
 
                 }
 
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
 
@@ -703,7 +703,7 @@ namespace Network
                 // The enum is sent as its byte value and selects which fixed information the box
                 // returns.
                 msg.infoType = (byte)InfoType;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
 
@@ -723,7 +723,7 @@ namespace Network
                 msg.PlantPlace = plantPos;
                 // BoardAddr is always 0x20 here, whatever the box, layer or position.
                 msg.BoardAddr = 0x20;
-                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket as CaliXWJPacket, cailMessage);
+                this.SendCaliZWJPacket(devType, sDevID, CailEnum.CaliPacketZWJType.PRTCL_ZWJCALI_PACKET, xwjPacket, cailMessage);
             }
         }
         #endregion

@@ -775,7 +775,7 @@ namespace Network
             // them set, including the exception path. The command type defaults to
             // CaliXwjPacketInvalid.
             nXwjId = 0;
-            xwjCmdType = (CaliEnum.CaliXwjPacketTypes)((byte)CaliEnum.CaliXwjPacketTypes.CaliXwjPacketInvalid);
+            xwjCmdType = CaliEnum.CaliXwjPacketTypes.CaliXwjPacketInvalid;
             try
             {       
                 //这里应该传入准确的分发消息结构体 不然得不到

@@ -815,7 +815,7 @@ namespace Network
                     BTSCS.ProtocCali.Builder b = (cmd.Cmd.Proto as BTSCS.ProtocCali).ToBuilder();
                     b.CaliValue = Google.ProtocolBuffers.ByteString.CopyFrom(listBuf.ToArray());
                     b.DevType = (int)devType;
-                    b.DevID = (int)sDevID;
+                    b.DevID = sDevID;
                     cmd.Cmd.Proto = b.Build();
                 }
                 SaveCmd(devType, sDevID, cmd);
