@@ -403,7 +403,7 @@ namespace Network
                     return;
                 }
                 // Result 0 means the occupy request succeeded; any other value is a failure.
-                respMain.cailResult = (respZwj.Result == 0) ? true : false;
+                respMain.cailResult = (respZwj.Result == 0);
             }
             catch (Exception e1)
             {
@@ -441,7 +441,7 @@ namespace Network
                     }
 
                 }
-                respMain.cailResult = (respZwj.Result == 0) ? true : false;
+                respMain.cailResult = (respZwj.Result == 0);
             }
             catch (Exception e)
             {
@@ -467,7 +467,7 @@ namespace Network
                     // non-zero.
                     GetCailBox((Common.DevType.type)respMain.DevType, respMain.DevID, item.Key).haveDevWork = item.Value != 0;
                 }
-                respMain.cailResult = (respZwj.Result == 0) ? true : false;
+                respMain.cailResult = (respZwj.Result == 0);
             }
             catch (Exception e1)
             {
@@ -584,7 +584,7 @@ namespace Network
             CaliXWJSetTresistorTableResp resp = new CaliXWJSetTresistorTableResp();
             resp.Decode(respZwj.GetXwjMsgBuffer());
             // Result 0 and result 3 are both accepted as success for the resistor table.
-            respMain.cailResult = (resp.Result == 0 || resp.Result == 3) ? true : false;
+            respMain.cailResult = (resp.Result == 0 || resp.Result == 3);
         }
         #endregion
     }

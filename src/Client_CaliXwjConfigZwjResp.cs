@@ -657,7 +657,7 @@ namespace Network
                 {
                     KeyValuePair<int, byte> kvp = respZwj.DevWorkStatusList[i];
                     CaliXwjBox xwjBox = LookForCaliXwjBox(reply.DevType, reply.DevID, kvp.Key + 1);
-                    xwjBox.IsWorking = (kvp.Value == 0 ? false : true);
+                    xwjBox.IsWorking = kvp.Value != 0;
                 }
                 
 
