@@ -58,7 +58,8 @@ namespace Network
             {
                 // Modes 9 and 10 set only the mode, range and channel. VolRef, Voltage and
                 // PwrSrcType keep whatever values the factory gave the packet.
-                if (calmode == 9 || calmode == 10)
+                if (calmode == (byte)Common.NewCali.CaliEnum.ToolCaliModes.InnerResistanceParamter_50R ||
+                    calmode == (byte)Common.NewCali.CaliEnum.ToolCaliModes.InnerResistanceParamter_non50R)
                 {
                     xwj.CalMode = calmode;
                     xwj.range = nRangeIndex;

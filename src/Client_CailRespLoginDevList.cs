@@ -432,7 +432,7 @@ namespace Network
             base.SendMsgToParent(null, resp, NetEvent.type.GetSvrVersion, SvrIP, SvrVersion, SvrVerStr);
             // Below 1888 the login flag that SendLogin cleared stays false, and no device list is
             // requested.
-            if ((int)this.SvrVersion >= 1888)
+            if (this.SvrVersion >= ServerVersion.MinSupported)
             {
                 _isLogined = true;
 
@@ -481,7 +481,7 @@ namespace Network
         #region BTSPROTO获取设备列表
         void SendGetDevListPlus()
         {
-            BTSPLUS.PacketPlus cmd = new BTSPLUS.PacketPlus(539, BTSPLUS.TPacketGetDeviceList.DefaultInstance);
+            BTSPLUS.PacketPlus cmd = new BTSPLUS.PacketPlus((ushort)BTSPLUS.Cmd.CmdPlus.GET_DEV_LIST, BTSPLUS.TPacketGetDeviceList.DefaultInstance);
             SendCmd(cmd);
         }
         #endregion
