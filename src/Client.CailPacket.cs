@@ -31,9 +31,9 @@ namespace Network
         {
             try
             {
-                CaliXWJSetToolModeResp zwjResp = new CaliXWJSetToolModeResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
-                reply.SetReplyType(zwjResp.IsSuccess(), zwjResp.Result);
+                CaliXWJSetToolModeResp xwjResp = new CaliXWJSetToolModeResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
+                reply.SetReplyType(xwjResp.IsSuccess(), xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -52,9 +52,9 @@ namespace Network
         {
             try
             {
-                CaliXWJSetToolOutPutVoltageResp zwjResp = new CaliXWJSetToolOutPutVoltageResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
-                reply.SetReplyType(zwjResp.IsSuccess(), zwjResp.Result);
+                CaliXWJSetToolOutPutVoltageResp xwjResp = new CaliXWJSetToolOutPutVoltageResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
+                reply.SetReplyType(xwjResp.IsSuccess(), xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -73,22 +73,22 @@ namespace Network
         {
             try
             {
-                CaliXWJGetMeterValueResp zwjResp = new CaliXWJGetMeterValueResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJGetMeterValueResp xwjResp = new CaliXWJGetMeterValueResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                if (!zwjResp.IsSuccess())
+                if (!xwjResp.IsSuccess())
                 {
-                    reply.SetReplyType(false, zwjResp.Result);
+                    reply.SetReplyType(false, xwjResp.Result);
                     return;
                 }
 
                 // The fixture reports one reading, and it is written to both the voltage and
                 // current fields, each scaled with its own unit, so the caller reads whichever
                 // field matches what was measured.
-                reply.VoltValue = SystemUnit.ToBaseValue((int)zwjResp.RealValue, UnitIndex.Volt);
-                reply.CurrValue = SystemUnit.ToBaseValue((int)zwjResp.RealValue, UnitIndex.Ampere);
+                reply.VoltValue = SystemUnit.ToBaseValue((int)xwjResp.RealValue, UnitIndex.Volt);
+                reply.CurrValue = SystemUnit.ToBaseValue((int)xwjResp.RealValue, UnitIndex.Ampere);
 
-                reply.SetReplyType(true, zwjResp.Result);
+                reply.SetReplyType(true, xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -107,11 +107,11 @@ namespace Network
         {
             try
             {
-                CaliXWJGetResisValueResp zwjResp = new CaliXWJGetResisValueResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
-                if (!zwjResp.IsSuccess())
+                CaliXWJGetResisValueResp xwjResp = new CaliXWJGetResisValueResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
+                if (!xwjResp.IsSuccess())
                 {
-                    reply.SetReplyType(false, zwjResp.Result);
+                    reply.SetReplyType(false, xwjResp.Result);
                     return;
                 }
 
@@ -129,14 +129,14 @@ namespace Network
                 // The reply carries the shunt value as the bit pattern of a 32-bit float, so its
                 // bytes are reinterpreted as a float rather than converted numerically before
                 // scaling to ohms.
-                double tempResval = SystemUnit.ToBaseValue(BitConverter.ToSingle(BitConverter.GetBytes(zwjResp.ResisValue), 0),
+                double tempResval = SystemUnit.ToBaseValue(BitConverter.ToSingle(BitConverter.GetBytes(xwjResp.ResisValue), 0),
                     UnitIndex.Ohm);
                 if (CaliEnum.IsCheckTool(caliBox.ToolOrRangType))             //稳压型及其他工装
                 {
                     // Check-type fixtures send the shunt value as a plain number, so the float
                     // reinterpretation above is discarded and the raw value is scaled directly
                     // instead.
-                    tempResval = SystemUnit.ToBaseValue(zwjResp.ResisValue, UnitIndex.Ohm);
+                    tempResval = SystemUnit.ToBaseValue(xwjResp.ResisValue, UnitIndex.Ohm);
                     // Only range indexes 0 to 5 are stored; any other index returns without
                     // calling SetReplyType, so the reply keeps whatever state it had before.
                     if ((reply.RangeIndex < 0) || (reply.RangeIndex > 5)) { return; }            //目前只支持6量程
@@ -149,18 +149,18 @@ namespace Network
                     if ((reply.RangeIndex < 0) || (reply.RangeIndex > 5)) { return; }            //目前只支持6量程
                     // The shunt values are kept per channel address and then per range, and the
                     // inner dictionary is created the first time a channel reports.
-                    if (caliBox.DicChlSplitFlowList.ContainsKey(zwjResp.ChannelAddr))
+                    if (caliBox.DicChlSplitFlowList.ContainsKey(xwjResp.ChannelAddr))
                     {
-                        if (caliBox.DicChlSplitFlowList[zwjResp.ChannelAddr].ContainsKey(reply.RangeIndex))
-                            caliBox.DicChlSplitFlowList[zwjResp.ChannelAddr][reply.RangeIndex] = tempResval;
+                        if (caliBox.DicChlSplitFlowList[xwjResp.ChannelAddr].ContainsKey(reply.RangeIndex))
+                            caliBox.DicChlSplitFlowList[xwjResp.ChannelAddr][reply.RangeIndex] = tempResval;
                         else
-                            caliBox.DicChlSplitFlowList[zwjResp.ChannelAddr].Add(reply.RangeIndex, tempResval);
+                            caliBox.DicChlSplitFlowList[xwjResp.ChannelAddr].Add(reply.RangeIndex, tempResval);
                     }
                     else
                     {
-                        Dictionary<int, double> tempSplite = new Dictionary<int, double>();
-                        tempSplite[reply.RangeIndex] = tempResval;
-                        caliBox.DicChlSplitFlowList.Add(zwjResp.ChannelAddr, tempSplite);
+                        Dictionary<int, double> dicSplitFlow = new Dictionary<int, double>();
+                        dicSplitFlow[reply.RangeIndex] = tempResval;
+                        caliBox.DicChlSplitFlowList.Add(xwjResp.ChannelAddr, dicSplitFlow);
                     }
                 }
                 else  //旧的多量程工装的实现
@@ -172,7 +172,7 @@ namespace Network
                     caliBox.SplitFlow = tempResval;
                 }
 
-                reply.SetReplyType(true, zwjResp.Result);
+                reply.SetReplyType(true, xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -191,10 +191,10 @@ namespace Network
         {
             try
             {
-                CaliXWJSetResisValueResp zwjResp = new CaliXWJSetResisValueResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJSetResisValueResp xwjResp = new CaliXWJSetResisValueResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                reply.SetReplyType(zwjResp.IsSuccess(), zwjResp.Result);
+                reply.SetReplyType(xwjResp.IsSuccess(), xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -213,12 +213,12 @@ namespace Network
         {
             try
             {
-                CaliXWJPresureOrTempSetResp zwjResp = new CaliXWJPresureOrTempSetResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJPresureOrTempSetResp xwjResp = new CaliXWJPresureOrTempSetResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                if (!zwjResp.IsSuccess())
+                if (!xwjResp.IsSuccess())
                 {
-                    reply.SetReplyType(false, zwjResp.Result);
+                    reply.SetReplyType(false, xwjResp.Result);
                     return;
                 }
 
@@ -232,16 +232,16 @@ namespace Network
                 // The eight offsets from the reply overwrite slots 0 to 7 in order, so TempOffset
                 // must hold at least eight entries or this throws and the reply is marked as an
                 // exception.
-                caliBox.TempOffset[0] = zwjResp.tempOffset1;
-                caliBox.TempOffset[1] = zwjResp.tempOffset2;
-                caliBox.TempOffset[2] = zwjResp.tempOffset3;
-                caliBox.TempOffset[3] = zwjResp.tempOffset4;
-                caliBox.TempOffset[4] = zwjResp.tempOffset5;
-                caliBox.TempOffset[5] = zwjResp.tempOffset6;
-                caliBox.TempOffset[6] = zwjResp.tempOffset7;
-                caliBox.TempOffset[7] = zwjResp.tempOffset8;
+                caliBox.TempOffset[0] = xwjResp.tempOffset1;
+                caliBox.TempOffset[1] = xwjResp.tempOffset2;
+                caliBox.TempOffset[2] = xwjResp.tempOffset3;
+                caliBox.TempOffset[3] = xwjResp.tempOffset4;
+                caliBox.TempOffset[4] = xwjResp.tempOffset5;
+                caliBox.TempOffset[5] = xwjResp.tempOffset6;
+                caliBox.TempOffset[6] = xwjResp.tempOffset7;
+                caliBox.TempOffset[7] = xwjResp.tempOffset8;
 
-                reply.SetReplyType(true, zwjResp.Result);
+                reply.SetReplyType(true, xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -260,10 +260,10 @@ namespace Network
         {
             try
             {
-                CaliXWJSetResetValueResp zwjResp = new CaliXWJSetResetValueResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJSetResetValueResp xwjResp = new CaliXWJSetResetValueResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                reply.SetReplyType(zwjResp.IsSuccess(), zwjResp.Result);
+                reply.SetReplyType(xwjResp.IsSuccess(), xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -282,12 +282,12 @@ namespace Network
         {
             try
             {
-                CaliXWJCheckDevStatusResp zwjResp = new CaliXWJCheckDevStatusResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJCheckDevStatusResp xwjResp = new CaliXWJCheckDevStatusResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                if (!zwjResp.IsSuccess())
+                if (!xwjResp.IsSuccess())
                 {
-                    reply.SetReplyType(false, zwjResp.Result);
+                    reply.SetReplyType(false, xwjResp.Result);
                     return;
                 }
                 CaliXwjBox caliBox = LookForCaliXwjBox(reply.DevType, reply.DevID, reply.XwjID);
@@ -302,40 +302,40 @@ namespace Network
                 caliBox.DevStatusErrCode = new bool[32];
                 // Element n is true when bit n of the status word is set; for example, a status
                 // word of 0x5 sets elements 0 and 2 only.
-                caliBox.DevStatusErrCode[0] = (zwjResp.DevStatusErrCode & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[1] = ((zwjResp.DevStatusErrCode >> 1) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[2] = ((zwjResp.DevStatusErrCode >> 2) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[3] = ((zwjResp.DevStatusErrCode >> 3) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[4] = ((zwjResp.DevStatusErrCode >> 4) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[5] = ((zwjResp.DevStatusErrCode >> 5) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[6] = ((zwjResp.DevStatusErrCode >> 6) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[7] = ((zwjResp.DevStatusErrCode >> 7) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[8] = ((zwjResp.DevStatusErrCode >> 8) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[9] = ((zwjResp.DevStatusErrCode >> 9) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[10] = ((zwjResp.DevStatusErrCode >> 10) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[11] = ((zwjResp.DevStatusErrCode >> 11) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[12] = ((zwjResp.DevStatusErrCode >> 12) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[13] = ((zwjResp.DevStatusErrCode >> 13) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[14] = ((zwjResp.DevStatusErrCode >> 14) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[15] = ((zwjResp.DevStatusErrCode >> 15) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[16] = ((zwjResp.DevStatusErrCode >> 16) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[17] = ((zwjResp.DevStatusErrCode >> 17) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[18] = ((zwjResp.DevStatusErrCode >> 18) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[19] = ((zwjResp.DevStatusErrCode >> 19) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[20] = ((zwjResp.DevStatusErrCode >> 20) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[21] = ((zwjResp.DevStatusErrCode >> 21) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[22] = ((zwjResp.DevStatusErrCode >> 22) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[23] = ((zwjResp.DevStatusErrCode >> 23) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[24] = ((zwjResp.DevStatusErrCode >> 24) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[25] = ((zwjResp.DevStatusErrCode >> 25) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[26] = ((zwjResp.DevStatusErrCode >> 26) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[27] = ((zwjResp.DevStatusErrCode >> 27) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[28] = ((zwjResp.DevStatusErrCode >> 28) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[29] = ((zwjResp.DevStatusErrCode >> 29) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[30] = ((zwjResp.DevStatusErrCode >> 30) & 0x00000001) == 0x00000001;
-                caliBox.DevStatusErrCode[31] = ((zwjResp.DevStatusErrCode >> 31) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[0] = (xwjResp.DevStatusErrCode & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[1] = ((xwjResp.DevStatusErrCode >> 1) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[2] = ((xwjResp.DevStatusErrCode >> 2) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[3] = ((xwjResp.DevStatusErrCode >> 3) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[4] = ((xwjResp.DevStatusErrCode >> 4) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[5] = ((xwjResp.DevStatusErrCode >> 5) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[6] = ((xwjResp.DevStatusErrCode >> 6) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[7] = ((xwjResp.DevStatusErrCode >> 7) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[8] = ((xwjResp.DevStatusErrCode >> 8) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[9] = ((xwjResp.DevStatusErrCode >> 9) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[10] = ((xwjResp.DevStatusErrCode >> 10) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[11] = ((xwjResp.DevStatusErrCode >> 11) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[12] = ((xwjResp.DevStatusErrCode >> 12) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[13] = ((xwjResp.DevStatusErrCode >> 13) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[14] = ((xwjResp.DevStatusErrCode >> 14) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[15] = ((xwjResp.DevStatusErrCode >> 15) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[16] = ((xwjResp.DevStatusErrCode >> 16) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[17] = ((xwjResp.DevStatusErrCode >> 17) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[18] = ((xwjResp.DevStatusErrCode >> 18) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[19] = ((xwjResp.DevStatusErrCode >> 19) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[20] = ((xwjResp.DevStatusErrCode >> 20) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[21] = ((xwjResp.DevStatusErrCode >> 21) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[22] = ((xwjResp.DevStatusErrCode >> 22) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[23] = ((xwjResp.DevStatusErrCode >> 23) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[24] = ((xwjResp.DevStatusErrCode >> 24) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[25] = ((xwjResp.DevStatusErrCode >> 25) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[26] = ((xwjResp.DevStatusErrCode >> 26) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[27] = ((xwjResp.DevStatusErrCode >> 27) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[28] = ((xwjResp.DevStatusErrCode >> 28) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[29] = ((xwjResp.DevStatusErrCode >> 29) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[30] = ((xwjResp.DevStatusErrCode >> 30) & 0x00000001) == 0x00000001;
+                caliBox.DevStatusErrCode[31] = ((xwjResp.DevStatusErrCode >> 31) & 0x00000001) == 0x00000001;
 
-                reply.SetReplyType(true, zwjResp.Result);
+                reply.SetReplyType(true, xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -354,10 +354,10 @@ namespace Network
         {
             try
             {
-                CaliXWJGetStartZeroPointResp zwjResp = new CaliXWJGetStartZeroPointResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJGetStartZeroPointResp xwjResp = new CaliXWJGetStartZeroPointResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                reply.SetReplyType(zwjResp.IsSuccess(), zwjResp.Result);
+                reply.SetReplyType(xwjResp.IsSuccess(), xwjResp.Result);
             }
             catch (Exception e)
             {
@@ -376,22 +376,22 @@ namespace Network
         {
             try
             {
-                CaliXWJGetVoltCurrResp zwjResp = new CaliXWJGetVoltCurrResp();
-                zwjResp.Decode(resp.GetXwjMsgBuffer());
+                CaliXWJGetVoltCurrResp xwjResp = new CaliXWJGetVoltCurrResp();
+                xwjResp.Decode(resp.GetXwjMsgBuffer());
 
-                if (!zwjResp.IsSuccess())
+                if (!xwjResp.IsSuccess())
                 {
-                    reply.SetReplyType(false, zwjResp.Result);
+                    reply.SetReplyType(false, xwjResp.Result);
                     return;
                 }
 
                 #region 反馈数据处理
-                reply.VoltValue = SystemUnit.ToBaseValue((int)zwjResp.VolValue, UnitIndex.Volt);
-                reply.CurrValue = SystemUnit.ToBaseValue((int)zwjResp.CurrValue, UnitIndex.Ampere);
+                reply.VoltValue = SystemUnit.ToBaseValue((int)xwjResp.VolValue, UnitIndex.Volt);
+                reply.CurrValue = SystemUnit.ToBaseValue((int)xwjResp.CurrValue, UnitIndex.Ampere);
 
                 #endregion
 
-                reply.SetReplyType(true, zwjResp.Result);
+                reply.SetReplyType(true, xwjResp.Result);
             }
             catch (Exception e)
             {

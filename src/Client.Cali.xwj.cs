@@ -29,19 +29,19 @@ namespace Network
                     // The protobuf message is immutable, so it is rebuilt through a builder and
                     // assigned back; setting fields on the old message would leave the command
                     // unchanged.
-                    TPacketCali.Builder registermessage = ((TPacketCali)cmd.CmdPlus.Proto).ToBuilder();
-                    registermessage.Buf = ByteString.CopyFrom(listBuf.ToArray());
-                    cmd.CmdPlus.Proto = registermessage.Build();
+                    TPacketCali.Builder pBuilder = ((TPacketCali)cmd.CmdPlus.Proto).ToBuilder();
+                    pBuilder.Buf = ByteString.CopyFrom(listBuf.ToArray());
+                    cmd.CmdPlus.Proto = pBuilder.Build();
                     cmd.CmdPlus.DevType = (byte)devType;
                     cmd.CmdPlus.DevID = sDevID;
                 }
                 else
                 {
-                    ProtocCali.Builder registermessage = ((ProtocCali)cmd.Cmd.Proto).ToBuilder();
-                    registermessage.CaliValue = ByteString.CopyFrom(listBuf.ToArray());
-                    registermessage.DevType = (int)devType;
-                    registermessage.DevID = sDevID;
-                    cmd.Cmd.Proto = registermessage.Build();
+                    ProtocCali.Builder pBuilder = ((ProtocCali)cmd.Cmd.Proto).ToBuilder();
+                    pBuilder.CaliValue = ByteString.CopyFrom(listBuf.ToArray());
+                    pBuilder.DevType = (int)devType;
+                    pBuilder.DevID = sDevID;
+                    cmd.Cmd.Proto = pBuilder.Build();
                 }
 
                 // SaveCmd is called only after the proto is complete. Any exception is logged and
@@ -112,14 +112,14 @@ namespace Network
                 // is not synchronized, so concurrent senders could share or skip a number.
                 _cailSessionID++;
 
-                List<byte> out_packet = new List<byte>();
+                List<byte> listBuf = new List<byte>();
                 CaliZWJPacket zwjPacket = CaliCmdPacketFactory.CreatePacketInfo(CaliEnum.CaliZwjPacketTypes.ZWJ_MSG);
                 zwjPacket.SessionID = _cailSessionID;
 
                 zwjPacket.SetXWJMsg(xwjPack);
                 // Encoding happens before the reply record is filled, so the bytes on the wire
                 // depend only on the session number and the inner packet.
-                zwjPacket.Encode(out_packet);
+                zwjPacket.Encode(listBuf);
 
                 // A type-only request such as connect arrives here as XWJ_QT; the reply is then
                 // re-keyed to the command ID the packet carries, so the reply matcher sees the
@@ -133,7 +133,7 @@ namespace Network
                 caliCmdReply.DevID = sDevID;
                 caliCmdReply.XwjID = nXwjID;
                 caliCmdReply.ZwjPacketType = CaliEnum.CaliZwjPacketTypes.ZWJ_MSG;
-                SendCaliXwjMsg(devType, sDevID, nXwjID, caliCmdReply, out_packet);
+                SendCaliXwjMsg(devType, sDevID, nXwjID, caliCmdReply, listBuf);
             }
             catch (Exception e)
             {
@@ -155,13 +155,13 @@ namespace Network
             {
                 // Each "as" cast yields null if the factory returns another packet class for the
                 // type; in that case nothing is sent and nothing is logged.
-                CaliSetCartonNo soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_CARTON_NO, boxID - 1, 0) as CaliSetCartonNo;
-                if (soft != null)
+                CaliSetCartonNo xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_CARTON_NO, boxID - 1, 0) as CaliSetCartonNo;
+                if (xwjPacket != null)
                 {
                     // The carton number is also 1-based for callers, and the byte cast wraps any
                     // value above 256.
-                    soft.byCartonIndex = (byte)(byCartonID - 1);
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.byCartonIndex = (byte)(byCartonID - 1);
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -179,12 +179,12 @@ namespace Network
         {
             try
             {
-                CaliXWJGetVoltBaseInfo soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_CALIVOLTBASEINFO, boxID - 1, 0) as CaliXWJGetVoltBaseInfo;
-                if (soft != null)
+                CaliXWJGetVoltBaseInfo xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_CALIVOLTBASEINFO, boxID - 1, 0) as CaliXWJGetVoltBaseInfo;
+                if (xwjPacket != null)
                 {
-                    soft.rangeIndex = iRangeIndex;
+                    xwjPacket.rangeIndex = iRangeIndex;
                     caliCmdReply.RangeIndex = iRangeIndex;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -461,17 +461,17 @@ namespace Network
         {
             try
             {
-                CaliXWJSetStepCV soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPCV, boxID - 1, chlID - 1) as CaliXWJSetStepCV;
-                if (soft != null)
+                CaliXWJSetStepCV xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPCV, boxID - 1, chlID - 1) as CaliXWJSetStepCV;
+                if (xwjPacket != null)
                 {
-                    soft.CurRangeType = nRangeIndex;
-                    soft.SetValue = nSetValue;
+                    xwjPacket.CurRangeType = nRangeIndex;
+                    xwjPacket.SetValue = nSetValue;
                     // The range is fixed as chosen by the user, so the device uses CurRangeType
                     // rather than picking a range itself. The same holds for the other step
                     // triggers below.
-                    soft.SelectRangeByUser = 1;
+                    xwjPacket.SelectRangeByUser = 1;
 
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -485,13 +485,13 @@ namespace Network
         {
             try
             {
-                CaliXWJSetStepDV soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPDV, boxID - 1, chlID - 1) as CaliXWJSetStepDV;
-                if (soft != null)
+                CaliXWJSetStepDV xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPDV, boxID - 1, chlID - 1) as CaliXWJSetStepDV;
+                if (xwjPacket != null)
                 {
-                    soft.CurRangeType = nRangeIndex;
-                    soft.SetValue = nSetValue;
-                    soft.SelectRangeByUser = 1;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.CurRangeType = nRangeIndex;
+                    xwjPacket.SetValue = nSetValue;
+                    xwjPacket.SelectRangeByUser = 1;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -505,13 +505,13 @@ namespace Network
         {
             try
             {
-                CaliXWJSetStepCC soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPCC, boxID - 1, chlID - 1) as CaliXWJSetStepCC;
-                if (soft != null)
+                CaliXWJSetStepCC xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPCC, boxID - 1, chlID - 1) as CaliXWJSetStepCC;
+                if (xwjPacket != null)
                 {
-                    soft.CurRangeType = nRangeIndex;
-                    soft.SetValue = nSetValue;
-                    soft.SelectRangeByUser = 1;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.CurRangeType = nRangeIndex;
+                    xwjPacket.SetValue = nSetValue;
+                    xwjPacket.SelectRangeByUser = 1;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -525,13 +525,13 @@ namespace Network
         {
             try
             {
-                CaliXWJSetStepDC soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPDC, boxID - 1, chlID - 1) as CaliXWJSetStepDC;
-                if (soft != null)
+                CaliXWJSetStepDC xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETSTEPDC, boxID - 1, chlID - 1) as CaliXWJSetStepDC;
+                if (xwjPacket != null)
                 {
-                    soft.CurRangeType = nRangeIndex;
-                    soft.SetValue = nSetValue;
-                    soft.SelectRangeByUser = 1;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.CurRangeType = nRangeIndex;
+                    xwjPacket.SetValue = nSetValue;
+                    xwjPacket.SelectRangeByUser = 1;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -545,11 +545,11 @@ namespace Network
         {
             try
             {
-                CaliXWJGetSampleInfo soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_GETSAMPLEINFO, boxID - 1, chlID - 1) as CaliXWJGetSampleInfo;
-                if (soft != null)
+                CaliXWJGetSampleInfo xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_GETSAMPLEINFO, boxID - 1, chlID - 1) as CaliXWJGetSampleInfo;
+                if (xwjPacket != null)
                 {
-                    soft.SampleType = sampleType;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.SampleType = sampleType;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -567,13 +567,13 @@ namespace Network
         {
             try
             {
-                CaliXWJStartZeroPoint soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_STARTZEROPOINT, boxID - 1, chlID - 1) as CaliXWJStartZeroPoint;
-                if (soft != null)
+                CaliXWJStartZeroPoint xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_STARTZEROPOINT, boxID - 1, chlID - 1) as CaliXWJStartZeroPoint;
+                if (xwjPacket != null)
                 {
-                    soft.ZeroCaliType = ZeroCaliType;
-                    soft.CurRangeType = CurRangeType;
-                    soft.VolRangeType = VolRangeType;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.ZeroCaliType = ZeroCaliType;
+                    xwjPacket.CurRangeType = CurRangeType;
+                    xwjPacket.VolRangeType = VolRangeType;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -588,11 +588,11 @@ namespace Network
         {
             try
             {
-                CaliXWJGetVoltCurr soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_GETADVALUEINFO, boxID - 1, chlID - 1) as CaliXWJGetVoltCurr;
-                if (soft != null)
+                CaliXWJGetVoltCurr xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_GETADVALUEINFO, boxID - 1, chlID - 1) as CaliXWJGetVoltCurr;
+                if (xwjPacket != null)
                 {
-                    soft.SampleType = sampleType;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.SampleType = sampleType;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
@@ -608,14 +608,14 @@ namespace Network
         {
             try
             {
-                CaliXWJSetCaliSegment soft = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETCALISEGMENT, boxID - 1, chlID - 1) as CaliXWJSetCaliSegment;
-                if (soft != null)
+                CaliXWJSetCaliSegment xwjPacket = CaliCmdPacketFactory.CreateXwjPacketInfo(CaliEnum.CaliXwjPacketTypes.XWJ_SETCALISEGMENT, boxID - 1, chlID - 1) as CaliXWJSetCaliSegment;
+                if (xwjPacket != null)
                 {
-                    soft.CaliType = (byte)stCaliType;
-                    soft.CaliSegment = CaliSegmentID;
-                    soft.CurRangeType = CurRangeIndex;
-                    soft.VolRangeType = VolRangeIndex;
-                    SendCaliXwjPacket(devType, sDevID, boxID, soft, caliCmdReply);
+                    xwjPacket.CaliType = (byte)stCaliType;
+                    xwjPacket.CaliSegment = CaliSegmentID;
+                    xwjPacket.CurRangeType = CurRangeIndex;
+                    xwjPacket.VolRangeType = VolRangeIndex;
+                    SendCaliXwjPacket(devType, sDevID, boxID, xwjPacket, caliCmdReply);
                 }
             }
             catch (Exception e)
