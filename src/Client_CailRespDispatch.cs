@@ -209,25 +209,25 @@ namespace Network
                 // Invalid for that field.
                 _OnRespZwjPackType = CailEnum.CaliPacketZWJType.Invalid;
                 _OnRespXwjPackType = CailEnum.CaliXWJPacketType.Invalid;
-                CaliResult respHander = new CaliResult();
-                respHander.DevType = protoResp.DevType;
-                respHander.DevID = protoResp.DevID;
+                CaliResult respMain = new CaliResult();
+                respMain.DevType = protoResp.DevType;
+                respMain.DevID = protoResp.DevID;
                 // The result starts as true and handlers only ever set it to false. A reply whose
                 // type no handler recognises therefore still counts as success: it raises CaliOk
                 // and sends the next command.
-                respHander.cailResult = true;
+                respMain.cailResult = true;
 
-                this.OnRespCailMsgHandle(pack, respHander);
+                this.OnRespCailMsgHandle(pack, respMain);
                 // The packet is logged before the result is checked, so failed replies are logged
                 // too. The status byte is 1 for success and 2 for failure.
-                LogCaliPacket.LogHit(GetstrPacket(buf.ToList(), (int)_OnRespZwjPackType, (int)_OnRespXwjPackType, (byte)(respHander.cailResult ? 1 : 2)));
-                if (!respHander.cailResult)
+                LogCaliPacket.LogHit(GetstrPacket(buf.ToList(), (int)_OnRespZwjPackType, (int)_OnRespXwjPackType, (byte)(respMain.cailResult ? 1 : 2)));
+                if (!respMain.cailResult)
                 {
                     return;
                 }
                 // Only a successful reply notifies the parent and sends the next queued FixTask
                 // command. A failed reply stops the sequence here.
-                SendMsgToParent_Fastest(NetEvent.type.CaliOk, respHander.DevType, respHander.DevID, 0, cailMessage);
+                SendMsgToParent_Fastest(NetEvent.type.CaliOk, respMain.DevType, respMain.DevID, 0, cailMessage);
                 ///发下一个指令
                 SendNextCmd((Common.DevType.type)protoResp.DevType, protoResp.DevID, CmdToSvr.CmdType.FixTask, protoResp.Result);
             }
@@ -291,20 +291,20 @@ namespace Network
                 }
                 _OnRespZwjPackType = CailEnum.CaliPacketZWJType.Invalid;
                 _OnRespXwjPackType = CailEnum.CaliXWJPacketType.Invalid;
-                CaliResult respHander = new CaliResult();
-                respHander.DevType = protoResp.DevType;
-                respHander.DevID = protoResp.DevID;
-                respHander.cailResult = true;
+                CaliResult respMain = new CaliResult();
+                respMain.DevType = protoResp.DevType;
+                respMain.DevID = protoResp.DevID;
+                respMain.cailResult = true;
 
-                this.OnRespCailMsgHandle(pack, respHander);
-                LogCaliPacket.LogHit(GetstrPacket(buf.ToList(), (int)_OnRespZwjPackType, (int)_OnRespXwjPackType, (byte)(respHander.cailResult ? 1 : 2)));
-                if (!respHander.cailResult)
+                this.OnRespCailMsgHandle(pack, respMain);
+                LogCaliPacket.LogHit(GetstrPacket(buf.ToList(), (int)_OnRespZwjPackType, (int)_OnRespXwjPackType, (byte)(respMain.cailResult ? 1 : 2)));
+                if (!respMain.cailResult)
                 {
                     return;
                 }
-                SendMsgToParent_Fastest(NetEvent.type.CaliOk, respHander.DevType, respHander.DevID, 0, cailMessage);
+                SendMsgToParent_Fastest(NetEvent.type.CaliOk, respMain.DevType, respMain.DevID, 0, cailMessage);
                 ///发下一个指令
-                SendNextCmd((Common.DevType.type)respHander.DevType, respHander.DevID, CmdToSvr.CmdType.FixTask, protoResp.Result);
+                SendNextCmd((Common.DevType.type)respMain.DevType, respMain.DevID, CmdToSvr.CmdType.FixTask, protoResp.Result);
             }
             catch (Exception e1)
             {

@@ -20,7 +20,7 @@ namespace Network
             respMain.cailResult = resp.Result == 0;
             if (respMain.cailResult == false) return;
 
-            CailBox nCailBox = GetCailBox((DevType.type)respMain.DevType ,respMain.DevID, resp.BoardAddr);
+            CailBox cailBox = GetCailBox((DevType.type)respMain.DevType ,respMain.DevID, resp.BoardAddr);
             // Channel addresses in the reply are zero-based, while the BoxKBCalc accessors take
             // one-based channels: address 0 maps to channel 1.
             int nChl = resp.ChannelAddr + 1;
@@ -37,7 +37,7 @@ namespace Network
 
             // Coefficients are stored only for Logic and Process fixtures; other box types still
             // report success without storing anything.
-            if (nCailBox.boxType == CailEnum.BoxType.Logic || nCailBox.boxType == CailEnum.BoxType.Process)
+            if (cailBox.boxType == CailEnum.BoxType.Logic || cailBox.boxType == CailEnum.BoxType.Process)
             {
                 // Coefficients are fetched, patched and written back in three passes; the AD or DA
                 // half of the object keeps whatever it held before, so only the pair named by the
@@ -52,24 +52,24 @@ namespace Network
                     case CailEnum.StepADType.电压清零DA:
                     case CailEnum.StepADType.逻辑定标电压清零AD:
                     case CailEnum.StepADType.逻辑定标电压清零DA:
-                        kbValueTemp = BoxKBCalc.GetChlCVKBVal(nCailBox, nChl, nRange, nSeg);
+                        kbValueTemp = BoxKBCalc.GetChlCVKBVal(cailBox, nChl, nRange, nSeg);
                         break;
                     //零点步骤
                     case CailEnum.StepADType.电压零点AD:
                     case CailEnum.StepADType.电压零点DA:
-                        kbValueTemp = BoxKBCalc.GetChlCCKBVal(nCailBox, nChl, nRange, nSeg);
+                        kbValueTemp = BoxKBCalc.GetChlCCKBVal(cailBox, nChl, nRange, nSeg);
                         break;
                     //电流清零
                     case CailEnum.StepADType.电流清零AD:
                     case CailEnum.StepADType.电流清零DA:
                     case CailEnum.StepADType.逻辑定标电流清零AD:
                     case CailEnum.StepADType.逻辑定标电流清零DA:
-                        kbValueTemp = BoxKBCalc.GetChlDVKBVal(nCailBox, nChl, nRange, nSeg);
+                        kbValueTemp = BoxKBCalc.GetChlDVKBVal(cailBox, nChl, nRange, nSeg);
                         break;
                     //电流零点
                     case CailEnum.StepADType.电流零点AD:
                     case CailEnum.StepADType.电流零点DA:
-                        kbValueTemp = BoxKBCalc.GetChlDCKBVal(nCailBox, nChl, nRange, nSeg);
+                        kbValueTemp = BoxKBCalc.GetChlDCKBVal(cailBox, nChl, nRange, nSeg);
                         break;
                     default:
                         break;
@@ -109,24 +109,24 @@ namespace Network
                     case CailEnum.StepADType.电压清零DA:
                     case CailEnum.StepADType.逻辑定标电压清零AD:
                     case CailEnum.StepADType.逻辑定标电压清零DA:
-                        BoxKBCalc.SetChlCVKBVal(nCailBox, nChl, nRange, nSeg, kbValueTemp);
+                        BoxKBCalc.SetChlCVKBVal(cailBox, nChl, nRange, nSeg, kbValueTemp);
                         break;
                     //零点步骤
                     case CailEnum.StepADType.电压零点AD:
                     case CailEnum.StepADType.电压零点DA:
-                        BoxKBCalc.SetChlCCKBVal(nCailBox, nChl, nRange, nSeg, kbValueTemp);
+                        BoxKBCalc.SetChlCCKBVal(cailBox, nChl, nRange, nSeg, kbValueTemp);
                         break;
                     //电流清零
                     case CailEnum.StepADType.电流清零AD:
                     case CailEnum.StepADType.电流清零DA:
                     case CailEnum.StepADType.逻辑定标电流清零AD:
                     case CailEnum.StepADType.逻辑定标电流清零DA:
-                        BoxKBCalc.SetChlDVKBVal(nCailBox, nChl, nRange, nSeg, kbValueTemp);
+                        BoxKBCalc.SetChlDVKBVal(cailBox, nChl, nRange, nSeg, kbValueTemp);
                         break;
                     //电流零点
                     case CailEnum.StepADType.电流零点AD:
                     case CailEnum.StepADType.电流零点DA:
-                        BoxKBCalc.SetChlDCKBVal(nCailBox, nChl, nRange, nSeg, kbValueTemp);
+                        BoxKBCalc.SetChlDCKBVal(cailBox, nChl, nRange, nSeg, kbValueTemp);
                         break;
                     default:
                         break;
@@ -197,42 +197,42 @@ namespace Network
             // the fixture's previous status array.
             respMain.cailResult = (resp.Result == 0);
 
-            CailBox nCailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
+            CailBox cailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
             // A fresh array of 32 entries is allocated each time; entry n holds bit n of the
             // status word as 0 or 1, e.g. 0x00000005 sets entries 0 and 2.
-            nCailBox.DevStatusErrCode = new byte[32];
-            nCailBox.DevStatusErrCode[0] = (byte)((resp.DevStatusErrCode >> 0) & 0x01);
-            nCailBox.DevStatusErrCode[1] = (byte)((resp.DevStatusErrCode >> 1) & 0x01);
-            nCailBox.DevStatusErrCode[2] = (byte)((resp.DevStatusErrCode >> 2) & 0x01);
-            nCailBox.DevStatusErrCode[3] = (byte)((resp.DevStatusErrCode >> 3) & 0x01);
-            nCailBox.DevStatusErrCode[4] = (byte)((resp.DevStatusErrCode >> 4) & 0x01);
-            nCailBox.DevStatusErrCode[5] = (byte)((resp.DevStatusErrCode >> 5) & 0x01);
-            nCailBox.DevStatusErrCode[6] = (byte)((resp.DevStatusErrCode >> 6) & 0x01);
-            nCailBox.DevStatusErrCode[7] = (byte)((resp.DevStatusErrCode >> 7) & 0x01);
-            nCailBox.DevStatusErrCode[8] = (byte)((resp.DevStatusErrCode >> 8) & 0x01);
-            nCailBox.DevStatusErrCode[9] = (byte)((resp.DevStatusErrCode >> 9) & 0x01);
-            nCailBox.DevStatusErrCode[10] = (byte)((resp.DevStatusErrCode >> 10) & 0x01);
-            nCailBox.DevStatusErrCode[11] = (byte)((resp.DevStatusErrCode >> 11) & 0x01);
-            nCailBox.DevStatusErrCode[12] = (byte)((resp.DevStatusErrCode >> 12) & 0x01);
-            nCailBox.DevStatusErrCode[13] = (byte)((resp.DevStatusErrCode >> 13) & 0x01);
-            nCailBox.DevStatusErrCode[14] = (byte)((resp.DevStatusErrCode >> 14) & 0x01);
-            nCailBox.DevStatusErrCode[15] = (byte)((resp.DevStatusErrCode >> 15) & 0x01);
-            nCailBox.DevStatusErrCode[16] = (byte)((resp.DevStatusErrCode >> 16) & 0x01);
-            nCailBox.DevStatusErrCode[17] = (byte)((resp.DevStatusErrCode >> 17) & 0x01);
-            nCailBox.DevStatusErrCode[18] = (byte)((resp.DevStatusErrCode >> 18) & 0x01);
-            nCailBox.DevStatusErrCode[19] = (byte)((resp.DevStatusErrCode >> 19) & 0x01);
-            nCailBox.DevStatusErrCode[20] = (byte)((resp.DevStatusErrCode >> 20) & 0x01);
-            nCailBox.DevStatusErrCode[21] = (byte)((resp.DevStatusErrCode >> 21) & 0x01);
-            nCailBox.DevStatusErrCode[22] = (byte)((resp.DevStatusErrCode >> 22) & 0x01);
-            nCailBox.DevStatusErrCode[23] = (byte)((resp.DevStatusErrCode >> 23) & 0x01);
-            nCailBox.DevStatusErrCode[24] = (byte)((resp.DevStatusErrCode >> 24) & 0x01);
-            nCailBox.DevStatusErrCode[25] = (byte)((resp.DevStatusErrCode >> 25) & 0x01);
-            nCailBox.DevStatusErrCode[26] = (byte)((resp.DevStatusErrCode >> 26) & 0x01);
-            nCailBox.DevStatusErrCode[27] = (byte)((resp.DevStatusErrCode >> 27) & 0x01);
-            nCailBox.DevStatusErrCode[28] = (byte)((resp.DevStatusErrCode >> 28) & 0x01);
-            nCailBox.DevStatusErrCode[29] = (byte)((resp.DevStatusErrCode >> 29) & 0x01);
-            nCailBox.DevStatusErrCode[30] = (byte)((resp.DevStatusErrCode >> 30) & 0x01);
-            nCailBox.DevStatusErrCode[31] = (byte)((resp.DevStatusErrCode >> 31) & 0x01);
+            cailBox.DevStatusErrCode = new byte[32];
+            cailBox.DevStatusErrCode[0] = (byte)((resp.DevStatusErrCode >> 0) & 0x01);
+            cailBox.DevStatusErrCode[1] = (byte)((resp.DevStatusErrCode >> 1) & 0x01);
+            cailBox.DevStatusErrCode[2] = (byte)((resp.DevStatusErrCode >> 2) & 0x01);
+            cailBox.DevStatusErrCode[3] = (byte)((resp.DevStatusErrCode >> 3) & 0x01);
+            cailBox.DevStatusErrCode[4] = (byte)((resp.DevStatusErrCode >> 4) & 0x01);
+            cailBox.DevStatusErrCode[5] = (byte)((resp.DevStatusErrCode >> 5) & 0x01);
+            cailBox.DevStatusErrCode[6] = (byte)((resp.DevStatusErrCode >> 6) & 0x01);
+            cailBox.DevStatusErrCode[7] = (byte)((resp.DevStatusErrCode >> 7) & 0x01);
+            cailBox.DevStatusErrCode[8] = (byte)((resp.DevStatusErrCode >> 8) & 0x01);
+            cailBox.DevStatusErrCode[9] = (byte)((resp.DevStatusErrCode >> 9) & 0x01);
+            cailBox.DevStatusErrCode[10] = (byte)((resp.DevStatusErrCode >> 10) & 0x01);
+            cailBox.DevStatusErrCode[11] = (byte)((resp.DevStatusErrCode >> 11) & 0x01);
+            cailBox.DevStatusErrCode[12] = (byte)((resp.DevStatusErrCode >> 12) & 0x01);
+            cailBox.DevStatusErrCode[13] = (byte)((resp.DevStatusErrCode >> 13) & 0x01);
+            cailBox.DevStatusErrCode[14] = (byte)((resp.DevStatusErrCode >> 14) & 0x01);
+            cailBox.DevStatusErrCode[15] = (byte)((resp.DevStatusErrCode >> 15) & 0x01);
+            cailBox.DevStatusErrCode[16] = (byte)((resp.DevStatusErrCode >> 16) & 0x01);
+            cailBox.DevStatusErrCode[17] = (byte)((resp.DevStatusErrCode >> 17) & 0x01);
+            cailBox.DevStatusErrCode[18] = (byte)((resp.DevStatusErrCode >> 18) & 0x01);
+            cailBox.DevStatusErrCode[19] = (byte)((resp.DevStatusErrCode >> 19) & 0x01);
+            cailBox.DevStatusErrCode[20] = (byte)((resp.DevStatusErrCode >> 20) & 0x01);
+            cailBox.DevStatusErrCode[21] = (byte)((resp.DevStatusErrCode >> 21) & 0x01);
+            cailBox.DevStatusErrCode[22] = (byte)((resp.DevStatusErrCode >> 22) & 0x01);
+            cailBox.DevStatusErrCode[23] = (byte)((resp.DevStatusErrCode >> 23) & 0x01);
+            cailBox.DevStatusErrCode[24] = (byte)((resp.DevStatusErrCode >> 24) & 0x01);
+            cailBox.DevStatusErrCode[25] = (byte)((resp.DevStatusErrCode >> 25) & 0x01);
+            cailBox.DevStatusErrCode[26] = (byte)((resp.DevStatusErrCode >> 26) & 0x01);
+            cailBox.DevStatusErrCode[27] = (byte)((resp.DevStatusErrCode >> 27) & 0x01);
+            cailBox.DevStatusErrCode[28] = (byte)((resp.DevStatusErrCode >> 28) & 0x01);
+            cailBox.DevStatusErrCode[29] = (byte)((resp.DevStatusErrCode >> 29) & 0x01);
+            cailBox.DevStatusErrCode[30] = (byte)((resp.DevStatusErrCode >> 30) & 0x01);
+            cailBox.DevStatusErrCode[31] = (byte)((resp.DevStatusErrCode >> 31) & 0x01);
         }
         private void OnSetGetPresureOrTemp(CaliPacketZWJMsgTransmitResp respZwj, CaliResult respMain)
         {
@@ -351,29 +351,29 @@ namespace Network
             respMain.cailResult = (resp.Result == 0);
             if (respMain.cailResult == false) return;
 
-            CailBox nCailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
+            CailBox cailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
             //测试机解析的数据与工装箱接受软件不同
-            if (nCailBox.boxType == CailEnum.BoxType.Process)
+            if (cailBox.boxType == CailEnum.BoxType.Process)
             {
-                nCailBox.HighPrecision_24_Compatibility = resp.HighPrecision_24_CompatibilityPrecision;
-                nCailBox.EEStatus = resp.EEStatus;
-                nCailBox.SupportEECheck = resp.SupportEECheck;
+                cailBox.HighPrecision_24_Compatibility = resp.HighPrecision_24_CompatibilityPrecision;
+                cailBox.EEStatus = resp.EEStatus;
+                cailBox.SupportEECheck = resp.SupportEECheck;
             }
             else
             {
-                nCailBox.HighPrecVer = resp.HighPrecision;// tag=0x10中高精读取接口用于获取高精度等级， 0x11中，表示是否支持高精度校验
-                nCailBox.MutiChlTool = resp.MutiChlTool;
-                nCailBox.ToolSupportSpecPower = resp.SpecVoltSource;
-                nCailBox.HighPrecision_24 = resp.HighPrecision_24;
-                nCailBox.DVCopyCV = resp.DVCopyCV;
-                nCailBox.DCCopyCC = resp.DCCopyCC;
-                nCailBox.ReducedXwjDateContent = resp.ReducedXwjDateContent;
-                nCailBox.HighPrecision_24_Compatibility = resp.HighPrecision_24_CompatibilityPrecision;
-                nCailBox.SupportReverseCalibration = resp.SupportReverseCalibration;
-                nCailBox.ReverseCalibrationStatus = resp.ReverseCalibrationStatus;
-                nCailBox.EEStatus = resp.EEStatus;
-                nCailBox.SupportEECheck = resp.SupportEECheck;
-                nCailBox.SupportZeroPointCali = resp.SupportZeroPointCali;
+                cailBox.HighPrecVer = resp.HighPrecision;// tag=0x10中高精读取接口用于获取高精度等级， 0x11中，表示是否支持高精度校验
+                cailBox.MutiChlTool = resp.MutiChlTool;
+                cailBox.ToolSupportSpecPower = resp.SpecVoltSource;
+                cailBox.HighPrecision_24 = resp.HighPrecision_24;
+                cailBox.DVCopyCV = resp.DVCopyCV;
+                cailBox.DCCopyCC = resp.DCCopyCC;
+                cailBox.ReducedXwjDateContent = resp.ReducedXwjDateContent;
+                cailBox.HighPrecision_24_Compatibility = resp.HighPrecision_24_CompatibilityPrecision;
+                cailBox.SupportReverseCalibration = resp.SupportReverseCalibration;
+                cailBox.ReverseCalibrationStatus = resp.ReverseCalibrationStatus;
+                cailBox.EEStatus = resp.EEStatus;
+                cailBox.SupportEECheck = resp.SupportEECheck;
+                cailBox.SupportZeroPointCali = resp.SupportZeroPointCali;
             }
         }
         private void OnCtrlPowerResp(CaliPacketZWJMsgTransmitResp respZwj, CaliResult respMain)
@@ -391,39 +391,39 @@ namespace Network
             respMain.cailResult = (resp.Result == 0);
             if (respMain.cailResult == false) return;
 
-            CailBox nCailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
+            CailBox cailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
             // Each info type fills only its own group of fields; unknown types leave the fixture
             // unchanged while still reporting success.
             switch ((CailEnum.eGetFixInfo)resp.infoType)
             {
                 //guid
                 case CailEnum.eGetFixInfo.guid:
-                    nCailBox.UniqueGUID = resp.GuidCode;
-                    nCailBox.GUIDDate = resp.GUIDDate;
+                    cailBox.UniqueGUID = resp.GuidCode;
+                    cailBox.GUIDDate = resp.GUIDDate;
                     break;
                     //psn\生效日期\用途
                 case CailEnum.eGetFixInfo.psn:
-                    nCailBox.PSN = resp.PSN;
-                    nCailBox.PSNDate = resp.PSNDate;
-                    nCailBox.EfectiveDate = resp.efectiveDate;
-                    nCailBox.Never = resp.Never;
-                    nCailBox.FuncSet = resp.funcSet;
+                    cailBox.PSN = resp.PSN;
+                    cailBox.PSNDate = resp.PSNDate;
+                    cailBox.EfectiveDate = resp.efectiveDate;
+                    cailBox.Never = resp.Never;
+                    cailBox.FuncSet = resp.funcSet;
                     break;
                     //CPN号码
                 case CailEnum.eGetFixInfo.cpn:
-                    nCailBox.CPN = resp.CPN;
-                    nCailBox.CPNDate = resp.CPN_PSN_Date;
-                    nCailBox.FirstCaliTime = resp.firstCaliTime;
+                    cailBox.CPN = resp.CPN;
+                    cailBox.CPNDate = resp.CPN_PSN_Date;
+                    cailBox.FirstCaliTime = resp.firstCaliTime;
                     break;
                 case CailEnum.eGetFixInfo.deviceBind:
-                    nCailBox.BindMutiMeterSn = resp.BindMutiMeterSn;
-                    nCailBox.BindTime= resp.BindTime;
+                    cailBox.BindMutiMeterSn = resp.BindMutiMeterSn;
+                    cailBox.BindTime= resp.BindTime;
                     break;
                 case CailEnum.eGetFixInfo.deviceBorrow:
                     // The name bytes are decoded with the system default code page and trailing
                     // zero padding is removed.
-                    nCailBox.BorrowPerson = Encoding.Default.GetString(resp.BorrowPerson).Replace("\0", "");
-                    nCailBox.BorrowTime = resp.BorrowTime;
+                    cailBox.BorrowPerson = Encoding.Default.GetString(resp.BorrowPerson).Replace("\0", "");
+                    cailBox.BorrowTime = resp.BorrowTime;
                     break;
                 default:
                     break;
@@ -438,37 +438,37 @@ namespace Network
             respMain.cailResult = (resp.Result == 0 || (resp.Result == 3 && (resp.readOrSet == 1)));
             if (respMain.cailResult == false) return;
 
-            CailBox nCailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
+            CailBox cailBox = GetCailBox((DevType.type)respMain.DevType, respMain.DevID, resp.BoardAddr);
 
             //读取工装配置
             if (resp.readOrSet == 0)
             {
-                if (nCailBox.boxType == CailEnum.BoxType.Check)
+                if (cailBox.boxType == CailEnum.BoxType.Check)
                 {
-                    nCailBox.MeterVoltRange = resp.MultimeterVoltRange;
-                    nCailBox.MeterVoltPrecision = resp.MultimeterVoltPrecision;
-                    nCailBox.MeterCurrRange = resp.MultimeterCurrRange;
-                    nCailBox.MeterCurrPrecision = resp.MultimeterCurrPrecision;//09年新增
-                    nCailBox.SplitFlow = SystemUnit.ToBaseValue(resp.ResistanceValue, Unit.UnitIndex.Resistance_mΩ);
-                    nCailBox.MeterSampleType = resp.XWJSampleType;
+                    cailBox.MeterVoltRange = resp.MultimeterVoltRange;
+                    cailBox.MeterVoltPrecision = resp.MultimeterVoltPrecision;
+                    cailBox.MeterCurrRange = resp.MultimeterCurrRange;
+                    cailBox.MeterCurrPrecision = resp.MultimeterCurrPrecision;//09年新增
+                    cailBox.SplitFlow = SystemUnit.ToBaseValue(resp.ResistanceValue, Unit.UnitIndex.Resistance_mΩ);
+                    cailBox.MeterSampleType = resp.XWJSampleType;
                 }
             }
 
-            if (nCailBox.boxType == CailEnum.BoxType.Logic)
+            if (cailBox.boxType == CailEnum.BoxType.Logic)
             {
-                nCailBox.SampleRate = (CailEnum.eSampRType)resp.SampleRate;
-                nCailBox.ByteDVSupport = resp.CVDSupport;
-                nCailBox.LogicStart = resp.LogicStart;
-                nCailBox.btLogicChlNum = resp.LogicChlNum;
-                nCailBox.DesignChlNum = resp.DesignChlNum;
+                cailBox.SampleRate = (CailEnum.eSampRType)resp.SampleRate;
+                cailBox.ByteDVSupport = resp.CVDSupport;
+                cailBox.LogicStart = resp.LogicStart;
+                cailBox.btLogicChlNum = resp.LogicChlNum;
+                cailBox.DesignChlNum = resp.DesignChlNum;
             }
-            else if (nCailBox.boxType == CailEnum.BoxType.Gather)
+            else if (cailBox.boxType == CailEnum.BoxType.Gather)
             {
-                nCailBox.SampleRate = (CailEnum.eSampRType)resp.SampleRate;
-                nCailBox.ByteDVSupport = resp.CVDSupport;
-                nCailBox.LogicStart = resp.LogicStart;
-                nCailBox.ToolLogicChlNum = resp.ToolLogicChlNum;
-                nCailBox.ToolDesignChlNum = resp.ToolDesignChlNum;
+                cailBox.SampleRate = (CailEnum.eSampRType)resp.SampleRate;
+                cailBox.ByteDVSupport = resp.CVDSupport;
+                cailBox.LogicStart = resp.LogicStart;
+                cailBox.ToolLogicChlNum = resp.ToolLogicChlNum;
+                cailBox.ToolDesignChlNum = resp.ToolDesignChlNum;
             }
         }
         private void OnStartOrEndCaliResp(CaliPacketZWJMsgTransmitResp respZwj, CaliResult respMain)
