@@ -592,12 +592,12 @@ namespace Network
         /// </summary>
         private void UpdateDevice(byte btDevType, ushort sDevID, ushort sVersion, byte btStatus, bool bGetDevList)
         {
-            Common.Device deviceDemo = new Common.Device();
-            deviceDemo.SvrIP = SvrIP;
-            deviceDemo.DevType = (type)btDevType;
-            deviceDemo.DevID = sDevID;
-            deviceDemo.Version = sVersion;
-            deviceDemo.DevStatus = btStatus;
+            Common.Device dev = new Common.Device();
+            dev.SvrIP = SvrIP;
+            dev.DevType = (type)btDevType;
+            dev.DevID = sDevID;
+            dev.Version = sVersion;
+            dev.DevStatus = btStatus;
             //保存设备，设备相关通道映射跟着更新
             bool hadAdd = false;
             lock (_lockListChl)
@@ -612,12 +612,12 @@ namespace Network
                     if (channel.GetType() != typeof(Common.Device))
                     {
                         //设备断开连接，需要将子通道的离线
-                        if (deviceDemo.IsOnline == false)
+                        if (dev.IsOnline == false)
                         {
                             channel.IsOnline = false;
                             channel.IsXwjOnline = false;
                         }
-                        channel.Dev = deviceDemo;
+                        channel.Dev = dev;
                         // Auxiliary channels are marked offline on every update, online or not.
                         // Their online state has to be restored elsewhere.
                         foreach (AuxChl aux in channel.ListAuxChl)
@@ -630,46 +630,46 @@ namespace Network
                 }
                 // The new device is always added. Since any earlier Device entry for the same type
                 // and ID was removed above, each type and ID keeps exactly one Device entry.
-                _listChl.Add(deviceDemo);
+                _listChl.Add(dev);
             }
             if (Version != ClientVersion.Com1)
-                LogHit($"更新设备状态,设备类型:{(type)btDevType},设备号{sDevID},是否在线{deviceDemo.IsOnline}");
+                LogHit($"更新设备状态,设备类型:{(type)btDevType},设备号{sDevID},是否在线{dev.IsOnline}");
             //获取当前设备的操作ID
-            uint uiDevUid = ValueValidate.MakeDevUid((byte)deviceDemo.DevType, deviceDemo.DevID);
+            uint uiDevUid = ValueValidate.MakeDevUid((byte)dev.DevType, dev.DevID);
             //保存设备
-            _dicDev[uiDevUid] = deviceDemo;
+            _dicDev[uiDevUid] = dev;
             //主线程更新，设备列表
-            SendMsgToParent(NetEvent.type.updateDev, btDevType, sDevID, 0, deviceDemo.IsOnline, 0, 0);
+            SendMsgToParent(NetEvent.type.updateDev, btDevType, sDevID, 0, dev.IsOnline, 0, 0);
             //选择设备后才是最终显示状态
-            if (deviceDemo.IsOnline)
+            if (dev.IsOnline)
                 SelectDev((type)btDevType, sDevID);
 
-            if (DevType.IsPlus(deviceDemo.DevType))
+            if (DevType.IsPlus(dev.DevType))
             {
-                UpdateDevicePlus(deviceDemo, hadAdd);//调用BTSProto新协议代码,获取下位机状态和版本信息
+                UpdateDevicePlus(dev, hadAdd);//调用BTSProto新协议代码,获取下位机状态和版本信息
             }
-            else if (deviceDemo.DevType >= type.CabTemp)
+            else if (dev.DevType >= type.CabTemp)
             {
                 // The map is requested when the device is online, or when it is seen for the first
                 // time even while offline. A known device going offline gets no request.
-                if (deviceDemo.IsOnline || !hadAdd)
+                if (dev.IsOnline || !hadAdd)
                     UpdateDevice83(btDevType, sDevID);
             }
             else
             {
                 // The same rule applies here. Sub device IDs are requested only while online.
-                if (deviceDemo.IsOnline || !hadAdd)
+                if (dev.IsOnline || !hadAdd)
                 {
                     SendGetChlMap(btDevType, sDevID);
-                    if (deviceDemo.IsOnline)
+                    if (dev.IsOnline)
                         this.SendGetSubDevID(btDevType, sDevID);
                 }
                 //中位机相关信息  -只有设备在线才会获取这些内容
-                if (deviceDemo.IsOnline)
+                if (dev.IsOnline)
                 {
                     if (Version != ClientVersion.Com1)
                         this.SendGetTempMap(btDevType, sDevID);
-                    SendGetZwjIP(deviceDemo.DevType, sDevID);
+                    SendGetZwjIP(dev.DevType, sDevID);
                     //线程获取下位机SN 、信息、状态参数
                     System.Threading.Thread thread = new Thread(RunTheadGetDevInfo);
                     // As a background thread it does not keep the process alive on exit. The
@@ -682,7 +682,7 @@ namespace Network
             // This is sent for every device type and in any online state, unless the client
             // version is Com1.
             if (Version != ClientVersion.Com1)
-                this.SendGetDevInfo(deviceDemo.DevType, sDevID);
+                this.SendGetDevInfo(dev.DevType, sDevID);
         }
 
         /// <summary>

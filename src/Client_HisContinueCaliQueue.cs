@@ -30,7 +30,7 @@ namespace Network
             hisChl.TestID = nHisTestID;//老数据要历史通道测试ID
             //下传3种参数供中位机进行识别
 
-            CmdHisContinue83 His_Continue_Cmd = new CmdHisContinue83(this, chl, hisChl, ndcLastDf, nMaxSeqID);
+            CmdHisContinue83 hisContinueCmd = new CmdHisContinue83(this, chl, hisChl, ndcLastDf, nMaxSeqID);
             // The channel status is reset before a plain history continue. It is skipped for a
             // recover-test continue and for a channel already in WorkingRecord.
             if (!bTestRecover && chl.WorkTypee != WorkType.type.WorkingRecord)
@@ -50,35 +50,35 @@ namespace Network
             }
             else if (bTestRecover)
             {
-                His_Continue_Cmd.RunIndex = nRunIndex;
-                His_Continue_Cmd.LogCount = nLogCount;
-                His_Continue_Cmd.FreeCount = nFreeCount;
-                His_Continue_Cmd.ContinueType = BTSCS.PacketSpecialContinue.Type.RecoverTest;
+                hisContinueCmd.RunIndex = nRunIndex;
+                hisContinueCmd.LogCount = nLogCount;
+                hisContinueCmd.FreeCount = nFreeCount;
+                hisContinueCmd.ContinueType = BTSCS.PacketSpecialContinue.Type.RecoverTest;
                 LogHit("恢复测试接续");
             }
             else if (bResumeWorking)
             {
-                His_Continue_Cmd.ContinueType = BTSCS.PacketSpecialContinue.Type.RecoverWorkStatus;
+                hisContinueCmd.ContinueType = BTSCS.PacketSpecialContinue.Type.RecoverWorkStatus;
                 LogHit("历史数据接续后通道恢复原来的工作状态");
             }
             else
             {
-                His_Continue_Cmd.ContinueType = BTSCS.PacketSpecialContinue.Type.RecoverStopStatus;
+                hisContinueCmd.ContinueType = BTSCS.PacketSpecialContinue.Type.RecoverStopStatus;
                 LogHit("历史数据接续后通道状态恢复停止");
             }
 
             System.Guid guid = System.Guid.NewGuid();
-            His_Continue_Cmd.DevType = (byte)chl.DevType;
-            His_Continue_Cmd.DevID = (byte)chl.DevID;
-            His_Continue_Cmd.UnitID = chl.UnitID;
-            His_Continue_Cmd.ChannelID = GetStartChl(new List<Channel> { chl }, true/*是历史数据接续*/);
+            hisContinueCmd.DevType = (byte)chl.DevType;
+            hisContinueCmd.DevID = (byte)chl.DevID;
+            hisContinueCmd.UnitID = chl.UnitID;
+            hisContinueCmd.ChannelID = GetStartChl(new List<Channel> { chl }, true/*是历史数据接续*/);
 
-            His_Continue_Cmd.Guid = guid.ToByteArray();
-            His_Continue_Cmd.CurrRange = (float)chl.ChgCurrRange;
-            His_Continue_Cmd.XmlInfo = stepStartXmlInfo;
-            His_Continue_Cmd.BackupTask = backupTask;
-            His_Continue_Cmd.StepFileName = step.StepFileName;
-            His_Continue_Cmd.TestName = step.TestName;
+            hisContinueCmd.Guid = guid.ToByteArray();
+            hisContinueCmd.CurrRange = (float)chl.ChgCurrRange;
+            hisContinueCmd.XmlInfo = stepStartXmlInfo;
+            hisContinueCmd.BackupTask = backupTask;
+            hisContinueCmd.StepFileName = step.StepFileName;
+            hisContinueCmd.TestName = step.TestName;
 
             bool bIs10000Accuracy = chl.Is10000Accuracy;
             // The accuracy flag is written into every step limit before SetStep encodes them. This
@@ -89,29 +89,29 @@ namespace Network
             }
 
 
-            His_Continue_Cmd.SN = step.SN;
-            His_Continue_Cmd.ListChl.Add(chl);
+            hisContinueCmd.SN = step.SN;
+            hisContinueCmd.ListChl.Add(chl);
             // The channel list holds only chl at this point, so this value matches the ChannelID
             // set above.
-            ulong chl_id = GetStartChl(His_Continue_Cmd.ListChl, true/*是历史数据接续*/);
+            ulong startChlID = GetStartChl(hisContinueCmd.ListChl, true/*是历史数据接续*/);
             BTSCS.PacketSendStep80.StartChl info = new BTSCS.PacketSendStep80.StartChl();
             info.btUnitID = chl.UnitID;
-            info.nChlID = (uint)chl_id;
-            His_Continue_Cmd.ListStartChl.Add(info);
+            info.nChlID = (uint)startChlID;
+            hisContinueCmd.ListStartChl.Add(info);
 
 
             // If encoding fails, nothing is queued and 0 is returned. Callers treat 0 as "not
             // sent".
-            if (!His_Continue_Cmd.SetStep(step, dev))
+            if (!hisContinueCmd.SetStep(step, dev))
             {
                 LogErr(string.Format("设备{0}-{1} 设置工步数据包失败", chl.DevType, chl.DevID));
                 SendMsgToParent(NetEvent.type.EncodeStepFailed,
                     (byte)chl.DevType, chl.DevID, 0,
-                        His_Continue_Cmd.ErrCode, null, null, null, null);
+                        hisContinueCmd.ErrCode, null, null, null, null);
                 return 0;
             }
 
-            His_Continue_Cmd.SetEsFile(esBuf);
+            hisContinueCmd.SetEsFile(esBuf);
             // The main channel comes first in the parallel group, followed by its parallel
             // channels.
             if (chl.ParallChls.Count > 0)
@@ -119,17 +119,17 @@ namespace Network
                 List<Channel> paralChls = new List<Channel>();
                 paralChls.Add(chl);
                 paralChls.AddRange(chl.ParallChls);
-                His_Continue_Cmd.ListParalChl.Add(paralChls);
+                hisContinueCmd.ListParalChl.Add(paralChls);
             }
 
-            SetStartTempMap(His_Continue_Cmd, dev, His_Continue_Cmd.ListChl);
-            His_Continue_Cmd.SetBarcodeCmd();
-            His_Continue_Cmd.SetSmbusAndDBC(step);
-            LogHit(string.Format("发送历史数据接续命令，{0}-{1},GUID:{2}", chl.DevType, chl.DevID, StrChg.BufToStr16(His_Continue_Cmd.Guid)));
+            SetStartTempMap(hisContinueCmd, dev, hisContinueCmd.ListChl);
+            hisContinueCmd.SetBarcodeCmd();
+            hisContinueCmd.SetSmbusAndDBC(step);
+            LogHit(string.Format("发送历史数据接续命令，{0}-{1},GUID:{2}", chl.DevType, chl.DevID, StrChg.BufToStr16(hisContinueCmd.Guid)));
             // Queued per device; the command is sent when it reaches the head of the device queue.
-            SaveCmd(chl.DevType, chl.DevID, His_Continue_Cmd);
+            SaveCmd(chl.DevType, chl.DevID, hisContinueCmd);
             // The global packet index is returned so the caller can match it with the later reply.
-            return His_Continue_Cmd.GlobalPacketIndex;
+            return hisContinueCmd.GlobalPacketIndex;
         }
 
         /// <summary>
@@ -221,19 +221,19 @@ namespace Network
                 return;
             }
             
-            CmdUpgradeMove83 Upgrade_Move_Cmd = new CmdUpgradeMove83(this, chlMoveFrom, chlMoveTo);
-            Upgrade_Move_Cmd.Guid = guid;
-            Upgrade_Move_Cmd.XmlInfo = xmlInfo;
-            Upgrade_Move_Cmd.ChlIndex = nChlIndex;
-            Upgrade_Move_Cmd.sysConfig = sysConfig;
+            CmdUpgradeMove83 upgradeMoveCmd = new CmdUpgradeMove83(this, chlMoveFrom, chlMoveTo);
+            upgradeMoveCmd.Guid = guid;
+            upgradeMoveCmd.XmlInfo = xmlInfo;
+            upgradeMoveCmd.ChlIndex = nChlIndex;
+            upgradeMoveCmd.sysConfig = sysConfig;
 
-            Upgrade_Move_Cmd.DevType = (byte)chlMoveTo.DevType;
-            Upgrade_Move_Cmd.DevID = (byte)chlMoveTo.DevID;
-            Upgrade_Move_Cmd.UnitID = chlMoveTo.UnitID;
-            Upgrade_Move_Cmd.ChannelID = 0;
-            Upgrade_Move_Cmd.CurrRange = (float)chlMoveFrom.ChgCurrRange;
-            Upgrade_Move_Cmd.StepFileName = step.StepFileName;
-            Upgrade_Move_Cmd.TestName = step.TestName;
+            upgradeMoveCmd.DevType = (byte)chlMoveTo.DevType;
+            upgradeMoveCmd.DevID = (byte)chlMoveTo.DevID;
+            upgradeMoveCmd.UnitID = chlMoveTo.UnitID;
+            upgradeMoveCmd.ChannelID = 0;
+            upgradeMoveCmd.CurrRange = (float)chlMoveFrom.ChgCurrRange;
+            upgradeMoveCmd.StepFileName = step.StepFileName;
+            upgradeMoveCmd.TestName = step.TestName;
 
             // The step limits are changed even if the device lookup below fails and the method
             // returns.
@@ -248,11 +248,11 @@ namespace Network
                 LogErr(string.Format("SendStart82 查找设备{0}-{1}失败", chlMoveTo.DevType, chlMoveTo.DevID));
                 return;
             }
-            Upgrade_Move_Cmd.SN = step.SN;
-            Upgrade_Move_Cmd.StepFileName = step.StepFileName;
-            Upgrade_Move_Cmd.TestName = step.TestName;
+            upgradeMoveCmd.SN = step.SN;
+            upgradeMoveCmd.StepFileName = step.StepFileName;
+            upgradeMoveCmd.TestName = step.TestName;
             // The target channel replaces any list the command built.
-            Upgrade_Move_Cmd.ListChl = new List<Channel> { chlMoveTo };
+            upgradeMoveCmd.ListChl = new List<Channel> { chlMoveTo };
 
             BarcodeDefine bc = new BarcodeDefine();
             bc.UnitID = chlMoveTo.UnitID;
@@ -261,33 +261,33 @@ namespace Network
             bc.Remark = step.Remark;
             bc.BatteryMass = chlMoveTo.BatteryMass;
             bc.BdmsBarcode = chlMoveTo.BdmsBarcode;
-            Upgrade_Move_Cmd.ListBarcode.Add(bc);
+            upgradeMoveCmd.ListBarcode.Add(bc);
 
             // false marks this as a normal start rather than a history continue.
-            ulong chl_id = GetStartChl(Upgrade_Move_Cmd.ListChl, false);
+            ulong startChlID = GetStartChl(upgradeMoveCmd.ListChl, false);
             BTSCS.PacketSendStep80.StartChl info = new BTSCS.PacketSendStep80.StartChl();
             info.btUnitID = chlMoveTo.UnitID;
-            info.nChlID = (uint)chl_id;
-            Upgrade_Move_Cmd.ListStartChl.Add(info);
+            info.nChlID = (uint)startChlID;
+            upgradeMoveCmd.ListStartChl.Add(info);
 
-            if (!Upgrade_Move_Cmd.SetStep(step, dev))
+            if (!upgradeMoveCmd.SetStep(step, dev))
             {
                 LogErr(string.Format("设备{0}-{1} 设置工步数据包失败", chlMoveTo.DevType, chlMoveTo.DevID));
                 SendMsgToParent(NetEvent.type.EncodeStepFailed,
                     (byte)chlMoveTo.DevType, chlMoveTo.DevID, 0, 
-                        Upgrade_Move_Cmd.ErrCode, null, null, null, null);
+                        upgradeMoveCmd.ErrCode, null, null, null, null);
                 return;
             }
 
             // The start map is built from the target channel only.
-            Upgrade_Move_Cmd.ListMap = GetStartMap(Upgrade_Move_Cmd.ListChl);
+            upgradeMoveCmd.ListMap = GetStartMap(upgradeMoveCmd.ListChl);
 
-            Upgrade_Move_Cmd.SetBarcodeCmd();
-            Upgrade_Move_Cmd.SetSmbusAndDBC(step);
+            upgradeMoveCmd.SetBarcodeCmd();
+            upgradeMoveCmd.SetSmbusAndDBC(step);
             LogHit(string.Format("发送升级迁移命令，{0}-{1}, 起始工步号:{2},GUID:{3}",
-                chlMoveTo.DevType, chlMoveTo.DevID, step.StartStepID, StrChg.BufToStr16(Upgrade_Move_Cmd.Guid)));
+                chlMoveTo.DevType, chlMoveTo.DevID, step.StartStepID, StrChg.BufToStr16(upgradeMoveCmd.Guid)));
 
-            SaveCmd(chlMoveTo.DevType, chlMoveTo.DevID, Upgrade_Move_Cmd);
+            SaveCmd(chlMoveTo.DevType, chlMoveTo.DevID, upgradeMoveCmd);
         }
 
         #region 校准命令
