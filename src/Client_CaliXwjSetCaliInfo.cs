@@ -86,8 +86,7 @@ namespace Network
                 // The operator name is a fixed-width byte field. It is decoded with the system
                 // default code page and its zero padding is stripped, so a name shorter than the
                 // field yields no trailing NULs.
-                string pstr = Encoding.Default.GetString(cali.CaliPersion).Replace("\0", "");
-                box.CaliPerson = pstr;
+                box.CaliPerson = Encoding.Default.GetString(cali.CaliPersion).Replace("\0", "");
 
                 //eeprom中无校准人信息
                 if(resp.GetXwjMsgBuffer()[5] == 0)
