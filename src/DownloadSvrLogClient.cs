@@ -88,10 +88,10 @@ namespace Network
             // Whatever the handler did, the current message is removed from the receive buffer so
             // the next message starts at index 0; a length larger than the buffer drops
             // everything.
-            ushort nMsgLen1 = Packet.GetMsgLenFromData(listRecBuf);
-            if (nMsgLen1 <= listRecBuf.Count)
+            ushort nMsgLen = Packet.GetMsgLenFromData(listRecBuf);
+            if (nMsgLen <= listRecBuf.Count)
             {
-                listRecBuf.RemoveRange(0, nMsgLen1);
+                listRecBuf.RemoveRange(0, nMsgLen);
                 return;
             }
             listRecBuf.Clear();
@@ -235,11 +235,10 @@ namespace Network
                         }
                     }
 
-                    UInt64 dataBlockLen = (UInt64)_dataBufLen;
                     // Percentage of bytes received, e.g. 524288 of 2097152 gives 25; a zero file
                     // length makes this throw, which OnRespEx catches, so no progress event is
                     // sent.
-                    ulong ratio = 100 * dataBlockLen / _fileLen;
+                    ulong ratio = 100 * (UInt64)_dataBufLen / _fileLen;
                     SendMsgToParent(NetEvent.type.msg2, (byte)0, (ushort)0, (byte)0, operate, (Int32)ratio);
                 }
             }
