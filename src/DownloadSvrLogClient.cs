@@ -52,7 +52,7 @@ namespace Network
         protected override void SendLogin()
         {
             PacketConnect pc = new PacketConnect();
-            pc.ClientType = (byte)26;
+            pc.ClientType = 26;
             pc.Version = base._version;
             this.LogHit("DownloadSvrLogClient 发送登录命令");
             SendCmd(pc);
@@ -105,7 +105,7 @@ namespace Network
             _strFilePath = strFilePath;
 
             // Command 77 asks for log information; its reply comes back as 0x804D.
-            PacketProto packet = new PacketProto((ushort)77, ProtocGetLogInfo.DefaultInstance);
+            PacketProto packet = new PacketProto(77, ProtocGetLogInfo.DefaultInstance);
             ProtocGetLogInfo.Builder builder = (packet.Proto as ProtocGetLogInfo).ToBuilder();
             // Date bounds are sent only when the time filter is on; otherwise both fields stay
             // unset.
@@ -156,7 +156,7 @@ namespace Network
 
             // Command 78 asks for log data; its replies come back as 0x804E with START, DOING and
             // END progress.
-            PacketProto packet = new PacketProto((ushort)78, ProtocGetLogData.DefaultInstance);
+            PacketProto packet = new PacketProto(78, ProtocGetLogData.DefaultInstance);
             ProtocGetLogData.Builder builder = (packet.Proto as ProtocGetLogData).ToBuilder();
             ProtocTime.Builder startBuilder = ProtocTime.CreateBuilder();
             ProtocTime.Builder endBuilder = ProtocTime.CreateBuilder();
@@ -213,7 +213,7 @@ namespace Network
                 byte[] arrLenBuf = resp.DataBuf.ToArray().Take(8).ToArray();
                 _fileLen = BitConverter.ToUInt64(arrLenBuf, 0);
 
-                SendMsgToParent(NetEvent.type.msg1, (byte)0, (ushort)0, (byte)0, operate);
+                SendMsgToParent(NetEvent.type.msg1, 0, 0, 0, operate);
             }
             else if (operate == ProtocGetLogDataResp.Types.Progress.DOING)
             {
@@ -239,7 +239,7 @@ namespace Network
                     // length makes this throw, which OnRespEx catches, so no progress event is
                     // sent.
                     ulong ratio = 100 * (UInt64)_dataBufLen / _fileLen;
-                    SendMsgToParent(NetEvent.type.msg2, (byte)0, (ushort)0, (byte)0, operate, (Int32)ratio);
+                    SendMsgToParent(NetEvent.type.msg2, 0, 0, 0, operate, (Int32)ratio);
                 }
             }
             else if (operate == ProtocGetLogDataResp.Types.Progress.END)
@@ -259,7 +259,7 @@ namespace Network
                 {
                     Common.LogFile.LogErr("OnRespGetSvrLogData 下载服务器日志文件结束时crc校验失败");
                 }
-                SendMsgToParent(NetEvent.type.msg3, (byte)0, (ushort)0, (byte)0, operate, isSuccess);
+                SendMsgToParent(NetEvent.type.msg3, 0, 0, 0, operate, isSuccess);
             }
         }
 

@@ -188,7 +188,7 @@ namespace Network
 
         protected override void OnDisconnet()
         {
-            SendMsgToParent(NetEvent.type.svrOffline, (byte)0, (ushort)0, (byte)0, this);
+            SendMsgToParent(NetEvent.type.svrOffline, 0, 0, 0, this);
         }
         //命令类型
         public enum Scommand
