@@ -151,7 +151,7 @@ namespace Network
             // The client is created here and its connection outcome arrives later through
             // OnLineMsg. StartDownload itself only marks the manager as running.
             this._client = new DownloadSvrLogClient(SvrIP, this, 272);
-            this._client.OnLineMsg += new NetMsg(_client_OnLineMsg);
+            this._client.OnLineMsg += _client_OnLineMsg;
             this.IsRunning = true;
         }
 

@@ -95,8 +95,7 @@ namespace Network
 
         protected override void OnReceive(byte[] data, int nLen)
         {
-            string getmsg = string.Empty;
-            getmsg = System.Text.Encoding.UTF8.GetString(data, 0, nLen);
+            string getmsg = System.Text.Encoding.UTF8.GetString(data, 0, nLen);
             if (getmsg.IndexOf("TestConnect") != -1)
             {
                 return;
