@@ -256,7 +256,7 @@ namespace Network
             PretreatmentStartChl((DevType.type)IE.ZWJ.Type, listChl, step, listBarcode, stepList, parent, bIsBusIndexMap);
         }
 
-        private void SendStart85Chlid(List<Common.Channel> listChl, Common.Step step, List<BarcodeDefine> listBarcode, List<StepDefine> stepList = null,
+        private void SendStart85Child(List<Common.Channel> listChl, Common.Step step, List<BarcodeDefine> listBarcode, List<StepDefine> stepList = null,
             object parent = null, StepStartXmlInfo xmlInfo = null)
         {
             // All channels are assumed to belong to the device of the first one; an empty list

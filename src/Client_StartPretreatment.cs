@@ -646,7 +646,7 @@ namespace Network
                     }
                     else if (Common.DevType.IsPlus(devType))
                     {
-                        SendStart85Chlid(listChl, step, listBarcode, stepList, parent, initXmlInfo);
+                        SendStart85Child(listChl, step, listBarcode, stepList, parent, initXmlInfo);
                     }
                     return;
                 }
@@ -738,7 +738,7 @@ namespace Network
                         }
                         else if (Common.DevType.IsPlus(devType))
                         {
-                            SendStart85Chlid(listNew, step, listBarcodeNew, stepList, parent, xmlinfo);
+                            SendStart85Child(listNew, step, listBarcodeNew, stepList, parent, xmlinfo);
                         }
                     }
                 }
